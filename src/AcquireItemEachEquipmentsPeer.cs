@@ -1,0 +1,6 @@
+/// <summary>
+/// Query helper for acquire_item_each_equipments; behaviour is inherited.
+/// </summary>
+public class AcquireItemEachEquipmentsPeer : BaseAcquireItemEachEquipmentsPeer
+{
+}

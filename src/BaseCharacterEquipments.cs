@@ -1,0 +1,323 @@
+using System;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+
+/// <summary>
+/// A row of character_equipments, plus flags that record whether it is stored, changed or deleted.
+/// Save, Replace and Delete read these flags to choose which statement to run.
+/// </summary>
+public class BaseCharacterEquipments : IEntityBase {
+
+	// for internal use, keep track of modified columns, so we can update objects
+	// update only what's needed & already persisted!
+	protected bool isInDB = false;
+	protected bool isModified = false;
+	protected bool isDeleted = false;
+	protected bool isAlreadyInSave = false;
+
+	protected UInt64 id;
+	protected UInt64 character_id;
+	protected UInt64 category;
+	/// <summary>
+	/// New objects start out proficient. Hydrate overwrites this with the stored value.
+	/// </summary>
+	protected bool is_proficient = true;
+	protected Int64 created_at;
+	protected Int64 updated_at;
+
+	public BaseCharacterEquipments() {
+	}
+
+	public UInt64 Id() {
+		return id; 
+	}
+
+	public UInt64 CharacterId() {
+		return character_id; 
+	}
+
+	public UInt64 Category() {
+		return category; 
+	}
+
+	public bool IsProficient() {
+		return is_proficient; 
+	}
+
+	public Int64 CreatedAt() {
+		return created_at; 
+	}
+
+	public DateTime CreatedAtDateTime() {
+		// created_at holds milliseconds since the Unix epoch in UTC. For example, 1500 gives
+		// 1970-01-01 00:00:01.5 UTC.
+		DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(created_at);
+		return dt;
+	}
+
+	public Int64 UpdatedAt() {
+		return updated_at; 
+	}
+
+	public DateTime UpdatedAtDateTime() {
+		DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(updated_at);
+		return dt;
+	}
+
+	/// <summary>
+	/// Setters mark the object modified only when the value actually changes. Setting the same
+	/// value again does not cause an UPDATE on the next Save.
+	/// </summary>
+	public void SetId(UInt64 v) { 
+		if (this.id != v) { 
+			this.isModified = true; 
+		} 
+
+		this.id = v; 
+	} 
+
+	public void SetCharacterId(UInt64 v) { 
+		if (this.character_id != v) { 
+			this.isModified = true; 
+		} 
+
+		this.character_id = v; 
+	} 
+
+	public void SetCategory(UInt64 v) { 
+		if (this.category != v) { 
+			this.isModified = true; 
+		} 
+
+		this.category = v; 
+	} 
+
+	public void SetIsProficient(bool v) { 
+		if (this.is_proficient != v) { 
+			this.isModified = true; 
+		} 
+
+		this.is_proficient = v; 
+	} 
+
+	public void SetCreatedAt(Int64 v) { 
+		if (this.created_at != v) { 
+			this.isModified = true; 
+		} 
+
+		this.created_at = v; 
+	} 
+	/// <summary>
+	/// The cast truncates fractions of a millisecond. A time 2.0005 s after the epoch stores 2000.
+	/// The subtraction ignores DateTimeKind, so a local time is stored as if it were UTC.
+	/// </summary>
+	public void SetCreatedAt(DateTime v) { 
+		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		this.SetCreatedAt((Int64)ts.TotalMilliseconds);
+	} 
+
+	public void SetUpdatedAt(Int64 v) { 
+		if (this.updated_at != v) { 
+			this.isModified = true; 
+		} 
+
+		this.updated_at = v; 
+	} 
+	public void SetUpdatedAt(DateTime v) { 
+		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		this.SetUpdatedAt((Int64)ts.TotalMilliseconds);
+	} 
+	
+	/// <summary>
+	/// Deletes the row inside a transaction. A second call on the same object throws before
+	/// touching the database.
+	/// </summary>
+	public void Delete(SQLiteConnection con = null) {
+		// if this object has already been deleted...
+		// throw exception which says object has been deleted
+		if (this.isDeleted) {
+			throw new Exception("This object has already been deleted.");
+		}
+
+		var localCon = false;
+
+		if (con == null) {
+			// if no connection object is available then get a Connection 
+			// and remember to close it
+			localCon = true;
+			con = DataBaseManager.Instance.GetConnection();
+		} 
+
+		// make sure to start a transaction
+		con.BeginTransaction();
+
+		// now try to create the query and execute it...
+		try {
+			BaseCharacterEquipmentsPeer.DoDelete(this, con);
+
+			// we only flag it deleted after it has been deleted from database
+			this.isDeleted = true;
+		
+			// commit the transaction
+			con.Commit();
+		} catch (Exception e) {
+			// rollback the transaction
+			con.RollBack();
+			if (localCon) {
+				// you need to close the connection with rollback so the table unlock
+				con.Close(true);
+			}
+			
+			// re-throw exception to Manager
+			throw e;
+		}
+		if (localCon) {
+			con.Close();
+		}
+	}
+
+	/// <summary>
+	/// Writes the row with INSERT OR REPLACE whatever isInDB says, then marks the object stored and
+	/// unmodified. If a write is already in progress, the call only closes the connection it
+	/// opened.
+	/// </summary>
+	public void Replace(SQLiteConnection con = null) {
+		var localCon = false;
+
+		if (con == null) {
+			// if no connection object is available then get a Connection 
+			// and remember to close it
+			localCon = true;
+			con = DataBaseManager.Instance.GetConnection();
+		} 
+
+		if (!this.isAlreadyInSave) { 
+			this.isAlreadyInSave = true;
+
+			// make sure to start a transaction
+			con.BeginTransaction();
+
+			// now try to create the query and execute it...
+			try {
+				BaseCharacterEquipmentsPeer.DoUpsert(this, con);
+
+				// commit the transaction
+				con.Commit();
+			} catch (Exception e) {
+				// rollback the transaction
+				con.RollBack();
+				if (localCon) {
+					// you need to close the connection with rollback so the table unlock
+					con.Close(rollBack : true);
+				}
+			
+				// re-throw exception to Manager
+				throw e;
+			}
+			this.isInDB = true;
+			this.isDeleted = false;
+			this.isModified = false;
+			this.isAlreadyInSave = false;
+		}
+
+		if (localCon) {
+			// if this method owns the connection, close it...
+			con.Close();
+		}
+	}
+
+	/// <summary>
+	/// Inserts when the object is not yet stored and updates when it is stored and modified.
+	/// Otherwise it writes nothing. A deleted object throws.
+	/// </summary>
+	public void Save(SQLiteConnection con = null) {
+		// if a deleted object gets saved, throw an exception
+		if (this.isDeleted) {
+			throw new Exception("You cannot save an object that has been deleted.");
+		}
+		
+		var localCon = false;
+
+		if (con == null) {
+			localCon = true;
+			// if no connection object is available then get a Connection 
+			// and remember to close it
+			con = DataBaseManager.Instance.GetConnection();
+		} 
+
+		// make sure to start a transaction
+		con.BeginTransaction();
+				
+		// now try to create the query and execute it...
+		 
+		try {
+			// save a main object including any other objects it may store within
+			DoSave(con);
+
+			// commit the transaction
+			con.Commit();
+		} catch (Exception e) {
+			// rollback the transaction
+			con.RollBack();
+			if (localCon) {
+				// you need to close the connection with rollback so the table unlock
+				con.Close(rollBack : true);
+			}
+			// re-throw exception to Manager
+			throw e;
+		}
+		if (localCon) {
+			// if this method owns the connection, close it...
+			con.Close();
+		}
+	} // save
+
+	// save here
+	protected void DoSave(SQLiteConnection con)
+	{
+
+		// isAlreadyInSave stops a nested call from writing the same object twice.
+		if (!isAlreadyInSave) {
+			isAlreadyInSave = true;
+			if (isInDB) {
+				if (isModified) {
+					BaseCharacterEquipmentsPeer.DoUpdate(this, con);
+				}
+			} else {
+				BaseCharacterEquipmentsPeer.DoInsert(this, con);
+				isInDB = true;
+			}
+			// This is cleared on every path, including a stored, unmodified object where no
+			// statement ran.
+			isModified = false;
+			isAlreadyInSave = false;
+		}
+	}
+
+	/// <summary>
+	/// Fills fields from the current query row directly rather than through the setters, so
+	/// isModified stays false. Any nonzero is_proficient reads as true.
+	/// </summary>
+	public void Hydrate(SQLiteQuery qr) {
+		this.id = (UInt64)qr.GetLongInteger("id");
+		this.character_id = (UInt64)qr.GetLongInteger("character_id");
+		this.category = (UInt64)qr.GetLongInteger("category");
+		this.is_proficient = qr.GetInteger("is_proficient") == 0 ? false : true;
+		this.created_at = qr.GetLongInteger("created_at");
+		this.updated_at = qr.GetLongInteger("updated_at");
+        this.isInDB = true;
+		this.isModified = false;
+	} // hydrate()
+
+	public override string ToString() {
+		return
+			"id" + ": " + id + ", " + 
+			"character_id" + ": " + character_id + ", " + 
+			"category" + ": " + category + ", " + 
+			"is_proficient" + ": " + is_proficient + ", " + 
+			"created_at" + ": " + created_at + ", " + 
+			"updated_at" + ": " + updated_at
+		;
+	}
+
+} // BaseCharacterEquipments

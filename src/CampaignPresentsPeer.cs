@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Extends BaseCampaignPresentsPeer and adds nothing.
+/// </summary>
+public class CampaignPresentsPeer : BaseCampaignPresentsPeer
+{
+  public CampaignPresentsPeer ()
+  {
+  }
+}

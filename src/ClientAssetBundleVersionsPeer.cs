@@ -1,0 +1,2 @@
+public class ClientAssetBundleVersionsPeer : BaseClientAssetBundleVersionsPeer {
+}

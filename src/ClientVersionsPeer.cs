@@ -1,0 +1,2 @@
+public class ClientVersionsPeer : BaseClientVersionsPeer {
+}

@@ -1,0 +1,10 @@
+public class Enemies : BaseEnemies
+{
+	public ElementType ElementType
+	{
+		get
+		{
+			return (ElementType)Element();
+		}
+	}
+}

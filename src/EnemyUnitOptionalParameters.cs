@@ -1,0 +1,4 @@
+public class EnemyUnitOptionalParameters : BaseEnemyUnitOptionalParameters
+{
+
+}

@@ -1,0 +1,8 @@
+public class EquipmentsPeer : BaseEquipmentsPeer {
+
+	#region アクセサ
+	#endregion
+
+    #region カスタムメソッド
+    #endregion
+}

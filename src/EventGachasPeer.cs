@@ -1,0 +1,9 @@
+using Gee.External.Capnp;
+
+/// <summary>
+/// Adds nothing to its base class.
+/// </summary>
+public class EventGachasPeer : BaseEventGachasPeer
+{
+
+}

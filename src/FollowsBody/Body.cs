@@ -1,0 +1,9 @@
+namespace FollowsBody
+{
+	/// <summary>
+	/// Follow list response.
+	/// </summary>
+	public class Body : BaseBody {
+		public Follows[] follows;
+	}
+}

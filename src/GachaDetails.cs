@@ -1,0 +1,9 @@
+using Gee.External.Capnp;
+
+/// <summary>
+/// ガチャ詳細
+/// ガチャDB
+/// </summary>
+public class GachaDetails : BaseGachaDetails
+{
+}

@@ -1,0 +1,9 @@
+using Gee.External.Capnp;
+
+/// <summary>
+/// ガチャ機能
+/// ガチャDB
+/// </summary>
+public class GachaFeatures : BaseGachaFeatures
+{
+}

@@ -1,0 +1,9 @@
+using Gee.External.Capnp;
+using Mono.Data.Sqlite;
+
+/// <summary>
+/// Adds nothing to its base class.
+/// </summary>
+public class GambitsPeer : BaseGambitsPeer
+{
+}

@@ -1,0 +1,8 @@
+using Gee.External.Capnp;
+
+/// <summary>
+/// Adds nothing to its base class.
+/// </summary>
+public class PlayerPresents : BasePlayerPresents
+{
+}

@@ -1,0 +1,17 @@
+using Gee.External.Capnp;
+
+/// <summary>
+/// Exposes the base Id and UpdatedAt through IUpdatableEntity.
+/// </summary>
+public class PlayerReleasedChapters : BasePlayerReleasedChapters, IUpdatableEntity
+{
+	ulong IUpdatableEntity.Id()
+	{
+		return this.Id();
+	}
+
+	long IUpdatableEntity.UpdatedAt()
+	{
+		return this.UpdatedAt();
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Response for joining a private room.
+/// </summary>
+public class RoomsPrivateJoinBody : RoomBodyBase
+{
+}
