@@ -9,8 +9,6 @@ using UnityEngine;
 using BestHTTP;
 
 using MsgPack;
-using Pelvifen;
-using Pelvifen.Debug;
 
 using Stylish;
 

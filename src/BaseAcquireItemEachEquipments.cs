@@ -1,5 +1,4 @@
 using System;
-using SQLite;
 
 /// <summary>
 /// Entity for one row of acquire_item_each_equipments, tracking whether it is stored, changed or

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SQLite;
 
 /// <summary>
 /// This class is base class of AcquireItemEachEquipmentsPeer.

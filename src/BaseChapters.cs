@@ -1,5 +1,4 @@
 using System;
-using Utage;
 /// <summary>
 /// Base Entity class Chapters
 /// </summary>

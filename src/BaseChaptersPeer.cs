@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Utage;
 
 /// <summary>
 /// The Peer class for the Chapters entity.

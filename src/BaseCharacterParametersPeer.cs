@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using CalvavanFramework;
-using LitJson;
-using Mono.Data.SqliteClient;
 
 /// <summary>
 /// Static data access for the character_parameters table, with reads going through EntityCache.

@@ -1,9 +1,6 @@
 using System;
 using System.Text;
 using UnityEngine;
-using CalvavanFramework;
-using LitJson;
-using Mono.Data.SqliteClient;
 
 /// <summary>
 /// Character record with change tracking. isInDB decides between insert and update, isModified

@@ -1,4 +1,3 @@
-using SEED;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using SEED;
 using System;
 
 /// <summary>

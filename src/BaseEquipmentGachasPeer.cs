@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SQLite;
 
 /// <summary>
 /// Static data-access helpers for the equipment_gachas table. Every method takes an optional

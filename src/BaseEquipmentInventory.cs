@@ -1,5 +1,4 @@
 using System;
-using SQLite;
 
 /// <summary>
 /// Row model for equipment_inventory. isInDB decides whether Save inserts or updates. isModified is

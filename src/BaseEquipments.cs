@@ -1,5 +1,4 @@
 using System;
-using pb = global::Google.Protobuf;
 using System.Text;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mono.Data.Sqlite;
-using pb = global::Google.Protobuf;
 
 /// <summary>
 /// Static data access for the equipments table. Lookups go through EntityCache keyed by primary

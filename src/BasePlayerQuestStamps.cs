@@ -1,11 +1,6 @@
 using UnityEngine;
 using System;
-using Prefabs.Entity;
-using Candlelight.SQLiteEx;
-using MNetwork;
-using HandlerFunctions;
 
-using ClientDataDescriptions;
 
 /// <summary>
 /// XMLファイルから自動生成された抽象的なクラスです。直接XMLを編集する場合は、生成後に再度カスタマイズが必要です。

@@ -1,12 +1,7 @@
 using UnityEngine;
 using System;
-using Prefabs.Entity;
 using System.Collections.Generic;
-using Candlelight.SQLiteEx;
-using MNetwork;
-using HandlerFunctions;
 
-using ClientDataDescriptions;
 
 /// <summary>
 /// XMLファイルから自動生成された抽象的なPeerクラスです。直接使わずに、PlayerQuestStampsPeerを利用して下さい。

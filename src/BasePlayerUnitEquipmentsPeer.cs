@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TripleCross.DataBase;
 
 /// <summary>
 /// Static data access for the player_unit_equipments table. Each method that is given no connection

@@ -1,5 +1,4 @@
 using System;
-using TripleCross.DataBase;
 
 /// <summary>
 /// Row object for player_units. isInDB and isModified decide whether DoSave inserts, updates or

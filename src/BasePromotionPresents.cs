@@ -1,5 +1,4 @@
 using System;
-using SQLite4Unity3d;
 
 /// <summary>
 /// Row object for promotion_presents. isInDB and isModified decide whether Save inserts, updates or

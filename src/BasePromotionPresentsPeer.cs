@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SQLite4Unity3d;
 
 /// <summary>
 /// Static data access for promotion_presents. Each method opens a connection when none is given and

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using SQLite4Unity3d;
 
 /// <summary>
 /// Row object for promotions, with the same isInDB, isModified, isDeleted and isAlreadyInSave state

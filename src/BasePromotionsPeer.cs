@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SQLite4Unity3d;
 
 /// <summary>
 /// Static data access for promotions. The connection, cache and transaction rules are the same as

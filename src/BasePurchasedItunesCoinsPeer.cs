@@ -1,4 +1,3 @@
-using SQLite;
 using System;
 using System.Collections.Generic;
 

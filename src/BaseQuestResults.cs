@@ -1,6 +1,5 @@
 using System;
 
-using SQLite4Unity3d;
 
 
 

@@ -9,8 +9,6 @@ using SafelyCoroutine;
 using UnityEngine;
 
 // for DZCache
-using Torvoro_V6;
-using DZCache = CommonLib.DZCache;
 
 [System.Serializable]
 public class BundleMng

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TapjoyUnity;
 
 public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Stylish;
-using M4u;
 
 using DialogType = UIDialog.DialogType;
 using ButtonType = UIDialog.ButtonType;

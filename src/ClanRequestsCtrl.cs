@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using M4u;
 
 using DialogType = UIDialog.DialogType;
 using ButtonType = UIDialog.ButtonType;

@@ -5,7 +5,6 @@ using Stylish;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using DarkTonic.MasterAudio;
 
 // Do not use GUI.skin.font. It's not easy to showing japanese font.
 public class DebugCtrl : BasePageCtrl

@@ -1,8 +1,6 @@
-using CommonLib;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Torvoro_V6;
 using SafelyCoroutine;
 
 public static class Downloader {

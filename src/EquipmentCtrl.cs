@@ -1,11 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ValraLix;
 using UnityEngine;
-using ValraLix.Net.API;
-using ValraLix.Audio;
-using ValraLix.Collections;
 
 /// <summary>
 /// Page controller for changing one unit's equipment. Edits are staged in tempAttachedEquip,

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gee.External.Capnp;
 
 public class EventChaptersPeer : BaseEventChaptersPeer
 {

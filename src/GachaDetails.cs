@@ -1,4 +1,3 @@
-using Gee.External.Capnp;
 
 /// <summary>
 /// ガチャ詳細

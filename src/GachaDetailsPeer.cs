@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
-using Gee.External.Capnp;
 
 /// <summary>
 /// ガチャ詳細Peer

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
-using Gee.External.Capnp;
 
 /// <summary>
 /// ガチャ機能のPeer

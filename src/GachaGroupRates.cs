@@ -1,4 +1,3 @@
-using Gee.External.Capnp;
 
 /// <summary>
 /// Adds nothing to its base class.

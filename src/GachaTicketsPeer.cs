@@ -1,5 +1,4 @@
 using System.Linq;
-using Gee.External.Capnp;
 
 public class GachaTicketsPeer : BaseGachaTicketsPeer
 {

@@ -1,4 +1,3 @@
-using Gee.External.Capnp;
 using System.Collections.Generic;
 
 public class Gachas : BaseGachas

@@ -1,7 +1,5 @@
 using System.Linq;
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
-using Gee.External.Capnp;
 
 /// <summary>
 /// ガチャPeer

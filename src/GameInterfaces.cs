@@ -27,6 +27,10 @@ public interface IEntityBase
     void Hydrate(SQLiteQuery qr);
 }
 
+public interface IPageEvent
+{
+}
+
 public interface IPageEventReceiver
 {
     bool OnReceivedEvents(IPageEvent pageEvent);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Gee.External.Capnp;
 
 public class GuerrillaEventsPeer : BaseGuerrillaEventsPeer
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Gee.External.Capnp;
 
 public class HelpCategories : BaseHelpCategories
 {

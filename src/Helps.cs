@@ -1,5 +1,3 @@
-using Gee.External.Capnp;
-using Mono.Data.Sqlite;
 
 /// <summary>
 /// Adds nothing to its base class.

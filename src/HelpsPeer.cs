@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Gee.External.Capnp;
-using Mono.Data.Sqlite;
 
 public class HelpsPeer : BaseHelpsPeer
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BrideTix;
 using UnityEngine;
-using UniLinq;
 
 /// <summary>
 /// Lists items that can be evolved and runs the confirm, request and result flow.

@@ -1,4 +1,3 @@
-using Gee.External.Capnp;
 
 public class ItemInventory : BaseItemInventory, IUpdatableEntity
 {

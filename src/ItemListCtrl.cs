@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrideTix;
 using System.Linq;
 
 /// <summary>

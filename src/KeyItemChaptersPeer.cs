@@ -1,5 +1,3 @@
-using Mono.Data.Sqlite;
-using Gee.External.Capnp;
 
 public class KeyItemChaptersPeer : BaseKeyItemChaptersPeer
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gachas;
 
 /// <summary>
 /// Builds the asset, bundle and sprite names the client looks up; a name that no asset carries

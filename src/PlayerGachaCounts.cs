@@ -1,5 +1,3 @@
-using Mono.Data.Sqlite;
-using Gee.External.Capnp;
 
 /// <summary>
 /// Exposes the base Id and UpdatedAt through IUpdatableEntity.

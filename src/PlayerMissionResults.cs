@@ -1,4 +1,3 @@
-using Gee.External.Capnp;
 
 /// <summary>
 /// Exposes the base Id and UpdatedAt through IUpdatableEntity.

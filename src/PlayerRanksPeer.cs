@@ -1,4 +1,3 @@
-using Gee.External.Capnp;
 
 public class PlayerRanksPeer : BasePlayerRanksPeer
 {

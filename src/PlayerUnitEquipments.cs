@@ -1,4 +1,3 @@
-using Gee.External.Capnp;
 
 /// <summary>
 /// EquipmentType + StockEquipmentId = 一意:プレイヤー所有武器

@@ -1,4 +1,3 @@
-using GsEntityStatusData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MsgPack;
-using Metal;
 using Stylish;
 using UnityEngine;
 using BestHTTP;

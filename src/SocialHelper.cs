@@ -3,7 +3,6 @@ using UnityEngine.SocialPlatforms.GameCenter;
 using GooglePlayGames.BasicApi.SavedGame;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using UI.Ranking;
 using System;
 
 public static class SocialHelper

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Enhancement page: the base equipment, projected level and experience, gold cost, skills, and the

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UniLinq;
 
 /// <summary>
 /// Home screen holding badges, banner and entry buttons; handlers come from Setup and SetupBanner.

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ValraLix;
-using ValraLix.Net.API;
 using UnityEngine;
 
 /// <summary>

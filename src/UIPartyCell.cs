@@ -1,6 +1,4 @@
 using System;
-using ValraLix;
-using ValraLix.Net.API;
 using UnityEngine;
 
 public class UIPartyCell : MonoBehaviour {

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ValraLix;
-using ValraLix.Net.API;
 using UnityEngine;
 
 /// <summary>

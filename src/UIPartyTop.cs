@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ValraLix;
-using ValraLix.Net.API;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using WebSocketSharp;
-using WebSocketSharp.Server;
 namespace Stylish.Socket
 {
 	/// <summary>
