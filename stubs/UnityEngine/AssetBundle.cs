@@ -178,7 +178,7 @@ namespace UnityEngine
 	{
 		readonly Object loadedAsset;
 		readonly Object[] loadedAll;
-		internal AssetBundleRequest(Object asset, Object[] all) { loadedAsset = asset; loadedAll = all ?? new Object[0]; isDone = true; progress = 1f; }
+		internal AssetBundleRequest(Object asset, Object[] all) { loadedAsset = asset; loadedAll = all ?? new Object[0]; Complete(); }
 		public AssetBundleRequest() : this(null, null) { }
 		public Object asset { get { return loadedAsset; } }
 		public Object[] allAssets { get { return loadedAll; } }
@@ -187,7 +187,7 @@ namespace UnityEngine
 	public partial class AssetBundleCreateRequest : AsyncOperation
 	{
 		readonly AssetBundle bundle;
-		internal AssetBundleCreateRequest(AssetBundle bundle) { this.bundle = bundle; isDone = true; progress = 1f; }
+		internal AssetBundleCreateRequest(AssetBundle bundle) { this.bundle = bundle; Complete(); }
 		public AssetBundleCreateRequest() : this(null) { }
 		public AssetBundle assetBundle { get { return bundle; } }
 	}

@@ -175,8 +175,9 @@ namespace UnityEngine.StandIn
 		/// <summary>Destroys every scene object at once without callbacks; clears queues, time, caches and PlayerPrefs memory.</summary>
 		public static void Reset()
 		{
-			foreach (var g in s_objects) { g.m_destroyed = true; foreach (var c in g.m_components) c.m_destroyed = true; }
-			s_objects.Clear(); s_behaviours.Clear(); s_destroyQueue.Clear(); s_timedDestroys.Clear();
+			// Objects kept across level loads (DontDestroyOnLoad) stay, as the process's statics that point at them do.
+			foreach (var g in s_objects) { if (g.transform.root.gameObject.m_dontDestroyOnLoad) continue; g.m_destroyed = true; foreach (var c in g.m_components) c.m_destroyed = true; }
+			s_objects.RemoveAll(g => g.m_destroyed); s_behaviours.RemoveAll(b => b.m_destroyed); s_destroyQueue.Clear(); s_timedDestroys.Clear();
 			Action a; while (s_posted.TryDequeue(out a)) { }
 			Interlocked.Exchange(ref s_work, 0);
 			s_pendingLevel = null;
