@@ -1,0 +1,81 @@
+// NGUI stand-in (not the real NGUI), host side: the tap as NGUI's camera does it, and the screen printed as text.
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace NGUIStandIn
+{
+	/// <summary>Used by the start program and the tests only.</summary>
+	public static class NGUIScreen
+	{
+		static bool s_installed;
+
+		/// <summary>Registers the tap with the engine (once): Engine.Click then runs the clicked object's enabled UIButton onClick delegates before the OnClick message.</summary>
+		public static void Install()
+		{
+			if (s_installed) return;
+			s_installed = true;
+			Engine.ClickHandlers.Add(Tap);
+		}
+
+		/// <summary>What NGUI's camera does on a tap of go before OnClick: sets UICamera.current/currentCamera/hoveredObject/selectedObject/lastHit, then runs the onClick delegates of go's enabled buttons.</summary>
+		public static bool Tap(GameObject go)
+		{
+			UICamera cam = null;
+			foreach (var c in UICamera.list) if (c.cachedCamera == null || (c.cachedCamera.cullingMask & (1 << go.layer)) != 0) { cam = c; break; }
+			UICamera.current = cam;
+			UICamera.currentCamera = cam != null ? cam.cachedCamera : null;
+			UICamera.currentTouchID = -1;
+			UICamera.hoveredObject = go;
+			UICamera.selectedObject = go;
+			UICamera.isDragging = false;
+			var hit = new RaycastHit();
+			hit.point = go.transform.position;
+			hit.collider = NGUITools.Get<Collider>(go);
+			UICamera.lastHit = hit;
+			foreach (var b in go.GetComponents<UIButton>()) if (go) b.Press();
+			return false;
+		}
+
+		/// <summary>
+		/// The active UI as text: for each page (a top-level child of a UIRoot; outside a UIRoot, the scene root), its name,
+		/// then each active label's text (as "label NAME: TEXT") and each active button's name (as "button NAME", "(disabled)" when it can't be clicked), in hierarchy order.
+		/// </summary>
+		public static string Dump()
+		{
+			var pages = new List<GameObject>();
+			var lines = new Dictionary<GameObject, List<string>>();
+			foreach (var go in Engine.AllActiveObjects())
+			{
+				var label = NGUITools.Get<UILabel>(go);
+				var button = NGUITools.Get<UIButton>(go);
+				bool showLabel = label != null && label.enabled && label.text.Length > 0;
+				if (!showLabel && button == null) continue;
+				var page = PageOf(go);
+				List<string> l;
+				if (!lines.TryGetValue(page, out l)) { lines[page] = l = new List<string>(); pages.Add(page); }
+				if (button != null) l.Add("  button " + go.name + (button.isEnabled ? "" : " (disabled)"));
+				if (showLabel) l.Add("  label " + go.name + ": " + label.text.Replace("\r", "").Replace("\n", "\\n"));
+			}
+			var sb = new StringBuilder();
+			foreach (var p in pages)
+			{
+				sb.Append(p.name).Append('\n');
+				foreach (var s in lines[p]) sb.Append(s).Append('\n');
+			}
+			return sb.ToString();
+		}
+
+		static GameObject PageOf(GameObject go)
+		{
+			var t = go.transform;
+			while (t.parent != null)
+			{
+				if (NGUITools.Get<UIRoot>(t.parent.gameObject) != null) return t.gameObject;
+				t = t.parent;
+			}
+			return t.gameObject;
+		}
+	}
+}
