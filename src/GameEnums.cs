@@ -30,6 +30,8 @@ public enum BPBattleStateChangedType : int
     ImpositionOfSpecialSkill = 4,
     ImpositionOfUltimateSpecialSkill = 5,
     DagameStatusAilment = 6,
+    RecoverSSP = 7,
+    WithinAttackRange = 8,
 }
 
 public enum BPCompletedStatus : int
@@ -123,6 +125,16 @@ public enum BPMsgType : int
     UseSkillResult = 43,
     Maintenance = 254,
     Error = 255,
+}
+
+/// <summary>
+/// BPSPSkillInvoked.type; the values are those of BPBattleStateChangedType that IsSpecialSkillInvoke
+/// and IsUltemaBreakInvoke test.
+/// </summary>
+public enum BPSPSkillType : int
+{
+    Skill = 4,
+    UltimateBreak = 5,
 }
 
 public enum BPUnitEffectStatus : int

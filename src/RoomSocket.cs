@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using WebSocketSharp;
 using MsgPack;
 using Stylish.Socket;
+using WebSocket = WebSocketSharp.WebSocket;
 
 [Serializable]
 public class RoomSocket {

@@ -105,7 +105,7 @@ namespace Stylish.Socket
 			DestroySocket();
 			if (webSocketSharp != null)
 			{
-				webSocketSharp.Dispose();
+				((IDisposable)webSocketSharp).Dispose();
 			}
 			// Clearing the callbacks stops a late event from reaching the owner after disposal.
 			onOpen = null;
