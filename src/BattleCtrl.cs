@@ -1769,8 +1769,8 @@ public class BattleCtrl : BasePageCtrl, IBackKeyEventReceiver
                 // Map-wide effects play at the caster's side when they target allies. When they
                 // target enemies, they face the boss if the camera is on the boss, and otherwise
                 // play in front.
-                var sizeType = (skillEffect.TargetType.TargetUnitType(triggerBattleUnit.Type) == BattleUnit.UnitType.Player ? SkillEffPlayer.SizeType.PlayerSelf :
-                                    (cameraWork.Work == BattleCameraWork.WorkType.ToBoss ? SkillEffPlayer.SizeType.FrontToBoss : SkillEffPlayer.SizeType.Front));
+                var sizeType = (skillEffect.TargetType.TargetUnitType(triggerBattleUnit.Type) == BattleUnit.UnitType.Player ? SkillEffPlayer.SizeType.PlayerMapM :
+                                    (cameraWork.Work == BattleCameraWork.WorkType.ToBoss ? SkillEffPlayer.SizeType.EnemyMapL : SkillEffPlayer.SizeType.EnemyMapM));
                 playingUSMCount++;
                 skillEffPlayer.PlayForMap(skillEffect.UsmFilePath, sizeType, () =>
                 {

@@ -173,7 +173,7 @@ public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 		});
 	}
 
-	private void CreatePreviewUnit(ulong characterID, BustSizeType bustSize, ulong weaponID, ulong armorID, Equipments.ad weaponAnimationType)
+	private void CreatePreviewUnit(ulong characterID, BustSizeType bustSize, ulong weaponID, ulong armorID, Equipments.AnimationType weaponAnimationType)
 	{
 		if (this.spineUnit != null)
 		{
@@ -380,7 +380,7 @@ public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 
 		public ulong WeaponId;
 
-		public Equipments.ad WeaponAnimation;
+		public Equipments.AnimationType WeaponAnimation;
 
 		public ulong LooksArmorId;
 
@@ -403,7 +403,7 @@ public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 			this.CharacterElement = unitInfo.elementType;
 			this.StatusData = this.UnitInfo.GetStatus();
 			// The weapon in weapon slot 1 decides the preview's weapon and animation.
-			EquipmentInventory equipmentInventory = user.GetEquipmentInventory(unit.Id(), Equipments.ab.Weapon, 1UL);
+			EquipmentInventory equipmentInventory = user.GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Weapon, 1UL);
 			this.WeaponId = equipmentInventory.EquipmentId();
 			this.WeaponAnimation = equipmentInventory.Equipment.GetAnimationType();
 			this.LooksArmorId = unitInfo.LooksArmorID;

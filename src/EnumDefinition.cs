@@ -125,11 +125,23 @@ public enum ScenarioBasicMotion
 	Sweet		= 0x0A,		//!< 甘え
 	Damage		= 0x0B,		//!< だめー
 	Sad			= 0x0C,		//!< 残念
+	Decide		= 0x0D,		//!< 決め
+	Tired		= 0x0E,		//!< 疲れ
+	Victory		= 0x0F,		//!< 勝利
+	Defeat		= 0x10,		//!< 敗北
 	/// <summary>
-	/// 0x15 is 21, so the values 13 to 20 between Sad and Ridicule have no name.
+	/// 0x15 is 21, so the values 17 to 20 between Defeat and Ridicule have no name.
 	/// </summary>
 	Ridicule	= 0x15,		//!< かかってきな
 	NaviWalk	= 0x16,		//ナビ専用の歩き
+}
+
+
+/// <summary>
+/// シナリオ上の敵のモーション
+/// </summary>
+public enum ScenarioEnemyMotion
+{
 }
 
 
@@ -184,9 +196,7 @@ public enum ScenarioMode
 /// </summary>
 public enum ScenarioPosition
 {
-	/// <summary>
-	/// Numbering starts at 1, so default(ScenarioPosition) is not a named member.
-	/// </summary>
+	None	= 0x00,
 	Left	= 0x01,
 	Center	= 0x02,
 	Right	= 0x03,
@@ -245,6 +255,60 @@ public enum SeType
 
 
 /// <summary>
+/// キャラクターボイスの種類(値がボイスID: character_voice_{キャラID}_{ID:D3})
+/// </summary>
+public enum VoiceType
+{
+	Conversation1	= 1,
+	Conversation2	= 2,
+	Conversation3	= 3,
+	Conversation4	= 4,
+	Conversation5	= 5,
+	Service1	= 6,
+	Service2	= 7,
+	Service3	= 8,
+	Service4	= 9,
+	TapGlad	= 10,
+	TapPleasure	= 11,
+	TapPleasure2	= 12,
+	TapShy	= 13,
+	TapSurprise	= 14,
+	TapAngly	= 15,
+	Glad	= 16,
+	VeryGlad	= 17,
+	BattleStartFiresWave	= 18,
+	BattleStartBossWave	= 19,
+	AutoAttackLow	= 20,
+	AutoAttackMiddle	= 21,
+	AutoAttackHight	= 22,
+	TriggerAttack	= 23,
+	TriggerBuff	= 24,
+	TriggerDebuff	= 25,
+	TargetDamageLow	= 26,
+	TargetDamageMiddle	= 27,
+	TargetDamageHight	= 28,
+	TargetBuff	= 29,
+	Guard	= 30,
+	Dead	= 31,
+	SpecialSkill1	= 32,
+	SpecialSkill2	= 33,
+	SpecialSkill3	= 34,
+	SpecialSkill4	= 35,
+	SpecialSkill5	= 36,
+	UltimateBreak	= 37,
+}
+
+
+/// <summary>
+/// 基本パラメータ(値はステータスを読むレベル)
+/// </summary>
+public enum BasicParameter
+{
+	Pow = 1,
+}
+
+
+/// <summary>
 /// 並び順
 /// </summary>
 public enum SortOrder
@@ -277,6 +341,8 @@ public enum SortType
 	MagicAttack	= 1 << 8,
 	MagicDefense= 1 << 9,
 	Element		= 1 << 10,
+	Type		= 1 << 11,	// 装備種別
+	CrystalNumber	= 1 << 12,	// キャラクター番号
 }
 
 
@@ -330,6 +396,15 @@ public enum StoryAnimationNames
 	shy,
 	surprise,
 	sweet,
+}
+
+
+/// <summary>
+/// 垂直同期の種類(QualitySettings.vSyncCount の値)
+/// </summary>
+public enum VSyncType
+{
+	OffVsync = 0,
 }
 
 

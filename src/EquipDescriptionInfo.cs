@@ -157,7 +157,7 @@ public class EquipDescriptionInfo {
 	/// <summary>
 	/// 武器・防具・アクセサリ区分
 	/// </summary>
-	public Equipments.ab					equipmentType ;
+	public Equipments.EquipmentType					equipmentType ;
 
 	/// <summary>
 	/// 剣・弓など武器のカテゴリタイプ

@@ -5,9 +5,9 @@ internal static class EquipmentCategoryTypeExt
     /// between the bounds joins that group.
     /// </summary>
     private const int WEAPON_CATEGORY_MIN = (int)EquipmentCategoryType.Sword;
-    private const int WEAPON_CATEGORY_MAX = (int)EquipmentCategoryType.SKM_Sash;
-    private const int ARMOR_CATEGORY_MIN = (int)EquipmentCategoryType.Light;
-    private const int ARMOR_CATEGORY_MAX = (int)EquipmentCategoryType.Heavy;
+    private const int WEAPON_CATEGORY_MAX = (int)EquipmentCategoryType.Knuckle;
+    private const int ARMOR_CATEGORY_MIN = (int)EquipmentCategoryType.ManArmor;
+    private const int ARMOR_CATEGORY_MAX = (int)EquipmentCategoryType.WomanArmor;
 
     public static bool IsWeaponCategory(this EquipmentCategoryType category)
     {

@@ -185,18 +185,18 @@ public class EquipmentCtrl : BasePageCtrl {
 	private void Init()
 	{
 		selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY, (int)SortType.Rarity);
-		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Desc);
+		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Descendant);
 		selectedFilterTypeBits = FilterType.None;
 
 		this.preChangeEquip = new UnitEquip 
 		{
-			mainWeaponId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.ab.Weapon, 1),
-			subWeaponId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.ab.Weapon, 2),
-			armorId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.ab.Armor, 1),
-			looksArmorId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.ab.Armor, 2),
-			acceId_1 = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.ab.Accessory, 1),
-			acceId_2 = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.ab.Accessory, 2),
-			acceId_3 = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.ab.Accessory, 3),
+			mainWeaponId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.EquipmentType.Weapon, 1),
+			subWeaponId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.EquipmentType.Weapon, 2),
+			armorId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.EquipmentType.Armor, 1),
+			looksArmorId = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.EquipmentType.Armor, 2),
+			acceId_1 = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.EquipmentType.Accessory, 1),
+			acceId_2 = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.EquipmentType.Accessory, 2),
+			acceId_3 = Main.Model.User.GetPlayerUnitEquipmentId(this.SelectedUnitId, Equipments.EquipmentType.Accessory, 3),
 		};
 
 		// Copied through the copy constructor so later edits to the working set leave the baseline
@@ -388,7 +388,7 @@ public class EquipmentCtrl : BasePageCtrl {
 		var unit = Main.Model.User.GetPlayerUnit(this.SelectedUnitId);
 		var filteredDatas = equipmentInfoList.FindAll(d => unit.IsUnitEquipAvailable(d.equipmentInventory.Equipment));
 
-		if (this.SelectedEquipType == Equipments.ab.Armor && this.SelectedEquipNumber == 2)
+		if (this.SelectedEquipType == Equipments.EquipmentType.Armor && this.SelectedEquipNumber == 2)
 		{
 			filteredDatas.Insert (0, GetDefaultArmorEquipmentInfo ());
 		}
@@ -513,13 +513,13 @@ public class EquipmentCtrl : BasePageCtrl {
 						ulong newEquipNumber = 1;
 						switch(this.SelectedEquipType)
 						{
-						case Equipments.ab.Weapon:
+						case Equipments.EquipmentType.Weapon:
 							newEquipNumber = (selectedEquipCell.EquipmentInventory.Id() == tempAttachedEquip.mainWeaponId) ? 1U : 2U;
 							break;
-						case Equipments.ab.Armor:
+						case Equipments.EquipmentType.Armor:
 							newEquipNumber = (selectedEquipCell.EquipmentInventory.Id() == tempAttachedEquip.armorId) ? 1U : 2U;
 							break;
-						case Equipments.ab.Accessory:
+						case Equipments.EquipmentType.Accessory:
 							// Any accessory that is not in slot 1 or 2 is treated as slot 3.
 							newEquipNumber = (selectedEquipCell.EquipmentInventory.Id() == tempAttachedEquip.acceId_1)? 1U 
 								: ((selectedEquipCell.EquipmentInventory.Id() == tempAttachedEquip.acceId_2) ? 2U : 3U);
@@ -535,7 +535,7 @@ public class EquipmentCtrl : BasePageCtrl {
 					});
 			}
 		}
-		else if (this.SelectedEquipType == Equipments.ab.Armor && this.SelectedEquipNumber == 2)
+		else if (this.SelectedEquipType == Equipments.EquipmentType.Armor && this.SelectedEquipNumber == 2)
 		{
 			ChangeEquipment (this.SelectedEquipType, selectedEquipCell.EquipmentInventory.Id (), this.SelectedEquipNumber);
 		}
@@ -555,7 +555,7 @@ public class EquipmentCtrl : BasePageCtrl {
 
 	}
 
-	private void ChangeEquipment(Equipments.ab equipType, ulong selectedEquipmentInventoryID, ulong equipNumber)
+	private void ChangeEquipment(Equipments.EquipmentType equipType, ulong selectedEquipmentInventoryID, ulong equipNumber)
 	{
 		this.UpdateCache(equipType, selectedEquipmentInventoryID, equipNumber);
 		this.UpdateUi();
@@ -758,7 +758,7 @@ public class EquipmentCtrl : BasePageCtrl {
 	}
 
 
-	public Equipments.ab SelectedEquipType
+	public Equipments.EquipmentType SelectedEquipType
 	{
 		get;
 		set;
@@ -836,7 +836,7 @@ public class EquipmentCtrl : BasePageCtrl {
 	/// <summary>
 	/// Sets one slot and then rebuilds the other units' staged changes from the whole working set.
 	/// </summary>
-	private void UpdateCache(Equipments.ab equipType, ulong? newEquipInventoryID, ulong equipNumber)
+	private void UpdateCache(Equipments.EquipmentType equipType, ulong? newEquipInventoryID, ulong equipNumber)
 	{
 		this.UpdateTempEquip(equipType, newEquipInventoryID, equipNumber);
 		this.UpdateTempChangedUnits();
@@ -848,13 +848,13 @@ public class EquipmentCtrl : BasePageCtrl {
 	/// </summary>
 	private void UpdateCache(UnitEquip newUnitEquip)
 	{
-		this.UpdateTempEquip(Equipments.ab.Weapon, newUnitEquip.mainWeaponId, 1);
-		this.UpdateTempEquip(Equipments.ab.Weapon, newUnitEquip.subWeaponId, 2);
-		this.UpdateTempEquip(Equipments.ab.Armor, newUnitEquip.armorId, 1);
-		this.UpdateTempEquip(Equipments.ab.Armor, newUnitEquip.looksArmorId, 2);
-		this.UpdateTempEquip(Equipments.ab.Accessory, newUnitEquip.acceId_1, 1);
-		this.UpdateTempEquip(Equipments.ab.Accessory, newUnitEquip.acceId_2, 2);
-		this.UpdateTempEquip(Equipments.ab.Accessory, newUnitEquip.acceId_3, 3);
+		this.UpdateTempEquip(Equipments.EquipmentType.Weapon, newUnitEquip.mainWeaponId, 1);
+		this.UpdateTempEquip(Equipments.EquipmentType.Weapon, newUnitEquip.subWeaponId, 2);
+		this.UpdateTempEquip(Equipments.EquipmentType.Armor, newUnitEquip.armorId, 1);
+		this.UpdateTempEquip(Equipments.EquipmentType.Armor, newUnitEquip.looksArmorId, 2);
+		this.UpdateTempEquip(Equipments.EquipmentType.Accessory, newUnitEquip.acceId_1, 1);
+		this.UpdateTempEquip(Equipments.EquipmentType.Accessory, newUnitEquip.acceId_2, 2);
+		this.UpdateTempEquip(Equipments.EquipmentType.Accessory, newUnitEquip.acceId_3, 3);
 		
 		this.UpdateTempChangedUnits();
 	}
@@ -864,11 +864,11 @@ public class EquipmentCtrl : BasePageCtrl {
 	/// equals that item. Putting the original item back therefore clears the mark. equipNumber
 	/// values outside the ranges listed above change nothing.
 	/// </summary>
-	private void UpdateTempEquip(Equipments.ab equipType, ulong? newEquipInventoryID, ulong equipNumber)
+	private void UpdateTempEquip(Equipments.EquipmentType equipType, ulong? newEquipInventoryID, ulong equipNumber)
 	{
 		switch(equipType)
 		{
-		case Equipments.ab.Weapon:
+		case Equipments.EquipmentType.Weapon:
 			if(equipNumber == 1)
 			{
 				this.tempAttachedEquip.mainWeaponId = newEquipInventoryID;
@@ -882,7 +882,7 @@ public class EquipmentCtrl : BasePageCtrl {
 					? null : this.preChangeEquip.subWeaponId;
 			}
 			break;
-		case Equipments.ab.Armor:
+		case Equipments.EquipmentType.Armor:
 			if(equipNumber == 1)
 
 			{
@@ -897,7 +897,7 @@ public class EquipmentCtrl : BasePageCtrl {
 					? null : this.preChangeEquip.looksArmorId;
 			}
 			break;
-		case Equipments.ab.Accessory:
+		case Equipments.EquipmentType.Accessory:
 			switch(equipNumber)
 			{
 			case 1:
@@ -994,13 +994,13 @@ public class EquipmentCtrl : BasePageCtrl {
 	/// </summary>
 	private void SetTempChangedUnit(ulong unitId, ulong detachEquipInventoryId)
 	{
-		var unitEquipedMainWeaponInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.ab.Weapon, 1);
-		var unitEquipedSubWeaponInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.ab.Weapon, 2);
-		var unitEquipedArmorInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.ab.Armor, 1);
-		var unitEquipedLooksArmorInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.ab.Armor, 2);
-		var unitEquipedAcce1Inventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.ab.Accessory, 1);
-		var unitEquipedAcce2Inventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.ab.Accessory, 2);
-		var unitEquipedAcce3Inventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.ab.Accessory, 3);
+		var unitEquipedMainWeaponInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.EquipmentType.Weapon, 1);
+		var unitEquipedSubWeaponInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.EquipmentType.Weapon, 2);
+		var unitEquipedArmorInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.EquipmentType.Armor, 1);
+		var unitEquipedLooksArmorInventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.EquipmentType.Armor, 2);
+		var unitEquipedAcce1Inventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.EquipmentType.Accessory, 1);
+		var unitEquipedAcce2Inventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.EquipmentType.Accessory, 2);
+		var unitEquipedAcce3Inventroy = Main.Model.User.GetEquipmentInventory(unitId, Equipments.EquipmentType.Accessory, 3);
 
 		var tempUnitEquip = tempChangedUnits.ContainsKey(unitId) ? tempChangedUnits[unitId] :
 			new UnitEquip {

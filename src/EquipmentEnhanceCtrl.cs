@@ -114,7 +114,7 @@ public class EquipmentEnhanceCtrl: BasePageCtrl
         // Sort type and order are kept across sessions in PlayerPrefs. The filter always starts
         // empty each time the page becomes active.
         selectedSortType = (SortType) PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY, (int) SortType.Level);
-        selectedSortOrder = (SortOrder) PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int) SortOrder.Descending);
+        selectedSortOrder = (SortOrder) PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int) SortOrder.Descendant);
         selectedFilterTypeBits = FilterType.None;
         var items = new[]
         {

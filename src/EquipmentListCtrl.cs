@@ -48,7 +48,7 @@ public abstract class EquipmentListCtrl : BasePageCtrl
 		// The sort type and order persist between visits, while the filter always starts cleared,
 		// every time the page becomes active.
 		selectedSortType = (SortType)PlayerPrefs.GetInt(SortTypeSaveKey, (int)SortType.Type);
-		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SortOrderSaveKey, (int)SortOrder.Descending);
+		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SortOrderSaveKey, (int)SortOrder.Descendant);
 		selectedFilterTypeBits = FilterType.None;
 		
 		Main.Res.Load(items, OnLoadUi);

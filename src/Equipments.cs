@@ -20,7 +20,8 @@ public class Equipments : BaseEquipments
 		Magic_tool_white = 11,
 		Knuckle = 12,
 		Scythe = 13,
-		Magic_mic = 14
+		Magic_mic = 14,
+		Unarmed = 15
 	};
 
 	public enum EquipmentType

@@ -366,6 +366,7 @@ public enum ItemType : int
     Evolution = 2,
     SpecialSkillLevelUpBasedOnChara = 3,
     SpecialSkillLevelUpBasedOnRarity = 4,
+    Material = 5,
     AddHp = 10,
     AddAttack = 11,
     AddDefense = 12,

@@ -102,6 +102,14 @@ public sealed class HomeCtrl : BasePageCtrl, IBackKeyEventReceiver
 	}
 
 	/// <summary>
+	/// フッターの戻り先ページ(SetupHeaderFooter の backButtonToPage)
+	/// </summary>
+	public static class FooterTapTarget
+	{
+		public const string MENU_FRIEND_TOP = "menu_friend_top";
+	}
+
+	/// <summary>
 	/// Header title, with an optional element and rarity display; ElemAndRarityOrNull is null for a
 	/// plain title.
 	/// </summary>
@@ -338,7 +346,7 @@ public sealed class HomeCtrl : BasePageCtrl, IBackKeyEventReceiver
 		} else {
 			// First visit, or the first visit after a battle: everything is built after the
 			// resources have loaded.
-			ResMng.LoadCallback loadCallBack = () => {
+			System.Action loadCallBack = () => {
 				//# ホーム画面生成
 				uiHome = Main.Res.CreateUI(RES_KEY_UI, false).GetComponent<UIPageHome>();
 				uiHome.Setup(() => {
@@ -629,7 +637,7 @@ public sealed class HomeCtrl : BasePageCtrl, IBackKeyEventReceiver
 			int indexforCapture = i;
 			PlayerUnits pu = units[i];
 			ulong characterId = pu.CharacterId ();
-			PlayerUnitEquipments equipment = Main.Model.User.GetPlayerUnitEquipment(pu.Id(), Equipments.ab.Weapon /*武器*/, 1);
+			PlayerUnitEquipments equipment = Main.Model.User.GetPlayerUnitEquipment(pu.Id(), Equipments.EquipmentType.Weapon /*武器*/, 1);
 			EquipmentInventory equipmentInventory = Main.Model.User.GetEquipmentInventory(equipment.StockEquipmentId());
 			ulong looksArmorId = Main.Model.User.GetPlayerUnitLooksArmorID(pu.Id());
 			ulong equipmentId = equipmentInventory.EquipmentId();

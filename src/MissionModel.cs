@@ -58,8 +58,8 @@ public class MissionModel : BaseModel {
             if (missions[i].MissionType() == 2) {
                 var dailyMission = DailyMissionsPeer.RetrieveByMissionId(missions[i].Id());
                 // A daily mission tied to one weekday is shown only when it matches the server's
-                // current weekday in JST; Weekday.All skips that check.
-                if (dailyMission.GetWeekday() != Weekday.All && dailyMission.GetDayOfWeek() != Model.Api.ServerTime.DayOfWeekInJst) continue;
+                // current weekday in JST; DailyMissions.WeekdayType.None skips that check.
+                if (dailyMission.GetWeekday() != DailyMissions.WeekdayType.None && dailyMission.GetDayOfWeek() != Model.Api.ServerTime.DayOfWeekInJst) continue;
                 bool isDuringPeriod = Model.IsDuringPeriod(dailyMission.StartsAtDateTime(), dailyMission.EndsAtDateTime());
                 if (!isDuringPeriod) continue;
             }

@@ -28,7 +28,7 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
 	SortType selectedSortType;
 	SortOrder selectedSortOrder;
 	FilterType selectedFilterTypeBits;
-	Equipments.ab currentEquipmentType;
+	Equipments.EquipmentType currentEquipmentType;
 	System.Action onSortButtonClick;
     
 	void Awake()
@@ -55,10 +55,10 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
         
 		// Sort type and order come from PlayerPrefs so they persist between visits; the filter
 		// always resets to None and the tab always resets to Weapon.
-		selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY,(int)SortType.Obtain);
-		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY,(int)SortOrder.Descend);
+		selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY,(int)SortType.GetTime);
+		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY,(int)SortOrder.Descendant);
 		selectedFilterTypeBits = FilterType.None;
-		currentEquipmentType = Equipments.ab.Weapon;
+		currentEquipmentType = Equipments.EquipmentType.Weapon;
 		InitCache();
 		
 		// The UI, list UI and page listener exist only after the load callback runs, so handlers
@@ -121,20 +121,20 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
 		{
 			// The slot order in each list follows the order of the user model's list, and the
 			// saved ids are sent back in this same order.
-			Equipments.ab equipType = (Equipments.ab)preOptional[i].EquipmentType();
+			Equipments.EquipmentType equipType = (Equipments.EquipmentType)preOptional[i].EquipmentType();
 			var equipInventory = Main.Model.User.GetEquipmentInventory(preOptional[i].StockEquipmentId());
 			
 			switch(equipType)
 			{
-				case Equipments.ab.Weapon:
+				case Equipments.EquipmentType.Weapon:
 					preOptionalWeaponInventories.Add(equipInventory);
 					tempOptionalWeaponInventories.Add(equipInventory);
 					break;
-				case Equipments.ab.Armor:
+				case Equipments.EquipmentType.Armor:
 					preOptionalArmorInventories.Add(equipInventory);
 					tempOptionalArmorInventories.Add(equipInventory);
 					break;
-				case Equipments.ab.Accessory:
+				case Equipments.EquipmentType.Accessory:
 					preOptionalAccessoryInventories.Add(equipInventory);
 					tempOptionalAccessoryInventories.Add(equipInventory);
 					break;
@@ -297,13 +297,13 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
         var tempOptionalEquipInventories = new List<EquipmentInventory>();
         switch (currentEquipmentType)
         {
-            case Equipments.ab.Weapon:
+            case Equipments.EquipmentType.Weapon:
                 tempOptionalEquipInventories = tempOptionalWeaponInventories;
                 break;
-            case Equipments.ab.Armor:
+            case Equipments.EquipmentType.Armor:
                 tempOptionalEquipInventories = tempOptionalArmorInventories;
                 break;
-            case Equipments.ab.Accessory:
+            case Equipments.EquipmentType.Accessory:
                 tempOptionalEquipInventories = tempOptionalAccessoryInventories;
                 break;
         }
@@ -390,7 +390,7 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
             } );
 	}
 
-	void OnChangeTab(Equipments.ab equipType)
+	void OnChangeTab(Equipments.EquipmentType equipType)
 	{
 		currentEquipmentType = equipType;
 		SetupUiTop();
@@ -430,16 +430,16 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
 	                    //仮適用
 	                        switch( currentEquipmentType )
 	                        {
-	                            case Equipments.ab.Weapon:
+	                            case Equipments.EquipmentType.Weapon:
 	                                // Writes to the slot in place with no check for duplicates,
 	                                // relying on the list already excluding items that are in a
 	                                // slot.
 	                                tempOptionalWeaponInventories[index] = clickedEquip;
 	                                break;
-	                            case Equipments.ab.Armor:
+	                            case Equipments.EquipmentType.Armor:
 	                                tempOptionalArmorInventories[index] = clickedEquip;
 	                                break;
-	                            case Equipments.ab.Accessory:
+	                            case Equipments.EquipmentType.Accessory:
 	                                tempOptionalAccessoryInventories[index] = clickedEquip;
 	                                break;
 	                        }
@@ -504,13 +504,13 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
         List<EquipmentInventory> optionalEquipments = null;
         switch (currentEquipmentType)
         {
-            case Equipments.ab.Weapon:
+            case Equipments.EquipmentType.Weapon:
                 optionalEquipments = tempOptionalWeaponInventories;
                 break;
-            case Equipments.ab.Armor:
+            case Equipments.EquipmentType.Armor:
                 optionalEquipments = tempOptionalArmorInventories;
                 break;
-            case Equipments.ab.Accessory:
+            case Equipments.EquipmentType.Accessory:
                 optionalEquipments = tempOptionalAccessoryInventories;
                 break;
         }
@@ -541,13 +541,13 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
 		List<EquipmentInventory> optionalEquipments = null;
 		switch (currentEquipmentType)
 		{
-			case Equipments.ab.Weapon:
+			case Equipments.EquipmentType.Weapon:
 				optionalEquipments = tempOptionalWeaponInventories;
 				break;
-			case Equipments.ab.Armor:
+			case Equipments.EquipmentType.Armor:
 				optionalEquipments = tempOptionalArmorInventories;
 				break;
-			case Equipments.ab.Accessory:
+			case Equipments.EquipmentType.Accessory:
 				optionalEquipments = tempOptionalAccessoryInventories;
 				break;
 		}

@@ -187,7 +187,7 @@ public sealed class PartyCtrl : BasePageCtrl, IPageEventReceiver
 		Main.Cam.SetAction<PreviewCameraAction>();
 
 		selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY, (int)SortType.CrystalNumber);
-		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Descending);
+		selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Descendant);
 		selectedFilterTypeBits = FilterType.None;
 		selectedUnitIndex = 0;
 		currentViewMode = ViewMode.PartyTop;
@@ -314,7 +314,7 @@ public sealed class PartyCtrl : BasePageCtrl, IPageEventReceiver
 		}
 	}
 
-	private void ChangePageToEquipment(Equipments.ab equipType, ulong equipNumber)
+	private void ChangePageToEquipment(Equipments.EquipmentType equipType, ulong equipNumber)
 	{
 		equipmentCtrl = equipmentCtrl ?? GetComponent<EquipmentCtrl>();
 		equipmentCtrl.SelectedUnitId = GetSelectedPlayerUnit().Id();

@@ -787,7 +787,7 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 	{
 		Quests quest = Main.Model.Quest.GetQuest(questID);
 
-		if (quest.GetQuestType() == Quests.af.ScenarioOnly)
+		if (quest.GetQuestType() == Quests.QuestType.ScenarioOnly)
 		{
 			// Every view is hidden while the scenario plays.
 			ChangeMode(QuestCtrl.ViewMode.Non);

@@ -16,10 +16,10 @@ public class QuestInfo
     public bool hasStamp;
     public QuestIncentiveInfo[] incentiveInfos;
     public QuestIncentiveInfo[] optionalIncentiveInfos;
-    public Quests.af questType;
+    public Quests.QuestType questType;
     public string joinConditionText;
 
-    public QuestInfo(ulong id, string title, string rank, bool isNew, bool isClear, bool isComplete, bool hasStamp, QuestIncentiveInfo[] incentiveInfos, QuestIncentiveInfo[] optionalIncentiveInfos, Quests.af questType, string joinConditionText)
+    public QuestInfo(ulong id, string title, string rank, bool isNew, bool isClear, bool isComplete, bool hasStamp, QuestIncentiveInfo[] incentiveInfos, QuestIncentiveInfo[] optionalIncentiveInfos, Quests.QuestType questType, string joinConditionText)
     {
         this.id = id;
         this.title = title;

@@ -261,13 +261,13 @@ public class QuestModel : BaseModel {
 		if(eventChapter == null || (!Model.IsDuringPeriod(eventChapter.StartsAtDateTime(), eventChapter.EndsAtDateTime()))) {
 			return false;
 		}
-		if(eventChapter.GetEventType() == EventChapters.EventType.DayOfWeek || eventChapter.GetEventType() == EventChapters.EventType.Guerrilla) {
+		if(eventChapter.GetEventType() == EventChapters.EventTypeKindList.DayOfWeek || eventChapter.GetEventType() == EventChapters.EventTypeKindList.Guerrilla) {
 			// Weekday and hour are taken from server time in JST, not from the device clock.
 			var weekday = eventChapter.GetDayOfWeekEvent(Model.Api.ServerTime.DayOfWeekInJst);
 			if(weekday == null) {
 				return false;
 			}
-			if (eventChapter.GetEventType() == EventChapters.EventType.Guerrilla) {
+			if (eventChapter.GetEventType() == EventChapters.EventTypeKindList.Guerrilla) {
 				var hour = Model.Api.ServerTime.HourInJst;
 				var guerrilla = eventChapter.GetGuerrillaEvent(hour);
 				if(guerrilla == null) {
@@ -314,7 +314,7 @@ public class QuestModel : BaseModel {
 				eventBannerString = GetEventBannerString (eventChapter.GetEventType(), eventChapter.EndsAtDateTime(), c.Id(), guerrillaEventCloseHour);
 				// A key event counts as locked only while the player has not released the chapter.
 				// Once released, it shows a countdown.
-				isKeyEvent = eventChapter.GetEventType () == EventChapters.EventType.Key && !Model.User.IsChapterReleased (eventChapter.ChapterId());
+				isKeyEvent = eventChapter.GetEventType () == EventChapters.EventTypeKindList.Key && !Model.User.IsChapterReleased (eventChapter.ChapterId());
 				var keyChapter = KeyItemChaptersPeer.RetrieveByChapterID(c.Id());
 				if (keyChapter != null) {
 					keyItemTypeOpt = (Items.KeyItemType)keyChapter.ItemId();
@@ -529,29 +529,29 @@ public class QuestModel : BaseModel {
 		return string.Format("quest_{0}", questId);
 	}
 
-	string GetEventBannerString(EventChapters.EventType eventType, DateTime eventEndUtcTime, ulong chapterId, int guerrillaEventCloseHour = 0) {
+	string GetEventBannerString(EventChapters.EventTypeKindList eventType, DateTime eventEndUtcTime, ulong chapterId, int guerrillaEventCloseHour = 0) {
 		long remainingSeconds;
 
 		int year = Model.Api.ServerTime.YearInJst;
 		int month = Model.Api.ServerTime.MonthInJst;
 		int day = Model.Api.ServerTime.DayInJst;
 		switch (eventType) {
-		case EventChapters.EventType.StartEndTime:
+		case EventChapters.EventTypeKindList.StartEndTime:
 		default:
 			remainingSeconds = (long)(eventEndUtcTime - Model.Api.ServerTime.Now).TotalSeconds;
 			break;
-		case EventChapters.EventType.DayOfWeek:
+		case EventChapters.EventTypeKindList.DayOfWeek:
 			remainingSeconds = Math.Min(
 				(long)(eventEndUtcTime - Model.Api.ServerTime.Now).TotalSeconds,
 				(long)(Model.Api.ServerTime.DateTimeInJst (year,month,day, 23, 59, 59, 999) - Model.Api.ServerTime.Now).TotalSeconds);
 			break;
-		case EventChapters.EventType.Guerrilla:
+		case EventChapters.EventTypeKindList.Guerrilla:
                 remainingSeconds = Math.Min(
                     (long)(eventEndUtcTime - Model.Api.ServerTime.Now).TotalSeconds,
                     (long)(Model.Api.ServerTime.DateTimeInJst(year, month, day, guerrillaEventCloseHour-1, 59, 59, 999) - Model.Api.ServerTime.Now).TotalSeconds);
 
 			break;
-		case EventChapters.EventType.Key:
+		case EventChapters.EventTypeKindList.Key:
 			if (Model.User.IsChapterReleased (chapterId)) {
 				// This relies on IsChapterReleased meaning a matching PlayerReleasedChapters entry
 				// exists. Otherwise Find returns null and the call throws.

@@ -79,8 +79,8 @@ public class SellEquipmentsCtrl : BasePageCtrl
 
         // Sort choices persist across sessions; the first visit falls back to Attribute,
         // descending.
-        selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY, (int)SortType.Attribute);
-        selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Desc);
+        selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY, (int)SortType.Element);
+        selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Descendant);
 
         // The filter is not saved, so it resets to none every time the page opens.
         selectedFilterTypeBits = FilterType.None;

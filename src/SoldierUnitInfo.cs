@@ -9,7 +9,7 @@ public class SoldierUnitInfo
     public ulong BodyID { get { return bodyID; } }
     public ulong ArmorID { get { return armorID; } }
     public ulong WeaponID { get { return weaponID; } }
-    public Equipments.ad WeaponType { get { return weaponType; } }
+    public Equipments.AnimationType WeaponType { get { return weaponType; } }
     public BustSizeType BustSizeType { get { return bustSizeType; } }
     /// <summary>
     /// Builds a new request on every read, with the battle motion set for the weapon type and an
@@ -26,10 +26,10 @@ public class SoldierUnitInfo
     private ulong bodyID;
     private ulong armorID;
     private ulong weaponID;
-    private Equipments.ad weaponType;
+    private Equipments.AnimationType weaponType;
     private BustSizeType bustSizeType;
 
-    public SoldierUnitInfo(ulong bodyID, ulong armorID, ulong weaponID, Equipments.ad weaponType, BustSizeType bustSizeType)
+    public SoldierUnitInfo(ulong bodyID, ulong armorID, ulong weaponID, Equipments.AnimationType weaponType, BustSizeType bustSizeType)
     {
         this.bodyID = bodyID;
         this.armorID = armorID;

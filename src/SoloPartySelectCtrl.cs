@@ -197,7 +197,7 @@ public class SoloPartySelectCtrl : BasePageCtrl
 		Quests quest = Main.Model.Quest.GetQuest(this.questCtrl.SelectedQuestID);
 		// Scenario-and-battle quests play the scenario first and start the battle only if it ended
 		// normally.
-		if (quest.GetQuestType() == Quests.af.ScenarioAndBattle)
+		if (quest.GetQuestType() == Quests.QuestType.ScenarioAndBattle)
 		{
 			Main.Scenario.StartScenario(this.questCtrl.SelectedQuestID, delegate(bool isNormallyEnd, string errorDetail)
 			{

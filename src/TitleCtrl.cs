@@ -425,10 +425,10 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		string text = "「ヴァリアントナイツ～光と闇の覚醒～」は、\n2017年9月28日(木)16:00にサービス終了いたしました。\nサービス開始より、長きにわたりご愛顧いただきまして、\n誠にありがとうございました。\n\n[b]購入済魔石の未使用分について[/b]\n\nゲーム運用サービス終了後、購入済魔石の未使用分については\n資金決済に関する法律に基づき、2017年9月29日(金)\n15:00よりお申込みいただいたお客様へ払い戻しいたします。\n\n申込み受付期間：\n2017年9月29日(金)15:00～2017年11月30日(木)15:00\n";
 		switch (status)
 		{
-		case ApplicationStatus.RequestRefundForTerminating:
+		case ApplicationStatus.EndService:
 			text += "\n※上記の期間中は、お客様への返金対象額が本画面に表示されます。返金対象額は、サービス終了時点で未使用だった魔石の残高をもとに算出されます。\n※魔石は消費税分を含めて「魔石1個=20円」として換算いたします。\n※返金申込みの受付およびお支払いにあたっては、株式会社イーコンテクストの送金サービス「CASH POST」を使用します。詳細については申込み受付開始をお待ちください。\n※「CASH POST」での手続きの際は、お客様の振込先口座の情報が必要になります。あらかじめご了承いただけますようお願いいたします。\n※iOSアプリ版とAndroidアプリ版を同時にご利用のお客様で、その両方で返金を希望される場合、それぞれで申込みが必要になります。大変恐れ入りますが、別々のメールアドレスをご用意のうえ申込みをお願いいたします。\n";
 			break;
-		case ApplicationStatus.RefundForTerminatingAccepting:
+		case ApplicationStatus.InRefund:
 		{
 			// The refund amount is the purchased coin count times 20. For example, 15 coins gives
 			// 300.
@@ -440,7 +440,7 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 			}
 			break;
 		}
-		case ApplicationStatus.RefundForTerminatingClosed:
+		case ApplicationStatus.EndRefund:
 			text += "\n返金受付は終了しました。\n";
 			break;
 		}

@@ -313,18 +313,18 @@ public class UICharaDescription : MonoBehaviour
     {
         // Number picks the slot within a type: 1 is the main weapon and 2 is the sub weapon.
         // Accessories run from 1 up to the placeholder count.
-        SetupEquipCell(info, Equipments.ab.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, 1);
-        SetupEquipCell(info, Equipments.ab.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, 2);
-        SetupEquipCell(info, Equipments.ab.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, 1);
+        SetupEquipCell(info, Equipments.EquipmentType.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, 1);
+        SetupEquipCell(info, Equipments.EquipmentType.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, 2);
+        SetupEquipCell(info, Equipments.EquipmentType.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, 1);
         for (int i = 0; i < accePlaceholders.Count; i++)
         {
-            SetupEquipCell(info, Equipments.ab.Accessory, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, (ulong)(i + 1));
+            SetupEquipCell(info, Equipments.EquipmentType.Accessory, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, (ulong)(i + 1));
         }
     }
 
     private void SetupEquipCell(
         CharaDescriptionInfo info,
-        Equipments.ab equipType,
+        Equipments.EquipmentType equipType,
         Action<UIEquipmentCell> onEquipCellClick,
         Action<UIEquipmentCell> onEquipCellLongPress,
         Action<ulong, Action<ulong, Texture2D>> equipThumbnailLoadHandler,
@@ -339,7 +339,7 @@ public class UICharaDescription : MonoBehaviour
 
         switch (equipType)
         {
-            case Equipments.ab.Weapon:
+            case Equipments.EquipmentType.Weapon:
                 if (number == 1)
                 {
                     placeholder = mainWeaponPlaceholder;
@@ -359,7 +359,7 @@ public class UICharaDescription : MonoBehaviour
                     level = info.subWeaponLevel;
                 }
                 break;
-            case Equipments.ab.Armor:
+            case Equipments.EquipmentType.Armor:
                 placeholder = armorPlaceholder;
                 equipInventory = info.armorInventory;
                 equipId = info.armorEquipmentId;
@@ -367,7 +367,7 @@ public class UICharaDescription : MonoBehaviour
                 element = info.armorElement;
                 level = info.armorLevel;
                 break;
-            case Equipments.ab.Accessory:
+            case Equipments.EquipmentType.Accessory:
                 // Number is 1-based, so slot 1 maps to placeholder index 0. Only SetupEquipCells
                 // calls this, and it passes numbers within accePlaceholders.Count.
                 placeholder = accePlaceholders[(int)(number - 1)];

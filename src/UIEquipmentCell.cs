@@ -47,7 +47,7 @@ public class UIEquipmentCell : MonoBehaviour, ICellSetup<UIEquipmentCell.Setting
     public EquipmentInfo EquipmentInfo { get { return equipmentInfo; } }
     public ulong EquipmentId { get { return equipmentId; } }
     public ElementType Element { get { return element; } }
-    public Equipments.ab EquipType { get; set; }
+    public Equipments.EquipmentType EquipType { get; set; }
     public ulong EquipNumber { get; set; }
 
     /// <summary>
@@ -157,20 +157,20 @@ public class UIEquipmentCell : MonoBehaviour, ICellSetup<UIEquipmentCell.Setting
     /// Blank slot for an empty equipment position. An equipType outside the three cases leaves the
     /// blank sprite with whatever it showed before.
     /// </summary>
-    public void SetupBlankCell (Equipments.ab equipType)
+    public void SetupBlankCell (Equipments.EquipmentType equipType)
     {
         Init ();
         EquipType = equipType;
         blankEquipSprite.gameObject.SetActive (true);
         bgSprite.SetSpriteIfExist (BLANK_BG_SPRITE);
         switch (equipType) {
-            case Equipments.ab.Weapon:
+            case Equipments.EquipmentType.Weapon:
                 blankEquipSprite.SetSpriteIfExist (BLANK_WEAPON_SPRITE);
                 break;
-            case Equipments.ab.Armor:
+            case Equipments.EquipmentType.Armor:
                 blankEquipSprite.SetSpriteIfExist (BLANK_ARMOR_SPRITE);
                 break;
-            case Equipments.ab.Accessory:
+            case Equipments.EquipmentType.Accessory:
                 blankEquipSprite.SetSpriteIfExist (BLANK_ACCESSORY_SPRITE);
                 break;
         }
@@ -290,7 +290,7 @@ public class UIEquipmentCell : MonoBehaviour, ICellSetup<UIEquipmentCell.Setting
         ShowMask (false);
         equipmentInventory = null;
         equipmentId = 0;
-        EquipType = (Equipments.ab)0;
+        EquipType = (Equipments.EquipmentType)0;
         EquipNumber = 0;
         onClick = null;
         onLongPress = null;

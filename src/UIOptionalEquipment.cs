@@ -34,7 +34,7 @@ public class UIOptionalEquipment : MonoBehaviour
 
 	const float DISABLED_TEXT_ALPHA = 0.6f;
 
-	Action<Equipments.Type> onChangeTab;
+	Action<Equipments.EquipmentType> onChangeTab;
 	Action onEnterClick;
 	Action onRemoveAllClick;
 	List<GameObject> cells = new List<GameObject>();
@@ -43,7 +43,7 @@ public class UIOptionalEquipment : MonoBehaviour
 	/// The three lists hold one entry per open slot, where null means an empty slot. Cells are
 	/// rebuilt on every call, so repeated calls never stack cells.
 	/// </summary>
-	public void Setup(List<EquipmentInventory> tempOptionalWeaponInventories, List<EquipmentInventory> tempOptionalArmorInventories, List<EquipmentInventory> tempOptionalAccessoryInventories, Equipments.Type currentEquipType, ulong partyTotalPower, bool isEnterAvailable, Action<Equipments.Type> onChangeTab, Action onEnterClick, Action onRemoveAllClick, Action<UIEquipmentCell> onCellClick, Action<UIEquipmentCell> onCellLongPress, Action<ulong, Action<ulong, Texture2D>> loadTextureHandler)
+	public void Setup(List<EquipmentInventory> tempOptionalWeaponInventories, List<EquipmentInventory> tempOptionalArmorInventories, List<EquipmentInventory> tempOptionalAccessoryInventories, Equipments.EquipmentType currentEquipType, ulong partyTotalPower, bool isEnterAvailable, Action<Equipments.EquipmentType> onChangeTab, Action onEnterClick, Action onRemoveAllClick, Action<UIEquipmentCell> onCellClick, Action<UIEquipmentCell> onCellLongPress, Action<ulong, Action<ulong, Texture2D>> loadTextureHandler)
 	{
 		this.onChangeTab = onChangeTab;
 		this.onEnterClick = onEnterClick;
@@ -77,33 +77,33 @@ public class UIOptionalEquipment : MonoBehaviour
 
 	public void OnWeaponTabClick()
 	{
-		onChangeTab(Equipments.Type.Weapon);
+		onChangeTab(Equipments.EquipmentType.Weapon);
 	}
 
 	public void OnArmorTabClick()
 	{
-		onChangeTab(Equipments.Type.Armor);
+		onChangeTab(Equipments.EquipmentType.Armor);
 	}
 
 	public void OnAccessoryTabClick()
 	{
-		onChangeTab(Equipments.Type.Accessory);
+		onChangeTab(Equipments.EquipmentType.Accessory);
 	}
 
-	void CreateCells(List<EquipmentInventory> tempOptionalWeaponInventories, List<EquipmentInventory> tempOptionalArmorInventories, List<EquipmentInventory> tempOptionalAccessoryInventories, Equipments.Type equipmentType, Action<UIEquipmentCell> onCellClick, Action<UIEquipmentCell> onCellLongPress, Action<ulong, Action<ulong, Texture2D>> loadTextureHandler)
+	void CreateCells(List<EquipmentInventory> tempOptionalWeaponInventories, List<EquipmentInventory> tempOptionalArmorInventories, List<EquipmentInventory> tempOptionalAccessoryInventories, Equipments.EquipmentType equipmentType, Action<UIEquipmentCell> onCellClick, Action<UIEquipmentCell> onCellLongPress, Action<ulong, Action<ulong, Texture2D>> loadTextureHandler)
 	{
 		CleanupCells();
 
 		List<EquipmentInventory> inventories = null;
 		switch (equipmentType)
 		{
-			case Equipments.Type.Weapon:
+			case Equipments.EquipmentType.Weapon:
 				inventories = tempOptionalWeaponInventories;
 				break;
-			case Equipments.Type.Armor:
+			case Equipments.EquipmentType.Armor:
 				inventories = tempOptionalArmorInventories;
 				break;
-			case Equipments.Type.Accessory:
+			case Equipments.EquipmentType.Accessory:
 				inventories = tempOptionalAccessoryInventories;
 				break;
 		}
@@ -169,11 +169,11 @@ public class UIOptionalEquipment : MonoBehaviour
 		cells.Clear();
 	}
 
-	void ChangeTab(Equipments.Type equipmentType)
+	void ChangeTab(Equipments.EquipmentType equipmentType)
 	{
 		switch (equipmentType)
 		{
-			case Equipments.Type.Weapon:
+			case Equipments.EquipmentType.Weapon:
 				selectedTab.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
 				selectedTab.GetComponent<UISprite>().spriteName = SIDE_TAB_SPRITE_NAME;
 				weaponIcon.spriteName = WEAPON_ICON_SELECTED;
@@ -181,7 +181,7 @@ public class UIOptionalEquipment : MonoBehaviour
 				accessoryIcon.spriteName = ACCESSORY_ICON_DEFAULT;
 				break;
 
-			case Equipments.Type.Armor:
+			case Equipments.EquipmentType.Armor:
 				selectedTab.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
 				selectedTab.GetComponent<UISprite>().spriteName = CENTER_TAB_SPRITE_NAME;
 				weaponIcon.spriteName = WEAPON_ICON_DEFAULT;
@@ -189,7 +189,7 @@ public class UIOptionalEquipment : MonoBehaviour
 				accessoryIcon.spriteName = ACCESSORY_ICON_DEFAULT;
 				break;
 
-			case Equipments.Type.Accessory:
+			case Equipments.EquipmentType.Accessory:
 				// The side sprite is used for both outer tabs; the 180 value in the y slot is
 				// meant to mirror it for the right-hand tab.
 				selectedTab.transform.localRotation = new Quaternion(0f, 180f, 0f, 0f);

@@ -97,7 +97,7 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 	public void Init(EquipmentInfo currentMainWeaponInfo, EquipmentInfo currentSubWeaponInfo,
 		EquipmentInfo currentArmorInfo, EquipmentInfo currentLooksArmorInfo,
 		List<EquipmentInfo> currentAcceInfos, SortType equipListSortType,
-		Equipments.Kind selectedEquipType, ulong selectedEquipNumber, List<EquipmentInfo> equipListInfos, bool isEquipChangeAvailable,
+		Equipments.EquipmentType selectedEquipType, ulong selectedEquipNumber, List<EquipmentInfo> equipListInfos, bool isEquipChangeAvailable,
 		Action onRemoveButtonClick, Action<UIEquipmentCell> onSelectEquipment, Action<UIEquipmentCell> onEquipCellLongPress, Action onSortButtonClick, Action<UIEquipmentCell> onCurrentEquipCellClick,
 		Action onEnterButtonClick,
 		Action<ulong, Action<ulong, Texture2D>> equipThumbnailLoadHandler, ulong[] equippableWeaponCategorySet, Characters.GenderType gender)
@@ -127,7 +127,7 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 	/// エキップリスト初期化
 	/// </summary>
 	public void InitEquipmentList(SortType sortType, List<EquipmentInfo> equipListInfos,
-		Equipments.Kind selectedEquipType, ulong selectedEquipNumber,
+		Equipments.EquipmentType selectedEquipType, ulong selectedEquipNumber,
 		bool isInEquipChangeAvailableCondition,
 		Action<UIEquipmentCell> onEquipListCellClick, Action<UIEquipmentCell> onEquipCellLongPress, Action<ulong, Action<ulong, Texture2D>> equipThumbnailLoadHandler)
 	{
@@ -140,7 +140,7 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 	/// handler fields when it is built.
 	/// </summary>
 	private IEnumerator _InitEquipmentList(SortType sortType, List<EquipmentInfo> equipListInfos,
-		Equipments.Kind selectedEquipType, ulong selectedEquipNumber,
+		Equipments.EquipmentType selectedEquipType, ulong selectedEquipNumber,
 		bool isInEquipChangeAvailableCondition,
 		Action<UIEquipmentCell> onEquipListCellClick, Action<UIEquipmentCell> onEquipCellLongPress, Action<ulong, Action<ulong, Texture2D>> equipThumbnailLoadHandler)
 	{
@@ -208,29 +208,29 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 	/// </summary>
 	public void UpdateCurrentEquipThumbnails(EquipmentInfo currentMainWeaponInfo, EquipmentInfo currentSubWeaponInfo,
 		EquipmentInfo currentArmorInfo, EquipmentInfo currentLooksArmorInfo,
-		List<EquipmentInfo> currentAcceInfos, Equipments.Kind selectedEquipType, ulong selectedEquipNumber,
+		List<EquipmentInfo> currentAcceInfos, Equipments.EquipmentType selectedEquipType, ulong selectedEquipNumber,
 		Action<UIEquipmentCell> onEquipCellClick, Action<UIEquipmentCell> onEquipCellLongPress,
 		Action<ulong, Action<ulong, Texture2D>> equipThumbnailLoadHandler)
 	{
 
 		// Slot number picks the placeholder: Weapon 1 is main, Weapon 2 is sub; Armor 1 is armor,
 		// Armor 2 is looks armor.
-		UpdateCurrentEquipThumbnail(Equipments.Kind.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
+		UpdateCurrentEquipThumbnail(Equipments.EquipmentType.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
 			currentMainWeaponInfo, 1);
 
-		UpdateCurrentEquipThumbnail(Equipments.Kind.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
+		UpdateCurrentEquipThumbnail(Equipments.EquipmentType.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
 			currentSubWeaponInfo, 2);
 
-		UpdateCurrentEquipThumbnail(Equipments.Kind.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
+		UpdateCurrentEquipThumbnail(Equipments.EquipmentType.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
 			currentArmorInfo, 1);
 
-		UpdateCurrentEquipThumbnail(Equipments.Kind.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
+		UpdateCurrentEquipThumbnail(Equipments.EquipmentType.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
 			currentLooksArmorInfo, 2);
 
 		// currentAcceInfos must have at least as many entries as there are accessory placeholders;
 		// entry i goes to accessory slot i + 1.
 		for (int i = 0; i < accePlaceholders.Count; i++) {
-			UpdateCurrentEquipThumbnail(Equipments.Kind.Accessory, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
+			UpdateCurrentEquipThumbnail(Equipments.EquipmentType.Accessory, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler,
 				currentAcceInfos[i], (ulong)i + 1);
 		}
 
@@ -256,51 +256,51 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 	}
 	#endregion
 
-	private void SetEquipmentListTitleLabel(Equipments.Kind equipType, ulong number)
+	private void SetEquipmentListTitleLabel(Equipments.EquipmentType equipType, ulong number)
 	{
 		// Weapon and Armor numbers other than 1 or 2, and kinds not listed, leave the title text
 		// unchanged.
 		switch (equipType) {
-			case Equipments.Kind.Weapon:
+			case Equipments.EquipmentType.Weapon:
 				if (number == 1) {
 					equipListTitle.text = Localization.Get("DIC_EQUIPMENT_MAIN_WEAPON_EQUIP");
 				} else if (number == 2) {
 					equipListTitle.text = Localization.Get("DIC_EQUIPMENT_SUB_WEAPON_EQUIP");
 				}
 				break;
-			case Equipments.Kind.Armor:
+			case Equipments.EquipmentType.Armor:
 				if (number == 1) {
 					equipListTitle.text = Localization.Get("DIC_EQUIPMENT_ARMOR_EQUIP");
 				} else if (number == 2) {
 					equipListTitle.text = Localization.Get("DIC_EQUIPMENT_LOOKS_ARMOR_EQUIP");
 				}
 				break;
-			case Equipments.Kind.Accessory:
+			case Equipments.EquipmentType.Accessory:
 				equipListTitle.text = Localization.Get("DIC_EQUIPMENT_ACCESSORY_EQUIP");
 				break;
 		}
 	}
 
-	private void UpdateCurrentEquipThumbnail(Equipments.Kind equipType, Action<UIEquipmentCell> onEquipCellClick, Action<UIEquipmentCell> onEquipCellLongPress,
+	private void UpdateCurrentEquipThumbnail(Equipments.EquipmentType equipType, Action<UIEquipmentCell> onEquipCellClick, Action<UIEquipmentCell> onEquipCellLongPress,
 		Action<ulong, Action<ulong, Texture2D>> equipThumbnailLoadHandler, EquipmentInfo info, ulong number)
 	{
 		Transform parent = null;
 		switch (equipType) {
-			case Equipments.Kind.Weapon:
+			case Equipments.EquipmentType.Weapon:
 				if (number == 1) {
 					parent = mainWeaponPlaceholder;
 				} else if (number == 2) {
 					parent = subWeaponPlaceholder;
 				}
 				break;
-			case Equipments.Kind.Armor:
+			case Equipments.EquipmentType.Armor:
 				if (number == 1) {
 					parent = armorPlaceholder;
 				} else if (number == 2) {
 					parent = looksArmorPlaceholder;
 				}
 				break;
-			case Equipments.Kind.Accessory:
+			case Equipments.EquipmentType.Accessory:
 				// Accessory numbers are 1-based, so number 1 uses placeholder index 0.
 				parent = accePlaceholders[(int)number - 1];
 				break;
@@ -324,7 +324,7 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 			cell.EquipType = equipType;
 			cell.EquipNumber = number;
 			// The looks-armor slot (Armor 2) never gets a level label.
-			if (!(equipType == Equipments.Kind.Armor && number == 2)) {
+			if (!(equipType == Equipments.EquipmentType.Armor && number == 2)) {
 				cell.ShowLabel(Localization.Format("DIC_COMMON_STATUS_LEVEL_FORMAT1", info.equipmentInventory.Level()));
 			}
 		} else {
@@ -352,7 +352,7 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 		}
 	}
 
-	private void SetSelectedCurrentThumbnail(Equipments.Kind equipType, ulong equipNumber)
+	private void SetSelectedCurrentThumbnail(Equipments.EquipmentType equipType, ulong equipNumber)
 	{
 		bool isMainWeapon = false;
 		bool isSubWeapon = false;
@@ -365,15 +365,15 @@ public class UIPageEquipment : MonoBehaviour, IUIRecycleTableDelegate
 		}
 
 		switch (equipType) {
-			case Equipments.Kind.Weapon:
+			case Equipments.EquipmentType.Weapon:
 				isMainWeapon = equipNumber == 1;
 				isSubWeapon = equipNumber == 2;
 				break;
-			case Equipments.Kind.Armor:
+			case Equipments.EquipmentType.Armor:
 				isArmor = equipNumber == 1;
 				isLooksArmor = equipNumber == 2;
 				break;
-			case Equipments.Kind.Accessory:
+			case Equipments.EquipmentType.Accessory:
 				// Accessory equipNumber must be between 1 and the number of accessory
 				// placeholders, or this index throws.
 				isAccessories[(int)equipNumber - 1] = true;

@@ -192,7 +192,7 @@ public class UIPageGachaResultSingle : MonoBehaviour
 		{
 			// Weapons show the active, attack and weapon passive sections. Armor and accessories
 			// show only the passive section. Any other type leaves the section roots as they were.
-			case Equipments.ab.Weapon:
+			case Equipments.EquipmentType.Weapon:
 
 				activeSkillsRoot.SetActive(true);
 				attackAndPassiveSkillRoot.SetActive(true);
@@ -217,8 +217,8 @@ public class UIPageGachaResultSingle : MonoBehaviour
 				weaponPassiveSkillLevel.text = equip.passiveSkill1Level > 0 ? Localization.Format("DIC_COMMON_STATUS_LEVEL_FORMAT1", equip.passiveSkill1Level) : string.Empty;
 				weaponPassiveSkillDescription.text = equip.passiveSkill1Description;
 				break;
-			case Equipments.ab.Armor:
-			case Equipments.ab.Accessory:
+			case Equipments.EquipmentType.Armor:
+			case Equipments.EquipmentType.Accessory:
 
 				activeSkillsRoot.SetActive(false);
 				attackAndPassiveSkillRoot.SetActive(false);

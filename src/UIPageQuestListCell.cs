@@ -114,7 +114,7 @@ public class UIPageQuestListCell : MonoBehaviour
     private void DisplayQuestIncentive(QuestInfo info)
     {
         // Scenario-only quests have no clear conditions, so the whole condition area is hidden.
-        bool isMission = (info.questType == Quests.af.ScenarioOnly);
+        bool isMission = (info.questType == Quests.QuestType.ScenarioOnly);
         if (isMission == true)
         {
             this.questIncentiveObject.SetActive(false);

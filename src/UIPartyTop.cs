@@ -98,16 +98,16 @@ public class UIPartyTop : MonoBehaviour {
 
         // 装備
         // 武器
-        SetupCurrentEquipCell(Equipments.ab.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.mainWeaponInventory, 1);
+        SetupCurrentEquipCell(Equipments.EquipmentType.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.mainWeaponInventory, 1);
         // Slot numbers are 1-based. The same weapon type goes to main slot 1 and sub slot 2.
-        SetupCurrentEquipCell(Equipments.ab.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.subWeaponInventory, 2);
+        SetupCurrentEquipCell(Equipments.EquipmentType.Weapon, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.subWeaponInventory, 2);
         // 防具
-        SetupCurrentEquipCell(Equipments.ab.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.armorInventory, 1);
+        SetupCurrentEquipCell(Equipments.EquipmentType.Armor, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.armorInventory, 1);
         // アクセ
         for (var n = 0; n < accePlaceholders.Count; ++n) {
             // info.accessoryInventories needs at least as many entries as there are accessory
             // placeholders.
-            SetupCurrentEquipCell(Equipments.ab.Accessory, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.accessoryInventories[n], (UInt64)(n + 1));
+            SetupCurrentEquipCell(Equipments.EquipmentType.Accessory, onEquipCellClick, onEquipCellLongPress, equipThumbnailLoadHandler, info.accessoryInventories[n], (UInt64)(n + 1));
         }
 
         // Created once and reused for every later selection.
@@ -121,7 +121,7 @@ public class UIPartyTop : MonoBehaviour {
         charaThumbnail.ShowLabel(Localization.Format("DIC_COMMON_STATUS_LEVEL_FORMAT1", info.unit.Level()));
     }
 
-    private void SetupCurrentEquipCell(Equipments.ab equipType, System.Action<UIEquipmentCell> onEquipCellClick, 
+    private void SetupCurrentEquipCell(Equipments.EquipmentType equipType, System.Action<UIEquipmentCell> onEquipCellClick, 
         System.Action<UIEquipmentCell> onEquipCellLongPress, System.Action<UInt64, System.Action<UInt64, Texture2D>> equipThumbnailLoadHandler,  
         EquipmentInventory equipInventory, UInt64 number) {
         // Finds the slot's placeholder and cached cell. A weapon number other than 1 or 2 has
@@ -129,7 +129,7 @@ public class UIPartyTop : MonoBehaviour {
         Transform placeholder = null;
         UIEquipmentCell cell = null;
         switch (equipType) {
-            case Equipments.ab.Weapon:
+            case Equipments.EquipmentType.Weapon:
                 if (number == 1) {
                     placeholder = mainWeaponPlaceholder;
                     cell = weaponThumbnail;
@@ -138,11 +138,11 @@ public class UIPartyTop : MonoBehaviour {
                     cell = subWeaponThumbnail;
                 }
                 break;
-            case Equipments.ab.Armor:
+            case Equipments.EquipmentType.Armor:
                 placeholder = armorPlaceholder;
                 cell = armorThumbnail;
                 break;
-            case Equipments.ab.Accessory:
+            case Equipments.EquipmentType.Accessory:
                 placeholder = accePlaceholders[(int)(number - 1)];
                 // The cache array is sized to the placeholders on first use.
                 if (acceThumbnails == null) {
@@ -174,17 +174,17 @@ public class UIPartyTop : MonoBehaviour {
 
         // Stores the cell back so the next selection reuses it instead of cloning again.
         switch (equipType) {
-            case Equipments.ab.Weapon:
+            case Equipments.EquipmentType.Weapon:
                 if (number == 1) {
                     weaponThumbnail = cell;
                 } else if (number == 2) {
                     subWeaponThumbnail = cell;
                 }
                 break;
-            case Equipments.ab.Armor:
+            case Equipments.EquipmentType.Armor:
                 armorThumbnail = cell;
                 break;
-            case Equipments.ab.Accessory:
+            case Equipments.EquipmentType.Accessory:
                 acceThumbnails[(int)(number - 1)] = cell;
                 break;
         }

@@ -49,17 +49,17 @@ public class UIStatus : MonoBehaviour
 		this.Setup(StatusType.Character, data, compareData);
 	}
 
-	public void SetupEquipment(StatusData data, Equipments.ab equipmentType, StatusData compareData = default(StatusData))
+	public void SetupEquipment(StatusData data, Equipments.EquipmentType equipmentType, StatusData compareData = default(StatusData))
 	{
 		compareData = compareData.IsDefault() ? data : compareData;
 		var type = StatusType.Weapon;
 
 		// Any equipment type other than Accessory or Armor is shown against weapon maxima.
 		switch (equipmentType) {
-		case Equipments.ab.Accessory:
+		case Equipments.EquipmentType.Accessory:
 			type = StatusType.Accessory;
 			break;
-		case Equipments.ab.Armor:
+		case Equipments.EquipmentType.Armor:
 			type = StatusType.Armor;
 			break;
 		}

@@ -23,7 +23,7 @@ public class UnitCtrl: BasePageCtrl
         PlayerUnits unit = Main.Model.User.GetPlayerUnit(unitID);
         // Only the weapon in slot 1 is read; with none equipped, a null stock id is passed and the
         // unarmed preview is used.
-        PlayerUnitEquipments equip = Main.Model.User.GetPlayerUnitEquipment(unit.Id(), Equipments.ab.Weapon, 1);
+        PlayerUnitEquipments equip = Main.Model.User.GetPlayerUnitEquipment(unit.Id(), Equipments.EquipmentType.Weapon, 1);
         Characters character = unit.Character;
         ulong selectedUnitLooksArmorID = Main.Model.User.GetPlayerUnitLooksArmorID(unitID);
         CreatePreviewUnitFromEquipments(unit.CharacterId(), equip != null ? equip.StockEquipmentId() : null, selectedUnitLooksArmorID, character.WeaponId(), character.BustSize(), callback);
@@ -40,11 +40,11 @@ public class UnitCtrl: BasePageCtrl
         // With no weapon the fixed model id 1000000000 and the Unarmed animation are used
         // together.
         var weaponModelId = weapon == null ? 1000000000 : weapon.EquipmentId();
-        var weaponCategory = weapon == null ? Equipments.ad.Unarmed : weapon.AnimationType;
+        var weaponCategory = weapon == null ? Equipments.AnimationType.Unarmed : weapon.AnimationType;
         this.CreatePreviewUnit(weaponCategory, characterID, armorID, weaponModelId, bustSizeType, callback);
     }
 
-    public void CreatePreviewUnit(Equipments.ad weaponCategory,
+    public void CreatePreviewUnit(Equipments.AnimationType weaponCategory,
         ulong bodyID,
         ulong armorID,
         ulong weaponID,
@@ -141,11 +141,11 @@ public class UnitCtrl: BasePageCtrl
         }
     }
 
-    public static string CreateMotionType(MotionPackType motionPackType, Equipments.ad weaponType) {
+    public static string CreateMotionType(MotionPackType motionPackType, Equipments.AnimationType weaponType) {
         string motionName = null;
 
-        // NONE falls back to sword motions, since there is no motion asset name for it.
-        if (weaponType == Equipments.ad.NONE) { weaponType = Equipments.ad.Sword; }
+        // None falls back to sword motions, since there is no motion asset name for it.
+        if (weaponType == Equipments.AnimationType.None) { weaponType = Equipments.AnimationType.Sword; }
         string weaponTypeStr = weaponType.ToString().ToLower();
         switch (motionPackType) {
             case MotionPackType.Preview:

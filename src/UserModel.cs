@@ -384,7 +384,7 @@ public class UserModel : BaseModel
     /// Returns null when the unit has no equipment row for this type and number, or the row's stock
     /// id is null.
     /// </summary>
-    public EquipmentInventory GetEquipmentInventory(ulong unitID, Equipments.ab equipmentType, ulong number = 0)
+    public EquipmentInventory GetEquipmentInventory(ulong unitID, Equipments.EquipmentType equipmentType, ulong number = 0)
     {
         PlayerUnitEquipments pue = GetPlayerUnitEquipment(unitID, equipmentType, number);
         return pue != null ? equipmentInventories.Find(d => d.Id() == pue.StockEquipmentId().GetValueOrDefault() && pue.StockEquipmentId().HasValue) : null;
@@ -392,17 +392,17 @@ public class UserModel : BaseModel
 
     public EquipmentInventory GetBareHandEquipmentInventory()
     {
-        return equipmentInventories.Find(d => d.EquipmentType == Equipments.ab.BareHand);
+        return equipmentInventories.Find(d => d.EquipmentType == Equipments.EquipmentType.BareHand);
     }
 
-    public List<EquipmentInventory> GetEquipmentInventoriesByEquipmentType(Equipments.ab equipmentType)
+    public List<EquipmentInventory> GetEquipmentInventoriesByEquipmentType(Equipments.EquipmentType equipmentType)
     {
         return equipmentInventories.FindAll(d => d.EquipmentType == equipmentType);
     }
 
     public List<EquipmentInventory> GetEquipmentInventoriesWithoutBareHand()
     {
-        return equipmentInventories.FindAll(d => d.EquipmentType != Equipments.ab.BareHand);
+        return equipmentInventories.FindAll(d => d.EquipmentType != Equipments.EquipmentType.BareHand);
     }
 
     public ItemInventory GetItemInventoryByItemId(ulong itemId)
@@ -493,19 +493,19 @@ public class UserModel : BaseModel
     public UnitInfo GetUnitInfo(PlayerUnits unit)
     {
         // プレイヤーキャラ情報
-        EquipmentInventory weapon = GetEquipmentInventory(unit.Id(), Equipments.ab.Weapon, 1);
-        EquipmentInventory subWeapon = GetEquipmentInventory(unit.Id(), Equipments.ab.Weapon, 2);
+        EquipmentInventory weapon = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Weapon, 1);
+        EquipmentInventory subWeapon = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Weapon, 2);
         List<EquipmentInventory> accessories = new List<EquipmentInventory>();
         // Always adds ACCESSORY_MAX_NUMBER entries, null included, so accessory positions stay
         // aligned.
         for (ulong accessoryNumber = 0; accessoryNumber < ACCESSORY_MAX_NUMBER; accessoryNumber++)
         {
-            EquipmentInventory acc = GetEquipmentInventory(unit.Id(), Equipments.ab.Accessory, accessoryNumber + 1);
+            EquipmentInventory acc = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Accessory, accessoryNumber + 1);
             accessories.Add(acc);
         }
-        EquipmentInventory rf = GetEquipmentInventory(unit.Id(), Equipments.ab.Armor, 1);
-        PlayerUnitEquipments looksArmor = GetPlayerUnitEquipment(unit.Id(), Equipments.ab.Armor, 2);
-        EquipmentInventory looksArmorInv = GetEquipmentInventory(unit.Id(), Equipments.ab.Armor, 2);
+        EquipmentInventory rf = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 1);
+        PlayerUnitEquipments looksArmor = GetPlayerUnitEquipment(unit.Id(), Equipments.EquipmentType.Armor, 2);
+        EquipmentInventory looksArmorInv = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 2);
         ElementType highestElementType = unit.CharacterParameter.GetStatus(unit.Level()).HighestElementType;
 
         return new UnitInfo(unit, weapon, subWeapon, accessories.ToArray(), rf, looksArmor, looksArmorInv,
@@ -628,7 +628,7 @@ public class UserModel : BaseModel
     /// 指定したプレイヤーユニットが持つ指定したタイプの装備の、指定した番号(1~ただし4以上はない)の装備のマスター上での装備IDを取得する。
     /// </summary>
     /// <returns></returns>
-    public PlayerUnitEquipments GetPlayerUnitEquipment(ulong unitID, Equipments.ab type, ulong number = 0)
+    public PlayerUnitEquipments GetPlayerUnitEquipment(ulong unitID, Equipments.EquipmentType type, ulong number = 0)
     {
         return playerUnitEquipments.Find
         (
@@ -638,7 +638,7 @@ public class UserModel : BaseModel
         );
     }
 
-    public ulong? GetPlayerUnitEquipmentId(ulong unitId, Equipments.ab equipmentType, ulong number = 0)
+    public ulong? GetPlayerUnitEquipmentId(ulong unitId, Equipments.EquipmentType equipmentType, ulong number = 0)
     {
         ulong? equipmentId = null;
         PlayerUnitEquipments playerUnitEquipment = GetPlayerUnitEquipment(unitId, equipmentType, number);
@@ -1155,15 +1155,15 @@ public class UserModel : BaseModel
             // Slots that are already empty stay null. Types other than weapon, armor and accessory
             // are left out.
             ulong? id = equip.StockEquipmentId().HasValue && removeInventoryIds.Contains(equip.StockEquipmentId().Value) ? null : equip.StockEquipmentId();
-            switch ((Equipments.ab)equip.EquipmentType())
+            switch ((Equipments.EquipmentType)equip.EquipmentType())
             {
-                case Equipments.ab.Weapon:
+                case Equipments.EquipmentType.Weapon:
                     weaponIds.Add(id);
                     break;
-                case Equipments.ab.Armor:
+                case Equipments.EquipmentType.Armor:
                     armorIds.Add(id);
                     break;
-                case Equipments.ab.Accessory:
+                case Equipments.EquipmentType.Accessory:
                     accessoryIds.Add(id);
                     break;
             }
@@ -1936,11 +1936,11 @@ public class UserModel : BaseModel
     {
         var updatedEquipmentList = new PlayerUnitsEquipmentsCond.UpdatedEquipmentList();
         PlayerUnits playerUnit = GetPlayerUnitEquippingThisInventory(removedEquipmentInventory.Id());
-        EquipmentInventory weapon = GetEquipmentInventory(playerUnit.Id(), Equipments.ab.Weapon, 1);
-        EquipmentInventory subWeapon = GetEquipmentInventory(playerUnit.Id(), Equipments.ab.Weapon, 2);
-        EquipmentInventory accessory1 = GetEquipmentInventory(playerUnit.Id(), Equipments.ab.Accessory, 1);
-        EquipmentInventory accessory2 = GetEquipmentInventory(playerUnit.Id(), Equipments.ab.Accessory, 2);
-        EquipmentInventory accessory3 = GetEquipmentInventory(playerUnit.Id(), Equipments.ab.Accessory, 3);
+        EquipmentInventory weapon = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Weapon, 1);
+        EquipmentInventory subWeapon = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Weapon, 2);
+        EquipmentInventory accessory1 = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Accessory, 1);
+        EquipmentInventory accessory2 = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Accessory, 2);
+        EquipmentInventory accessory3 = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Accessory, 3);
 
         updatedEquipmentList.playerUnitId = (ulong)playerUnit.Id();
         updatedEquipmentList.weaponId = (weapon == null || weapon.Id() == removedEquipmentInventory.Id()) ? null : (ulong?)weapon.Id();
@@ -2040,7 +2040,7 @@ public class UserModel : BaseModel
             {
                 var present = BasePresentsPeer.RetrieveByPK(promotionPresent.PresentId());
                 var selectable = false;
-                if (present.PresentType() == (uint)PresentType.CHARACTER)
+                if (present.PresentType() == (uint)PresentType.Character)
                 {
                     var chara = BaseCharactersPeer.RetrieveByPK(present.PresentElementId());
                     selectable = promotion.LimitCount > 0 &&

@@ -79,21 +79,21 @@ namespace RoomsBattleBody
 		/// Weapon slot 1 is the main weapon.
 		/// </summary>
 		public EquipmentInventory MainWeaponEquipmentInventory(ulong unitID) {
-			return EquipmentInventory (unitID, Equipments.ab.Weapon, 1);
+			return EquipmentInventory (unitID, Equipments.EquipmentType.Weapon, 1);
 		}
 
 		/// <summary>
 		/// Weapon slot 2 is the sub weapon.
 		/// </summary>
 		public EquipmentInventory SubWeaponEquipmentInventory(ulong unitID) {
-			return EquipmentInventory (unitID, Equipments.ab.Weapon, 2);
+			return EquipmentInventory (unitID, Equipments.EquipmentType.Weapon, 2);
 		}
 
 		/// <summary>
 		/// Finds the slot assignment first, then the stocked item it points to. Returns null if
 		/// either array is missing or nothing matches.
 		/// </summary>
-		private EquipmentInventory EquipmentInventory(ulong unitID, Equipments.ab type, ulong? number) {
+		private EquipmentInventory EquipmentInventory(ulong unitID, Equipments.EquipmentType type, ulong? number) {
 			if (player_unit_equipments == null || stock_equipments == null) {
 				return null;
 			}
@@ -111,9 +111,9 @@ namespace RoomsBattleBody
 		public ulong GetLooksArmorID (BattlePlayerUnits unit) {
 			// Armor slot 1 is passed as appearance and slot 2 as effectual. The other equipment is
 			// passed empty because only the look is needed.
-			EquipmentInventory equipAppearance = EquipmentInventory(unit.Id(), Equipments.ab.Armor, 1);
-			PlayerUnitEquipments pueAppearance = Enumerable.FirstOrDefault(player_unit_equipments, e => e.PlayerUnitId() == unit.Id() && e.EquipmentType == Equipments.ab.Armor && e.Number() == 2);
-			EquipmentInventory equipEffectual = EquipmentInventory (unit.Id(), Equipments.ab.Armor, 2);
+			EquipmentInventory equipAppearance = EquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 1);
+			PlayerUnitEquipments pueAppearance = Enumerable.FirstOrDefault(player_unit_equipments, e => e.PlayerUnitId() == unit.Id() && e.EquipmentType == Equipments.EquipmentType.Armor && e.Number() == 2);
+			EquipmentInventory equipEffectual = EquipmentInventory (unit.Id(), Equipments.EquipmentType.Armor, 2);
 			UnitInfo unitInfo = new UnitInfo (unit, MainWeaponEquipmentInventory (unit.Id()), SubWeaponEquipmentInventory (unit.Id()), new EquipmentInventory[0], equipAppearance, pueAppearance, equipEffectual, new System.Collections.Generic.List<EquipmentInventory>(), unit.ElementType);
 
 			return unitInfo.LooksArmorID;
