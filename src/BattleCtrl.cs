@@ -1010,7 +1010,7 @@ public class BattleCtrl : BasePageCtrl, IBackKeyEventReceiver
         {
             var completed = (BPCompleted)peek;
 
-            if (completed.status == BPCompletedStatus.Completed) //Completed通知なので正規遷移
+            if (completed.CompletedStatus == BPCompletedStatus.Completed) //Completed通知なので正規遷移
             {
                 // A duplicate completion from the same player counts once.
                 if (!initializedPlayerIDList.Contains(completed.player_id))

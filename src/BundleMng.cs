@@ -174,7 +174,7 @@ public class BundleMng
 		AddAndRunQueue(() => parent.StartCoroutineSafely(LoadAllAsync(requestQueue, progressCallback, onLoadBundleSuccess, finishCallback, onFailCallback), onException ?? DefaultOnException));
 	}
 
-	public bool Unload(string key, bool unloadAllLoadedObjects)
+	public bool Unload(string key, bool unloadAllLoadedObjects = false)
 	{
 		if (!storedBundleMap.ContainsKey(key)) {
 			return false;

@@ -101,7 +101,7 @@ public abstract class CharacterListCtrl : BasePageCtrl
 		};
 		Main.SetBG(RES_KEY_BG);
 		// This force-unlocks the page after loading, whatever the earlier lock state was.
-		Main.PageUnlock(force: true);
+		Main.PageUnlock(true);
 		ShowTapjoyContents();
 		CompleteMission();
 	}

@@ -98,8 +98,8 @@ public class ClanMembersCtrl : BasePageCtrl
                  OnClickFriendCell,
                  ShowFriendDescription,
                  CharaThumbnailLoadHandler,
-                 subMessage: date,
-                 isClanOwner: Main.Model.Clan.MyClan.OwnerPlayerId == friend.playerId);
+                 lastLogin: date,
+                 showOwnerIcon: Main.Model.Clan.MyClan.OwnerPlayerId == friend.playerId);
     };
 
     UIPageFriendsList.Button[] buttons = null;

@@ -91,7 +91,7 @@ public class ClanRequestsCtrl : BasePageCtrl
                  OnClickFriendCell,
                  ShowFriendDescription,
                  CharaThumbnailLoadHandler,
-                 subMessage: date);
+                 lastLogin: date);
     };
 
     // emptyText is what the list shows when no requests are pending, including during the first

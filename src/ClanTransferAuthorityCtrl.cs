@@ -91,7 +91,7 @@ public class ClanTransferAuthorityCtrl : BasePageCtrl
                  OnClickFriendCell,
                  ShowFriendDescription,
                  CharaThumbnailLoadHandler,
-                 subMessage: date);
+                 lastLogin: date);
     };
 
     // No buttons or count label here, only the member list.

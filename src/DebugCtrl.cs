@@ -417,7 +417,7 @@ public class DebugCtrl : BasePageCtrl
                         }
                     );
                 },
-                onError: (isAppHandleError, e) => {
+                onEndService: null, onFailCallback: (isAppHandleError, e) => {
                     ShowErrorDialog("Error at players sync!");
                 }
             );
@@ -497,12 +497,12 @@ public class DebugCtrl : BasePageCtrl
 
         if (GUILayout.Button("フレンド追加", o)) {
             Main.Model.User.StartPlayersSelfSync(
-                onSuccess: () => {
+                onCompleteCallback: () => {
                     // Partners come from the currently selected party; players already followed
                     // are skipped.
                     Main.Model.Quest.RequestPartnersSearch(
                         Main.Model.User.GetSelectedParty().Id(),
-                        onSuccess: (partners) => { 
+                        onCompleteCallback: (partners) => { 
                             var followCandidates = new List<ulong>();
                             foreach (var partner in partners) {
                                 if (Main.Model.User.IsFollowingTarget(partner.player_id) == false) {
@@ -512,10 +512,10 @@ public class DebugCtrl : BasePageCtrl
                             if (followCandidates.Count > 0) {
                                 Main.Model.User.FollowTargets(
                                     followCandidates.ToArray(),
-                                    onSuccess:() => {
+                                    onCompleteCallback:() => {
                                         ShowSuccessDialog(string.Format("{0} friends added!", followCandidates.Count));
                                     },
-                                    onError:(isAppHandleError) => {
+                                    onFailCallback:(isAppHandleError) => {
                                         ShowErrorDialog("Error at follow api!");
                                     }
                                 );
@@ -525,12 +525,12 @@ public class DebugCtrl : BasePageCtrl
                                 ShowErrorDialog("u already have friends!");
                             }
                         },
-                        onError:(isAppHandleError) => {
+                        onFailCallback:(isAppHandleError) => {
                             ShowErrorDialog("Error at partners search!");
                         }
                     );
                 },
-                onError: (isAppHandleError, e) => {
+                onEndService: null, onFailCallback: (isAppHandleError, e) => {
                     ShowErrorDialog("Error at players sync!");
                 }
             );
@@ -539,7 +539,7 @@ public class DebugCtrl : BasePageCtrl
 
         if (GUILayout.Button("全フレンド(フォロー)削除", o)) {
             Main.Model.User.StartPlayersSelfSync(
-                onSuccess: () => {                    
+                onCompleteCallback: () => {                    
                     var followings = Main.Model.User.GetFollowingTargets();
                     if (followings == null || followings.Count == 0) {
                         ShowErrorDialog("No Following Targets!");
@@ -568,7 +568,7 @@ public class DebugCtrl : BasePageCtrl
                         );
                     }
                 },
-                onError: (isAppHandleError, e) => {
+                onEndService: null, onFailCallback: (isAppHandleError, e) => {
                     ShowErrorDialog("Error at players sync!");
                 }
             );              
@@ -824,7 +824,7 @@ public class DebugCtrl : BasePageCtrl
         // アカウントを新規登録しなおす
         onProgress("register account...");
         Main.Model.User.RegisterAccount(
-            onSuccess: () => {
+            onCompleteCallback: () => {
                 // Token を Save, LocalPlayerPrefs に対して書き込みを行う
                 onProgress("refresh token...");
                 Main.Model.User.RefreshToken(
@@ -836,10 +836,10 @@ public class DebugCtrl : BasePageCtrl
                         var playerName = now.ToString("HH時mm分のアルス");
                         onProgress("register name...");
                         Main.Model.User.UpdatePlayers(
-                            onSuccess: () => {
+                            onCompleteCallback: () => {
                                 onSuccess();
                             },
-                            onError: (isAppHandleError, statusCode) => {
+                            onFailCallback: (isAppHandleError, statusCode) => {
                                 onError("UpdatePlayers でエラーでた。");
                             },
                             name: playerName
@@ -856,7 +856,7 @@ public class DebugCtrl : BasePageCtrl
                     }
                 );
             },
-            onError: (isAppHandleError) => {
+            onFailCallback: (isAppHandleError) => {
                 onError("RegisterAccount でエラーでた。");
             }
         );

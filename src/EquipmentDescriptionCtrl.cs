@@ -103,11 +103,11 @@ public sealed class EquipmentDescriptionCtrl : BasePageCtrl, IPageEventReceiver
         Main.Pages.HomeCtrl.SetupHeaderFooter(
             true,
             true,
-            enableAMoneyButton: true,
-            enableEventButton: false,
-            titleSetting: setting,
-            tabPanelType: null,
-            enableBackButtonKeys: new string[] { BACK_BUTTON_KEY });
+            showBack: true,
+            UNUSE: false,
+            titleOrNull: setting,
+            backButtonToPage: null,
+            backButtonArgs: new string[] { BACK_BUTTON_KEY });
     }
 
     private void SetupNavigation(HomeCtrl.TitleSetting titleSetting)

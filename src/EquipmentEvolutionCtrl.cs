@@ -99,7 +99,7 @@ public class EquipmentEvolutionCtrl : BasePageCtrl
     {
         // The header and footer are reset with no arguments so the normal page chrome does not
         // stay over the animation.
-        Main.Pages.HomeCtrl.SetupHeaderFooter();
+        Main.Pages.HomeCtrl.SetupHeaderFooter(false, false, false);
         equipmentEvolutionUi.StartEvolutionAnimation();
 
         // This re-reads the selected inventory, so the image loaded below is the base equipment's

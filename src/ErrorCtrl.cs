@@ -108,7 +108,7 @@ public class ErrorCtrl : BasePageCtrl
 		case ErrorType.Error:
 		{
 			Action onClose2 = onCloseCallback ?? new Action(Main.RestartApplication);
-			UIDialog uIDialog2 = UIDialog.Create(Main.Res);
+			UIDialog uIDialog2 = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 			// An empty or null button label keeps the dialog's own default label.
 			if (!string.IsNullOrEmpty(contents.Button))
 			{
@@ -127,7 +127,7 @@ public class ErrorCtrl : BasePageCtrl
 			Action onClose = onCloseCallback ?? ((Action)delegate
 			{
 			});
-			UIDialog uIDialog = UIDialog.Create(Main.Res);
+			UIDialog uIDialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 			if (!string.IsNullOrEmpty(contents.Button))
 			{
 				uIDialog.SetButtonLabel(UIDialog.ButtonType.Positive, contents.Button);
@@ -146,7 +146,7 @@ public class ErrorCtrl : BasePageCtrl
 
 	public void ShowCommonErrorDialog(string errorDetail = null, Action onClose = null)
 	{
-		UIDialog uIDialog = UIDialog.Create(Main.Res);
+		UIDialog uIDialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 		// A null errorDetail still leaves the newline, so the message ends with an empty second
 		// line.
 		uIDialog.Setup(Localization.Get("DIC_ERROR_DIALOG_TITLE_ERROR"), string.Format("{0}\n{1}", Localization.Get("DIC_ERROR_DIALOG_MESSAGE_ERROR"), errorDetail), delegate
@@ -212,7 +212,7 @@ public class ErrorCtrl : BasePageCtrl
 	{
 		string title = Localization.Get("DIC_ERROR_DIALOG_TITLE_ITEM_INVENTORY_FULL");
 		string message = Localization.Get("DIC_ERROR_DIALOG_DESCRIPTION_ITEM_INVENTORY_FULL");
-		UIDialog uIDialog = UIDialog.Create(Main.Res);
+		UIDialog uIDialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 		uIDialog.Setup(title, message, delegate
 		{
 		});
@@ -220,7 +220,7 @@ public class ErrorCtrl : BasePageCtrl
 
 	public void ShowFollowLimitOverDialog()
 	{
-		UIDialog uIDialog = UIDialog.Create(Main.Res);
+		UIDialog uIDialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 		uIDialog.Setup(Localization.Get("DIC_COMMON_BUTTON_CHECK"), Localization.Get("DIC_FOLLOWS_DIALOG_OVER_LIMIT_MESSAGE"), delegate
 		{
 		});
@@ -228,7 +228,7 @@ public class ErrorCtrl : BasePageCtrl
 
 	public void ShowUpdateApplicationDialog()
 	{
-		UIDialog uIDialog = UIDialog.Create(Main.Res);
+		UIDialog uIDialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 		uIDialog.Setup(Localization.Get("DIC_UPDATE_DIALOG_TITLE"), Localization.Get("DIC_UPDATE_DIALOG_MESSAGE"), delegate
 		{
 			// The store opens before the restart so the request is issued before the app resets.
@@ -244,7 +244,7 @@ public class ErrorCtrl : BasePageCtrl
 
 	public void ShowErrorCheckVersionDialog()
 	{
-		UIDialog uIDialog = UIDialog.Create(Main.Res);
+		UIDialog uIDialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 		uIDialog.Setup(Localization.Get("DIC_UPDATE_DIALOG_TITLE"), Localization.Get("DIC_ERROR_DIALOG_MESSAGE_COMMON"), delegate
 		{
 			Main.RestartApplication();

@@ -683,12 +683,12 @@ public sealed class GachaCtrl : BasePageCtrl, IPageEventReceiver
             return resultItems;
         });
 
-        List<Gacha.ResultItem> resultItems = createResultItems(body.result_main);
-        resultItems.AddRange(createResultItems(body.result_additional));
+        List<Gacha.ResultItem> allResultItems = createResultItems(body.result_main);
+        allResultItems.AddRange(createResultItems(body.result_additional));
 
         yield return null;
 
-        uiResult.SetupMulti(package, Main.Model.Gacha.GetDrawLimitCount(package.GachaId), resultItems.ToArray(), Main.Image);
+        uiResult.SetupMulti(package, Main.Model.Gacha.GetDrawLimitCount(package.GachaId), allResultItems.ToArray(), Main.Image);
     }
 
     private void ShowCharacterDetailPage(UnitInfo unitInfo)

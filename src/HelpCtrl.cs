@@ -32,7 +32,7 @@ public class HelpCtrl : BasePageCtrl
 		Main.Res.Load(items, () =>
 		{
 			// UI
-			ui = Main.Res.CreateUI(RES_KEY_UI, isLocalize: false).GetComponent<UIPageSimpleTable>();
+			ui = Main.Res.CreateUI(RES_KEY_UI, fullScreenContent: false).GetComponent<UIPageSimpleTable>();
 			ui.Setup(GetHelpCategoryEntries());
 
 			// 画面遷移情報

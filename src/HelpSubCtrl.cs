@@ -43,7 +43,7 @@ public class HelpSubCtrl : BasePageCtrl
 						  });
 
 			// UI
-			ui = Main.Res.CreateUI(RES_KEY_UI, isLocalize: false).GetComponent<UIPageSimpleTable>();
+			ui = Main.Res.CreateUI(RES_KEY_UI, fullScreenContent: false).GetComponent<UIPageSimpleTable>();
 			ui.Setup(entries);
 
 			Main.PageUnlock();
@@ -68,14 +68,14 @@ public class HelpSubCtrl : BasePageCtrl
 	{
 		Main.Pages.HomeCtrl.SetupHeaderFooter
 			(
-				headerCurrency: true,
-				headerTitle: true,
-				headerSync: true,
-				footer: false,
-				titleSetting: new HomeCtrl.TitleSetting(categoryTitle),
-				homeTabType: "help",
-				ownerStatus: null,
-				optionalParam: null
+				showHeader: true,
+				showFooter: true,
+				showBack: true,
+				UNUSE: false,
+				titleOrNull: new HomeCtrl.TitleSetting(categoryTitle),
+				backButtonToPage: "help",
+				backButtonArgs: null,
+				upperRightArea: null
 			);
 	}
 

@@ -749,7 +749,7 @@ public sealed class HomeCtrl : BasePageCtrl, IBackKeyEventReceiver
 				return;
 			}
 			uiHome.SetClanBadge(Main.Model.Clan.ShowNotification);
-		}, errorCoroutine:error);
+		}, onFail:error);
 	}
 
 	public bool OnBackKeyPressed()

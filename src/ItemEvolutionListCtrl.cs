@@ -50,14 +50,14 @@ public class ItemEvolutionListCtrl : BasePageCtrl
     {
         // Tagged "enhance_top" so this page sits under the enhance section.
         Main.Pages.HomeCtrl.SetupHeaderFooter(
-            headerBaseVisible: true, 
-            headerMoneyVisible: true,
-            footerVisible: true,
-            backVisible: false,
-            title: null, 
-            footerControllerName: "enhance_top",
-            upperRightAreaButtonSetting: null,
-            upperRightAreaTextOrNull: null);
+            showHeader: true, 
+            showFooter: true,
+            showBack: true,
+            UNUSE: false,
+            titleOrNull: null, 
+            backButtonToPage: "enhance_top",
+            backButtonArgs: null,
+            upperRightArea: null);
 
         itemEvolutionListUi.gameObject.SetActive(true);
         itemEvolutionListUi.Setup(

@@ -51,13 +51,13 @@ public class ItemListCtrl : BasePageCtrl
     void SetupUI()
     {
         Main.Pages.HomeCtrl.SetupHeaderFooter(
-            headerBaseVisible: true,
-            headerMoneyVisible: true,
-            footerVisible: true,
-            backVisible: false,
-            title: GetTitleSetting(),
-            footerControllerName: "menu",
-            upperRightAreaButtonSetting: null, upperRightAreaTextOrNull: null);
+            showHeader: true,
+            showFooter: true,
+            showBack: true,
+            UNUSE: false,
+            titleOrNull: GetTitleSetting(),
+            backButtonToPage: "menu",
+            backButtonArgs: null, upperRightArea: null);
 
         ui.Setup(GetItemInventories(), ItemThumbnailLoadHandler);
     }

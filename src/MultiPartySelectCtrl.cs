@@ -150,8 +150,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 			if (string.IsNullOrEmpty(this.passCode) || this.quest == null || !this.quest.CanMultiPlay || !Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedMultiQuest))
 			{
 				this.roomType = MultiPartySelectCtrl.RoomType.Invalid;
-				Main.PageUnlock(false, false);
-				Main.ChangePage<MultiRoomTypeSelectCtrl>(null, true, false);
+				Main.PageUnlock(false);
+				Main.ChangePage<MultiRoomTypeSelectCtrl>(null, true);
 				return false;
 			}
 		}
@@ -182,7 +182,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		// Reached when the event matched no known type.
 		if (this.roomType == MultiPartySelectCtrl.RoomType.Invalid)
 		{
-			Main.PageUnlock(false, false);
+			Main.PageUnlock(false);
 			Main.Error.ShowError(null, null, null, null);
 			return false;
 		}
@@ -203,7 +203,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		{
 			this.ui = Main.Res.CreateUI("ui_multi_party_select", false).GetComponent<UIPagePartySelect>();
 			this.UiSetup();
-			Main.PageUnlock(true, false);
+			Main.PageUnlock(true);
 			Main.SetBG("bg_multi_room_type_select");
 		});
 	}
@@ -330,7 +330,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		{
 			UIDialogProcess.Delete();
 			Main.Pages.MultiRoomLobbyCtrl.Socket = roomSocket;
-			Main.ChangePage<MultiRoomLobbyCtrl>(null, true, false);
+			Main.ChangePage<MultiRoomLobbyCtrl>(null, true);
 		}, delegate(bool isAppHandleError, ErrorCode errorCode)
 		{
 			UIDialogProcess.Delete();
@@ -374,7 +374,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		{
 			UIDialogProcess.Delete();
 			Main.Pages.MultiRoomLobbyCtrl.Socket = roomSocket;
-			Main.ChangePage<MultiRoomLobbyCtrl>(null, true, false);
+			Main.ChangePage<MultiRoomLobbyCtrl>(null, true);
 		}, delegate(bool isAppHandleError, ErrorCode errorCode)
 		{
 			UIDialogProcess.Delete();
@@ -391,8 +391,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 					Main.Error.ShowRoomJoinErrorDialog(errorCode, delegate
 					{
 						this.roomType = MultiPartySelectCtrl.RoomType.Invalid;
-						Main.PageUnlock(false, false);
-						Main.ChangePage<MultiRoomSearchCtrl>(null, true, false);
+						Main.PageUnlock(false);
+						Main.ChangePage<MultiRoomSearchCtrl>(null, true);
 					});
 				}
 			}
@@ -434,7 +434,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		{
 			UIDialogProcess.Delete();
 			Main.Pages.MultiRoomLobbyCtrl.Socket = roomSocket;
-			Main.ChangePage<MultiRoomLobbyCtrl>(null, true, false);
+			Main.ChangePage<MultiRoomLobbyCtrl>(null, true);
 		}, delegate(bool isAppHandleError, ErrorCode code)
 		{
 			UIDialogProcess.Delete();
@@ -443,8 +443,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 				Main.Error.ShowRoomJoinErrorDialog(code, delegate
 				{
 					this.roomType = MultiPartySelectCtrl.RoomType.Invalid;
-					Main.PageUnlock(false, false);
-					Main.ChangePage<MultiRoomTypeSelectCtrl>(null, true, false);
+					Main.PageUnlock(false);
+					Main.ChangePage<MultiRoomTypeSelectCtrl>(null, true);
 				});
 			}
 		});

@@ -274,12 +274,12 @@ public sealed class MultiQuestListCtrl : BasePageCtrl, IPageEventReceiver, IBack
       Main.Model.StaticDataUrl,
       chapterInfos,
       OnSelectEventChapter,
-      goldInventoryCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.Gold),
-      silverInventoryCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.Silver),
-      trainingInventoryCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.Training),
-      goldGoldInventoryCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.GoldGold),
-      silverGoldInventoryCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.SilverGold),
-      trainingGoldInventoryCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.TrainingGold));
+      goldKeyCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.Gold),
+      silverKeyCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.Silver),
+      trainingKeyCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.Training),
+      goldGoldKeyCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.GoldGold),
+      silverGoldKeyCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.SilverGold),
+      trainingGoldKeyCount: Main.Model.User.GetItemInventoryCountByKeyItemType(Items.KeyItemType.TrainingGold));
   }
 
   private void SetupEventQuestList()
@@ -290,9 +290,9 @@ public sealed class MultiQuestListCtrl : BasePageCtrl, IPageEventReceiver, IBack
       true,
       true,
       true,
-      gachaButton: false,
-      title: new HomeCtrl.TitleSetting(Main.Model.Quest.GetChapter(selectedChapterId).Name()),
-      backKeys: new[] { BACK_TO_EVENT_CHAPTER_LIST_KEY });
+      UNUSE: false,
+      titleOrNull: new HomeCtrl.TitleSetting(Main.Model.Quest.GetChapter(selectedChapterId).Name()),
+      backButtonArgs: new[] { BACK_TO_EVENT_CHAPTER_LIST_KEY });
     uiQuestList.gameObject.SetActive(true);
     uiEventChapterList.gameObject.SetActive(false);
 
@@ -355,14 +355,14 @@ public sealed class MultiQuestListCtrl : BasePageCtrl, IPageEventReceiver, IBack
     };
 
     model.TryUnlockChapter(chapter,
-      onStart: () => UIDialogProcess.Create(Main.Res),
-      onComplete: () => UIDialogProcess.Delete(),
-      onUnlockableCheckFalse:
+      startProcess: () => UIDialogProcess.Create(Main.Res),
+      endProcess: () => UIDialogProcess.Delete(),
+      confirm:
         (keyItemInventory, onOk) =>
           UIDialogReleaseChapterConfirmation.Create(Main.Res)
           .Setup(chapter, keyItemInventory, onOk, ItemThumbnailLoadHandler),
-      onFinished: SetupEventChapterList,
-      onError: onError);
+      onComplete: SetupEventChapterList,
+      onFail: onError);
   }
 
   ///<summary>クエスト情報<c>uiQuestList</c>のOn選択コールバック</summary>

@@ -131,7 +131,7 @@ public class MultiRoomTypeSelectCtrl : BasePageCtrl {
 				PlayReceptionGirlVoice();
 				// Later shows still play the greeting, but buttons are enabled at once without
 				// waiting for it to end.
-				receptionGirl.SetAnimation( SPINE_ANIM_GREETING );
+				receptionGirl.SetAnimation( SPINE_ANIM_GREETING, false );
 
 				this.ui.gameObject.SetActive( true ); //ボタン押下可能
 				Main.PageUnlock();

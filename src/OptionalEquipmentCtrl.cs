@@ -204,31 +204,31 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
 		HomeCtrl.TitleSetting titleSetting = HomeCtrl.TitleSetting.Localize("DIC_TITLE_EQUIPMENT_SUPPORT_MODIFY");
 		
 		Main.Pages.HomeCtrl.SetupHeaderFooter(
-			header: true,
-			backButton: true,
-			settingButton: true,
-			shopButton: false,
-			title: titleSetting,
-			footerButtonActiveItemKey: "party",
-			initialPageEvents: null,
-			upperRightAreaSetting: null);
+			showHeader: true,
+			showFooter: true,
+			showBack: true,
+			UNUSE: false,
+			titleOrNull: titleSetting,
+			backButtonToPage: "party",
+			backButtonArgs: null,
+			upperRightArea: null);
 	}
     void SetupUiTopHeaderAndFooterForEquipSelectList()
 	{
 		HomeCtrl.TitleSetting titleSetting = HomeCtrl.TitleSetting.Localize("DIC_TITLE_EQUIPMENT_SUPPORT_MODIFY");
 		HomeCtrl.UpperRightAreaSetting upperRightAreaSetting = HomeCtrl.UpperRightAreaSetting.Button(
 			label: NameHelper.GetSortLabel(selectedSortType),
-			onTap: () => onSortButtonClick());
+			onClick: () => onSortButtonClick());
 		
 		Main.Pages.HomeCtrl.SetupHeaderFooter(
-			header: true,
-			backButton: true,
-			settingButton: true,
-			shopButton: false,
-			title: titleSetting,
-			footerButtonActiveItemKey: null,
-			initialPageEvents: new string[] { BACK_TO_TOP_KEY },
-			upperRightAreaSetting: upperRightAreaSetting);
+			showHeader: true,
+			showFooter: true,
+			showBack: true,
+			UNUSE: false,
+			titleOrNull: titleSetting,
+			backButtonToPage: null,
+			backButtonArgs: new string[] { BACK_TO_TOP_KEY },
+			upperRightArea: upperRightAreaSetting);
 	}
 	void SetPageChangeListener()
     {
@@ -471,8 +471,8 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
 			() => {
 				ui.gameObject.SetActive(false);
 			},
-			forceActiveUnitEquiped: pressedCell.EquipmentInfo.isUnitEquipped,
-			forceActiveOptionalEquiped: pressedCell.EquipmentInfo.isOptionalEquipped
+			isEquipped: pressedCell.EquipmentInfo.isUnitEquipped,
+			isOptionalEquipped: pressedCell.EquipmentInfo.isOptionalEquipped
 			);
 	}
 	void OnListEquipCellLongPress(UIEquipmentCell pressedCell)
@@ -491,8 +491,8 @@ public class OptionalEquipmentCtrl : BasePageCtrl, IPageEventReceiver
 			() => {
 				listUi.gameObject.SetActive(false);
 			},
-			forceActiveUnitEquiped: pressedCell.EquipmentInfo.isUnitEquipped,
-			forceActiveOptionalEquiped: pressedCell.EquipmentInfo.isOptionalEquipped
+			isEquipped: pressedCell.EquipmentInfo.isUnitEquipped,
+			isOptionalEquipped: pressedCell.EquipmentInfo.isOptionalEquipped
 			);
 	}
 

@@ -483,7 +483,7 @@ public sealed class PartyCtrl : BasePageCtrl, IPageEventReceiver
 					return;
 				}
 
-				ui.SetPreviewUnit(previewUnit.gameObject, partyIndex, unitIndex);
+				ui.SetPreviewUnit(previewUnit.gameObject, partyIndex, unitIndex, unitIndex == selectedUnitIndex && currentViewMode == ViewMode.PartyTop);
 				unitCache.Cached(partyIndex, unitIndex, previewUnit);
 				return;
 			});

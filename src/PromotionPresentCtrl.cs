@@ -96,10 +96,10 @@ public sealed class PromotionPresentCtrl : BasePageCtrl
         #region create PresentThumbnailTexturesLoader
         // A single loader is shared by every tab built in this pass.
         var loader = new PresentThumbnailTexturesLoader(
-            charaThumbnailLoadHandler: CharaThumbnailLoadHandler,
-            equipThumbnailLoadHandler: EquipThumbnailLoadHandler,
-            itemThumbnailLoadHandler: ItemThumbnailLoadHandler,
-            chatStampThumbnailLoadHandler: LoadChatStampPresentThumbnailImage
+            characterThumbnailTextureLoader: CharaThumbnailLoadHandler,
+            equipmentThumbnailTextureLoader: EquipThumbnailLoadHandler,
+            itemThumbnailTextureLoader: ItemThumbnailLoadHandler,
+            chatStampThumbnailTextureLoader: LoadChatStampPresentThumbnailImage
         );
         #endregion
 
@@ -119,28 +119,28 @@ public sealed class PromotionPresentCtrl : BasePageCtrl
                         if (charaInfo != null) {
                             Main.Pages.CharaDescriptionDialog.ShowForCharacterOnly(
                                 charaInfo.Character.Id(),
-                                onEnter: () => {
+                                onBack: () => {
                                     // Returning from the character or equipment detail view shows
                                     // this page again and restores its header, which that view
                                     // hid.
                                     uiTop.gameObject.SetActive(true);
                                     SetupHeaderAndFooter();
                                 },
-                                onOpenFromCharacterList: () => {
+                                onSetupFinished: () => {
                                     uiTop.gameObject.SetActive(false);
                                 },
-                                showEvolutionTabInsteadOfValues: false
+                                isRestricted: false
                             );
                         } else if (equipInfo != null) {
                             Main.Pages.EquipmentDescriptionCtrl.Show(
                                 equipInfo.Equipment.Id(),
                                 1,
                                 (ulong) equipInfo.Equipment.GetElementType(),
-                                onEnter: (_) => {
+                                onBack: (_) => {
                                     uiTop.gameObject.SetActive(true);
                                     SetupHeaderAndFooter();
                                 },
-                                onOpenFromEquipmentList: () => {
+                                onSetupFinished: () => {
                                     uiTop.gameObject.SetActive(false);
                                 }
                             );
@@ -174,10 +174,10 @@ public sealed class PromotionPresentCtrl : BasePageCtrl
         var dialog = UIPresentGetDetailsDialog.Create(Main.Res);
         dialog.Setup(presentDetails,
             new PresentThumbnailTexturesLoader(
-                charaThumbnailLoadHandler: CharaThumbnailLoadHandler,
-                equipThumbnailLoadHandler: EquipThumbnailLoadHandler,
-                itemThumbnailLoadHandler: ItemThumbnailLoadHandler,
-                chatStampThumbnailLoadHandler: LoadChatStampPresentThumbnailImage),
+                characterThumbnailTextureLoader: CharaThumbnailLoadHandler,
+                equipmentThumbnailTextureLoader: EquipThumbnailLoadHandler,
+                itemThumbnailTextureLoader: ItemThumbnailLoadHandler,
+                chatStampThumbnailTextureLoader: LoadChatStampPresentThumbnailImage),
             () => Receive(promotionPresent),
             () => { });
     }

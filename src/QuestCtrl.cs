@@ -550,7 +550,7 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		UIDialogProcess.Create(Main.Res).SetMessage(Localization.Get("DIC_COMMON_DIALOG_MESSAGE_ACCESSING"));
 		Main.Model.Quest.RequestPartnersSearch(
 				partyId: Main.Model.User.GetSelectedParty().Id(),
-				successCallback: (partners) =>
+				onCompleteCallback: (partners) =>
 				{
 					UIDialogProcess.Delete();
 					var partnerInfos = new List<QuestPartnerInfo>();
@@ -564,7 +564,7 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 					uiPartner.Setup(partnerInfos, OnSelectPartner, OnPartnerThumbnailPress, CharaThumbnailLoadHandler);
 					Main.Res.InUI();
 				},
-				failureCallback: (isAppHandleError) =>
+				onFailCallback: (isAppHandleError) =>
 				{
 					UIDialogProcess.Delete();
 					if (isAppHandleError == false)
@@ -749,30 +749,30 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 	{
 		Main.Model.Quest.TryUnlockChapter(
 				chapter: chapter,
-				processOpenCallback: () =>
+				startProcess: () =>
 				{
 					UIDialogProcess.Create(Main.Res);
 				},
-				processCloseCallback: () =>
+				endProcess: () =>
 				{
 					UIDialogProcess.Delete();
 				},
-				onReleaseChapterRequested: (keyItemInventory, onOk) =>
+				confirm: (keyItemInventory, onOk) =>
 				{
 					UIDialogReleaseChapterConfirmation.Create(Main.Res).Setup(
 							chapter: chapter,
-							itemInventory: keyItemInventory,
+							keyItemInventory: keyItemInventory,
 							onOk: onOk,
-							thumbnailLoader: ItemThumbnailLoadHandler
+							loadItemThumbnailHandler: ItemThumbnailLoadHandler
 						);
 				},
-				onCompletion: () =>
+				onComplete: () =>
 				{
 					// After a chapter is unlocked, the event chapter list is rebuilt so the new
 					// lock states and key item counts are shown. QuestViewMode is not changed.
 					ChangeModeToEventChapterList();
 				},
-				failureCallback: (error) =>
+				onFail: (error) =>
 				{
 					Main.Error.ShowError(error, () => { });
 				}
@@ -796,7 +796,7 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 
 			Main.Scenario.StartScenario(
 				scenarioId: questID,
-				onEndCallback: (isNormallyEnd, errorDetail) =>
+				onScenarioEnd: (isNormallyEnd, errorDetail) =>
 				{
 					if (isNormallyEnd)
 					{
@@ -805,8 +805,8 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 						UIDialogProcess.Create(Main.Res);
 						// シナリオクエストクリア通知
 						Main.Model.Quest.RequestScenarioQuestClear(
-							scenarioId: questID,
-							successCallback: () =>
+							questId: questID,
+							onCompleteCallback: () =>
 							{
 								UIDialogProcess.Delete();
 								// The && keeps the dialog call from running unless the quest
@@ -827,7 +827,7 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 									ChangeMode(QuestCtrl.ViewMode.QuestList);
 								}
 							},
-							failureCallback: (isAppHandleError) =>
+							onFailCallback: (isAppHandleError) =>
 							{
 								UIDialogProcess.Delete();
 
@@ -905,7 +905,7 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 
 		Main.Model.Friend.RequestPlayersDescription(
 				playerId: playerId,
-				successCallback: (friendData) =>
+				onCompleteCallback: (friendData) =>
 				{
 					UIDialogProcess.Delete();
 					// A second tap made before the first request returns would add the same key
@@ -913,7 +913,7 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 					partnerDataCache.Add(playerId, friendData);
 					ShowCharaDescription(friendData);
 				},
-				failureCallback: (isAppHandleEerror) =>
+				onFailCallback: (isAppHandleEerror) =>
 				{
 					UIDialogProcess.Delete();
 					if (!isAppHandleEerror)
@@ -932,10 +932,10 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		uiStampIncentives.Show(
 			stampIncentives: Main.Model.StampIncentives.GetStampIncentiveInfos(questID),
 			thumbnailLoader: new PresentThumbnailTexturesLoader(
-				characterThumbnailLoader: CharaThumbnailLoadHandler,
-				equipThumbnailLoader: EquipThumbnailLoadHandler,
-				itemThumbnailLoader: ItemThumbnailLoadHandler,
-				chatStampThumbnailLoader: LoadChatStampPresentThumbnailImage
+				characterThumbnailTextureLoader: CharaThumbnailLoadHandler,
+				equipmentThumbnailTextureLoader: EquipThumbnailLoadHandler,
+				itemThumbnailTextureLoader: ItemThumbnailLoadHandler,
+				chatStampThumbnailTextureLoader: LoadChatStampPresentThumbnailImage
 			),
 			incentiveCount: Main.Model.User.GetQuestClearCount(questID),
 			isActionable: false, // UP画面では配布状態は見ない
@@ -1026,19 +1026,19 @@ public sealed class QuestCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 	private void ShowCharaDescription(FriendBody.Body friendData)
 	{
 		Main.Pages.CharaDescriptionDialog.ShowForFirend(
-				friendData: friendData,
-				startCallback: () =>
+				friendBody: friendData,
+				onBack: () =>
 				{
 					// While the description dialog is open, the partner list stays active and the
 					// partner header is restored.
 					uiPartner.gameObject.SetActive(true);
 					this.SetupPartnerModeHeaderAndFooter();
 				},
-				endCallback: () =>
+				onSetupFinished: () =>
 				{
 					uiPartner.gameObject.SetActive(false);
 				},
-				displaybattleStat: false);
+				isRestricted: false);
 	}
 
 	/// <summary>

@@ -201,7 +201,7 @@ public class ResMng
 		return uiCam.camera.WorldToScreenPoint (worldPoint);
 	}
 	
-	public void DestroyUI (string key, bool withUnloadAsset)
+	public void DestroyUI (string key, bool withUnloadAsset = true)
 	{
 		if (!uiMap.ContainsKey (key)) {
 			return;

@@ -189,9 +189,9 @@ public class SellEquipmentsCtrl : BasePageCtrl
         var homeCtrl = Main.Pages.HomeCtrl;
         // The header's upper-right button shows the current sort label and opens the sort dialog.
         var headerSetting = HomeCtrl.TitleSetting.Localize("DIC_HEADER_TITLE_SELL_EQUIPMENT");
-        homeCtrl.SetupHeaderFooter(isMenu: true, footer: true, isTab: true, isBack: false,
-                                   title: headerSetting, iconName: "enhance_top",
-                                   onBack: null, upperRightSetting: HomeCtrl.UpperRightAreaSetting.Button(NameHelper.GetSortLabel(selectedSortType), OnSortButtonClick));
+        homeCtrl.SetupHeaderFooter(showHeader: true, showFooter: true, showBack: true, UNUSE: false,
+                                   titleOrNull: headerSetting, backButtonToPage: "enhance_top",
+                                   backButtonArgs: null, upperRightArea: HomeCtrl.UpperRightAreaSetting.Button(NameHelper.GetSortLabel(selectedSortType), OnSortButtonClick));
     }
 
     /// <summary>

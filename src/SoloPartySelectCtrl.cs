@@ -39,7 +39,7 @@ public class SoloPartySelectCtrl : BasePageCtrl
 			this.ui = Main.Res.CreateUI("ui_solo_party_select", false).GetComponent<UIPagePartySelect>();
 			this.UiSetup();
 			UIDialogProcess.Delete();
-			Main.PageUnlock(true, false);
+			Main.PageUnlock(true);
 			TapjoyHelper.ShowContentOnlyOnce(TapjoyHelper.PlacementType.HelpQuestPartySelect);
 		});
 	}
@@ -243,14 +243,14 @@ public class SoloPartySelectCtrl : BasePageCtrl
 			{
 				// The socket is handed to BattleCtrl and the start message is sent before the page
 				// changes.
-				Main.PageUnlock(false, false);
+				Main.PageUnlock(false);
 				base.GetComponent<BattleCtrl>().Socket = socket;
 				BPStartBattle message = new BPStartBattle();
 				socket.Send(message);
-				Main.ChangePage<BattleCtrl>(null, true, false);
+				Main.ChangePage<BattleCtrl>(null, true);
 			}, delegate(bool isAppHandleError, Exception e)
 			{
-				Main.PageUnlock(false, false);
+				Main.PageUnlock(false);
 				this.ui.gameObject.SetActive(true);
 				this.SetupHeaderAndFooter();
 				// The chapter background is restored because a scenario may have cleared it to
@@ -262,7 +262,7 @@ public class SoloPartySelectCtrl : BasePageCtrl
 				}
 			}, delegate
 			{
-				Main.PageUnlock(false, false);
+				Main.PageUnlock(false);
 				UIDialog uidialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 				string questTitle = this.questCtrl.SelectedQuestTitle;
 				string message = Localization.Get("DIC_QUEST_EVENT_LOCKED_ERROR_DIALOG_MESSAGE");
@@ -290,14 +290,14 @@ public class SoloPartySelectCtrl : BasePageCtrl
 			Main.ChangePage<QuestCtrl>(new ArgsPageEvent(new string[]
 			{
 				"quest_ctrl_back_event_chapter_list"
-			}), true, false);
+			}), true);
 		}
 		else
 		{
 			Main.ChangePage<QuestCtrl>(new ArgsPageEvent(new string[]
 			{
 				"quest_ctrl_back_chapter_list"
-			}), true, false);
+			}), true);
 		}
 	}
 }

@@ -128,7 +128,7 @@ public class TutorialCtrl : BasePageCtrl
 
 	private void StartTutorialDownload(System.Action finishCallback)
 	{
-		Main.SetBG();
+		Main.SetBG(null);
 		Main.PageUnlock(false);
 		Main.ChangePage<DownloadCtrl>((IPageEvent)null, true);
 		Main.Pages.DownloadCtrl.StartTutorialTasks(delegate
@@ -238,7 +238,7 @@ public class TutorialCtrl : BasePageCtrl
 			UITutorialClearDialog.Create(Main.Res, TutorialClearType.DisplayedOptionalEquipment, delegate
 			{
 				Main.Model.User.UpdateTutorial(TutorialClearType.DisplayedOptionalEquipment, null);
-				Main.ChangePage<PartyCtrl>(new ArgsPageEvent("party_ctrl_tutorial_mask_event"), true);
+				Main.ChangePage<PartyCtrl>(new ArgsPageEvent(new string[] { "party_ctrl_tutorial_mask_event" }), true);
 			});
 			return true;
 		}
@@ -249,11 +249,11 @@ public class TutorialCtrl : BasePageCtrl
 				Main.Model.User.UpdateTutorial(TutorialClearType.DisplayedEventQuest, null);
 				if (Main.ActiveCtrlType == typeof(QuestCtrl))
 				{
-					GetComponent<QuestCtrl>().OnReceivedEvents(new ArgsPageEvent("quest_ctrl_tutorial_mask_chapter_list"));
+					GetComponent<QuestCtrl>().OnReceivedEvents(new ArgsPageEvent(new string[] { "quest_ctrl_tutorial_mask_chapter_list" }));
 				}
 				else
 				{
-					Main.ChangePage<QuestCtrl>(new ArgsPageEvent("quest_ctrl_tutorial_mask_chapter_list"), true);
+					Main.ChangePage<QuestCtrl>(new ArgsPageEvent(new string[] { "quest_ctrl_tutorial_mask_chapter_list" }), true);
 				}
 			});
 			return true;
@@ -269,7 +269,7 @@ public class TutorialCtrl : BasePageCtrl
 				}
 				else
 				{
-					Main.ChangePage<HomeCtrl>(new ArgsPageEvent("home_ctrl_tutorial_mask_multi"), true);
+					Main.ChangePage<HomeCtrl>(new ArgsPageEvent(new string[] { "home_ctrl_tutorial_mask_multi" }), true);
 				}
 			});
 			return true;
