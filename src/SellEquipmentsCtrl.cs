@@ -156,10 +156,10 @@ public class SellEquipmentsCtrl : BasePageCtrl
     /// </summary>
     private void SetupEquipmentListUi()
     {
-        var scrollClip = new UIPageEquipmentList.ScrollClipSizeFromCenter(topFromCenter: SCROLL_CLIP_TOP_FROM_CENTER,
-                                                                          bottomFromCenter: SCROLL_CLIP_BOTTOM_FROM_CENTER,
-                                                                          leftFromCenter: SCROLL_CLIP_LEFT_FROM_CENTER,
-                                                                          rightFromCenter: SCROLL_CLIP_RIGHT_FROM_CENTER,
+        var scrollClip = new UIPageEquipmentList.ScrollClipSizeFromCenter(top: SCROLL_CLIP_TOP_FROM_CENTER,
+                                                                          bottom: SCROLL_CLIP_BOTTOM_FROM_CENTER,
+                                                                          left: SCROLL_CLIP_LEFT_FROM_CENTER,
+                                                                          right: SCROLL_CLIP_RIGHT_FROM_CENTER,
                                                                           softnessX: SCROLL_CLIP_SOFTNESS_X,
                                                                           softnessY: SCROLL_CLIP_SOFTNESS_Y);
 
@@ -171,16 +171,16 @@ public class SellEquipmentsCtrl : BasePageCtrl
 
             sortType: selectedSortType,
             sortOrder: selectedSortOrder,
-            filterType: selectedFilterTypeBits
+            filterTypeBits: selectedFilterTypeBits
         );
 
         equipmentListUi.Setup(
-            equipmentListInfos: sortedAndFilteredList.ToArray(),
-            equipmentInventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
-            onEquipmentListCellClicked: OnEquipmentListCellClicked,
-            onEquipmentListCellLongPress: OnEquipmentListCellLongPress,
+            infos: sortedAndFilteredList.ToArray(),
+            inventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
+            onCellClick: OnEquipmentListCellClicked,
+            onCellLongPress: OnEquipmentListCellLongPress,
             equipThumbnailLoadHandler: EquipThumbnailLoadHandler,
-            scrollClip: scrollClip
+            scrollClipSizeFromCenter: scrollClip
         );
     }
 
@@ -223,12 +223,12 @@ public class SellEquipmentsCtrl : BasePageCtrl
         // The current count passed here also leaves out bare hands, matching the list shown on the
         // page.
         UIDialogIncreaseInventoryCount.Show(
-            resMng: Main.Res,
-            user: Main.Model.User,
-            purchasedCoin: Main.Model.User.Player.PurchasedCoin(),
+            res: Main.Res,
+            userModel: Main.Model.User,
+            playerCoinCount: Main.Model.User.Player.PurchasedCoin(),
             currentEquipmentInventoryCount: Main.Model.User.GetEquipmentInventoriesWithoutBareHand().Count,
-            equipmentInventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
-            onSpreadLimitSucceeded: () => {
+            currentEquipmentInventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
+            onCompleteCallback: () => {
                 //成功時は全体のリフレッシュ
                 Setup();
             }
@@ -317,7 +317,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
         // reshow everything and rebuild the header.
         Main.Pages.EquipmentDescriptionCtrl.Show(pressedCell.EquipmentInventory,
             //お気に入りの状態変更で隠した部分の復帰処理もするためこちらの処理にしておく
-            onBackButtonClick: (changedFavoriteStatus) => {
+            onBack: (changedFavoriteStatus) => {
                 sellEquipmentsUi.gameObject.SetActive(true);
                 equipmentListUi.gameObject.SetActive(true);
 
@@ -337,11 +337,11 @@ public class SellEquipmentsCtrl : BasePageCtrl
                     }
                 }
             },
-            setHideState: () => {
+            onSetupFinished: () => {
                 sellEquipmentsUi.gameObject.SetActive(false);
                 equipmentListUi.gameObject.SetActive(false);
             },
-            isUnitEquipped: pressedCell.EquipmentInfo.isUnitEquipped,
+            isEquipped: pressedCell.EquipmentInfo.isUnitEquipped,
             isOptionalEquipped: pressedCell.EquipmentInfo.isOptionalEquipped
         );
     }
@@ -349,7 +349,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
     private void OnSortButtonClick()
     {
         var sortDialog = UISortDialog.Create(Main.Res);
-        sortDialog.SetupEquipment(selectedSortType: selectedSortType, selectedSortOrder: selectedSortOrder, selectedFilterTypeBits: selectedFilterTypeBits, onApplyButtonClicked: (sortType, sortOrder, filterTypeBits) => {
+        sortDialog.SetupEquipment(firstSelectSortType: selectedSortType, firstSortOrder: selectedSortOrder, firstSelectFilterTypeBits: selectedFilterTypeBits, onOkClick: (sortType, sortOrder, filterTypeBits) => {
             //保存して
             PlayerPrefs.SetInt(SORT_TYPE_SAVE_KEY, (int)sortType);
             PlayerPrefs.SetInt(SORT_ORDER_SAVE_KEY, (int)sortOrder);
@@ -371,7 +371,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
         var equippingPlayerUnit = isUnitEquipped ? Main.Model.User.GetPlayerUnitEquippingThisInventory(equipmentInventory.Id()) : null;
 
         var dialog = UIDetachEquipmentDialog.Create(Main.Res);
-        dialog.Setup(equipmentInventory: equipmentInventory,
+        dialog.Setup(detachEquipmentInventory: equipmentInventory,
                      elementType: equipmentInventory.ElementType,
                      equippingUnitName: isUnitEquipped ? equippingPlayerUnit.Name : string.Empty,
                      isOptionalEquipment: isOptionalEquipped,
@@ -396,9 +396,9 @@ public class SellEquipmentsCtrl : BasePageCtrl
     {
         UIDialogProcess.Create(Main.Res);
         Main.Model.User.RemoveOptionalEquipments(
-            results: new[] { detachEquipmentInventory.Id() },
+            removeInventoryIds: new[] { detachEquipmentInventory.Id() },
             //成功
-            onSucceeded: delegate {
+            onCompleteCallback: delegate {
                 UIDialogProcess.Delete();
                 var dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
                 dialog.Setup(title: Localization.Get("DIC_COMMON_DIALOG_TITLE_CHECK"),
@@ -410,7 +410,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
                 });
             },
             //エラー
-            onFailed: (isAppHandleError) => {
+            onFailCallback: (isAppHandleError) => {
                 UIDialogProcess.Delete();
                 //エラーハンドラで処理をしておらず、共通エラーポップアップの表示が必要な場合
                 if (isAppHandleError == false) {
@@ -426,9 +426,9 @@ public class SellEquipmentsCtrl : BasePageCtrl
 
         UIDialogProcess.Create(Main.Res);
         Main.Model.User.UpdatePlayerUnitEquipments(
-            playerUnitParts: new[] { equipmentList },
+            equipmentLists: new[] { equipmentList },
             //成功
-            onSucceeded: delegate {
+            onCompleteCallback: delegate {
                 UIDialogProcess.Delete();
                 var dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
                 dialog.Setup(title: Localization.Get("DIC_COMMON_DIALOG_TITLE_CHECK"),
@@ -439,7 +439,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
                 });
             },
             //エラー
-            onFailed: (isAppHandleError) => {
+            onFailCallback: (isAppHandleError) => {
                 UIDialogProcess.Delete();
                 //エラーハンドラで処理をしておらず、共通エラーポップアップの表示が必要な場合
                 if (isAppHandleError == false) {
