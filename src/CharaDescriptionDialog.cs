@@ -179,7 +179,7 @@ public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 		{
 			this.DestroyPreviewUnit();
 		}
-		string assetName = UnitCtrl.CreateAssetName(characterID, armorID, weaponID);
+		string[] assetName = UnitCtrl.CreateAssetName(characterID, armorID, weaponID);
 		SpineHelper.UnitData unitData = new SpineHelper.UnitData(UnitCtrl.CreateMotionType(UnitCtrl.MotionPackType.Preview, weaponAnimationType), bustSize, assetName);
 		// A request for the same texture is already in flight, so a second one is skipped;
 		// loadingUnitData is reset to Null once a load lands, which lets the same unit be

@@ -115,8 +115,8 @@ public class ClanMembersCtrl : BasePageCtrl
       buttons = new []{ new UIPageFriendsList.Button(Localization.Get("DIC_CLAN_MEMBERS_LEAVE_BUTTON"), LeaveClan)};
     }
     ui.Setup(friends, setup,
-             buttons: buttons, marquee: Main.Model.Clan.IsOwner ? Localization.Get("DIC_CLAN_MEMBERS_OWNER_MARQUEE") : null,
-             countFraction: new UIPageFriendsList.CountFractionLabel((int)Main.Model.Clan.MyClan.MemberCount, (int)Main.Model.Clan.MyClan.Capacity, true)
+             upperButtons: buttons, marquee: Main.Model.Clan.IsOwner ? Localization.Get("DIC_CLAN_MEMBERS_OWNER_MARQUEE") : null,
+             countFractionLabel: new UIPageFriendsList.CountFractionLabel((int)Main.Model.Clan.MyClan.MemberCount, (int)Main.Model.Clan.MyClan.Capacity, true)
             );
 
     SetupHeaderAndFooter();

@@ -97,8 +97,8 @@ public class ClanRequestsCtrl : BasePageCtrl
     // emptyText is what the list shows when no requests are pending, including during the first
     // empty pass.
     ui.Setup(friends, setup,
-             emptyText: Localization.Get("DIC_CLAN_REQUESTS_EMPTY_MESSAGE"),
-             button: new UIPageFriendsList.Button(Localization.Get("DIC_CLAN_REQUESTS_REJECT_ALL_BUTTON"), RejectAllRequests));
+             messageIfEmptyFriends: Localization.Get("DIC_CLAN_REQUESTS_EMPTY_MESSAGE"),
+             lowerButton: new UIPageFriendsList.Button(Localization.Get("DIC_CLAN_REQUESTS_REJECT_ALL_BUTTON"), RejectAllRequests));
 
     SetupHeaderAndFooter();
   }

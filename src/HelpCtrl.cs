@@ -127,14 +127,14 @@ public class HelpCtrl : BasePageCtrl
 	{
 		Main.Pages.HomeCtrl.SetupHeaderFooter
 			(
-				headerCurrency: true,
-				headerTitle: true,
-				headerSync: true,
-				footer: false,
-				titleSetting: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_HELP")),
-				homeTabType: "menu",
-				ownerStatus: null,
-				optionalParam: null
+				showHeader: true,
+				showFooter: true,
+				showBack: true,
+				UNUSE: false,
+				titleOrNull: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_HELP")),
+				backButtonToPage: "menu",
+				backButtonArgs: null,
+				upperRightArea: null
 			);
 	}
 }

@@ -242,9 +242,9 @@ public sealed class MultiQuestListCtrl : BasePageCtrl, IPageEventReceiver, IBack
       true,
       true,
       true,
-      gachaButton: false,
-      title: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_STAGE_SELECT")),
-      backKey: "multi_room_type_select",
+      UNUSE: false,
+      titleOrNull: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_STAGE_SELECT")),
+      backButtonToPage: "multi_room_type_select",
       upperRightArea: HomeCtrl.UpperRightAreaSetting.Button(null, OnQuestTypeButtonClick, GetQuestTypeButtonSpriteName()));
     uiQuestList.gameObject.SetActive(true);
     uiEventChapterList.gameObject.SetActive(false);
@@ -259,9 +259,9 @@ public sealed class MultiQuestListCtrl : BasePageCtrl, IPageEventReceiver, IBack
       true,
       true,
       true,
-      gachaButton: false,
-      title: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_EVENT_CHAPTER")),
-      backKey: "multi_room_type_select",
+      UNUSE: false,
+      titleOrNull: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_EVENT_CHAPTER")),
+      backButtonToPage: "multi_room_type_select",
       upperRightArea: HomeCtrl.UpperRightAreaSetting.Button(null, OnQuestTypeButtonClick, GetQuestTypeButtonSpriteName()));
     uiQuestList.gameObject.SetActive(false);
     uiEventChapterList.gameObject.SetActive(true);

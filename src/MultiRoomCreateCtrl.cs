@@ -98,9 +98,9 @@ public class MultiRoomCreateCtrl : BasePageCtrl
       true,
       true,
       true,
-      gachaButton: false,
-      title: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_CREATE_ROOM")),
-      backKey: "multi_quest_list");
+      UNUSE: false,
+      titleOrNull: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_CREATE_ROOM")),
+      backButtonToPage: "multi_quest_list");
   }
 
   private void OnCreateRoomButtonClick(MultiRoomTargetRoomType selectedRoomTargetType)

@@ -56,12 +56,12 @@ public class MultiRoomSearchCtrl : BasePageCtrl {
 	private void SetupHeaderAndFooter()
 	{
 		Main.Pages.HomeCtrl.SetupHeaderFooter(
-			tabBar: true, 
-			showMenu: true, 
+			showHeader: true, 
+			showFooter: true, 
 			showBack: true, 
-			option: false, 
-			title: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_ROOM_SEARCH")),
-			tabType: "multi_room_type_select");
+			UNUSE: false, 
+			titleOrNull: new HomeCtrl.TitleSetting(Localization.Get("DIC_HEADER_TITLE_MULTI_ROOM_SEARCH")),
+			backButtonToPage: "multi_room_type_select");
 	}
 
     private void SearchRoom()

@@ -88,11 +88,11 @@ public class MultiRoomTypeSelectCtrl : BasePageCtrl {
 	private void SetupUi() {
 		HomeCtrl homeCtrl = Main.Pages.HomeCtrl;
 		homeCtrl.SetupHeaderFooter(
-			isShowHeader: true,
-			isShowAccountInfo: true,
-			isShowFooter: false,
-			isShowFooterMenuTitle: false,
-			titleSetting: new HomeCtrl.TitleSetting( Localization.Get( "DIC_HEADER_TITLE_MULTI_TOP" ) )
+			showHeader: true,
+			showFooter: true,
+			showBack: false,
+			UNUSE: false,
+			titleOrNull: new HomeCtrl.TitleSetting( Localization.Get( "DIC_HEADER_TITLE_MULTI_TOP" ) )
 		);
 		this.ui.Setup(
 			OnRoomCreateClick,

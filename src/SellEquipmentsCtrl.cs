@@ -403,7 +403,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
                 var dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
                 dialog.Setup(title: Localization.Get("DIC_COMMON_DIALOG_TITLE_CHECK"),
                              message: Localization.Get("DIC_EQUIPMENT_DETACHED_DIALOG_MESSAGE"),
-                             onButtonClick: (buttonType) => {
+                             callback: (buttonType) => {
                     // The list cell is marked unequipped only after the player dismisses the
                     // notice, not when the server replies.
                     equipmentListUi.UpdateEquippedState(detachEquipmentInventory.Id(), false, false);
@@ -433,7 +433,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
                 var dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
                 dialog.Setup(title: Localization.Get("DIC_COMMON_DIALOG_TITLE_CHECK"),
                              message: Localization.Get("DIC_EQUIPMENT_DETACHED_DIALOG_MESSAGE"),
-                             onButtonClick: (buttonType) => {
+                             callback: (buttonType) => {
                     equipmentListUi.UpdateEquippedState(detachEquipmentInventory.Id(), false, false);
 
                 });
@@ -476,7 +476,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
              title: Localization.Get("DIC_EQUIPMENT_SALE_DIALOG_TITLE"),
              message: Localization.Get("DIC_EQUIPMENT_SALE_RESULT_DIALOG_NO_ITEMS_MESSAGE"),
             //ボタンが1つしかないので不要だが
-            onButtonClick: (_) => {
+            callback: (_) => {
                 //売却可能な装備は0なので最初に戻す
                 Setup();
             }
