@@ -88,11 +88,11 @@ public class MultiRoomTypeSelectCtrl : BasePageCtrl {
 	private void SetupUi() {
 		HomeCtrl homeCtrl = Main.Pages.HomeCtrl;
 		homeCtrl.SetupHeaderFooter(
-			isShowHeader: true,
-			isShowAccountInfo: true,
-			isShowFooter: false,
-			isShowFooterMenuTitle: false,
-			titleSetting: new HomeCtrl.TitleSetting( Localization.Get( "DIC_HEADER_TITLE_MULTI_TOP" ) )
+			showHeader: true,
+			showFooter: true,
+			showBack: false,
+			UNUSE: false,
+			titleOrNull: new HomeCtrl.TitleSetting( Localization.Get( "DIC_HEADER_TITLE_MULTI_TOP" ) )
 		);
 		this.ui.Setup(
 			OnRoomCreateClick,
@@ -131,7 +131,7 @@ public class MultiRoomTypeSelectCtrl : BasePageCtrl {
 				PlayReceptionGirlVoice();
 				// Later shows still play the greeting, but buttons are enabled at once without
 				// waiting for it to end.
-				receptionGirl.SetAnimation( SPINE_ANIM_GREETING );
+				receptionGirl.SetAnimation( SPINE_ANIM_GREETING, false );
 
 				this.ui.gameObject.SetActive( true ); //ボタン押下可能
 				Main.PageUnlock();
