@@ -63,7 +63,7 @@ public class UIRankingCell : MonoBehaviour
 		}));
 		// Tap and long-press handlers are only set for user profiles, so other profile types keep
 		// whatever handlers the row held before.
-		if (score.ProfileType == RankingProfileScene.ProfileType.User)
+		if (score.ProfileType == RankingInfo.ProfileType.Player)
 		{
 			this.charaCell.onClick = delegate(UICharacterCell pressedCell)
 			{

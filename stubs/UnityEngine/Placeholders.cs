@@ -122,6 +122,7 @@ namespace UnityEngine
 			root.name = srcGo.name + "(Clone)";
 			foreach (var kv in map)
 				if (kv.Value is Component && !(kv.Value is Transform)) Remap(kv.Value, map);
+			foreach (var kv in map) if (kv.Value is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)kv.Value).OnAfterDeserialize();
 			bool inScene = parent == null || parent.m_gameObject.m_inScene;
 			if (parent != null) { root.transform.m_parent = parent; parent.m_children.Add(root.transform); }
 			if (inScene)

@@ -76,12 +76,15 @@ public class UIButtonColor : UIWidgetContainer
 }
 
 /// <summary>A button: keeps its click delegates and whether it can be clicked.</summary>
-public class UIButton : UIButtonColor
+public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 {
 	public static UIButton current;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	[SerializeField] string mNormalSprite;
+	/// <summary>A copy (Instantiate) does not keep the delegates added in code to the original, as they are not serialized.</summary>
+	public void OnAfterDeserialize() { onClick = new List<EventDelegate>(); }
+	public void OnBeforeSerialize() { }
 	public string hoverSprite;
 	public string pressedSprite;
 	public string disabledSprite;
@@ -133,8 +136,10 @@ public class UIButtonScale : MonoBehaviour
 }
 
 /// <summary>A checkbox: keeps its value and calls onChange when it changes.</summary>
-public class UIToggle : UIWidgetContainer
+public class UIToggle : UIWidgetContainer, ISerializationCallbackReceiver
 {
+	public void OnAfterDeserialize() { onChange = new List<EventDelegate>(); }
+	public void OnBeforeSerialize() { }
 	public static UIToggle current;
 	public int group;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -157,8 +162,10 @@ public class UIToggle : UIWidgetContainer
 }
 
 /// <summary>A bar from 0 to 1: keeps its value and calls onChange when it changes.</summary>
-public class UIProgressBar : UIWidgetContainer
+public class UIProgressBar : UIWidgetContainer, ISerializationCallbackReceiver
 {
+	public void OnAfterDeserialize() { onChange = new List<EventDelegate>(); onDragFinished = null; }
+	public void OnBeforeSerialize() { }
 	public delegate void OnDragFinished();
 	public static UIProgressBar current;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -187,8 +194,10 @@ public class UIProgressBar : UIWidgetContainer
 public class UISlider : UIProgressBar { }
 
 /// <summary>A text field: keeps its value, shows it on its label, calls onChange and onSubmit.</summary>
-public class UIInput : MonoBehaviour
+public class UIInput : MonoBehaviour, ISerializationCallbackReceiver
 {
+	public void OnAfterDeserialize() { onChange = new List<EventDelegate>(); onSubmit = new List<EventDelegate>(); }
+	public void OnBeforeSerialize() { }
 	public static UIInput current;
 	/// <summary>The label showing the text (wired in the prefab).</summary>
 	public UILabel label;
@@ -224,8 +233,10 @@ public class UIInput : MonoBehaviour
 }
 
 /// <summary>A drop-down list: items with their data; choosing one sets value and data and calls onChange.</summary>
-public class UIPopupList : UIWidgetContainer
+public class UIPopupList : UIWidgetContainer, ISerializationCallbackReceiver
 {
+	public void OnAfterDeserialize() { onChange = new List<EventDelegate>(); }
+	public void OnBeforeSerialize() { }
 	public static UIPopupList current;
 	public List<string> items = new List<string>();
 	public List<object> itemData = new List<object>();

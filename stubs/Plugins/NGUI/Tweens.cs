@@ -4,8 +4,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>A tween: runs while enabled, from 0 to 1 (or back) over duration, then calls onFinished (style Once).</summary>
-public class UITweener : MonoBehaviour
+public class UITweener : MonoBehaviour, ISerializationCallbackReceiver
 {
+	public void OnAfterDeserialize() { onFinished = new List<EventDelegate>(); }
+	public void OnBeforeSerialize() { }
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
 	public enum Style { Once, Loop, PingPong }
 

@@ -277,3 +277,11 @@ public class UICamera : MonoBehaviour
 		return list.Count > 0 ? list[0] : null;
 	}
 }
+
+/// <summary>A widget showing a Unity sprite.</summary>
+public class UI2DSprite : UIBasicSprite
+{
+	[SerializeField] Sprite mSprite;
+	public Sprite sprite2D { get { return mSprite; } set { mSprite = value; } }
+	public override Texture mainTexture { get { return mSprite != null ? mSprite.texture : null; } set { } }
+}
