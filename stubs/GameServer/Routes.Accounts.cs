@@ -41,6 +41,7 @@ namespace GameServer
 			if (string.IsNullOrEmpty(uuid)) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "data is not an encrypted uuid");
 			if (State.Accounts.Any(a => a.Uuid == uuid)) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "uuid already registered");
 			var account = State.Register(uuid);
+			foreach (var id in (List<object>)State.Start["initial_presents"]) GivePresent(account.Player, Convert.ToUInt64(id));
 			return TokenBody(account, State.NewToken(account));
 		}
 
@@ -73,7 +74,7 @@ namespace GameServer
 		object Announcements(Request r)
 		{
 			var now = State.NowMs;
-			return new Row { ["announcements"] = State.Table("announcements").Where(a => a.L("starts_at") <= now && now < a.L("ends_at")).ToList() };
+			return new Row { ["domain"] = BaseUrl + "/static", ["entries"] = State.Announcements.Where(a => a.L("starts_at") <= now && now < a.L("ends_at")).ToList() };
 		}
 
 		object MasterData()
@@ -132,7 +133,32 @@ namespace GameServer
 				var pair = (List<object>)item;
 				AddItem(p, Convert.ToUInt64(pair[0]), Convert.ToUInt64(pair[1]));
 			}
+			foreach (var m in State.Table("missions")) MissionResult(p, m.U("id"));
 			return PlayersSelf(p);
+		}
+
+		/// <summary>Other players already on the server (data/start.json bots): named, initialized, one owning a clan.</summary>
+		void SeedBots()
+		{
+			foreach (Row bot in (List<object>)State.Start["bots"])
+			{
+				var account = State.Register(null);
+				var p = account.Player;
+				var units = ((List<object>)bot["characters"]).Select(c => AddUnit(p, Convert.ToUInt64(c)).U("id")).ToList();
+				var party = NewRow(new Row { ["player_id"] = p.Id, ["number"] = 1UL, ["name"] = "パーティ1", ["player_unit1_id"] = units[0], ["player_unit2_id"] = units[1], ["player_unit3_id"] = units[2] });
+				p["parties"].Add(party);
+				p.Player["selected_party_id"] = party["id"];
+				p.Player["leader_unit_id"] = units[0];
+				p.Player["name"] = bot["name"];
+				p.Player["tutorial"] = 100UL;
+				if (bot.GetValueOrDefault("event_points") is long points) p.EventPoints[1] = (ulong)points;
+				if (bot.GetValueOrDefault("clan") is string clan)
+				{
+					var c = new Clan { Row = NewRow(new Row { ["clan_type"] = 1UL, ["name"] = clan, ["message"] = "誰でも歓迎", ["announcement"] = "", ["owner_player_id"] = p.Id, ["capacity"] = 30UL, ["is_auto_approval"] = true, ["requirement_total_power"] = 0UL }) };
+					c.Members.Add(p.Id);
+					State.Clans.Add(c);
+				}
+			}
 		}
 
 		object PlayersUpdateTutorial(Request r)
@@ -188,15 +214,18 @@ namespace GameServer
 
 		// ---- files: asset bundles and static images ----
 
-		/// <summary>bundles/[sub_dir/]platform/file: the manifest from data/bundles/&lt;file&gt;.txt when there is one
+		/// <summary>bundles/[sub_dir/]platform/file: the manifest from data/bundles.txt when there is one
 		/// (named assets for the engine stand-in), else placeholder bytes. static/...: a placeholder image.</summary>
 		object ServeFile(Request r)
 		{
 			var file = r.Path.Substring(r.Path.LastIndexOf('/') + 1);
-			if (r.Path.StartsWith("static/")) return State.DataFile("static/placeholder.png") ?? Array.Empty<byte>();
+			if (r.Path.StartsWith("static/")) return PlaceholderPng;
 			if (!State.Table("client_asset_bundle_versions").Any(b => b.S("file_name") == file)) throw new ApiError(404, (ulong)ErrorCodes.Unknown, "no bundle " + file);
-			return State.DataFile("bundles/" + file + ".txt") ?? System.Text.Encoding.UTF8.GetBytes("StandIn placeholder bundle " + file + "\n");
+			return State.BundleFiles.GetValueOrDefault(file) ?? System.Text.Encoding.UTF8.GetBytes("StandIn placeholder bundle " + file + "\n");
 		}
+
+		/// <summary>A 1×1 PNG.</summary>
+		static readonly byte[] PlaceholderPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
 
 		// ---- helpers ----
 

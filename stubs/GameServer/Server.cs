@@ -40,6 +40,7 @@ namespace GameServer
 			State = state;
 			Port = port != 0 ? port : FreePort();
 			RegisterRoutes();
+			if (State.Accounts.Count == 0) SeedBots();
 			Http = new HttpServer(IPAddress.Loopback, Port);
 			Http.Log.Output = (data, file) => { };
 			Http.OnGet += (s, e) => Serve(e);

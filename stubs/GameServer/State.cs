@@ -38,12 +38,29 @@ namespace GameServer
 		public readonly Dictionary<string, List<Row>> Master = new();
 		/// <summary>MasterDataBody.configs.</summary>
 		public Row Configs = new();
+		/// <summary>Bundle bytes by file name (manifests of data/bundles.txt).</summary>
+		public readonly Dictionary<string, byte[]> BundleFiles = new();
+		/// <summary>announcements/list rows (data/announcements.json).</summary>
+		public List<Row> Announcements = new();
 		/// <summary>What players/initialize gives a new player (data/start.json).</summary>
 		public Row Start = new();
 
 		// ---- players ----
 		public readonly List<Account> Accounts = new();
 		public IEnumerable<PlayerState> Players => Accounts.Select(a => a.Player);
+
+		/// <summary>Gacha contents by gacha id: [kind, id, weight] (data/gacha_contents.json).</summary>
+		public Row GachaContents = new();
+		public readonly Random Random = new(1);
+
+		// ---- billing ----
+		/// <summary>Developer payloads handed out by purchases/check.</summary>
+		public readonly Dictionary<string, (PlayerState player, ulong product)> Payloads = new();
+		/// <summary>Payloads a test marked paid (the store stand-in never pays by itself).</summary>
+		public readonly HashSet<string> Paid = new();
+		/// <summary>Test-only: the store has been paid for this developer payload (see Payloads), so purchases/deliver
+		/// delivers it once.</summary>
+		public void MarkPaid(string developerPayload) => Paid.Add(developerPayload);
 
 		ulong nextId = 1000;
 		public ulong NextId() => ++nextId;
@@ -120,6 +137,29 @@ namespace GameServer
 				else Master[name] = ((List<object>)value).Cast<Row>().ToList();
 			}
 			Start = (Row)ReadJson(asm, "data/start.json");
+			GachaContents = (Row)ReadJson(asm, "data/gacha_contents.json");
+			BattleData = (Row)ReadJson(asm, "data/battles.json");
+			Announcements = ((List<object>)ReadJson(asm, "data/announcements.json")).Cast<Row>().ToList();
+			ReadBundles(Encoding.UTF8.GetString(DataFile("bundles.txt")));
+		}
+
+		/// <summary>data/bundles.txt: one bundle a line (file, situation, tag, assets) → client_asset_bundle_versions
+		/// rows and the engine stand-in's manifests ("#StandIn AssetBundle", then "Type&lt;TAB&gt;name[&lt;TAB&gt;base64]").</summary>
+		void ReadBundles(string text)
+		{
+			var rows = Master["client_asset_bundle_versions"] = new List<Row>();
+			foreach (var line in text.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0 && !l.StartsWith('#')))
+			{
+				var f = line.Split('\t');
+				rows.Add(new Row
+				{
+					["id"] = (ulong)rows.Count + 1, ["platform"] = 2UL, ["sub_dir"] = "", ["file_name"] = f[0], ["version"] = 1UL, ["crc"] = 0UL,
+					["tag"] = f[2], ["situation"] = f[1], ["created_at"] = 0L, ["updated_at"] = 0L,
+				});
+				var assets = f.Length > 3 ? f[3].Split(' ', StringSplitOptions.RemoveEmptyEntries) : Array.Empty<string>();
+				if (assets.Length > 0)
+					BundleFiles[f[0]] = Encoding.UTF8.GetBytes("#StandIn AssetBundle\n" + string.Join("", assets.Select(a => string.Join("\t", a.Split(':')) + "\n")));
+			}
 		}
 
 		/// <summary>The bytes of a data file shipped with the server (data/...), or null.</summary>
@@ -145,7 +185,7 @@ namespace GameServer
 			JsonValueKind.Object => e.EnumerateObject().ToDictionary(p => p.Name, p => FromJson(p.Value)),
 			JsonValueKind.Array => e.EnumerateArray().Select(FromJson).ToList(),
 			JsonValueKind.String => e.GetString(),
-			JsonValueKind.Number => e.TryGetInt64(out var l) ? l : e.TryGetUInt64(out var u) ? u : e.GetDouble(),
+			JsonValueKind.Number => e.TryGetInt64(out var l) ? l : e.TryGetUInt64(out var u) ? (object)u : e.GetDouble(),
 			JsonValueKind.True => true,
 			JsonValueKind.False => false,
 			_ => null,
@@ -180,6 +220,10 @@ namespace GameServer
 		public readonly List<Row> Presents = new();
 		public bool Banned;
 		public string TransferCode, TransferPassword;
+		/// <summary>Store products delivered, by store_coin_products id.</summary>
+		public readonly Dictionary<ulong, ulong> Bought = new();
+		/// <summary>Event points by event_chapters id (quest points of cleared event quests).</summary>
+		public readonly Dictionary<ulong, ulong> EventPoints = new();
 		/// <summary>Linked SNS ids by social type.</summary>
 		public readonly Dictionary<string, string> SocialIds = new();
 		public ulong Id => Player.U("id");
