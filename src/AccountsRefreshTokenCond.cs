@@ -4,7 +4,7 @@ using BestHTTP;
 
 public class AccountsRefreshTokenCond : BaseCond {
 	public AccountsRefreshTokenCond(string encryptSecretKey, string uuid) 
-		: base(HTTPMethods.Post, "accounts/refresh_token") {
+		: base(HTTPMethods.Post, "accounts/refresh_token", false) {
 		// A new IV per request is put before the ciphertext and sent in one Base64 field.
 		var iv = EncryptionTool.GetNewIVBytes(encryptSecretKey);
 		var encrypted = EncryptionTool.EncryptToBytes(uuid, iv, encryptSecretKey);

@@ -4,7 +4,7 @@ using BestHTTP;
 
 public class AccountsRegisterCond : BaseCond {
     public AccountsRegisterCond(string encryptSecretKey, string uuid) 
-        : base(HTTPMethods.Post, "accounts/register") {
+        : base(HTTPMethods.Post, "accounts/register", false) {
         // Same IV-plus-ciphertext Base64 layout as refresh_token, so the server decodes both the
         // same way.
         var iv = EncryptionTool.GetNewIVBytes(encryptSecretKey);

@@ -4,7 +4,7 @@ using BestHTTP;
 
 public class AccountsTransferCond : BaseCond {
 	public AccountsTransferCond(string encryptSecretKey, int transfer_type, string transfer_token, 
-		string uuid, string password = null) : base(HTTPMethods.Post, "accounts/transfer") {
+		string uuid, string password = null) : base(HTTPMethods.Post, "accounts/transfer", false) {
 		AddParam("transfer_type", transfer_type.ToString());
 		// Token and UUID are each encrypted with their own fresh IV.
 		AddParam("transfer_token", Encrypt(encryptSecretKey, transfer_token));

@@ -221,7 +221,7 @@ public class ClanModel : BaseModel
 
 	void PostClansSearch(Action<IEnumerable<ClanBody.Clan>> onComplete, Action<Stylish.Error> onFail, string name = null, ulong? requirementTotalPower = null, bool? isAutoApproval = null)
 	{
-		Model.Api.Request(new ClansSearchCond(name: name, requirementTotalPower: requirementTotalPower, isAutoApproval: isAutoApproval), (ApiManager.Response<ClanBody.Search> response) =>
+		Model.Api.Request(new ClansSearchCond(name: name, requirement_total_power: requirementTotalPower, is_auto_approval: isAutoApproval), (ApiManager.Response<ClanBody.Search> response) =>
 		{
 			if (response.Error != null)
 			{

@@ -138,7 +138,7 @@ public class DZCache
             else
             {
                 LoadAsyncFromStorageOrRemoteHostDelegate temp = new LoadAsyncFromStorageOrRemoteHostDelegate(LoadAsyncFromStorageOrRemoteHost);
-                temp.BeginInvoke(url, fileName, version, completeCallback, errorCallback, null, null);
+                System.Threading.Tasks.Task.Run(() => temp(url, fileName, version, completeCallback, errorCallback));
             }
         }
 
@@ -195,7 +195,7 @@ public class DZCache
                 {
                     byte[] bytes = File.ReadAllBytes(files[i]);
                     // Texture creation is handed to a MainThreadTask because this method runs on a
-                    // thread-pool thread through BeginInvoke, and Unity textures are created here
+                    // thread-pool thread through Task.Run, and Unity textures are created here
                     // only inside the main-thread task.
                     MainThreadTask task = new MainThreadTask(() =>
                     {
@@ -276,7 +276,7 @@ public class DZCache
             if (count == 1)
             {
                 UpdateMemoryAndStorageDelegate temp = new UpdateMemoryAndStorageDelegate(UpdateAsyncMemoryAndStorage);
-                temp.BeginInvoke(null, null);
+                System.Threading.Tasks.Task.Run(() => temp());
             }
         }
 

@@ -49,8 +49,8 @@ public class MstModel : BaseModel {
       }
       // 非同期でデータベースのupsert
       var asyncTask = new MasterDataSyncDelegate(MasterDataSync);
-      asyncTask.BeginInvoke(response, response.GetFirstHeaderValue("X-MasterData-Version"),
-        onUpdatingCallback, onCompleteCallback, onFailCallback, null, null);
+      System.Threading.Tasks.Task.Run(() => asyncTask(response, response.GetFirstHeaderValue("X-MasterData-Version"),
+        onUpdatingCallback, onCompleteCallback, onFailCallback));
     });
   }
 
@@ -203,83 +203,83 @@ public class MstModel : BaseModel {
   public CharacterTipsInfo[] GetCharacterTipsInfos () {
     return new CharacterTipsInfo[] {
       new CharacterTipsInfo (
-          characterId: 1000UL,
+          tips_id: 1000UL,
           name: "アルス=アークライト",
-          cv: "佐藤一郎",
-          description: "ラスタリア王国騎士の少年。\n光国騎士団長ダグラスの養子であり、若くして優れた剣の技量を誇る。\n王女シエルとは幼い頃からの知り合いで、信頼も厚い。"),
+          cv_name: "佐藤一郎",
+          desc: "ラスタリア王国騎士の少年。\n光国騎士団長ダグラスの養子であり、若くして優れた剣の技量を誇る。\n王女シエルとは幼い頃からの知り合いで、信頼も厚い。"),
       new CharacterTipsInfo (
-          characterId: 1001UL,
+          tips_id: 1001UL,
           name: "クロエ=ウォーカー",
-          cv: "鈴木花子",
-          description: "冷静な判断力と果敢な胆力を併せ持つ、ラスタリア王国騎士の少女。\n孤児だったが、光国騎士団長ダグラスに引き取られ、同じダグラスの養子であるアルスと切磋琢磨して育った。"),
+          cv_name: "鈴木花子",
+          desc: "冷静な判断力と果敢な胆力を併せ持つ、ラスタリア王国騎士の少女。\n孤児だったが、光国騎士団長ダグラスに引き取られ、同じダグラスの養子であるアルスと切磋琢磨して育った。"),
       new CharacterTipsInfo (
-          characterId: 1002UL,
+          tips_id: 1002UL,
           name: "シエル=ルミナス",
-          cv: "高橋美咲",
-          description: "思いやりにあふれ民に慕われる、ラスタリア王女。\nふだんはおっとりとしているが、その胸には強い意志を秘めており、決断力・行動力に優れる。"),
+          cv_name: "高橋美咲",
+          desc: "思いやりにあふれ民に慕われる、ラスタリア王女。\nふだんはおっとりとしているが、その胸には強い意志を秘めており、決断力・行動力に優れる。"),
       new CharacterTipsInfo (
-          characterId: 1004UL,
+          tips_id: 1004UL,
           name: "ダグラス=ウォーカー",
-          cv: "田中健司",
-          description: "熟練の技量に裏打ちされた貫禄を持つ、ラスタリア王国騎士団長。\n心技体、いずれも達人と呼ぶにふさわしいレベルに達した猛者で、国王ローランの右腕と目されている。"),
+          cv_name: "田中健司",
+          desc: "熟練の技量に裏打ちされた貫禄を持つ、ラスタリア王国騎士団長。\n心技体、いずれも達人と呼ぶにふさわしいレベルに達した猛者で、国王ローランの右腕と目されている。"),
       new CharacterTipsInfo (
-          characterId: 1005UL,
+          tips_id: 1005UL,
           name: "シリウス=ラインハイト",
-          cv: "伊藤誠二",
-          description: "温和な性格だがダグラスに次ぐ剣の腕を誇る、ラスタリア王国騎士。\nアルスの良き兄貴分であり、アルスが悩みごとを抱えているときは、ささやかながらも適切な助言を与えてきた。"),
+          cv_name: "伊藤誠二",
+          desc: "温和な性格だがダグラスに次ぐ剣の腕を誇る、ラスタリア王国騎士。\nアルスの良き兄貴分であり、アルスが悩みごとを抱えているときは、ささやかながらも適切な助言を与えてきた。"),
     };
   }
 
   public DownloadTipsInfo[] GetDownloadTipsInfos () {
     return new DownloadTipsInfo[] {
       new DownloadTipsInfo (
-          tipsId: 1UL,
+          tips_id: 1UL,
           title: "奥義連携",
-          description: "奥義連携が発生すると、後続で発生した奥義の効果が上昇するクル。後に発動した奥義ほど、上昇する値が大きくなるクル。"),
+          body: "奥義連携が発生すると、後続で発生した奥義の効果が上昇するクル。後に発動した奥義ほど、上昇する値が大きくなるクル。"),
       new DownloadTipsInfo (
-          tipsId: 2UL,
+          tips_id: 2UL,
           title: "アルテマブレイク",
-          description: "奥義が4連携すると、究極奥義（アルテマブレイク）が発動するクル。発動属性の属性値の合計が高いほど大ダメージだクル！"),
+          body: "奥義が4連携すると、究極奥義（アルテマブレイク）が発動するクル。発動属性の属性値の合計が高いほど大ダメージだクル！"),
       new DownloadTipsInfo (
-          tipsId: 3UL,
+          tips_id: 3UL,
           title: "スキルレベル",
-          description: "同じスキルを持つ装備を強化合成すると、確率でスキルレベルがアップするクル。スキルレベルが高いほど、スキルの効果が高くなるクル。"),
+          body: "同じスキルを持つ装備を強化合成すると、確率でスキルレベルがアップするクル。スキルレベルが高いほど、スキルの効果が高くなるクル。"),
       new DownloadTipsInfo (
-          tipsId: 4UL,
+          tips_id: 4UL,
           title: "コンティニューボーナス",
-          description: "コンティニューすると、全キャラクターのHPと状態異常が全回復し、さらにステータスが上昇した状態でそのバトルを再開できるクル。"),
+          body: "コンティニューすると、全キャラクターのHPと状態異常が全回復し、さらにステータスが上昇した状態でそのバトルを再開できるクル。"),
       new DownloadTipsInfo (
-          tipsId: 5UL,
+          tips_id: 5UL,
           title: "ダメージリミット",
-          description: "オートスキルやアクティブスキルによる攻撃ダメージには上限があるクル。ダメージ上限値を上昇させるスキルでさらに大ダメージを与えようクル！"),
+          body: "オートスキルやアクティブスキルによる攻撃ダメージには上限があるクル。ダメージ上限値を上昇させるスキルでさらに大ダメージを与えようクル！"),
       new DownloadTipsInfo (
-          tipsId: 6UL,
+          tips_id: 6UL,
           title: "アクセサリー",
-          description: "武器だけでなく、アクセサリーの装備も忘れずにクル！アクセサリーは、協力プレイやイベントクエストでゲットできるクル！"),
+          body: "武器だけでなく、アクセサリーの装備も忘れずにクル！アクセサリーは、協力プレイやイベントクエストでゲットできるクル！"),
       new DownloadTipsInfo (
-          tipsId: 7UL,
+          tips_id: 7UL,
           title: "ステータスアップアイテム",
-          description: "この世界には、ステータスの上限値を上昇させる「種」アイテムが存在するクル。キャラクターによって上昇する値が変わってくるんだクル。"),
+          body: "この世界には、ステータスの上限値を上昇させる「種」アイテムが存在するクル。キャラクターによって上昇する値が変わってくるんだクル。"),
       new DownloadTipsInfo (
-          tipsId: 8UL,
+          tips_id: 8UL,
           title: "キャラクターのタイプ①",
-          description: "キャラクターには、攻撃や防御、回復などそれぞれ得意な役割があるクル。キャラクターのステータスを見極めてうまく使いこなそうクル！"),
+          body: "キャラクターには、攻撃や防御、回復などそれぞれ得意な役割があるクル。キャラクターのステータスを見極めてうまく使いこなそうクル！"),
       new DownloadTipsInfo (
-          tipsId: 9UL,
+          tips_id: 9UL,
           title: "キャラクターのタイプ②",
-          description: "物理攻撃力や魔法攻撃力が高いキャラクターはアタッカー向きだクル。強いスキルでどんどんモンスターを攻撃しようクル！"),
+          body: "物理攻撃力や魔法攻撃力が高いキャラクターはアタッカー向きだクル。強いスキルでどんどんモンスターを攻撃しようクル！"),
       new DownloadTipsInfo (
-          tipsId: 10UL,
+          tips_id: 10UL,
           title: "キャラクターのタイプ③",
-          description: "HPが低く、魔法系ステータスが高いキャラクターはヒーラー向きだクル。回復スキルを使って仲間を助けようクル！"),
+          body: "HPが低く、魔法系ステータスが高いキャラクターはヒーラー向きだクル。回復スキルを使って仲間を助けようクル！"),
       new DownloadTipsInfo (
-          tipsId: 11UL,
+          tips_id: 11UL,
           title: "キャラクターのタイプ④",
-          description: "HPや物理防御力が高いキャラクターは、ディフェンダー向きだクル。壁役となってモンスターの攻撃を受け止めて仲間を守ろうクル！"),
+          body: "HPや物理防御力が高いキャラクターは、ディフェンダー向きだクル。壁役となってモンスターの攻撃を受け止めて仲間を守ろうクル！"),
       new DownloadTipsInfo (
-          tipsId: 12UL,
+          tips_id: 12UL,
           title: "クエストがクリアできない時は",
-          description: "アルテマロードやメタルロードなどのイベントクエストに参加して、キャラクターや装備のレアリティ、レベルをあげようクル！"),
+          body: "アルテマロードやメタルロードなどのイベントクエストに参加して、キャラクターや装備のレアリティ、レベルをあげようクル！"),
     };
   }
 
@@ -288,9 +288,9 @@ public class MstModel : BaseModel {
   /// </summary>
   public DownloadTipsInfo GetDownloadTipsInfoForTutorialBattle() {
     return new DownloadTipsInfo(
-        tipsId: 0UL,
+        tips_id: 0UL,
         title: Localization.Get("DIC_TUTORIAL_BATTLE_DOWNLOAD_TIPS_INFO_TITLE"),
-        description: Localization.Get("DIC_TUTORIAL_BATTLE_DOWNLOAD_TIPS_INFO_DETAIL")
+        body: Localization.Get("DIC_TUTORIAL_BATTLE_DOWNLOAD_TIPS_INFO_DETAIL")
     );
   }
 

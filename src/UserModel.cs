@@ -535,10 +535,8 @@ public class UserModel : BaseModel
             CharacterListInfo characterListInfo = new CharacterListInfo
                 (
                     unitInfo: unitInfo,
-                    rightLableText: unitInfo.GetUnitThumbnailLabelAlongWithSortType(sortType),
-                    showRarityStar: sortType == SortType.Rarity,
-                    showSelectionIcon: false,
-                    showSkillLevelUp: false
+                    labelText: unitInfo.GetUnitThumbnailLabelAlongWithSortType(sortType),
+                    showRarityStars: sortType == SortType.Rarity
                 );
 
             characterListInfos.Add(characterListInfo);
@@ -556,9 +554,9 @@ public class UserModel : BaseModel
             CharacterEvolutionListInfo characEvoListInfo = new CharacterEvolutionListInfo
             (
                 unitInfo: unitInfo,
-                rightLableText: unitInfo.GetUnitThumbnailLabelAlongWithSortType(sortType),
-                showRarityStar: sortType == SortType.Rarity,
-                showEvolutionIcon: unitInfo.unit.Level() >= unitInfo.unit.CharacterParameter.MaxLevel() && unitInfo.unit.CharacterParameterAfterEvolution != null
+                labelText: unitInfo.GetUnitThumbnailLabelAlongWithSortType(sortType),
+                showRarityStars: sortType == SortType.Rarity,
+                isEvolutionaryLevel: unitInfo.unit.Level() >= unitInfo.unit.CharacterParameter.MaxLevel() && unitInfo.unit.CharacterParameterAfterEvolution != null
             );
 
             characterEvolutionListInfos.Add(characEvoListInfo);
@@ -577,9 +575,9 @@ public class UserModel : BaseModel
             EquipmentInfo equipInfo = new EquipmentInfo
                 (
                     equipmentInventory: equipmentInventory,
-                    rightLableText: equipmentInventory.GetEquipmentThumbnailLabelAlongWithSortType(sortType),
-                    showEquippingLabel: IsEquipmentBeingUnitEquipped(equipmentInventory),
-                    showOptionalEquippingLabel: IsEquipmentBeingOptionalEquipped(equipmentInventory)
+                    labelText: equipmentInventory.GetEquipmentThumbnailLabelAlongWithSortType(sortType),
+                    isUnitEquipped: IsEquipmentBeingUnitEquipped(equipmentInventory),
+                    isOptionalEquipped: IsEquipmentBeingOptionalEquipped(equipmentInventory)
                 );
 
             equipmentInfos.Add(equipInfo);
@@ -598,10 +596,10 @@ public class UserModel : BaseModel
             EquipmentEvolutionListInfo equipEvoInfo = new EquipmentEvolutionListInfo
             (
                 equipmentInventory: equipmentInventory,
-                rightLableText: equipmentInventory.GetEquipmentThumbnailLabelAlongWithSortType(sortType),
-                showEquippingLabel: IsEquipmentBeingUnitEquipped(equipmentInventory),
-                showOptionalEquippingLabel: IsEquipmentBeingOptionalEquipped(equipmentInventory),
-                showEvolutionIcon: equipmentInventory.Level() >= equipmentInventory.EquipmentParameter.MaxLevel() && equipmentInventory.EvolutionEquipment != null
+                labelText: equipmentInventory.GetEquipmentThumbnailLabelAlongWithSortType(sortType),
+                isUnitEquipped: IsEquipmentBeingUnitEquipped(equipmentInventory),
+                isOptionalEquipped: IsEquipmentBeingOptionalEquipped(equipmentInventory),
+                isEvolutionaryLevel: equipmentInventory.Level() >= equipmentInventory.EquipmentParameter.MaxLevel() && equipmentInventory.EvolutionEquipment != null
             );
 
             equipmentEvlutionInfos.Add(equipEvoInfo);
@@ -710,9 +708,9 @@ public class UserModel : BaseModel
             UnitInfo unitInfo3 = GetUnitInfo(GetPlayerUnit(party.PlayerUnit3Id()));
             PartySelectInfo partyInfo = new PartySelectInfo(
                                                         party: party,
-                                                        unit: unitInfo,
-                                                        unit2: unitInfo2,
-                                                        unit3: unitInfo3);
+                                                        leaderUnit: unitInfo,
+                                                        member1Unit: unitInfo2,
+                                                        member2Unit: unitInfo3);
             partyInfoList.Add(partyInfo);
         }
 
@@ -1732,9 +1730,9 @@ public class UserModel : BaseModel
             {
                 Model.Api.Request(
                     new AccountsLoginCond(
-                        secretKey: Model.Api.EncryptSecretKey,
-                        transferType: GetSocialTransferType(),
-                        code: socialUserId),
+                        encryptSecretKey: Model.Api.EncryptSecretKey,
+                        social: GetSocialTransferType(),
+                        social_id: socialUserId),
                     callback: (isSucceeded, isAppHandleError, response) =>
                     {
                         if (isSucceeded)
@@ -1763,7 +1761,7 @@ public class UserModel : BaseModel
         Model.Api.Request(
             new AccountsLogoutCond
             (
-                transferType: GetSocialTransferType()
+                social: GetSocialTransferType()
             ),
             callback: (isSucceeded, isAppHandleError, response) =>
             {
