@@ -47,12 +47,13 @@ namespace GameServer
 			Http.OnPost += (s, e) => Serve(e);
 			Http.OnPut += (s, e) => Serve(e);
 			Http.OnDelete += (s, e) => Serve(e);
-			Started?.Invoke(this);
+			AddServices();
 			Http.Start();
 		}
 
-		/// <summary>Called for each new server before it listens (the place for other parts to add their services).</summary>
-		public static event Action<Server> Started;
+		/// <summary>Adds the WebSocket services (chat, battle rooms) to <see cref="Http"/> before it listens; written in
+		/// the sockets part's own partial file.</summary>
+		partial void AddServices();
 
 		static int FreePort()
 		{
