@@ -79,8 +79,8 @@ public class SellEquipmentsCtrl : BasePageCtrl
 
         // Sort choices persist across sessions; the first visit falls back to Attribute,
         // descending.
-        selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY, (int)SortType.Attribute);
-        selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Desc);
+        selectedSortType = (SortType)PlayerPrefs.GetInt(SORT_TYPE_SAVE_KEY, (int)SortType.Element);
+        selectedSortOrder = (SortOrder)PlayerPrefs.GetInt(SORT_ORDER_SAVE_KEY, (int)SortOrder.Descendant);
 
         // The filter is not saved, so it resets to none every time the page opens.
         selectedFilterTypeBits = FilterType.None;
@@ -156,10 +156,10 @@ public class SellEquipmentsCtrl : BasePageCtrl
     /// </summary>
     private void SetupEquipmentListUi()
     {
-        var scrollClip = new UIPageEquipmentList.ScrollClipSizeFromCenter(topFromCenter: SCROLL_CLIP_TOP_FROM_CENTER,
-                                                                          bottomFromCenter: SCROLL_CLIP_BOTTOM_FROM_CENTER,
-                                                                          leftFromCenter: SCROLL_CLIP_LEFT_FROM_CENTER,
-                                                                          rightFromCenter: SCROLL_CLIP_RIGHT_FROM_CENTER,
+        var scrollClip = new UIPageEquipmentList.ScrollClipSizeFromCenter(top: SCROLL_CLIP_TOP_FROM_CENTER,
+                                                                          bottom: SCROLL_CLIP_BOTTOM_FROM_CENTER,
+                                                                          left: SCROLL_CLIP_LEFT_FROM_CENTER,
+                                                                          right: SCROLL_CLIP_RIGHT_FROM_CENTER,
                                                                           softnessX: SCROLL_CLIP_SOFTNESS_X,
                                                                           softnessY: SCROLL_CLIP_SOFTNESS_Y);
 
@@ -171,16 +171,16 @@ public class SellEquipmentsCtrl : BasePageCtrl
 
             sortType: selectedSortType,
             sortOrder: selectedSortOrder,
-            filterType: selectedFilterTypeBits
+            filterTypeBits: selectedFilterTypeBits
         );
 
         equipmentListUi.Setup(
-            equipmentListInfos: sortedAndFilteredList.ToArray(),
-            equipmentInventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
-            onEquipmentListCellClicked: OnEquipmentListCellClicked,
-            onEquipmentListCellLongPress: OnEquipmentListCellLongPress,
+            infos: sortedAndFilteredList.ToArray(),
+            inventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
+            onCellClick: OnEquipmentListCellClicked,
+            onCellLongPress: OnEquipmentListCellLongPress,
             equipThumbnailLoadHandler: EquipThumbnailLoadHandler,
-            scrollClip: scrollClip
+            scrollClipSizeFromCenter: scrollClip
         );
     }
 
@@ -189,9 +189,9 @@ public class SellEquipmentsCtrl : BasePageCtrl
         var homeCtrl = Main.Pages.HomeCtrl;
         // The header's upper-right button shows the current sort label and opens the sort dialog.
         var headerSetting = HomeCtrl.TitleSetting.Localize("DIC_HEADER_TITLE_SELL_EQUIPMENT");
-        homeCtrl.SetupHeaderFooter(isMenu: true, footer: true, isTab: true, isBack: false,
-                                   title: headerSetting, iconName: "enhance_top",
-                                   onBack: null, upperRightSetting: HomeCtrl.UpperRightAreaSetting.Button(NameHelper.GetSortLabel(selectedSortType), OnSortButtonClick));
+        homeCtrl.SetupHeaderFooter(showHeader: true, showFooter: true, showBack: true, UNUSE: false,
+                                   titleOrNull: headerSetting, backButtonToPage: "enhance_top",
+                                   backButtonArgs: null, upperRightArea: HomeCtrl.UpperRightAreaSetting.Button(NameHelper.GetSortLabel(selectedSortType), OnSortButtonClick));
     }
 
     /// <summary>
@@ -223,12 +223,12 @@ public class SellEquipmentsCtrl : BasePageCtrl
         // The current count passed here also leaves out bare hands, matching the list shown on the
         // page.
         UIDialogIncreaseInventoryCount.Show(
-            resMng: Main.Res,
-            user: Main.Model.User,
-            purchasedCoin: Main.Model.User.Player.PurchasedCoin(),
+            res: Main.Res,
+            userModel: Main.Model.User,
+            playerCoinCount: Main.Model.User.Player.PurchasedCoin(),
             currentEquipmentInventoryCount: Main.Model.User.GetEquipmentInventoriesWithoutBareHand().Count,
-            equipmentInventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
-            onSpreadLimitSucceeded: () => {
+            currentEquipmentInventoryLimit: Main.Model.User.Player.EquipmentInventoryLimit,
+            onCompleteCallback: () => {
                 //成功時は全体のリフレッシュ
                 Setup();
             }
@@ -317,7 +317,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
         // reshow everything and rebuild the header.
         Main.Pages.EquipmentDescriptionCtrl.Show(pressedCell.EquipmentInventory,
             //お気に入りの状態変更で隠した部分の復帰処理もするためこちらの処理にしておく
-            onBackButtonClick: (changedFavoriteStatus) => {
+            onBack: (changedFavoriteStatus) => {
                 sellEquipmentsUi.gameObject.SetActive(true);
                 equipmentListUi.gameObject.SetActive(true);
 
@@ -337,11 +337,11 @@ public class SellEquipmentsCtrl : BasePageCtrl
                     }
                 }
             },
-            setHideState: () => {
+            onSetupFinished: () => {
                 sellEquipmentsUi.gameObject.SetActive(false);
                 equipmentListUi.gameObject.SetActive(false);
             },
-            isUnitEquipped: pressedCell.EquipmentInfo.isUnitEquipped,
+            isEquipped: pressedCell.EquipmentInfo.isUnitEquipped,
             isOptionalEquipped: pressedCell.EquipmentInfo.isOptionalEquipped
         );
     }
@@ -349,7 +349,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
     private void OnSortButtonClick()
     {
         var sortDialog = UISortDialog.Create(Main.Res);
-        sortDialog.SetupEquipment(selectedSortType: selectedSortType, selectedSortOrder: selectedSortOrder, selectedFilterTypeBits: selectedFilterTypeBits, onApplyButtonClicked: (sortType, sortOrder, filterTypeBits) => {
+        sortDialog.SetupEquipment(firstSelectSortType: selectedSortType, firstSortOrder: selectedSortOrder, firstSelectFilterTypeBits: selectedFilterTypeBits, onOkClick: (sortType, sortOrder, filterTypeBits) => {
             //保存して
             PlayerPrefs.SetInt(SORT_TYPE_SAVE_KEY, (int)sortType);
             PlayerPrefs.SetInt(SORT_ORDER_SAVE_KEY, (int)sortOrder);
@@ -371,7 +371,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
         var equippingPlayerUnit = isUnitEquipped ? Main.Model.User.GetPlayerUnitEquippingThisInventory(equipmentInventory.Id()) : null;
 
         var dialog = UIDetachEquipmentDialog.Create(Main.Res);
-        dialog.Setup(equipmentInventory: equipmentInventory,
+        dialog.Setup(detachEquipmentInventory: equipmentInventory,
                      elementType: equipmentInventory.ElementType,
                      equippingUnitName: isUnitEquipped ? equippingPlayerUnit.Name : string.Empty,
                      isOptionalEquipment: isOptionalEquipped,
@@ -396,21 +396,21 @@ public class SellEquipmentsCtrl : BasePageCtrl
     {
         UIDialogProcess.Create(Main.Res);
         Main.Model.User.RemoveOptionalEquipments(
-            results: new[] { detachEquipmentInventory.Id() },
+            removeInventoryIds: new[] { detachEquipmentInventory.Id() },
             //成功
-            onSucceeded: delegate {
+            onCompleteCallback: delegate {
                 UIDialogProcess.Delete();
                 var dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
                 dialog.Setup(title: Localization.Get("DIC_COMMON_DIALOG_TITLE_CHECK"),
                              message: Localization.Get("DIC_EQUIPMENT_DETACHED_DIALOG_MESSAGE"),
-                             onButtonClick: (buttonType) => {
+                             callback: (buttonType) => {
                     // The list cell is marked unequipped only after the player dismisses the
                     // notice, not when the server replies.
                     equipmentListUi.UpdateEquippedState(detachEquipmentInventory.Id(), false, false);
                 });
             },
             //エラー
-            onFailed: (isAppHandleError) => {
+            onFailCallback: (isAppHandleError) => {
                 UIDialogProcess.Delete();
                 //エラーハンドラで処理をしておらず、共通エラーポップアップの表示が必要な場合
                 if (isAppHandleError == false) {
@@ -426,20 +426,20 @@ public class SellEquipmentsCtrl : BasePageCtrl
 
         UIDialogProcess.Create(Main.Res);
         Main.Model.User.UpdatePlayerUnitEquipments(
-            playerUnitParts: new[] { equipmentList },
+            equipmentLists: new[] { equipmentList },
             //成功
-            onSucceeded: delegate {
+            onCompleteCallback: delegate {
                 UIDialogProcess.Delete();
                 var dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
                 dialog.Setup(title: Localization.Get("DIC_COMMON_DIALOG_TITLE_CHECK"),
                              message: Localization.Get("DIC_EQUIPMENT_DETACHED_DIALOG_MESSAGE"),
-                             onButtonClick: (buttonType) => {
+                             callback: (buttonType) => {
                     equipmentListUi.UpdateEquippedState(detachEquipmentInventory.Id(), false, false);
 
                 });
             },
             //エラー
-            onFailed: (isAppHandleError) => {
+            onFailCallback: (isAppHandleError) => {
                 UIDialogProcess.Delete();
                 //エラーハンドラで処理をしておらず、共通エラーポップアップの表示が必要な場合
                 if (isAppHandleError == false) {
@@ -476,7 +476,7 @@ public class SellEquipmentsCtrl : BasePageCtrl
              title: Localization.Get("DIC_EQUIPMENT_SALE_DIALOG_TITLE"),
              message: Localization.Get("DIC_EQUIPMENT_SALE_RESULT_DIALOG_NO_ITEMS_MESSAGE"),
             //ボタンが1つしかないので不要だが
-            onButtonClick: (_) => {
+            callback: (_) => {
                 //売却可能な装備は0なので最初に戻す
                 Setup();
             }
