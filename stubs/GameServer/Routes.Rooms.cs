@@ -68,6 +68,7 @@ namespace GameServer
 			room.Members.Add(owner.Id);
 			room.Tokens[owner.Id] = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 			State.Rooms.Add(room);
+			OpenRoomSocket(room);
 			return room;
 		}
 
@@ -122,8 +123,7 @@ namespace GameServer
 						b["max_hp"] = status["hp"];
 						b["max_sp"] = 100UL; b["sp"] = 0UL; b["max_ssp"] = 100UL; b["ssp"] = 0UL;
 						b["element"] = UnitElement(u);
-						var character = State.Find("characters", u.U("character_id"));
-						b["skills"] = new List<object> { new Row { ["number"] = 1UL, ["skill_id"] = character["special_skill_id"], ["level"] = u["special_skill_level"] } };
+						b["skills"] = UnitSkills(p, u);
 						return b;
 					}).ToList(),
 					["player_unit_equipments"] = slots, ["stock_equipments"] = stocks,
