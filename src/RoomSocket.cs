@@ -151,7 +151,8 @@ public class RoomSocket {
 		this.onOpenCompleteCallback = onCompleteCallback;
 		this.onOpenFailCallback = onFailCallback;
 
-		this.ws.ConnectAsync ();
+		var _connecting = this.ws;
+		System.Threading.ThreadPool.QueueUserWorkItem (_ => _connecting.Connect ());
 	}
 
 	public void Close () {
@@ -159,7 +160,7 @@ public class RoomSocket {
 		if (this.isOpen) {
 			var _ws = this.ws;
 			this._OnClosed (null, null);
-			_ws.CloseAsync ();
+			System.Threading.ThreadPool.QueueUserWorkItem (_ => _ws.Close ());
 		}
 	}
 

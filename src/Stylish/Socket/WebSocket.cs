@@ -42,13 +42,14 @@ namespace Stylish.Socket
 			onMessage = OnMessage;
 			onClose = OnClose;
 			onError = OnError;
-			// All handlers are attached before ConnectAsync, so an early open or error event is
+			// All handlers are attached before connecting, so an early open or error event is
 			// not missed.
 			socket.OnOpen += this.OnOpen;
 			socket.OnMessage += this.OnMessage;
 			socket.OnClose += this.OnClose;
 			socket.OnError += this.OnError;
-			socket.ConnectAsync();
+			var connecting = socket;
+			System.Threading.ThreadPool.QueueUserWorkItem(_ => connecting.Connect());
 		}
 
 		private void OnOpen(object sender, EventArgs args)
