@@ -6,8 +6,8 @@ namespace GameServer
 {
 	public sealed partial class Server
 	{
-		[System.Runtime.CompilerServices.ModuleInitializer]
-		internal static void AddSockets() => Started += s => s.Http.AddWebSocketService<ChatSession>("/chat", c => c.Server = s);
+		/// <summary>The chat socket; each room's socket is added when the room is made (OpenRoomSocket).</summary>
+		partial void AddServices() => Http.AddWebSocketService<ChatSession>("/chat", c => c.Server = this);
 	}
 
 	/// <summary>One member's chat connection: joins and leaves go to the room's members, a message to every member (NG words: error 101 to the sender).</summary>
