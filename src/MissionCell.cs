@@ -166,7 +166,7 @@ public class MissionCell : MonoBehaviour
         // The thumbnail uses the character's parameters at its minimum rarity, and takes its
         // element from the highest element in that status.
         CharacterParameters charaParams = CharacterParametersPeer.RetrieveByCharacterIdAndRarity(chara.Id(), chara.MinRarity);
-        ElementType elementType = charaParams.GetStatus().HighestElementType;
+        ElementType elementType = charaParams.GetStatus(1UL).HighestElementType;
         charaCell.Setup(chara.Id(), elementType, charaParams.Rarity(), loadCharaThumbnailTexture);
         break;
       case IncentiveType.Equipment:

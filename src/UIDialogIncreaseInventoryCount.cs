@@ -73,7 +73,7 @@ public class UIDialogIncreaseInventoryCount : MonoBehaviour
         UIDialogProcess.Create(res);
 
         userModel.RequestInventorySpread(
-            onSuccess: () =>
+            onCompleteCallback: () =>
             {
                 // 通信に成功したら処理中ダイアログを閉じる
                 UIDialogProcess.Delete();
@@ -93,7 +93,7 @@ public class UIDialogIncreaseInventoryCount : MonoBehaviour
                     }
                 });
             },
-            onError: (isAppHandleError) =>
+            onFailCallback: (isAppHandleError) =>
             {
                 UIDialogProcess.Delete();
 

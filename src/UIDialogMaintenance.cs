@@ -18,7 +18,7 @@ public class UIDialogMaintenance {
 		dialog.Setup(
 			Localization.Get("DIC_MAINTENANCE_DIALOG_TITLE"),
 			Localization.Get("DIC_MAINTENANCE_DIALOG_MESSAGE"), 
-			clickCallback: (buttonType) => {
+			callback: (buttonType) => {
 				if(clickCallback != null){
 					clickCallback(buttonType);
 				}

@@ -155,7 +155,7 @@ namespace UnityEngine
 				var copy = (Component)c.ShallowClone();
 				copy.m_gameObject = go;
 				var mb = copy as MonoBehaviour;
-				if (mb != null) { mb.m_awoken = mb.m_started = mb.m_enableCalled = false; }
+				if (mb != null) { mb.m_awoken = mb.m_started = mb.m_enableCalled = false; Unserialized(mb); }
 				go.m_components.Add(copy);
 				map[c] = copy;
 			}
@@ -167,6 +167,19 @@ namespace UnityEngine
 				t.m_children.Add(cg.transform);
 			}
 			return go;
+		}
+
+		// As the engine builds a copy from the serialized data, a script's fields that are not serialized get the values a new instance has.
+		static void Unserialized(MonoBehaviour copy)
+		{
+			object fresh = null;
+			for (var t = copy.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var f in t.GetFields(Fields))
+				{
+					if (f.IsLiteral || (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					if (fresh == null) { try { fresh = Activator.CreateInstance(copy.GetType(), true); } catch (Exception) { return; } }
+					f.SetValue(copy, f.GetValue(fresh));
+				}
 		}
 
 		static FieldInfo[] FieldsOf(Type type)

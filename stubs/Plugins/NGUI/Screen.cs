@@ -40,7 +40,7 @@ namespace NGUIStandIn
 
 		/// <summary>
 		/// The active UI as text: for each page (a top-level child of a UIRoot; outside a UIRoot, the scene root), its name,
-		/// then each active label's text (as "label NAME: TEXT") and each active button's name (as "button NAME", "(disabled)" when it can't be clicked), in hierarchy order.
+		/// then each active label's text as shown, without NGUI's markup (as "label NAME: TEXT") and each active button's name (as "button NAME", "(disabled)" when it can't be clicked), in hierarchy order.
 		/// </summary>
 		public static string Dump()
 		{
@@ -50,13 +50,13 @@ namespace NGUIStandIn
 			{
 				var label = NGUITools.Get<UILabel>(go);
 				var button = NGUITools.Get<UIButton>(go);
-				bool showLabel = label != null && label.enabled && label.text.Length > 0;
+				bool showLabel = label != null && label.enabled && label.printedText.Length > 0;
 				if (!showLabel && button == null) continue;
 				var page = PageOf(go);
 				List<string> l;
 				if (!lines.TryGetValue(page, out l)) { lines[page] = l = new List<string>(); pages.Add(page); }
 				if (button != null) l.Add("  button " + go.name + (button.isEnabled ? "" : " (disabled)"));
-				if (showLabel) l.Add("  label " + go.name + ": " + label.text.Replace("\r", "").Replace("\n", "\\n"));
+				if (showLabel) l.Add("  label " + go.name + ": " + label.printedText.Replace("\r", "").Replace("\n", "\\n"));
 			}
 			var sb = new StringBuilder();
 			foreach (var p in pages)
