@@ -208,7 +208,7 @@ public class BaseCharacterEquipments : IEntityBase {
 				con.RollBack();
 				if (localCon) {
 					// you need to close the connection with rollback so the table unlock
-					con.Close(rollBack : true);
+					con.Close(force : true);
 				}
 			
 				// re-throw exception to Manager
@@ -261,7 +261,7 @@ public class BaseCharacterEquipments : IEntityBase {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 			// re-throw exception to Manager
 			throw e;

@@ -215,7 +215,7 @@ public class BaseCharacterEquipmentsPeer : EntityPeerBase<CharacterEquipments> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 			
 			// re-throw exception to Manager
@@ -265,7 +265,7 @@ public class BaseCharacterEquipmentsPeer : EntityPeerBase<CharacterEquipments> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 			
 			// re-throw exception to Manager
@@ -313,7 +313,7 @@ public class BaseCharacterEquipmentsPeer : EntityPeerBase<CharacterEquipments> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager
@@ -395,7 +395,7 @@ public class BaseCharacterEquipmentsPeer : EntityPeerBase<CharacterEquipments> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager
@@ -436,7 +436,7 @@ public class BaseCharacterEquipmentsPeer : EntityPeerBase<CharacterEquipments> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager
@@ -476,7 +476,7 @@ public class BaseCharacterEquipmentsPeer : EntityPeerBase<CharacterEquipments> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager

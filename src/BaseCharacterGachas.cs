@@ -204,7 +204,7 @@ public class BaseCharacterGachas : IEntityBase {
 				con.RollBack();
 				if (localCon) {
 					// you need to close the connection with rollback so the table unlock
-					con.Close(rollBack : true);
+					con.Close(force : true);
 				}
 			
 				// re-throw exception to Manager
@@ -257,7 +257,7 @@ public class BaseCharacterGachas : IEntityBase {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 			// re-throw exception to Manager
 			throw e;

@@ -213,7 +213,7 @@ public class BaseCharacterGachasPeer : EntityPeerBase<CharacterGachas> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 			
 			// re-throw exception to Manager
@@ -262,7 +262,7 @@ public class BaseCharacterGachasPeer : EntityPeerBase<CharacterGachas> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 			
 			// re-throw exception to Manager
@@ -310,7 +310,7 @@ public class BaseCharacterGachasPeer : EntityPeerBase<CharacterGachas> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager
@@ -391,7 +391,7 @@ public class BaseCharacterGachasPeer : EntityPeerBase<CharacterGachas> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager
@@ -432,7 +432,7 @@ public class BaseCharacterGachasPeer : EntityPeerBase<CharacterGachas> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager
@@ -473,7 +473,7 @@ public class BaseCharacterGachasPeer : EntityPeerBase<CharacterGachas> {
 			con.RollBack();
 			if (localCon) {
 				// you need to close the connection with rollback so the table unlock
-				con.Close(rollBack : true);
+				con.Close(force : true);
 			}
 
 			// re-throw exception to Manager

@@ -526,7 +526,7 @@ public class BaseEquipments : IEntityBase
 		/// database work. The connection is opened here and closed afterwards only if none was
 		/// passed in.
 		/// </summary>
-		public void Delete(Mono.Data.Sqlite.SQLiteConnection con = null)
+		public void Delete(SQLiteConnection con = null)
 		{
 			if(this.isDeleted)
 			{
@@ -562,7 +562,7 @@ public class BaseEquipments : IEntityBase
 		/// Writes the whole object with INSERT OR REPLACE, whether or not it was loaded. Unlike
 		/// Save, it does not refuse deleted objects and clears isDeleted on success.
 		/// </summary>
-		public void Replace(Mono.Data.Sqlite.SQLiteConnection con = null)
+		public void Replace(SQLiteConnection con = null)
 		{
 			bool isNew = false;
 			if (con == null) {
@@ -599,7 +599,7 @@ public class BaseEquipments : IEntityBase
 		/// Inserts or updates depending on isInDB. Saving a deleted object throws, so a deleted row
 		/// cannot be re-created through Save; use Replace for that.
 		/// </summary>
-		public void Save(Mono.Data.Sqlite.SQLiteConnection con = null)
+		public void Save(SQLiteConnection con = null)
 		{
 			if(this.isDeleted)
 			{
@@ -631,7 +631,7 @@ public class BaseEquipments : IEntityBase
 		/// An unmodified object that is already in the database writes nothing. A new object is
 		/// always inserted, even if no setter was called.
 		/// </summary>
-		protected void DoSave(Mono.Data.Sqlite.SQLiteConnection con)
+		protected void DoSave(SQLiteConnection con)
 		{
 			if(!this.isAlreadyInSave)
 			{
@@ -654,7 +654,7 @@ public class BaseEquipments : IEntityBase
 		/// <summary>
 		/// load the entity from the sql query
 		/// </summary>
-		public void Hydrate(Mono.Data.Sqlite.SQLiteQuery qr)
+		public void Hydrate(SQLiteQuery qr)
 		{
 			// Columns are read by name, so the SELECT must return every column listed here.
 			// Negative integers in the table wrap to large ulong values.

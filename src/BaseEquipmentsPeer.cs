@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
 
 /// <summary>
 /// Static data access for the equipments table. Lookups go through EntityCache keyed by primary
@@ -14,7 +13,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	/// Returns the cached instance when one exists, so callers share and can mutate the same
 	/// object. A missing id returns null and is not cached, so each later lookup queries again.
 	/// </summary>
-	public static Equipments RetrieveByPK(ulong pk , Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static Equipments RetrieveByPK(ulong pk , SQLiteConnection con = null)
 	{
 		Equipments ret = EntityCache.EntityForKey<Equipments>(pk);
 		if (null == ret) {
@@ -26,7 +25,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 		return ret;
 	}
 
-	public static Equipments RetrieveByPKWithoutCache(ulong pk, Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static Equipments RetrieveByPKWithoutCache(ulong pk, SQLiteConnection con = null)
 	{
 		bool isNew = false;
 		if (con == null) {
@@ -52,7 +51,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	/// order does not follow pks. Ids with no row are left out. Duplicate ids that are cached
 	/// appear more than once.
 	/// </summary>
-	public static List<Equipments> RetrieveByPKs(ulong[] pks, Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static List<Equipments> RetrieveByPKs(ulong[] pks, SQLiteConnection con = null)
 	{
 		if (null == pks || pks.Length <= 0) {
 			return new List<Equipments>();
@@ -79,7 +78,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 		return ret;
 	}
 
-	public static List<Equipments> RetrieveByPKsWithoutCache(ulong[] pks, Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static List<Equipments> RetrieveByPKsWithoutCache(ulong[] pks, SQLiteConnection con = null)
 	{
 		if (null == pks || pks.Length <= 0) {
 			return new List<Equipments>();
@@ -107,7 +106,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	/// The id list is cached under RETRIEVE_ALL_CACHE_KEY after the first call. Rows inserted or
 	/// deleted later are not reflected until that cache entry is cleared.
 	/// </summary>
-	public static List<Equipments> RetrieveAll(Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static List<Equipments> RetrieveAll(SQLiteConnection con = null)
 	{
 		ulong[] idArr = EntityCache.PrimaryKeyArrayForKey<Equipments> (RETRIEVE_ALL_CACHE_KEY);
 		if (null == idArr) {
@@ -143,7 +142,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 		return ret;
 	}
 
-	public static List<Equipments> RetrieveAllWithoutCache(Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static List<Equipments> RetrieveAllWithoutCache(SQLiteConnection con = null)
 	{
 		bool isNew = false;
 		if (con == null) {
@@ -162,7 +161,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	}
 
 	//Insert an object into the database
-	public static void DoInsert(BaseEquipments obj, Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static void DoInsert(BaseEquipments obj, SQLiteConnection con = null)
 	{
 		bool isNew = false;
 		if (con == null) {
@@ -216,7 +215,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	}
 
 	//Update an object into the database
-	public static void DoUpdate(BaseEquipments obj, Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static void DoUpdate(BaseEquipments obj, SQLiteConnection con = null)
 	{
 		bool isNew = false;
 		if (con == null) {
@@ -271,7 +270,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	}
 
 	//Upsert an object into the database
-	public static void DoUpsert(BaseEquipments obj, Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static void DoUpsert(BaseEquipments obj, SQLiteConnection con = null)
 	{
 		bool isNew = false;
 		if (con == null) {
@@ -330,7 +329,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	/// with a plain INSERT. If the array repeats an id, the last occurrence wins. progless is
 	/// invoked once per object written.
 	/// </summary>
-	public static void DoUpsert (BaseEquipments[] objs, Mono.Data.Sqlite.SQLiteConnection con = null, System.Action progless = null)
+	public static void DoUpsert (BaseEquipments[] objs, SQLiteConnection con = null, System.Action progless = null)
 	{
 		if (null == objs || objs.Length <= 0) {
 			return;
@@ -403,7 +402,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	}
 
 	//Delete an object from the database
-	public static void DoDelete(BaseEquipments obj, Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static void DoDelete(BaseEquipments obj, SQLiteConnection con = null)
 	{
 		bool isNew = false;
 		if (con == null) {
@@ -429,7 +428,7 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	}
 
 	//Delete all data from the database
-	public static void DoDeleteAll(Mono.Data.Sqlite.SQLiteConnection con = null)
+	public static void DoDeleteAll(SQLiteConnection con = null)
 	{
 		bool isNew = false;
 		if (con == null) {
