@@ -150,8 +150,7 @@ public class RankingCtrl : BasePageCtrl
 			return;
 		}
 		UIDialogProcess.Delete();
-		// 自分が載っていれば自分の行までスクロールする
-		this.table.Setup(title, statusTitle, UIPageRanking.RankingType.Self, info.TopScoresList[index], CharaThumbnailLoadHandler, OnCharaThumbnailPress);
+		this.table.Setup(title, statusTitle, UIPageRanking.RankingType.Top, info.TopScoresList[index], CharaThumbnailLoadHandler, OnCharaThumbnailPress);
 	}
 
 	private void SetupHeaderAndFooter()
