@@ -372,7 +372,7 @@ public sealed class HomeCtrl : BasePageCtrl, IBackKeyEventReceiver
 				uiFooter.ChangeActive(typeof(HomeCtrl));
 				uiFooter.IsEnableMultiButton = Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedMultiQuest);
 
-				homeSpace = Main.Res.Get(RES_KEY_HOMESPACE).Instantiate().GetComponent<HomeSpace>();
+				homeSpace = U.Instantiate(Main.Res.Get(RES_KEY_HOMESPACE)).GetComponent<HomeSpace>();
 				homeSpace.gameObject.SetActive(true);
 				// Tap handlers for the quest globe, the present box and the party units.
 				homeSpace.Setup(
