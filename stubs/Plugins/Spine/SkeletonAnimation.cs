@@ -55,6 +55,9 @@ public class SkeletonAnimation : MonoBehaviour
 
 	void Awake()
 	{
+		// what was built at run time is not copied with the object
+		OnReset = null;
+		pending = null;
 		// a placeholder prefab stands for its skeleton data with a blank one
 		if (skeletonDataAsset == null && Assets.IsPlaceholder(gameObject))
 			skeletonDataAsset = Assets.Placeholder<SkeletonDataAsset>(gameObject.name.Replace("(Clone)", ""));
