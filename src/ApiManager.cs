@@ -684,7 +684,7 @@ public partial class ApiManager
     string GetApiUrl(HttpProtocolType protocolType, string apiPath)
     {
         var p = protocolType.ToString();
-        var builder = new UriBuilder(p, hostName);
+        var builder = new UriBuilder(p + "://" + hostName);
         builder.Path = apiPath;
         return builder.ToString();
     }
