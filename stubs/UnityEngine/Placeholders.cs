@@ -8,7 +8,7 @@ using UnityEngine.StandIn;
 namespace UnityEngine.StandIn
 {
 	/// <summary>Missing art and prefabs: every asset the stand-in hands out comes from here.</summary>
-	public static class Assets
+	public static partial class Assets
 	{
 		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
@@ -20,6 +20,7 @@ namespace UnityEngine.StandIn
 		public static Object Placeholder(string name, Type type)
 		{
 			name = name ?? "";
+			if (type == null || type == typeof(Object)) type = FolderType(name) ?? type;
 			if (type == null || type == typeof(Object) || type.IsAssignableFrom(typeof(GameObject)) && !type.IsInterface) type = typeof(GameObject);
 			var shortName = name.Substring(name.LastIndexOf('/') + 1);
 			Object o;
