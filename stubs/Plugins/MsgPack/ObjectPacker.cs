@@ -103,7 +103,8 @@ namespace MsgPack
 				for (int i = 0; i < n; i++) a.SetValue(Read(ref r, t.GetElementType()), i);
 				return a;
 			}
-			var o = Activator.CreateInstance(t, true);
+			// A class with no parameterless constructor (the BP* protocol classes) is made without running one.
+			var o = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 			if (o is IDictionary)
 			{
 				var args = t.IsGenericType ? t.GetGenericArguments() : new[] { typeof(object), typeof(object) };
