@@ -23,6 +23,7 @@ namespace GameServer
 		public Server Server;
 		ChatRoom room;
 		ulong playerId;
+		bool announced;
 
 		protected override void OnOpen()
 		{
@@ -39,8 +40,16 @@ namespace GameServer
 				}
 				if (!members.TryGetValue(room, out var m)) members[room] = m = new Dictionary<ulong, string>();
 				m[playerId] = ID;
-				ToMembers(JoinedRoom, new Row { ["player_id"] = playerId, ["member_ids"] = m.Keys.ToList() });
 			}
+			RoomSession.Later(Announce, Server.State);
+		}
+
+		/// <summary>JoinedRoom to the members, once, before anything else this member is sent (see RoomSession.Later).</summary>
+		void Announce()
+		{
+			if (announced || !members[room].ContainsKey(playerId)) return;
+			announced = true;
+			ToMembers(JoinedRoom, new Row { ["player_id"] = playerId, ["member_ids"] = members[room].Keys.ToList() });
 		}
 
 		protected override void OnClose(CloseEventArgs e)
@@ -63,6 +72,7 @@ namespace GameServer
 			var text = p.GetValueOrDefault("message") as string ?? "";
 			lock (Server.State)
 			{
+				Announce();
 				if (Server.State.HasNgWord(text))
 				{
 					Send(Server.Frame(Error, new Row { ["code"] = ContainsNGWord, ["message"] = "NG word" }));

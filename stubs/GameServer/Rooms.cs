@@ -48,6 +48,8 @@ namespace GameServer
 		public Server Server;
 		public Room Room;
 		ulong playerId;
+		bool announced;
+		long announcedAt;
 
 		RoomLive Live => lives.TryGetValue(Room, out var l) ? l : lives[Room] = new RoomLive();
 		State State => Server.State;
@@ -63,9 +65,26 @@ namespace GameServer
 					return;
 				}
 				Live.Sessions[playerId] = ID;
-				Broadcast(JoinedRoom, new Row { ["player_id"] = playerId, ["members"] = Room.Members.ToList() });
 			}
+			Later(Announce, State);
 		}
+
+		/// <summary>JoinedRoom to every member, once, before anything else this client is sent.</summary>
+		void Announce()
+		{
+			if (announced || !Live.Sessions.ContainsKey(playerId)) return;
+			announced = true;
+			announcedAt = State.NowMs;
+			Broadcast(JoinedRoom, new Row { ["player_id"] = playerId, ["members"] = Room.Members.ToList() });
+		}
+
+		/// <summary>
+		/// websocket-sharp (this package) hands a frame that arrives while OnOpen runs to Delegate.BeginInvoke, which .NET
+		/// does not support: the connection breaks. So OnOpen returns at once and JoinedRoom goes out a moment later. A client
+		/// message that comes within 50 ms of it is answered only after JoinedRoom has had time to reach the client's main thread
+		/// (RoomSocket reads the members set there when StartedBattle comes).
+		/// </summary>
+		internal static void Later(Action send, State state, int ms = 2) => Task.Delay(ms).ContinueWith(_ => { lock (state) send(); });
 
 		protected override void OnClose(CloseEventArgs e)
 		{
@@ -82,11 +101,24 @@ namespace GameServer
 
 		protected override void OnMessage(MessageEventArgs e)
 		{
+			try { Handle(e); }
+			catch (Exception ex) { Console.Error.WriteLine("GameServer room socket: " + ex); }
+		}
+
+		void Handle(MessageEventArgs e)
+		{
 			if (!e.IsBinary || e.RawData.Length < 3) return;
 			var (type, p) = Server.Unframe(e.RawData);
 			lock (State)
 			{
 				if (!Live.Sessions.ContainsKey(playerId)) return;
+				Announce();
+				var wait = announcedAt + 50 - State.NowMs;
+				if (wait > 0)
+				{
+					Later(() => OnMessage(e), State, (int)wait);
+					return;
+				}
 				var play = Live.Play;
 				switch (type)
 				{
