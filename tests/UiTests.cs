@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using NGUIStandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -7,15 +8,24 @@ using Object = UnityEngine.Object;
 
 public class UiTests
 {
-	/// <summary>A view made as ResMng makes one: a copy of its prefab (a placeholder: its wiring is children named after its fields) under the UI root.</summary>
-	static T CreateView<T> (string path) where T : Component
+	/// <summary>A fresh scene with the UI root and its camera, the tap installed.</summary>
+	static UIRoot NewUIRoot ()
 	{
 		Engine.Reset ();
 		NGUIScreen.Install ();
+		var root = new GameObject ("UIRoot").AddComponent<UIRoot> ();
+		var camera = new GameObject ("Camera");
+		camera.transform.SetParent (root.transform, false);
+		camera.AddComponent<UICamera> ();
+		return root;
+	}
+
+	/// <summary>A view made as ResMng makes one: a copy of its prefab (a placeholder: its wiring is children named after its fields) under the UI root.</summary>
+	static T CreateView<T> (string path) where T : Component
+	{
+		var root = NewUIRoot ();
 		var prefab = Assets.Placeholder<GameObject> (path);
 		prefab.GetComponent<T> ();
-		var root = new GameObject ("UIRoot");
-		root.AddComponent<UIRoot> ();
 		return ((GameObject)Object.Instantiate (prefab, root.transform)).GetComponent<T> ();
 	}
 

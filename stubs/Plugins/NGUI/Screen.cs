@@ -67,6 +67,23 @@ namespace NGUIStandIn
 			return sb.ToString();
 		}
 
+		/// <summary>
+		/// Lays out a prefab in its plainest form, as data: the child at childPath ("A/B") under the placeholder prefab at
+		/// prefabPath (made if missing, outside the scene), with the given components. Returns the child.
+		/// </summary>
+		public static GameObject PrefabChild(string prefabPath, string childPath, params System.Type[] components)
+		{
+			var t = Assets.Placeholder<GameObject>(prefabPath).transform;
+			foreach (var name in childPath.Split('/'))
+			{
+				var next = t.Find(name);
+				if (next == null) { next = Assets.NewPrefab(name).transform; next.SetParent(t, false); }
+				t = next;
+			}
+			foreach (var c in components) if (t.gameObject.GetComponents(c).Length == 0) t.gameObject.AddComponent(c);
+			return t.gameObject;
+		}
+
 		static GameObject PageOf(GameObject go)
 		{
 			var t = go.transform;
