@@ -46,7 +46,7 @@ namespace GameServer
 		static Row Owned(PlayerState p, string list, ulong id) =>
 			p[list].FirstOrDefault(x => x.U("id") == id) ?? throw new ApiError(400, (ulong)ErrorCodes.Unknown, "no " + list + " " + id);
 
-		static ulong? OptId(string s) => string.IsNullOrEmpty(s) ? null : ulong.Parse(s);
+		static ulong? OptId(string s) => string.IsNullOrEmpty(s) ? null : Request.Parse(s);
 
 		object Parties(Request r)
 		{
@@ -54,7 +54,7 @@ namespace GameServer
 			var ids = r.Indexed("party_id");
 			for (var i = 0; i < ids.Count; i++)
 			{
-				var party = Owned(r.Player, "parties", ulong.Parse(ids[i]));
+				var party = Owned(r.Player, "parties", Request.Parse(ids[i]));
 				for (var n = 1; n <= 3; n++)
 				{
 					var unit = OptId(r.Str("player_unit" + n + "_id[" + i + "]")) ?? 0;
@@ -96,7 +96,7 @@ namespace GameServer
 			var optional = new List<Row>();
 			for (var i = 0; i < units.Count; i++)
 			{
-				var unitId = Owned(p, "player_units", ulong.Parse(units[i])).U("id");
+				var unitId = Owned(p, "player_units", Request.Parse(units[i])).U("id");
 				var slots = new List<(ulong type, ulong number, ulong? stock)>
 				{
 					(EquipWeapon, 1, Equippable(p, OptId(r.Str("main_weapon_id[" + i + "]")), EquipWeapon)),
@@ -232,7 +232,7 @@ namespace GameServer
 			var p = r.Player;
 			var stock = Owned(p, "equipment_inventory", r.Id("id"));
 			var param = EquipmentParameter(stock);
-			var materials = r.Indexed("stock_equipment_id").Select(s => Owned(p, "equipment_inventory", ulong.Parse(s))).ToList();
+			var materials = r.Indexed("stock_equipment_id").Select(s => Owned(p, "equipment_inventory", Request.Parse(s))).ToList();
 			if (materials.Count == 0 || materials.Contains(stock)) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "bad materials");
 			if (materials.Any(m => m.B("is_protected"))) throw new ApiError(400, (ulong)ErrorCodes.EnhancementMaterialProtectedEquipment, "a material is protected");
 			SpendGold(p, stock.U("level") * 350 * (ulong)materials.Count);

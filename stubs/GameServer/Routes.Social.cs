@@ -136,7 +136,7 @@ namespace GameServer
 			var max = State.Table("player_ranks").FirstOrDefault(x => x.U("rank") == p.Player.U("rank"))?.U("max_friend") ?? 20;
 			foreach (var s in r.Indexed("target_ids"))
 			{
-				var target = ulong.Parse(s);
+				var target = Request.Parse(s);
 				if (target == p.Id || State.FindPlayer(target) == null) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "cannot follow " + target);
 				if (p["follows"].Any(f => f.U("target_id") == target)) continue;
 				if ((ulong)p["follows"].Count >= max) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "follow list is full");

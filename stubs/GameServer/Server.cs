@@ -113,11 +113,13 @@ namespace GameServer
 
 			public string Arg(string name) => Match.Groups[name].Value;
 			public ulong Id(string name) => ulong.TryParse(Arg(name), out var v) ? v : throw new ApiError(404, (ulong)ErrorCodes.Unknown, "bad id");
+			/// <summary>A number the client sent, else 400.</summary>
+			public static ulong Parse(string s) => ulong.TryParse(s, out var v) ? v : throw new ApiError(400, (ulong)ErrorCodes.Unknown, "not a number: " + s);
 			public string Str(string key) => Form.TryGetValue(key, out var v) ? v : null;
 			public ulong U(string key, ulong def = 0) => Form.TryGetValue(key, out var v) && ulong.TryParse(v, out var n) ? n : def;
 			public bool B(string key) => Form.TryGetValue(key, out var v) && (v == "true" || v == "1");
 			/// <summary>A comma-separated list of ids (empty parts skipped).</summary>
-			public List<ulong> Ids(string key) => (Str(key) ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(ulong.Parse).ToList();
+			public List<ulong> Ids(string key) => (Str(key) ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(Parse).ToList();
 			/// <summary>The values of key[0], key[1], ... in order.</summary>
 			public List<string> Indexed(string key)
 			{
