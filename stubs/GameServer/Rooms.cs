@@ -84,7 +84,7 @@ namespace GameServer
 		/// message that comes within 50 ms of it is answered only after JoinedRoom has had time to reach the client's main thread
 		/// (RoomSocket reads the members set there when StartedBattle comes).
 		/// </summary>
-		internal static void Later(Action send, State state, int ms = 2) => Task.Delay(ms).ContinueWith(_ => { lock (state) send(); });
+		internal static void Later(Action send, State state, int ms = 20) => Task.Delay(ms).ContinueWith(_ => { lock (state) send(); });
 
 		protected override void OnClose(CloseEventArgs e)
 		{
