@@ -56,4 +56,36 @@ public class UiTests
 		Engine.Click ("cancelButton");
 		Assert.True (cancelled);
 	}
+
+	[Fact]
+	public void SelectDialogShowsItsTextAndEachTappedButtonCallsBackItsTypeAndCloses ()
+	{
+		var root = NewUIRoot ();
+		// The select dialog's prefab in its plainest form: two buttons whose names give their roles, each with its label.
+		foreach (var button in new[] { "ButtonPositive", "ButtonNegative" }) {
+			NGUIScreen.PrefabChild ("PageCommon/UIDialogSelect", button, typeof (UIButton));
+			NGUIScreen.PrefabChild ("PageCommon/UIDialogSelect", button + "/Label", typeof (UILabel));
+		}
+		var res = new ResMng (root.GetComponentInChildren<UICamera> (), root);
+		var pressed = new List<UIDialog.ButtonType> ();
+
+		var dialog = UIDialog.Create (res, UIDialog.DialogType.Select);
+		dialog.Setup ("DIC_TITLE", "DIC_MESSAGE", pressed.Add);
+		var screen = NGUIScreen.Dump ();
+		Assert.Contains ("UIDialogSelect(Clone)\n", screen);
+		Assert.Contains ("button ButtonPositive\n  label Label: DIC_COMMON_BUTTON_OK\n", screen);
+		Assert.Contains ("button ButtonNegative\n  label Label: DIC_COMMON_BUTTON_CANCEL\n", screen);
+		Assert.Contains ("label titleLabel: DIC_TITLE\n", screen);
+		Assert.Contains (": DIC_MESSAGE\n", screen);
+
+		Assert.True (Engine.Click ("ButtonNegative"));
+		Assert.Equal (new[] { UIDialog.ButtonType.Negative }, pressed);
+		Engine.Step ();
+		Assert.False (dialog);
+
+		// A second dialog from the same prefab works the same way.
+		UIDialog.Create (res, UIDialog.DialogType.Select).Setup ("t", "m", pressed.Add);
+		Engine.Click ("ButtonPositive");
+		Assert.Equal (new[] { UIDialog.ButtonType.Negative, UIDialog.ButtonType.Positive }, pressed);
+	}
 }
