@@ -87,8 +87,8 @@ public class BattleUnit : BaseUnit
     public void CalcAnyPositionOffset()
     {
         var box = GetComponent<BoxCollider>();
-        topOffset = transform.TransformVector(box.center + Vector3.up * box.size.y * 0.5f);
-        centerOffset = transform.TransformVector(box.center);
+        topOffset = transform.TransformPoint(box.center + Vector3.up * box.size.y * 0.5f) - transform.position;
+        centerOffset = transform.TransformPoint(box.center) - transform.position;
     }
 
     public void ShowSkillEff()
