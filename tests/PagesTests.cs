@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using SQLiteKit.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// MainCtrl's page machinery as the program runs it: the main scene laid out as the start lays it out, MainCtrl
+/// registering every page, the title page first.
+/// </summary>
+public class PagesTests
+{
+	/// <summary>Lays out the main scene over a fresh data folder and runs until the title page is up.</summary>
+	static MainCtrl Boot(int serverPort = 0, Action device = null)
+	{
+		Engine.Reset();
+		var data = Path.Combine(Path.GetTempPath(), "pages-tests-" + Guid.NewGuid().ToString("N"));
+		var streaming = Path.Combine(data, "StreamingAssets");
+		Directory.CreateDirectory(streaming);
+		Engine.SetPaths(data, streaming);
+		Assets.SetFolderType("Backgrounds", typeof(Texture2D));
+		if (device != null)
+		{
+			device();
+		}
+		var shipped = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		var config = File.ReadAllText(Path.Combine(shipped, "AppConfig.json"));
+		File.WriteAllText(Path.Combine(streaming, "AppConfig.json"), serverPort == 0 ? config : config.Replace("127.0.0.1:18080", "127.0.0.1:" + serverPort));
+		SQLiteKitHost.CreateDatabase(SQLiteConf.OriginalFilePath, File.ReadAllText(Path.Combine(shipped, "schema.sql")), SQLiteConf.CryptoKey);
+
+		var mainCamera = new GameObject("Main Camera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.AddComponent<Camera>();
+		var uiRoot = new GameObject("UI Root");
+		uiRoot.AddComponent<UIRoot>();
+		foreach (var tag in new[] { "NguiCamera", "NguiDialogCamera" })
+		{
+			var cam = new GameObject(tag);
+			cam.tag = tag;
+			cam.transform.parent = uiRoot.transform;
+			cam.AddComponent<Camera>();
+			cam.AddComponent<UICamera>();
+		}
+		var bg = new GameObject("BGRoot");
+		new GameObject("BG").AddComponent<SpriteRenderer>().transform.parent = bg.transform;
+		new GameObject("BGCamera").AddComponent<Camera>().transform.parent = bg.transform;
+		bg.AddComponent<BGRoot>();
+		var lockObject = new GameObject("Lock");
+
+		var main = new GameObject("Main");
+		main.SetActive(false);
+		main.AddComponent<ScreenRaycaster>();
+		var mainCtrl = main.AddComponent<MainCtrl>();
+		Engine.SetField(mainCtrl, "lockObject", lockObject);
+		main.SetActive(true);
+		Engine.RunUntilIdle();
+		Assert.Equal(typeof(TitleCtrl), mainCtrl.ActiveCtrlType);
+		Assert.True(mainCtrl.IsNoLock());
+		return mainCtrl;
+	}
+
+	static void Post(params string[] args)
+	{
+		MainCtrl.PostEvents(new ArgsPageEvent(args));
+		Engine.RunUntilIdle();
+	}
+
+	[Fact]
+	public void ChangePageEventSwitchesToTheNamedPage()
+	{
+		var main = Boot();
+		Post("change_page", "help");
+		Assert.Equal(typeof(HelpCtrl), main.ActiveCtrlType);
+		// the new page unlocks itself once its view is up
+		Assert.True(main.IsNoLock());
+
+		// an unknown name leaves the page as it is
+		Post("change_page", "no_such_page");
+		Assert.Equal(typeof(HelpCtrl), main.ActiveCtrlType);
+	}
+
+	[Fact]
+	public void SwitchIsHeldBackWhileThePageIsLocked()
+	{
+		var main = Boot();
+		main.PageLock();
+		Post("change_page", "help");
+		Assert.Equal(typeof(TitleCtrl), main.ActiveCtrlType);
+
+		main.PageUnlock(false);
+		Engine.RunUntilIdle();
+		Post("change_page", "help");
+		Assert.Equal(typeof(HelpCtrl), main.ActiveCtrlType);
+	}
+
+	[Fact]
+	public void BackKeyReachesTheActivePage()
+	{
+		Boot();
+		Keys.Press(KeyCode.Escape);
+		Engine.RunUntilIdle();
+		// the title page answers the back key by quitting the application
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void OpenedUrlSwitchesFromHomeToThePageItNames()
+	{
+		using (var server = GameServer.Server.Start(0))
+		{
+			// a player who has been through the tutorial, signed in on this device and past the user policy
+			var account = server.State.Accounts[0];
+			account.Uuid = "pages-tests-device";
+			var main = Boot(server.Port, () =>
+			{
+				PlayerPrefs.SetString("PP_ACCOUNT_UUID_KEY", account.Uuid);
+				PlayerPrefs.SetInt("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
+			});
+			Post("TitleGameStartClick");
+			var until = DateTime.UtcNow.AddSeconds(60);
+			while (DateTime.UtcNow < until && !(main.ActiveCtrlType == typeof(HomeCtrl) && main.IsNoLock()))
+			{
+				Engine.RunFor(0.5f);
+				System.Threading.Thread.Sleep(5);
+			}
+			Assert.Equal(typeof(HomeCtrl), main.ActiveCtrlType);
+
+			// a URL that is not for a page is ignored
+			OuterUrlReceiver.Open(main.Model.AppConfig.UrlScheme + "://open_url");
+			Engine.RunUntilIdle();
+			Assert.Equal(typeof(HomeCtrl), main.ActiveCtrlType);
+
+			OuterUrlReceiver.Open(main.Model.AppConfig.UrlScheme + "://page/help");
+			Engine.RunUntilIdle();
+			Assert.Equal(typeof(HelpCtrl), main.ActiveCtrlType);
+		}
+	}
+}
