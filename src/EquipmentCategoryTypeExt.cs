@@ -4,7 +4,7 @@ internal static class EquipmentCategoryTypeExt
     /// These ranges depend on the numeric order of EquipmentCategoryType; any value inserted
     /// between the bounds joins that group.
     /// </summary>
-    private const int WEAPON_CATEGORY_MIN = (int)EquipmentCategoryType.Sword;
+    private const int WEAPON_CATEGORY_MIN = (int)EquipmentCategoryType.Dagger;
     private const int WEAPON_CATEGORY_MAX = (int)EquipmentCategoryType.Knuckle;
     private const int ARMOR_CATEGORY_MIN = (int)EquipmentCategoryType.ManArmor;
     private const int ARMOR_CATEGORY_MAX = (int)EquipmentCategoryType.WomanArmor;

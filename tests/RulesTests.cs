@@ -89,18 +89,20 @@ public class RulesTests
 		var sword = Inventory (97210, 5, 100, Equipments.EquipmentType.Weapon, EquipmentCategoryType.Sword, 3, 50, 50, 20, 0);
 		var bow = Inventory (97220, 2, 200, Equipments.EquipmentType.Weapon, EquipmentCategoryType.Bow, 5, 80, 80, 0, 30);
 		var ring = Inventory (97230, 9, 300, Equipments.EquipmentType.Accessory, EquipmentCategoryType.Accessory, 4, 10, 10, 40, 0);
-		var all = new List<EquipmentInventory> { sword, bow, ring };
+		var dagger = Inventory (97240, 7, 400, Equipments.EquipmentType.Weapon, EquipmentCategoryType.Dagger, 2, 60, 60, 0, 0);
+		var all = new List<EquipmentInventory> { sword, bow, ring, dagger };
 
-		Assert.Equal (new[] { sword, bow, ring }, SortUtility.Filter (all, FilterType.None));
-		Assert.Equal (new[] { sword, bow }, SortUtility.Filter (all, FilterType.Weapon));
+		Assert.Equal (new[] { sword, bow, ring, dagger }, SortUtility.Filter (all, FilterType.None));
+		Assert.Equal (new[] { sword, bow, dagger }, SortUtility.Filter (all, FilterType.Weapon));
+		Assert.Equal (new[] { dagger }, SortUtility.Filter (all, FilterType.Dagger));
 		Assert.Equal (new[] { bow }, SortUtility.Filter (all, FilterType.Weapon | FilterType.Bow | FilterType.Water));
 		Assert.Equal (new[] { sword, ring }, SortUtility.Filter (all, FilterType.Fire));
 		Assert.Empty (SortUtility.Filter (all, FilterType.Accessory | FilterType.Water));
 
-		Assert.Equal (new[] { bow, sword, ring }, SortUtility.Sort (all, SortType.Level, SortOrder.Ascendant));
-		Assert.Equal (new[] { ring, sword, bow }, SortUtility.Sort (all, SortType.Level, SortOrder.Descendant));
+		Assert.Equal (new[] { bow, sword, dagger, ring }, SortUtility.Sort (all, SortType.Level, SortOrder.Ascendant));
+		Assert.Equal (new[] { ring, dagger, sword, bow }, SortUtility.Sort (all, SortType.Level, SortOrder.Descendant));
 		var byAttack = all.Filter (FilterType.Weapon).Sort (SortType.Attack, SortOrder.Descendant);
-		Assert.Equal (new[] { bow, sword }, byAttack);
+		Assert.Equal (new[] { bow, dagger, sword }, byAttack);
 		Assert.Equal ("80", byAttack[0].GetEquipmentThumbnailLabelAlongWithSortType (SortType.Attack));
 		Assert.Equal (string.Empty, SortUtility.GetEquipmentThumbnailLabelAlongWithSortType (bow, SortType.Rarity));
 	}
