@@ -1,0 +1,144 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GameServer;
+using SQLiteKit.StandIn;
+using Stylish;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The models' requests to the server stand-in, chained as the title and download pages chain them.</summary>
+public class ApiTests : IDisposable
+{
+	readonly Server server = Server.Start (0);
+	readonly GameModel model = new GameModel ();
+	ApiManager.ErrorCodeError commonApiError;
+	int refreshes, authErrors, masterDataUpdates;
+	string result;
+
+	public ApiTests ()
+	{
+		Engine.Reset ();
+		Engine.SetPaths (Path.Combine (Path.GetTempPath (), "api-tests-" + Guid.NewGuid ().ToString ("N")));
+		// The shipped settings pointed at this test's server, and a new database made from the shipped schema.
+		var shipped = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
+		File.WriteAllText (Path.Combine (Application.streamingAssetsPath, "AppConfig.json"),
+			File.ReadAllText (Path.Combine (shipped, "AppConfig.json")).Replace ("127.0.0.1:18080", "127.0.0.1:" + server.Port));
+		SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (shipped, "schema.sql")), SQLiteConf.CryptoKey);
+		DataBaseManager.Reset ();
+		EntityCache.RemoveAllEntity ();
+		if (File.Exists (SQLiteConf.EditableFilePath))
+			File.Delete (SQLiteConf.EditableFilePath);
+		StylishVersion.MasterDataVersion = null;
+		MainThreadTaskRunner.Setup ();
+
+		model.Init (new BundleMng (null), e => { commonApiError = e; return null; }, e => e is ProcessedError);
+		model.OnNetworkError = reason => Assert.Fail (reason);
+		model.OnErrorCheckVersion = () => Assert.Fail ("version check");
+		model.OnAuthenticationError = () => authErrors++;
+		model.OnUpdateMasterData = () => masterDataUpdates++;
+		var refresh = model.Api.RefreshTokenOnAuthenticationError;
+		model.Api.RefreshTokenOnAuthenticationError = (resend, fail) => { refreshes++; refresh (resend, fail); };
+	}
+
+	public void Dispose () { server.Dispose (); }
+
+	/// <summary>Runs frames until a callback has set the result, and returns it.</summary>
+	string Wait ()
+	{
+		var watch = Stopwatch.StartNew ();
+		while (result == null && watch.Elapsed.TotalSeconds < 15) { Engine.Step (); Thread.Sleep (1); }
+		var r = result;
+		result = null;
+		return r;
+	}
+
+	void SyncMasterData ()
+	{
+		model.Mst.StartMasterDataSync (progress => { }, () => result = "synced", (handled, e) => result = "failed " + e);
+		Assert.Equal ("synced", Wait ());
+	}
+
+	void PlayersSelf ()
+	{
+		model.User.StartPlayersSelfSync (() => result = "self", status => result = "ended " + status, (handled, e) => result = "failed " + e);
+		Assert.Equal ("self", Wait ());
+	}
+
+	void NewPlayer ()
+	{
+		model.User.RegisterAccount (() => result = "registered", handled => result = "failed");
+		Assert.Equal ("registered", Wait ());
+		SyncMasterData ();
+		model.User.StartPlayersInitialize (() => result = "initialized", handled => result = "failed");
+		Assert.Equal ("initialized", Wait ());
+		PlayersSelf ();
+	}
+
+	[Fact]
+	public void NewPlayerRegistersSyncsMasterDataAndInitializes ()
+	{
+		// TitleCtrl: no account for this device yet, so a new one.
+		model.User.RefreshToken (version => result = "token", () => result = "transferred", () => result = "no account", handled => result = "failed");
+		Assert.Equal ("no account", Wait ());
+		model.User.RegisterAccount (() => result = "registered", handled => result = "failed");
+		Assert.Equal ("registered", Wait ());
+
+		// DownloadCtrl's tutorial tasks: master data into the database, players/self, players/initialize.
+		SyncMasterData ();
+		Assert.Equal (server.State.MasterDataVersion.ToString (), StylishVersion.MasterDataVersion);
+		var quests = server.State.Table ("quests");
+		Assert.Equal (quests.Select (q => q.U ("id")).OrderBy (i => i), QuestsPeer.RetrieveAll ().Select (q => q.Id ()).OrderBy (i => i));
+		var world = server.State.Table ("worlds") [0];
+		Assert.Equal (world ["name"], WorldsPeer.RetrieveByPK (world.U ("id")).Name ());
+
+		PlayersSelf ();
+		Assert.Equal (1, refreshes);
+		Assert.True (model.User.IsNeedPlayersInitialize ());
+		model.User.StartPlayersInitialize (() => result = "initialized", handled => result = "failed");
+		Assert.Equal ("initialized", Wait ());
+		PlayersSelf ();
+		Assert.False (model.User.IsNeedPlayersInitialize ());
+		Assert.Equal (1, refreshes);
+	}
+
+	[Fact]
+	public void A403RefreshesTheTokenOnceAndResends ()
+	{
+		NewPlayer ();
+		var account = server.State.Accounts.Single (a => a.Player.Id == model.User.Player.Id ());
+		lock (server.State) account.ExpiresAt = 0;
+		var before = refreshes;
+		PlayersSelf ();
+		Assert.Equal (before + 1, refreshes);
+
+		// A token refused again after the refresh is not refreshed a second time.
+		lock (server.State) { server.State.TokenLifetimeMs = -60000; account.ExpiresAt = 0; }
+		model.User.StartPlayersSelfSync (() => result = "self", status => result = "ended", (handled, e) => result = "failed");
+		Assert.Equal ("failed", Wait ());
+		Assert.Equal (before + 2, refreshes);
+		Assert.Equal (1, authErrors);
+	}
+
+	[Fact]
+	public void A400ErrorCodeReachesTheCaller ()
+	{
+		NewPlayer ();
+		model.User.UpdatePlayers (() => result = "updated", (handled, status) => result = "failed " + status, "ngword");
+		Assert.Equal ("failed 400", Wait ());
+		Assert.Equal (ErrorCode.IncludeNGWord, commonApiError.Code);
+	}
+
+	[Fact]
+	public void A406ReportsANewMasterDataVersion ()
+	{
+		NewPlayer ();
+		lock (server.State) server.State.MasterDataVersion++;
+		model.User.StartPlayersSelfSync (() => result = "self", status => result = "ended", (handled, e) => result = "failed");
+		Assert.Equal ("failed", Wait ());
+		Assert.Equal (1, masterDataUpdates);
+	}
+}
