@@ -33,6 +33,10 @@ public static class MainScene
 				}
 			}
 		}
+		// The original master database is made from the shipped schema, keyed as DataBaseManager opens it.
+		if (!File.Exists (SQLiteConf.OriginalFilePath)) {
+			SQLiteKit.StandIn.SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (streaming, "schema.sql")), SQLiteConf.CryptoKey);
+		}
 	}
 
 	static void Lay ()
