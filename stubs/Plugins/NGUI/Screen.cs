@@ -23,6 +23,7 @@ namespace NGUIStandIn
 		public static bool Tap(GameObject go)
 		{
 			UICamera cam = null;
+			UICamera.list.RemoveAll(c => !c);
 			foreach (var c in UICamera.list) if (c.cachedCamera == null || (c.cachedCamera.cullingMask & (1 << go.layer)) != 0) { cam = c; break; }
 			UICamera.current = cam;
 			UICamera.currentCamera = cam != null ? cam.cachedCamera : null;

@@ -273,6 +273,7 @@ public class UICamera : MonoBehaviour
 	/// <summary>The UI camera that draws objects on that layer (the first one, when cameras don't set culling masks).</summary>
 	public static UICamera FindCameraForLayer(int layer)
 	{
+		list.RemoveAll(c => !c);
 		foreach (var c in list) { var cam = c.cachedCamera; if (cam != null && (cam.cullingMask & (1 << layer)) != 0) return c; }
 		return list.Count > 0 ? list[0] : null;
 	}
