@@ -182,51 +182,44 @@ public class SocketTests
 	[Fact]
 	public void ChatMessageReachesTheOtherMemberAndAnNgWordErrorOnlyTheSender ()
 	{
-		Engine.Reset ();
-		MainThreadTaskRunner.Setup ();
 		using (var server = Server.Start (0)) {
-			ChatRoom room;
+			DataFolder (server);
+			var a = new Client (server, "a");
+			var b = new Client (server, "b");
+			ulong clanId;
 			lock (server.State) {
-				room = new ChatRoom { Id = server.State.NextId (), ClanId = 1 };
-				room.Tokens [11] = ("token-a", server.State.NowMs + 60000);
-				room.Tokens [12] = ("token-b", server.State.NowMs + 60000);
-				server.State.ChatRooms.Add (room);
+				clanId = server.State.NextId ();
+				var clan = new Clan { Row = new Dictionary<string, object> { ["id"] = clanId, ["owner_player_id"] = a.Id } };
+				clan.Members.AddRange (new[] { a.Id, b.Id });
+				server.State.Clans.Add (clan);
+				// The client asks for the messages of the room by the id it joined with: the clan's.
+				server.State.ChatRooms.Add (new ChatRoom { Id = clanId, ClanId = clanId });
 			}
-			var host = "127.0.0.1:" + server.Port;
-			var a = new ChatSocket (false, host, 11, room.Id, "token-a");
-			var b = new ChatSocket (false, host, 12, room.Id, "token-b");
 			var got = new List<string> ();
-			var errors = new List<string> ();
-			var joined = new List<ulong> ();
-			foreach (var s in new[] { a, b }) {
-				var name = s == a ? "a" : "b";
-				s.OnOpen = () => { };
-				s.OnClose = () => { };
-				s.OnError = e => errors.Add (name + ":" + e.Message);
-				s.OnMessageJoinedRoom = m => joined.Add (m.player_id);
-				s.OnMessageLeftRoom = m => { };
-				s.OnMessageChatMessage = m => got.Add (name + ":" + m.player_id + ":" + m.message);
-				s.SetErrorMessageHandler (101, e => errors.Add (name + ":ng"));
+			var ng = new List<string> ();
+			foreach (var c in new[] { a, b }) {
+				var name = c == a ? "a" : "b";
+				var chat = c.Model.Clan.Chat;
+				chat.RoomId = clanId;
+				chat.OnMessage = m => got.Add (name + ":" + m.Body + (m.MySelf ? ":mine" : ""));
+				chat.OnErrorContainsNgWord = () => ng.Add (name);
+				var connected = false;
+				c.Use ();
+				chat.Connect (() => connected = true, e => Assert.Fail (e.ToString ()));
+				Pump (() => connected);
+				Assert.Equal (ChatModel.States.Connected, chat.State);
 			}
-			a.Open ();
-			Pump (() => joined.Contains (11));
-			b.Open ();
-			Pump (() => joined.Count == 3);
 
-			a.SendChatRequest ("hello");
+			a.Use ().Clan.Chat.Send ("hello");
 			Pump (() => got.Count == 2);
-			Assert.Contains ("b:11:hello", got);
-			Assert.Contains ("a:11:hello", got);
-			Assert.Equal ("hello", room.Messages [0] ["body"]);
+			Assert.Contains ("b:hello", got);
+			Assert.Contains ("a:hello:mine", got);
 
-			b.SendChatRequest ("an ngword here");
-			Pump (() => errors.Count == 1);
+			b.Use ().Clan.Chat.Send ("an ngword here");
+			Pump (() => ng.Count == 1);
 			Engine.RunFor (0.2f);
-			Assert.Equal (new[] { "b:ng" }, errors);
+			Assert.Equal (new[] { "b" }, ng);
 			Assert.Equal (2, got.Count);
-
-			a.Dispose ();
-			b.Dispose ();
 		}
 	}
 
