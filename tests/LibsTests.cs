@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -22,6 +23,59 @@ public class LibsTests
 		Assert.Equal ("breath", current.Animation.Name);
 		Assert.True (current.Loop);
 		Engine.RunFor (2f);
+		Assert.Equal (1, finished);
+	}
+
+	[Fact]
+	public void VoiceAndBgmArePlayedAtTheVolumesFromTheSettings ()
+	{
+		Engine.Reset ();
+		AudioPlayer.DestoryInstance ();
+		var player = AudioPlayer.GetInstance ();
+		var settings = new SettingInfo (0.3f, 0.6f, 0.8f, SettingInfo.QualitySetting.Low);
+		player.VolumeBGM = settings.BgmVolume;
+		player.VolumeSE = settings.SeVolume;
+		player.VolumeVoice = settings.VoiceVolume;
+		player.voiceLoader = (id, done, fail) => done (new[] { Clip ("character_voice_12_005"), Clip ("character_voice_12_006") });
+		player.bgmLoader = (id, done) => done (Clip ("bgm_0007"));
+
+		player.PlayVoice (12, 5UL);
+		player.PlayBGM (7UL);
+
+		var sources = SoundManager.Instance.GetComponents<AudioSource> ();
+		var voice = sources.Single (s => s.clip != null && s.clip.name == "character_voice_12_005");
+		Assert.True (voice.isPlaying);
+		Assert.Equal (0.8f, voice.volume);
+		var bgm = sources.Single (s => s.clip != null && s.clip.name == "bgm_0007");
+		Assert.True (bgm.isPlaying && bgm.loop);
+		Assert.Equal (0.3f, bgm.volume);
+		Assert.Equal (7UL, player.CurrentBGM);
+		player.VolumeBGM = 0.1f;
+		Assert.Equal (0.1f, bgm.volume);
+		player.StopAll ();
+		Assert.False (bgm.isPlaying);
+		Assert.Equal (AudioPlayer.BGM_ID_NONE, player.CurrentBGM);
+	}
+
+	static AudioClip Clip (string name) { return AudioClip.Create (name, 44100 * 3, 1, 44100, false); }
+
+	[Fact]
+	public void GachaAnimationWaitsForATapAfterItsOpeningThenPlaysToItsEnd ()
+	{
+		Engine.Reset ();
+		var go = (GameObject)Object.Instantiate (Assets.NewPrefab ("gacha_animation_object"));
+		var player = go.AddComponent<GachaAnimationPlayer> ();
+		int finished = 0;
+		player.finishCallback = () => finished++;
+		player.PlaySingle (GachaAnimationPlayer.AnimationType.CHARACTER, new GachaAnimationPlayer.GachaItem (3, "item", false, new Texture2D (4, 4)));
+
+		Assert.True (Engine.RunUntilIdle ());
+		Assert.Equal (0, finished);
+		var touch = go.GetComponent<BoxCollider> ();
+		Assert.True (touch.enabled);
+
+		Assert.True (Engine.Send (go.name, "OnMouseDown"));
+		Assert.True (Engine.RunUntilIdle ());
 		Assert.Equal (1, finished);
 	}
 }
