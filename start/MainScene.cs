@@ -1,9 +1,8 @@
 // The host's part of the main scene: what the scene file would hold, laid out in code, and the commands
-// a user types. Types of the program and its libraries are found by name, as the engine finds a scene's scripts.
+// a user types.
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -18,6 +17,17 @@ public static class MainScene
 		Directory.CreateDirectory (streaming);
 		Engine.SetPaths (dataFolder, streaming);
 		PrepareStreamingAssets (streaming);
+		NGUIStandIn.NGUIScreen.Install ();
+		// what the project's asset folders hold: the backgrounds are textures, the policies texts
+		Assets.SetFolderType ("Backgrounds", typeof (Texture2D));
+		Assets.SetFolderType ("backgrounds", typeof (Texture2D));
+		foreach (var texts in new[] { "PageAcceptableUsePolicy", "PagePrivacyPolicy", "PageChatPolicy" }) {
+			Assets.SetFolderType (texts, typeof (TextAsset));
+		}
+		// the dialogs' prefabs: buttons whose names give their roles, each with its label
+		DialogButtons ("PageCommon/UIDialogSingle", "ButtonPositive");
+		DialogButtons ("PageCommon/UIDialogSelect", "ButtonPositive", "ButtonNegative");
+		DialogButtons ("PageCommon/UIDialog3Items", "ButtonPositive", "ButtonNegative", "ButtonOther");
 		Engine.OnLoadLevel = _ => Lay ();
 		Lay ();
 	}
@@ -46,24 +56,33 @@ public static class MainScene
 		mainCamera.AddComponent<Camera> ();
 
 		var uiRoot = new GameObject ("UI Root");
-		AddByName (uiRoot, "UIRoot");
+		uiRoot.AddComponent<UIRoot> ();
 		AddCamera (uiRoot, "Camera", "NguiCamera");
 		AddCamera (uiRoot, "DialogCamera", "NguiDialogCamera");
 
 		var bg = new GameObject ("BGRoot");
 		new GameObject ("BG").AddComponent<SpriteRenderer> ().transform.parent = bg.transform;
 		new GameObject ("BGCamera").AddComponent<Camera> ().transform.parent = bg.transform;
-		AddByName (bg, "BGRoot");
+		bg.AddComponent<BGRoot> ();
 
 		var lockObject = new GameObject ("Lock");
 		lockObject.AddComponent<BoxCollider> ();
 
 		Main = new GameObject ("Main");
 		Main.SetActive (false);
-		var mainCtrl = AddByName (Main, "MainCtrl");
+		Main.AddComponent<ScreenRaycaster> ();
+		var mainCtrl = Main.AddComponent<MainCtrl> ();
 		Engine.SetField (mainCtrl, "lockObject", lockObject);
-		Engine.SetField (mainCtrl, "bgRoot", bg.GetComponent (FindType ("BGRoot")));
+		Engine.SetField (mainCtrl, "bgRoot", bg.GetComponent<BGRoot> ());
 		Main.SetActive (true);
+	}
+
+	static void DialogButtons (string prefab, params string[] buttons)
+	{
+		foreach (var button in buttons) {
+			NGUIStandIn.NGUIScreen.PrefabChild (prefab, button, typeof (UIButton));
+			NGUIStandIn.NGUIScreen.PrefabChild (prefab, button + "/Label", typeof (UILabel));
+		}
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)
@@ -72,23 +91,7 @@ public static class MainScene
 		go.tag = tag;
 		go.transform.parent = parent.transform;
 		go.AddComponent<Camera> ();
-		AddByName (go, "UICamera");
-	}
-
-	static Component AddByName (GameObject go, string typeName)
-	{
-		return go.AddComponent (FindType (typeName));
-	}
-
-	public static Type FindType (string name)
-	{
-		var type = AppDomain.CurrentDomain.GetAssemblies ()
-			.Select (a => a.GetType (name, false))
-			.FirstOrDefault (t => t != null);
-		if (type == null) {
-			throw new InvalidOperationException ("The build has no " + name);
-		}
-		return type;
+		go.AddComponent<UICamera> ();
 	}
 
 	/// <summary>Runs one command line; returns false on quit.</summary>
@@ -108,17 +111,16 @@ public static class MainScene
 			}
 			break;
 		case "event":
-			var ev = Activator.CreateInstance (FindType ("ArgsPageEvent"), new object[] { words.Skip (1).ToArray () });
-			FindType ("MainCtrl").GetMethod ("PostEvents", BindingFlags.Public | BindingFlags.Static).Invoke (null, new[] { ev });
+			MainCtrl.PostEvents (new ArgsPageEvent (words.Skip (1).ToArray ()));
 			break;
 		case "url":
-			FindType ("OuterUrlReceiver").GetMethod ("Open", BindingFlags.Public | BindingFlags.Static).Invoke (null, new object[] { rest });
+			OuterUrlReceiver.Open (rest);
 			break;
 		case "wait":
 			Engine.RunFor (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
 			break;
 		case "show":
-			output.Write (FindType ("NGUIScreen").GetMethod ("Dump", BindingFlags.Public | BindingFlags.Static).Invoke (null, null));
+			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
 			output.WriteLine ("commands: click NAME, event ARG..., url URL, wait SECONDS, show, quit");

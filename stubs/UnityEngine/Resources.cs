@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public partial class Resources
 	{
-		public static Object Load(string path) { return Assets.Placeholder(path, typeof(GameObject)); }
+		public static Object Load(string path) { return Assets.Placeholder(path, null); }
 		public static Object Load(string path, Type systemTypeInstance) { return Assets.Placeholder(path, systemTypeInstance); }
 		public static T Load<T>(string path) where T : Object { return Assets.Placeholder(path, typeof(T)) as T; }
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
