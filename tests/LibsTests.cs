@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using SQLiteKit.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -63,7 +66,7 @@ public class LibsTests
 	public void GachaAnimationWaitsForATapAfterItsOpeningThenPlaysToItsEnd ()
 	{
 		Engine.Reset ();
-		var go = (GameObject)Object.Instantiate (Assets.NewPrefab ("gacha_animation_object"));
+		var go = (GameObject)UnityEngine.Object.Instantiate (Assets.NewPrefab ("gacha_animation_object"));
 		var player = go.AddComponent<GachaAnimationPlayer> ();
 		int finished = 0;
 		player.finishCallback = () => finished++;
@@ -77,5 +80,57 @@ public class LibsTests
 		Assert.True (Engine.Send (go.name, "OnMouseDown"));
 		Assert.True (Engine.RunUntilIdle ());
 		Assert.Equal (1, finished);
+	}
+
+	/// <summary>The main scene laid out as the start lays it out (see PagesTests), up to the title page.</summary>
+	static MainCtrl BootMain ()
+	{
+		Engine.Reset ();
+		var data = Path.Combine (Path.GetTempPath (), "libs-tests-" + Guid.NewGuid ().ToString ("N"));
+		var streaming = Path.Combine (data, "StreamingAssets");
+		Directory.CreateDirectory (streaming);
+		Engine.SetPaths (data, streaming);
+		Assets.SetFolderType ("Backgrounds", typeof (Texture2D));
+		var shipped = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
+		File.Copy (Path.Combine (shipped, "AppConfig.json"), Path.Combine (streaming, "AppConfig.json"));
+		SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (shipped, "schema.sql")), SQLiteConf.CryptoKey);
+		new GameObject ("Main Camera") { tag = "MainCamera" }.AddComponent<Camera> ();
+		var uiRoot = new GameObject ("UI Root");
+		uiRoot.AddComponent<UIRoot> ();
+		foreach (var tag in new[] { "NguiCamera", "NguiDialogCamera" }) {
+			var cam = new GameObject (tag) { tag = tag };
+			cam.transform.parent = uiRoot.transform;
+			cam.AddComponent<Camera> ();
+			cam.AddComponent<UICamera> ();
+		}
+		var bg = new GameObject ("BGRoot");
+		new GameObject ("BG").AddComponent<SpriteRenderer> ().transform.parent = bg.transform;
+		new GameObject ("BGCamera").AddComponent<Camera> ().transform.parent = bg.transform;
+		bg.AddComponent<BGRoot> ();
+		var main = new GameObject ("Main");
+		main.SetActive (false);
+		main.AddComponent<ScreenRaycaster> ();
+		var mainCtrl = main.AddComponent<MainCtrl> ();
+		Engine.SetField (mainCtrl, "lockObject", new GameObject ("Lock"));
+		main.SetActive (true);
+		Engine.RunUntilIdle ();
+		return mainCtrl;
+	}
+
+	[Fact]
+	public void ScenarioStartedByScenarioCtrlReachesItsEndCallback ()
+	{
+		var main = BootMain ();
+		main.Scenario.Init ();
+		Engine.RunUntilIdle ();
+		Assert.True (main.Scenario.IsEngineStarted);
+		bool? normallyEnded = null;
+		string error = "not called";
+		main.Scenario.StartScenario (1, (ok, detail) => { normallyEnded = ok; error = detail; });
+		Assert.True (main.Scenario.IsPlaying);
+		Engine.RunUntilIdle ();
+		Assert.True (normallyEnded);
+		Assert.Null (error);
+		Assert.False (main.Scenario.IsPlaying);
 	}
 }
