@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GameServer;
+using SQLiteKit.StandIn;
+using Stylish;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The coin shop's purchases through ShopModel, the store stand-in and the server stand-in (set up as in ApiTests).</summary>
+public class LibsShopTests : IDisposable
+{
+	readonly Server server = Server.Start (0);
+	readonly GameModel model = new GameModel ();
+	string result;
+
+	public LibsShopTests ()
+	{
+		Engine.Reset ();
+		Engine.SetPaths (Path.Combine (Path.GetTempPath (), "libs-shop-tests-" + Guid.NewGuid ().ToString ("N")));
+		var shipped = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
+		File.WriteAllText (Path.Combine (Application.streamingAssetsPath, "AppConfig.json"),
+			File.ReadAllText (Path.Combine (shipped, "AppConfig.json")).Replace ("127.0.0.1:18080", "127.0.0.1:" + server.Port));
+		SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (shipped, "schema.sql")), SQLiteConf.CryptoKey);
+		DataBaseManager.Reset ();
+		EntityCache.RemoveAllEntity ();
+		if (File.Exists (SQLiteConf.EditableFilePath))
+			File.Delete (SQLiteConf.EditableFilePath);
+		StylishVersion.MasterDataVersion = null;
+		MainThreadTaskRunner.Setup ();
+		model.Init (new BundleMng (null), e => null, e => e is ProcessedError);
+		model.OnNetworkError = reason => Assert.Fail (reason);
+	}
+
+	public void Dispose () { server.Dispose (); }
+
+	string Wait ()
+	{
+		var watch = Stopwatch.StartNew ();
+		while (result == null && watch.Elapsed.TotalSeconds < 15) { Engine.Step (); Thread.Sleep (1); }
+		var r = result;
+		result = null;
+		return r;
+	}
+
+	[Fact]
+	public void PurchaseIsRefusedAsUnpaidAndOnlyAPaidOneIsDelivered ()
+	{
+		model.User.RegisterAccount (() => result = "registered", handled => result = "failed");
+		Assert.Equal ("registered", Wait ());
+		model.Mst.StartMasterDataSync (progress => { }, () => result = "synced", (handled, e) => result = "failed " + e);
+		Assert.Equal ("synced", Wait ());
+		model.User.StartPlayersInitialize (() => result = "initialized", handled => result = "failed");
+		Assert.Equal ("initialized", Wait ());
+
+		ShopProduct delivered = null;
+		model.Shop.Init ((product, products) => { delivered = product; result = "delivered"; }, error => result = error.ToString ());
+		ShopProduct[] list = null;
+		model.Shop.GetPurchasableProducts (products => { list = products.ToArray (); result = "listed"; }, handled => result = "failed");
+		Assert.Equal ("listed", Wait ());
+		Assert.NotEmpty (list);
+
+		model.Shop.Purchase (list[0]);
+		Assert.Equal (ShopModel.PurchaseError.Error.ToString (), Wait ());
+		Assert.False (PlayerPrefs.HasKey ("PP_RECEIPT"));
+
+		Unibill.StandIn.TestStore.PayNext (payload => server.State.MarkPaid (payload));
+		model.Shop.Purchase (list[0]);
+		Assert.Equal ("delivered", Wait ());
+		Assert.Equal (list[0].ProductId, delivered.ProductId);
+		Assert.False (PlayerPrefs.HasKey ("PP_RECEIPT"));
+	}
+}
