@@ -213,6 +213,8 @@ public class MultiRoomLobbyCtrl : BasePageCtrl, IBackKeyEventReceiver
       Socket = null;
       GetComponent<BattleCtrl>().Socket = battleSocket;
       battleSocket.OnProtocol(protocol);
+      // 出発を押した部屋主はロック中なので外してから遷移する
+      Main.PageUnlock(false);
       Main.ChangePage<BattleCtrl>(null, true);
     }
   }
