@@ -152,7 +152,8 @@ public class RoomSocket {
 		this.onOpenFailCallback = onFailCallback;
 
 		var _connecting = this.ws;
-		System.Threading.ThreadPool.QueueUserWorkItem (_ => _connecting.Connect ());
+		// As on the engine's runtime, an exception on a pool thread is logged, not fatal.
+		System.Threading.ThreadPool.QueueUserWorkItem (_ => { try { _connecting.Connect (); } catch (Exception e) { UnityEngine.Debug.LogException (e); } });
 	}
 
 	public void Close () {

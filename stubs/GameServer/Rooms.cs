@@ -81,10 +81,10 @@ namespace GameServer
 		/// <summary>
 		/// websocket-sharp (this package) hands a frame that arrives while OnOpen runs to Delegate.BeginInvoke, which .NET
 		/// does not support: the connection breaks. So OnOpen returns at once and JoinedRoom goes out a moment later. A client
-		/// message that comes within 50 ms of it is answered only after JoinedRoom has had time to reach the client's main thread
+		/// message that comes soon after it is answered only after JoinedRoom has had time to reach the client's main thread
 		/// (RoomSocket reads the members set there when StartedBattle comes).
 		/// </summary>
-		internal static void Later(Action send, State state, int ms = 20) => Task.Delay(ms).ContinueWith(_ => { lock (state) send(); });
+		internal static void Later(Action send, State state, int ms = 250) => Task.Delay(ms).ContinueWith(_ => { lock (state) send(); });
 
 		protected override void OnClose(CloseEventArgs e)
 		{

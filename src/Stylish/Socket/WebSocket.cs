@@ -49,7 +49,8 @@ namespace Stylish.Socket
 			socket.OnClose += this.OnClose;
 			socket.OnError += this.OnError;
 			var connecting = socket;
-			System.Threading.ThreadPool.QueueUserWorkItem(_ => connecting.Connect());
+			// As on the engine's runtime, an exception on a pool thread is logged, not fatal.
+			System.Threading.ThreadPool.QueueUserWorkItem(_ => { try { connecting.Connect(); } catch (Exception e) { UnityEngine.Debug.LogException(e); } });
 		}
 
 		private void OnOpen(object sender, EventArgs args)
