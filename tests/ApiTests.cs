@@ -21,19 +21,8 @@ public class ApiTests : IDisposable
 
 	public ApiTests ()
 	{
-		Engine.Reset ();
-		Engine.SetPaths (Path.Combine (Path.GetTempPath (), "api-tests-" + Guid.NewGuid ().ToString ("N")));
 		// The shipped settings pointed at this test's server, and a new database made from the shipped schema.
-		var shipped = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
-		File.WriteAllText (Path.Combine (Application.streamingAssetsPath, "AppConfig.json"),
-			File.ReadAllText (Path.Combine (shipped, "AppConfig.json")).Replace ("127.0.0.1:18080", "127.0.0.1:" + server.Port));
-		SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (shipped, "schema.sql")), SQLiteConf.CryptoKey);
-		DataBaseManager.Reset ();
-		EntityCache.RemoveAllEntity ();
-		if (File.Exists (SQLiteConf.EditableFilePath))
-			File.Delete (SQLiteConf.EditableFilePath);
-		StylishVersion.MasterDataVersion = null;
-		MainThreadTaskRunner.Setup ();
+		TestData.NewDatabase ("api-tests", server.Port);
 
 		model.Init (new BundleMng (null), e => { commonApiError = e; return null; }, e => e is ProcessedError);
 		model.OnNetworkError = reason => Assert.Fail (reason);

@@ -20,18 +20,7 @@ public class LibsShopTests : IDisposable
 
 	public LibsShopTests ()
 	{
-		Engine.Reset ();
-		Engine.SetPaths (Path.Combine (Path.GetTempPath (), "libs-shop-tests-" + Guid.NewGuid ().ToString ("N")));
-		var shipped = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
-		File.WriteAllText (Path.Combine (Application.streamingAssetsPath, "AppConfig.json"),
-			File.ReadAllText (Path.Combine (shipped, "AppConfig.json")).Replace ("127.0.0.1:18080", "127.0.0.1:" + server.Port));
-		SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (shipped, "schema.sql")), SQLiteConf.CryptoKey);
-		DataBaseManager.Reset ();
-		EntityCache.RemoveAllEntity ();
-		if (File.Exists (SQLiteConf.EditableFilePath))
-			File.Delete (SQLiteConf.EditableFilePath);
-		StylishVersion.MasterDataVersion = null;
-		MainThreadTaskRunner.Setup ();
+		TestData.NewDatabase ("libs-shop-tests", server.Port);
 		model.Init (new BundleMng (null), e => null, e => e is ProcessedError);
 		model.OnNetworkError = reason => Assert.Fail (reason);
 	}

@@ -85,36 +85,7 @@ public class LibsTests
 	/// <summary>The main scene laid out as the start lays it out (see PagesTests), up to the title page.</summary>
 	static MainCtrl BootMain ()
 	{
-		Engine.Reset ();
-		var data = Path.Combine (Path.GetTempPath (), "libs-tests-" + Guid.NewGuid ().ToString ("N"));
-		var streaming = Path.Combine (data, "StreamingAssets");
-		Directory.CreateDirectory (streaming);
-		Engine.SetPaths (data, streaming);
-		Assets.SetFolderType ("Backgrounds", typeof (Texture2D));
-		var shipped = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
-		File.Copy (Path.Combine (shipped, "AppConfig.json"), Path.Combine (streaming, "AppConfig.json"));
-		SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (shipped, "schema.sql")), SQLiteConf.CryptoKey);
-		new GameObject ("Main Camera") { tag = "MainCamera" }.AddComponent<Camera> ();
-		var uiRoot = new GameObject ("UI Root");
-		uiRoot.AddComponent<UIRoot> ();
-		foreach (var tag in new[] { "NguiCamera", "NguiDialogCamera" }) {
-			var cam = new GameObject (tag) { tag = tag };
-			cam.transform.parent = uiRoot.transform;
-			cam.AddComponent<Camera> ();
-			cam.AddComponent<UICamera> ();
-		}
-		var bg = new GameObject ("BGRoot");
-		new GameObject ("BG").AddComponent<SpriteRenderer> ().transform.parent = bg.transform;
-		new GameObject ("BGCamera").AddComponent<Camera> ().transform.parent = bg.transform;
-		bg.AddComponent<BGRoot> ();
-		var main = new GameObject ("Main");
-		main.SetActive (false);
-		main.AddComponent<ScreenRaycaster> ();
-		var mainCtrl = main.AddComponent<MainCtrl> ();
-		Engine.SetField (mainCtrl, "lockObject", new GameObject ("Lock"));
-		main.SetActive (true);
-		Engine.RunUntilIdle ();
-		return mainCtrl;
+		return TestData.OpenMainScene ("libs-tests");
 	}
 
 	[Fact]

@@ -14,48 +14,7 @@ public class PagesTests
 	/// <summary>Lays out the main scene over a fresh data folder and runs until the title page is up.</summary>
 	static MainCtrl Boot(int serverPort = 0, Action device = null)
 	{
-		Engine.Reset();
-		NGUIStandIn.NGUIScreen.Install();
-		var data = Path.Combine(Path.GetTempPath(), "pages-tests-" + Guid.NewGuid().ToString("N"));
-		var streaming = Path.Combine(data, "StreamingAssets");
-		Directory.CreateDirectory(streaming);
-		Engine.SetPaths(data, streaming);
-		Assets.SetFolderType("Backgrounds", typeof(Texture2D));
-		if (device != null)
-		{
-			device();
-		}
-		var shipped = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		var config = File.ReadAllText(Path.Combine(shipped, "AppConfig.json"));
-		File.WriteAllText(Path.Combine(streaming, "AppConfig.json"), serverPort == 0 ? config : config.Replace("127.0.0.1:18080", "127.0.0.1:" + serverPort));
-		SQLiteKitHost.CreateDatabase(SQLiteConf.OriginalFilePath, File.ReadAllText(Path.Combine(shipped, "schema.sql")), SQLiteConf.CryptoKey);
-
-		var mainCamera = new GameObject("Main Camera");
-		mainCamera.tag = "MainCamera";
-		mainCamera.AddComponent<Camera>();
-		var uiRoot = new GameObject("UI Root");
-		uiRoot.AddComponent<UIRoot>();
-		foreach (var tag in new[] { "NguiCamera", "NguiDialogCamera" })
-		{
-			var cam = new GameObject(tag);
-			cam.tag = tag;
-			cam.transform.parent = uiRoot.transform;
-			cam.AddComponent<Camera>();
-			cam.AddComponent<UICamera>();
-		}
-		var bg = new GameObject("BGRoot");
-		new GameObject("BG").AddComponent<SpriteRenderer>().transform.parent = bg.transform;
-		new GameObject("BGCamera").AddComponent<Camera>().transform.parent = bg.transform;
-		bg.AddComponent<BGRoot>();
-		var lockObject = new GameObject("Lock");
-
-		var main = new GameObject("Main");
-		main.SetActive(false);
-		main.AddComponent<ScreenRaycaster>();
-		var mainCtrl = main.AddComponent<MainCtrl>();
-		Engine.SetField(mainCtrl, "lockObject", lockObject);
-		main.SetActive(true);
-		Engine.RunUntilIdle();
+		var mainCtrl = TestData.OpenMainScene("pages-tests", serverPort, device);
 		Assert.Equal(typeof(TitleCtrl), mainCtrl.ActiveCtrlType);
 		Assert.True(mainCtrl.IsNoLock());
 		return mainCtrl;

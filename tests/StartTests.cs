@@ -11,12 +11,7 @@ public class StartTests
 	public void NewPlayerAgreesToThePolicyAndIsRegisteredAndTheDownloadBegins ()
 	{
 		using (var server = GameServer.Server.Start (0)) {
-			Engine.Reset ();
-			var data = Path.Combine (Path.GetTempPath (), "start-tests-" + Guid.NewGuid ().ToString ("N"));
-			var streaming = Path.Combine (data, "StreamingAssets");
-			Directory.CreateDirectory (streaming);
-			var config = File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "StreamingAssets", "AppConfig.json"));
-			File.WriteAllText (Path.Combine (streaming, "AppConfig.json"), config.Replace ("127.0.0.1:18080", "127.0.0.1:" + server.Port));
+			var data = TestData.NewFolder ("start-tests", server.Port);
 			var accounts = server.State.Accounts.Count;
 
 			MainScene.Open (data);

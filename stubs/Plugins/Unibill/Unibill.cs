@@ -48,6 +48,8 @@ namespace Unibill.StandIn
 		internal static Action<string> payNext;
 		/// <summary>The next purchase is paid; onPaid gets its developer payload before the completion is reported.</summary>
 		public static void PayNext(Action<string> onPaid) { payNext = onPaid ?? (_ => { }); }
+		/// <summary>A new program in the same process: the store forgets the last one's products and listeners.</summary>
+		public static void Reset() { payNext = null; Unibiller.Forget(); }
 	}
 }
 
@@ -114,5 +116,7 @@ public static class Unibiller
 	}
 
 	/// <summary>Forgets the receipts of earlier purchases.</summary>
+	internal static void Forget() { items.Clear(); onBillerReady = null; onPurchaseComplete = null; onPurchaseFailed = null; }
+
 	public static void clearTransactions() { foreach (var i in items) i.receipt = null; }
 }

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using SQLiteKit.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+/// <summary>What the tests lay out: a fresh data folder with the shipped settings pointed at a test's server.</summary>
+static class TestData
+{
+	static readonly string Shipped = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
+
+	/// <summary>A new data folder whose AppConfig points at the given port (0: the shipped one); returns its path.</summary>
+	public static string NewFolder (string name, int serverPort)
+	{
+		Engine.Reset ();
+		Unibill.StandIn.TestStore.Reset ();
+		var data = Path.Combine (Path.GetTempPath (), name + "-" + Guid.NewGuid ().ToString ("N"));
+		var streaming = Path.Combine (data, "StreamingAssets");
+		Directory.CreateDirectory (streaming);
+		var config = File.ReadAllText (Path.Combine (Shipped, "AppConfig.json"));
+		File.WriteAllText (Path.Combine (streaming, "AppConfig.json"), serverPort == 0 ? config : config.Replace ("127.0.0.1:18080", "127.0.0.1:" + serverPort));
+		return data;
+	}
+
+	/// <summary>The main scene as the start lays it out over a new data folder; device() runs first, as on a used device.</summary>
+	public static MainCtrl OpenMainScene (string name, int serverPort = 0, Action device = null)
+	{
+		var data = NewFolder (name, serverPort);
+		Engine.SetPaths (data, Path.Combine (data, "StreamingAssets"));
+		if (device != null) {
+			device ();
+		}
+		MainScene.Open (data);
+		Engine.RunUntilIdle ();
+		return UnityEngine.Object.FindObjectOfType<MainCtrl> ();
+	}
+
+	/// <summary>A new data folder with a new master database from the shipped schema, for the models alone.</summary>
+	public static void NewDatabase (string name, int serverPort)
+	{
+		var data = NewFolder (name, serverPort);
+		Engine.SetPaths (data, Path.Combine (data, "StreamingAssets"));
+		SQLiteKitHost.CreateDatabase (SQLiteConf.OriginalFilePath, File.ReadAllText (Path.Combine (Shipped, "schema.sql")), SQLiteConf.CryptoKey);
+		DataBaseManager.Reset ();
+		EntityCache.RemoveAllEntity ();
+		if (File.Exists (SQLiteConf.EditableFilePath))
+			File.Delete (SQLiteConf.EditableFilePath);
+		StylishVersion.MasterDataVersion = null;
+		MainThreadTaskRunner.Setup ();
+	}
+}
