@@ -64,7 +64,7 @@ namespace UnityEngine.StandIn
 
 namespace UnityEngine
 {
-	/// <summary>Stands in for a prefab's wiring: empty serialized references of a script on a placeholder get new children.</summary>
+	/// <summary>Stands in for a prefab's wiring: empty serialized references of a script on a placeholder get new children, or blank assets.</summary>
 	static class Placeholders
 	{
 		const int MaxDepth = 6;
@@ -89,6 +89,8 @@ namespace UnityEngine
 						child.transform.SetParent(go.transform, false);
 						f.SetValue(c, ft == typeof(GameObject) ? (object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
 					}
+					else if (typeof(Object).IsAssignableFrom(ft) && ft != typeof(Object) && !typeof(Component).IsAssignableFrom(ft) && ft != typeof(GameObject))
+						f.SetValue(c, Assets.Placeholder(f.Name, ft)); // missing art (a clip, texture, material …): a blank asset
 					else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
 					else if (ft == typeof(string)) f.SetValue(c, "");
