@@ -41,21 +41,7 @@ public class UIGrid : UIWidgetContainer
 	protected virtual void Update() { if (mReposition) Reposition(); }
 
 	/// <summary>The children laid out, in their order (active ones only with hideInactive).</summary>
-	public List<Transform> GetChildList()
-	{
-		var list = new List<Transform>();
-		foreach (Transform t in transform) if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		Comparison<Transform> cmp = null;
-		switch (sorting)
-		{
-			case Sorting.Alphabetic: cmp = (a, b) => string.CompareOrdinal(a.name, b.name); break;
-			case Sorting.Horizontal: cmp = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x); break;
-			case Sorting.Vertical: cmp = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
-			case Sorting.Custom: cmp = onCustomSort; break;
-		}
-		if (cmp != null) NGUITools.StableSort(list, cmp);
-		return list;
-	}
+	public List<Transform> GetChildList() { return NGUITools.ChildList(transform, hideInactive, (int)sorting, onCustomSort); }
 	public Transform GetChild(int index) { var l = GetChildList(); return index < l.Count ? l[index] : null; }
 	public bool RemoveChild(Transform t)
 	{
@@ -105,21 +91,7 @@ public class UITable : UIWidgetContainer
 	protected virtual void Start() { Reposition(); }
 	protected virtual void LateUpdate() { if (mReposition) Reposition(); }
 
-	public List<Transform> GetChildList()
-	{
-		var list = new List<Transform>();
-		foreach (Transform t in transform) if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		Comparison<Transform> cmp = null;
-		switch (sorting)
-		{
-			case Sorting.Alphabetic: cmp = (a, b) => string.CompareOrdinal(a.name, b.name); break;
-			case Sorting.Horizontal: cmp = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x); break;
-			case Sorting.Vertical: cmp = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
-			case Sorting.Custom: cmp = onCustomSort; break;
-		}
-		if (cmp != null) NGUITools.StableSort(list, cmp);
-		return list;
-	}
+	public List<Transform> GetChildList() { return NGUITools.ChildList(transform, hideInactive, (int)sorting, onCustomSort); }
 
 	/// <summary>Places the children in order, each cell as large as the widgets in it plus padding, then calls onReposition.</summary>
 	public virtual void Reposition()

@@ -77,6 +77,23 @@ public static class NGUITools
 	}
 	public static void MarkParentAsChanged(GameObject go) { }
 	public static void BringForward(GameObject go) { }
+	/// <summary>A grid's or table's children in layout order; sorting is their shared Sorting value (None, Alphabetic, Horizontal, Vertical, Custom).</summary>
+	internal static List<Transform> ChildList(Transform parent, bool hideInactive, int sorting, Comparison<Transform> custom)
+	{
+		var list = new List<Transform>();
+		foreach (Transform t in parent) if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
+		Comparison<Transform> cmp = null;
+		switch (sorting)
+		{
+			case 1: cmp = (a, b) => string.CompareOrdinal(a.name, b.name); break;
+			case 2: cmp = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x); break;
+			case 3: cmp = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
+			case 4: cmp = custom; break;
+		}
+		if (cmp != null) StableSort(list, cmp);
+		return list;
+	}
+
 	internal static void StableSort<T>(List<T> list, Comparison<T> cmp)
 	{
 		var idx = new Dictionary<T, int>();
