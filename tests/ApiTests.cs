@@ -36,14 +36,7 @@ public class ApiTests : IDisposable
 	public void Dispose () { server.Dispose (); }
 
 	/// <summary>Runs frames until a callback has set the result, and returns it.</summary>
-	string Wait ()
-	{
-		var watch = Stopwatch.StartNew ();
-		while (result == null && watch.Elapsed.TotalSeconds < 15) { Engine.Step (); Thread.Sleep (1); }
-		var r = result;
-		result = null;
-		return r;
-	}
+	string Wait () { return TestData.Take (ref result); }
 
 	void SyncMasterData ()
 	{

@@ -27,14 +27,7 @@ public class LibsShopTests : IDisposable
 
 	public void Dispose () { server.Dispose (); }
 
-	string Wait ()
-	{
-		var watch = Stopwatch.StartNew ();
-		while (result == null && watch.Elapsed.TotalSeconds < 15) { Engine.Step (); Thread.Sleep (1); }
-		var r = result;
-		result = null;
-		return r;
-	}
+	string Wait () { return TestData.Take (ref result); }
 
 	[Fact]
 	public void PurchaseIsRefusedAsUnpaidAndOnlyAPaidOneIsDelivered ()

@@ -35,6 +35,16 @@ static class TestData
 		return UnityEngine.Object.FindObjectOfType<MainCtrl> ();
 	}
 
+	/// <summary>Runs frames until a callback has set the result (15 s of real time at most), then takes it.</summary>
+	public static string Take (ref string result)
+	{
+		var watch = System.Diagnostics.Stopwatch.StartNew ();
+		while (result == null && watch.Elapsed.TotalSeconds < 15) { Engine.Step (); System.Threading.Thread.Sleep (1); }
+		var r = result;
+		result = null;
+		return r;
+	}
+
 	/// <summary>A new data folder with a new master database from the shipped schema, for the models alone.</summary>
 	public static void NewDatabase (string name, int serverPort)
 	{
