@@ -65,40 +65,12 @@ public class PagesTests
 		Assert.True(Engine.QuitRequested);
 	}
 
-	/// <summary>Steps frames (network replies come in on other threads) until the condition holds or a minute has passed.</summary>
-	static void RunUntil(Func<bool> condition)
-	{
-		var until = DateTime.UtcNow.AddSeconds(60);
-		while (DateTime.UtcNow < until && !condition())
-		{
-			Engine.RunFor(0.5f);
-			System.Threading.Thread.Sleep(5);
-		}
-	}
-
-	/// <summary>The normal start against the server stand-in, as a player who has been through the tutorial, signed in
-	/// on this device and past the user policy: title, download, home.</summary>
-	static MainCtrl BootToHome(GameServer.Server server)
-	{
-		var account = server.State.Accounts[0];
-		account.Uuid = "pages-tests-device";
-		var main = Boot(server.Port, () =>
-		{
-			PlayerPrefs.SetString("PP_ACCOUNT_UUID_KEY", account.Uuid);
-			PlayerPrefs.SetInt("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
-		});
-		Post("TitleGameStartClick");
-		RunUntil(() => main.ActiveCtrlType == typeof(HomeCtrl) && main.IsNoLock());
-		Assert.Equal(typeof(HomeCtrl), main.ActiveCtrlType);
-		return main;
-	}
-
 	[Fact]
 	public void OpenedUrlSwitchesFromHomeToThePageItNames()
 	{
 		using (var server = GameServer.Server.Start(0))
 		{
-			var main = BootToHome(server);
+			var main = TestData.StartAtHome(server, "pages-tests");
 
 			// a URL that is not for a page is ignored
 			OuterUrlReceiver.Open(main.Model.AppConfig.UrlScheme + "://open_url");
@@ -116,22 +88,22 @@ public class PagesTests
 	{
 		using (var server = GameServer.Server.Start(0))
 		{
-			var main = BootToHome(server);
+			var main = TestData.StartAtHome(server, "pages-tests");
 			var quest = main.Model.Quest.GetQuest(main.Model.Quest.GetNormalMultiQuestInfos()[0].id);
 			main.ChangePage<MultiPartySelectCtrl>(new MultiPartySelectCtrl.CreateRoomPageEvent("home", quest, MultiRoomTargetRoomType.Everyone));
-			RunUntil(() => main.ActiveCtrlType == typeof(MultiPartySelectCtrl) && main.IsNoLock());
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiPartySelectCtrl) && main.IsNoLock());
 			Assert.True(Engine.Click("enterButton"));
-			RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
 			Assert.Equal(typeof(MultiRoomLobbyCtrl), main.ActiveCtrlType);
 
 			// alone in the room the owner is ready; the start reaches the battle page over the room's socket
 			Assert.True(Engine.Click("startButton"));
-			RunUntil(() => main.ActiveCtrlType == typeof(BattleCtrl));
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(BattleCtrl));
 			Assert.Equal(typeof(BattleCtrl), main.ActiveCtrlType);
 
 			// the battle answers the room closing with its error dialog here, not in a later test
 			server.Dispose();
-			RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIDialogBase>().Length > 0);
+			TestData.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIDialogBase>().Length > 0);
 		}
 	}
 }

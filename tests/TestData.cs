@@ -3,6 +3,7 @@ using System.IO;
 using SQLiteKit.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
+using Xunit;
 
 /// <summary>What the tests lay out: a fresh data folder with the shipped settings pointed at a test's server.</summary>
 static class TestData
@@ -33,6 +34,42 @@ static class TestData
 		MainScene.Open (data);
 		Engine.RunUntilIdle ();
 		return UnityEngine.Object.FindObjectOfType<MainCtrl> ();
+	}
+
+	/// <summary>The start on a device that a player of the server has used (past the tutorial and the user policy): the
+	/// title page is tapped through until home is up.</summary>
+	public static MainCtrl StartAtHome (GameServer.Server server, string name)
+	{
+		var account = server.State.Accounts [0];
+		account.Uuid = name + "-device";
+		var main = OpenMainScene (name, server.Port, () => {
+			PlayerPrefs.SetString ("PP_ACCOUNT_UUID_KEY", account.Uuid);
+			PlayerPrefs.SetInt ("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
+		});
+		Run ("event TitleGameStartClick");
+		RunUntil (() => main.ActiveCtrlType == typeof (HomeCtrl) && main.IsNoLock ());
+		Assert.Equal (typeof (HomeCtrl), main.ActiveCtrlType);
+		return main;
+	}
+
+	/// <summary>Runs the start's commands, one a line, as a user types them; returns what they print.</summary>
+	public static string Run (params string[] commands)
+	{
+		var output = new StringWriter ();
+		foreach (var command in commands) {
+			MainScene.Command (command, output);
+		}
+		return output.ToString ();
+	}
+
+	/// <summary>Steps frames (network replies come in on other threads) until the condition holds or a minute has passed.</summary>
+	public static void RunUntil (Func<bool> condition)
+	{
+		var until = DateTime.UtcNow.AddSeconds (60);
+		while (DateTime.UtcNow < until && !condition ()) {
+			Engine.RunFor (0.5f);
+			System.Threading.Thread.Sleep (5);
+		}
 	}
 
 	/// <summary>Runs frames until a callback has set the result (15 s of real time at most), then takes it.</summary>
