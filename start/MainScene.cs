@@ -24,10 +24,7 @@ public static class MainScene
 		foreach (var texts in new[] { "PageAcceptableUsePolicy", "PagePrivacyPolicy", "PageChatPolicy" }) {
 			Assets.SetFolderType (texts, typeof (TextAsset));
 		}
-		// the dialogs' prefabs: buttons whose names give their roles, each with its label
-		DialogButtons ("PageCommon/UIDialogSingle", "ButtonPositive");
-		DialogButtons ("PageCommon/UIDialogSelect", "ButtonPositive", "ButtonNegative");
-		DialogButtons ("PageCommon/UIDialog3Items", "ButtonPositive", "ButtonNegative", "ButtonOther");
+		LayViews (Path.Combine (AppContext.BaseDirectory, "views"));
 		Engine.OnLoadLevel = _ => Lay ();
 		Lay ();
 	}
@@ -77,11 +74,20 @@ public static class MainScene
 		Main.SetActive (true);
 	}
 
-	static void DialogButtons (string prefab, params string[] buttons)
+	/// <summary>
+	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
+	/// give their roles): each line of views/*.txt is a prefab path, a child path in it and the components on that child.
+	/// </summary>
+	static void LayViews (string folder)
 	{
-		foreach (var button in buttons) {
-			NGUIStandIn.NGUIScreen.PrefabChild (prefab, button, typeof (UIButton));
-			NGUIStandIn.NGUIScreen.PrefabChild (prefab, button + "/Label", typeof (UILabel));
+		var types = AppDomain.CurrentDomain.GetAssemblies ().SelectMany (a => a.GetTypes ()).Where (t => typeof (Component).IsAssignableFrom (t)).GroupBy (t => t.Name).ToDictionary (g => g.Key, g => g.First ());
+		foreach (var file in Directory.GetFiles (folder, "*.txt").OrderBy (f => f)) {
+			foreach (var line in File.ReadAllLines (file)) {
+				var words = line.Split (new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length >= 2 && !words [0].StartsWith ("#")) {
+					NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1], words.Skip (2).Select (w => types [w]).ToArray ());
+				}
+			}
 		}
 	}
 
