@@ -1,6 +1,7 @@
 // The host's part of the main scene: what the scene file would hold, laid out in code, and the commands
 // a user types.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -76,7 +77,9 @@ public static class MainScene
 
 	/// <summary>
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
-	/// give their roles): each line of views/*.txt is a prefab path, a child path in it and the components on that child.
+	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
+	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
+	/// (an array field gets the children of the child path the value names).
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -85,10 +88,34 @@ public static class MainScene
 			foreach (var line in File.ReadAllLines (file)) {
 				var words = line.Split (new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				if (words.Length >= 2 && !words [0].StartsWith ("#")) {
-					NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1], words.Skip (2).Select (w => types [w]).ToArray ());
+					var go = words [1] == "." ? Assets.Placeholder<GameObject> (words [0]) : NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1]);
+					var counts = new Dictionary<Type, int> ();
+					foreach (var word in words.Skip (2)) {
+						var parts = word.Split (':', '=');
+						var type = types [parts [0]];
+						var n = counts [type] = counts.GetValueOrDefault (type) + 1;
+						var all = go.GetComponents (type);
+						var c = all.Length >= n ? all [n - 1] : go.AddComponent (type);
+						if (parts.Length == 3) {
+							Engine.SetField (c, parts [1], ViewValue (c, parts [1], parts [2]));
+						}
+					}
 				}
 			}
 		}
+	}
+
+	static object ViewValue (Component c, string field, string text)
+	{
+		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		if (f == null || !f.FieldType.IsArray) {
+			return text;
+		}
+		var element = f.FieldType.GetElementType ();
+		var children = c.transform.Find (text).Cast<Transform> ().Select (t => element == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (element)).ToArray ();
+		var array = Array.CreateInstance (element, children.Length);
+		Array.Copy (children, array, children.Length);
+		return array;
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)
