@@ -20,8 +20,8 @@ public class BattleUnit : BaseUnit
 
     public enum UnitType
     {
-        Player,         // 自分のユニット
-        Member,         // 他プレイヤーのユニット
+        Player,         // 味方のユニット
+        Member = Player, // TargetTypeExtension names the same side Member
         Enemy,
     }
 

@@ -30,8 +30,9 @@ public enum BPBattleStateChangedType : int
     ImpositionOfSpecialSkill = 4,
     ImpositionOfUltimateSpecialSkill = 5,
     DagameStatusAilment = 6,
-    RecoverSSP = 7,
-    WithinAttackRange = 8,
+    // BattleCtrl reads these two as the recovery (parameters taken) and the skill imposition it handles
+    RecoverSSP = RecoveryStatusAilment,
+    WithinAttackRange = ImpositionOfSkill,
 }
 
 public enum BPCompletedStatus : int

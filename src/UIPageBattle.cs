@@ -215,6 +215,7 @@ public class UIPageBattle : MonoBehaviour
 		foreach (var info in players)
 		{
 			var cell = U.Instantiate(flickCellBase.gameObject, flickCellTable.transform).GetComponent<UIPageBattleUnitFlickCell>();
+			cell.name = "FlickCell" + (flickCellMap.Count + 1);
 			cell.gameObject.SetActive(true);
 			cell.SetUp(info, isMulti, onUseSkill, null, info.UnitInfo.BodyID, charaThumbnailLoadHandler);
 			flickCellMap[info.UnitID] = cell;
@@ -283,7 +284,7 @@ public class UIPageBattle : MonoBehaviour
 		foreach (var pair in flickCellMap)
 		{
 			BattleCtrl.SendDelaySkill delay;
-			pair.Value.WaitingSkillNumber = delayExecSkillMap.TryGetValue(pair.Key, out delay) ? delay.skillNumber : 0;
+			pair.Value.WaitingSkillNumber = delayExecSkillMap.TryGetValue(pair.Key, out delay) ? delay.skillNumber : (ulong)SoldierSkillInfo.SkillType.None;
 		}
 	}
 

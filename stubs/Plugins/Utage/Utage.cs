@@ -48,7 +48,7 @@ namespace Utage
 
 	/// <summary>
 	/// The scenario engine. BootFromCsv reads the boot settings (placeholders: done in the next frame); JumpScenario plays
-	/// the scenario at a label (a placeholder has no pages: it ends in the next frame), then IsEndScenario is true.
+	/// the scenario at a label (a placeholder has no pages: it ends after a second of the engine's time, as a short scene), then IsEndScenario is true.
 	/// </summary>
 	public class AdvEngine : MonoBehaviour
 	{
@@ -91,7 +91,7 @@ namespace Utage
 		}
 		IEnumerator Play(AdvScenarioData scenario)
 		{
-			yield return null;
+			yield return new WaitForSeconds(1f);
 			EndScenario();
 		}
 
