@@ -76,7 +76,8 @@ public static class MainScene
 
 	/// <summary>
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
-	/// give their roles): each line of views/*.txt is a prefab path, a child path in it and the components on that child.
+	/// give their roles): each line of views/*.txt is a prefab path, a child path in it and the components on that child
+	/// ("@Method": a tap calls that method of the prefab's script).
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -85,7 +86,13 @@ public static class MainScene
 			foreach (var line in File.ReadAllLines (file)) {
 				var words = line.Split (new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				if (words.Length >= 2 && !words [0].StartsWith ("#")) {
-					NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1], words.Skip (2).Select (w => types [w]).ToArray ());
+					var child = NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1], words.Skip (2).Where (w => w [0] != '@').Select (w => types [w]).ToArray ());
+					// "@Method": a tap calls the method of the prefab's script, as the prefab's button wiring does
+					foreach (var w in words.Skip (2).Where (w => w [0] == '@')) {
+						var message = child.AddComponent<UIButtonMessage> ();
+						message.target = Assets.Placeholder<GameObject> (words [0]);
+						message.functionName = w.Substring (1);
+					}
 				}
 			}
 		}

@@ -127,6 +127,14 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	}
 }
 
+/// <summary>Sends functionName to target (its own object when none) on a click: how a prefab wires a button to its page's method.</summary>
+public class UIButtonMessage : MonoBehaviour
+{
+	public GameObject target;
+	public string functionName;
+	void OnClick() { if (enabled) (target ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
+}
+
 /// <summary>Scales its target on hover/press (nothing is drawn here).</summary>
 public class UIButtonScale : MonoBehaviour
 {
