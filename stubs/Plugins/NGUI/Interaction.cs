@@ -127,12 +127,11 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	}
 }
 
-/// <summary>Sends functionName to target (its own object when none) on a click: how a prefab wires a button to its page's method.</summary>
+/// <summary>How a prefab wires a button to its page's method: on a click, functionName is sent up from the button to the script that has it.</summary>
 public class UIButtonMessage : MonoBehaviour
 {
-	public GameObject target;
 	public string functionName;
-	void OnClick() { if (enabled) (target ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
+	void OnClick() { if (enabled) SendMessageUpwards(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
 }
 
 /// <summary>Scales its target on hover/press (nothing is drawn here).</summary>
