@@ -72,7 +72,7 @@ namespace GameServer
 				var p = state.FindPlayer(pid);
 				sp[pid] = (0, state.NowMs);
 				var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
-				foreach (var k in new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" })
+				foreach (var k in Server.PartySlots(battle))
 				{
 					var u = p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k));
 					if (u == null) continue;

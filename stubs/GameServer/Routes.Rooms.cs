@@ -95,6 +95,9 @@ namespace GameServer
 			["expires_at"] = (ulong)room.ExpiresAt, ["token"] = playerId is ulong id ? room.Tokens[id] : null,
 		};
 
+		/// <summary>The party's places that fight: in a multi battle each player brings its leader (the battle page has four places).</summary>
+		internal static string[] PartySlots(Battle b) => b.Room.Solo ? new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" } : new[] { "player_unit1_id" };
+
 		Battle BattleById(Request r)
 		{
 			var battle = State.Battles.FirstOrDefault(b => b.Id == r.Id("id")) ?? throw new ApiError(404, (ulong)ErrorCodes.Unknown, "no such battle");
@@ -102,22 +105,29 @@ namespace GameServer
 			return battle;
 		}
 
-		/// <summary>RoomsBattleBody.Body: the players, the asking player's current party with its equipment, the waves.</summary>
+		/// <summary>RoomsBattleBody.Body: the players, the current parties of the battle's players (the asking player's
+		/// alone in a solo battle) with their equipment, the waves.</summary>
 		object BattleBody(Request r)
 		{
 			var battle = BattleById(r);
-			var p = r.Player;
-			var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
-			var units = new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" }.Select(k => p["player_units"].FirstOrDefault(u => u.U("id") == party.U(k))).Where(u => u != null).ToList();
-			var slots = p["player_unit_equipments"].Where(e => units.Any(u => u.U("id") == e.U("player_unit_id"))).ToList();
-			var stocks = p["equipment_inventory"].Where(e => slots.Any(s => s.N("stock_equipment_id") == e.U("id"))).ToList();
+			var units = new List<(PlayerState p, Row u)>(); var slots = new List<Row>(); var stocks = new List<Row>();
+			foreach (var p in battle.Room.Solo ? new[] { r.Player } : battle.PlayerIds.Select(State.FindPlayer).ToArray())
+			{
+				var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
+				var own = PartySlots(battle).Select(k => p["player_units"].FirstOrDefault(u => u.U("id") == party.U(k))).Where(u => u != null).ToList();
+				var ownSlots = p["player_unit_equipments"].Where(e => own.Any(u => u.U("id") == e.U("player_unit_id"))).ToList();
+				units.AddRange(own.Select(u => (p, u)));
+				slots.AddRange(ownSlots);
+				stocks.AddRange(p["equipment_inventory"].Where(e => ownSlots.Any(s => s.N("stock_equipment_id") == e.U("id"))));
+			}
 			return new Row
 			{
 				["players"] = battle.PlayerIds.Select(State.FindPlayer).Select(x => new Row { ["id"] = x.Id, ["name"] = x.Name, ["leader_unit_id"] = Leader(x)?["id"] }).ToList(),
 				["party"] = new Row
 				{
-					["player_units"] = units.Select(u =>
+					["player_units"] = units.Select(x =>
 					{
+						var (p, u) = x;
 						var b = new Row(u);
 						var status = UnitStatus(u);
 						b["max_hp"] = status["hp"];
@@ -172,7 +182,7 @@ namespace GameServer
 			Touch(p.Player);
 			var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
 			var units = new List<object>();
-			foreach (var k in new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" })
+			foreach (var k in PartySlots(battle))
 			{
 				var u = p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k));
 				if (u == null) continue;

@@ -127,11 +127,11 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	}
 }
 
-/// <summary>How a prefab wires a button to its page's method: on a click, functionName is sent up from the button to the script that has it.</summary>
+/// <summary>How a prefab wires a button to its page's method: on a click, functionName is sent up from the button's parent to the script that has it.</summary>
 public class UIButtonMessage : MonoBehaviour
 {
 	public string functionName;
-	void OnClick() { if (enabled) SendMessageUpwards(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
+	void OnClick() { if (enabled && transform.parent) transform.parent.SendMessageUpwards(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
 }
 
 /// <summary>Scales its target on hover/press (nothing is drawn here).</summary>

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Xunit.Abstractions;
+
+public class MultiJobsTests
+{
+	readonly ITestOutputHelper log;
+	public MultiJobsTests(ITestOutputHelper log) { this.log = log; }
+
+	/// <summary>The second player (a seeded player of the server) in the same process: its requests go through the
+	/// program's own ApiManager with its token (the OAuth token is the library's one, given back to the first player
+	/// after each request), its room through the program's own RoomSocket.</summary>
+	sealed class Guest
+	{
+		readonly Server server;
+		readonly MainCtrl main;
+		readonly Account account;
+		public ulong Id { get { return account.Player.Id; } }
+		public RoomSocket Socket;
+		public readonly List<BPProtocol> Got = new List<BPProtocol>();
+
+		public Guest(Server server, MainCtrl main, int seeded = 1)
+		{
+			this.server = server;
+			this.main = main;
+			account = server.State.Accounts[seeded];
+		}
+
+		void SetToken(Account a)
+		{
+			lock (server.State) main.Model.Api.SetToken(server.State.Encrypt(a.Token + a.Secret), (ulong)a.ExpiresAt);
+		}
+
+		/// <summary>Sends a room request as this player and opens the room's socket.</summary>
+		public void Enter<T>(BaseCond cond) where T : RoomBodyBase
+		{
+			T body = null;
+			lock (server.State) if (account.Token == null) server.State.NewToken(account);
+			SetToken(account);
+			main.Model.Api.Request(cond, (ok, handled, response) => body = new MsgPack.ObjectPacker().Unpack<T>(response.Data));
+			TestData.RunUntil(() => body != null);
+			SetToken(server.State.Accounts[0]);
+			Socket = new RoomSocket(body, Id, true);
+			Socket.OnProtocol = p => Got.Add(p);
+			var open = false;
+			Socket.Open(() => open = true, (h, e) => { });
+			TestData.RunUntil(() => open && Socket.MemberIds.Contains(Id));
+		}
+
+		/// <summary>Fights the battle with its units' attacks until it ends (the battle page of the first player loads and starts the waves).</summary>
+		public void Fight()
+		{
+			TestData.RunUntil(() => Got.OfType<BPStartedBattle>().Any());
+			Socket.Send(new BPCompleted(Id, 100, BPCompletedStatus.Completed));
+			HashSet<ulong> ours;
+			lock (server.State) ours = new HashSet<ulong>(server.State.FindPlayer(Id)["player_units"].Select(u => u.U("id")));
+			var until = DateTime.UtcNow.AddSeconds(60);
+			while (!Got.OfType<BPBattleResult>().Any() && DateTime.UtcNow < until)
+			{
+				var wave = Got.OfType<BPStartedWave>().LastOrDefault();
+				if (wave != null)
+					foreach (var u in wave.units.Where(u => ours.Contains(u.id)))
+						Socket.Send(new BPUseSkill(u.id, (ulong)SoldierSkillInfo.SkillType.Attack, null));
+				Engine.RunFor(0.5f);
+				System.Threading.Thread.Sleep(5);
+			}
+		}
+	}
+
+	static Room Room(Server server) { lock (server.State) return server.State.Rooms.Single(); }
+
+	[Fact]
+	public void OwnerCreatesARoomInvitesOverLineAndFightsWithASecondPlayerToTheResult()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "multi");
+			Assert.Contains("button createRoomButton", TestData.Run("event change_page multi_room_type_select", "show"));
+			Assert.Contains("label titleLabel: 竜の巣・前哨", TestData.Run("click createRoomButton", "show"));
+			Assert.Contains("button lineButton", TestData.Run("click bg", "show"));
+			// the invitation goes to LINE (its text is a localized format: no dictionary ships, so the key stands for it)
+			TestData.Run("click lineButton");
+			Assert.StartsWith("http://line.me/R/msg/text/?", Engine.LastOpenedUrl);
+			TestData.Run("click formRoomButton", "click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			var room = Room(server);
+			Assert.Equal(new[] { main.Model.User.Player.Id() }, room.Members);
+			Assert.Equal(1UL, room.Target);
+
+			var guest = new Guest(server, main);
+			guest.Enter<RoomsJoinBody>(new RoomsJoinCond(room.Id));
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
+			Assert.Contains("ボットA DIC_MULTI_LOBBY_LEADER DIC_MULTI_LOBBY_READY\\nDIC_COMMON_STATUS_RANK_FORMAT1 ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
+
+			TestData.Run("click startButton");
+			guest.Fight();
+			TestData.RunUntil(() => TestData.Run("show").Contains("UIPageBattleResultRoot"));
+			Assert.Equal(typeof(BattleResultCtrl), main.ActiveCtrlType);
+			var battle = room.Battle;
+			Assert.True(battle.Cleared);
+			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, battle.PlayerIds);
+		}
+	}
+}
