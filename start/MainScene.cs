@@ -79,7 +79,8 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names).
+	/// (an array field gets the children of the child path the value names, a reference field the object at that path in
+	/// the prefab); the word inactive leaves the child inactive, as a template in a prefab.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -91,6 +92,10 @@ public static class MainScene
 					var go = words [1] == "." ? Assets.Placeholder<GameObject> (words [0]) : NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1]);
 					var counts = new Dictionary<Type, int> ();
 					foreach (var word in words.Skip (2)) {
+						if (word == "inactive") {
+							go.SetActive (false);
+							continue;
+						}
 						var parts = word.Split (':', '=');
 						var type = types [parts [0]];
 						var n = counts [type] = counts.GetValueOrDefault (type) + 1;
@@ -108,6 +113,11 @@ public static class MainScene
 	static object ViewValue (Component c, string field, string text)
 	{
 		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		if (f != null && typeof (UnityEngine.Object).IsAssignableFrom (f.FieldType)) {
+			// a reference: the object at that path in the prefab ("." the prefab itself)
+			var t = text == "." ? c.transform.root : c.transform.root.Find (text);
+			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
+		}
 		if (f == null || !f.FieldType.IsArray) {
 			return text;
 		}
@@ -143,6 +153,15 @@ public static class MainScene
 				output.WriteLine ("no active object named " + rest);
 			}
 			break;
+		case "drag":
+			var from = Engine.FindActive (words [1]);
+			var to = words.Length > 2 ? Engine.FindActive (words [2]) : null;
+			if (from == null || to == null) {
+				output.WriteLine ("no active objects named " + rest);
+			} else {
+				NGUIStandIn.NGUIScreen.Drag (from, to);
+			}
+			break;
 		case "event":
 			MainCtrl.PostEvents (new ArgsPageEvent (words.Skip (1).ToArray ()));
 			break;
@@ -156,7 +175,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();

@@ -137,7 +137,7 @@ namespace GameServer
 			return PlayersSelf(p);
 		}
 
-		/// <summary>Other players already on the server (data/start.json bots): named, initialized, one owning a clan.</summary>
+		/// <summary>Other players already on the server (data/start.json bots): named, initialized (three parties, the first selected), one owning a clan.</summary>
 		void SeedBots()
 		{
 			foreach (Row bot in (List<object>)State.Start["bots"])
@@ -145,9 +145,13 @@ namespace GameServer
 				var account = State.Register(null);
 				var p = account.Player;
 				var units = ((List<object>)bot["characters"]).Select(c => AddUnit(p, Convert.ToUInt64(c)).U("id")).ToList();
-				var party = NewRow(new Row { ["player_id"] = p.Id, ["number"] = 1UL, ["name"] = "パーティ1", ["player_unit1_id"] = units[0], ["player_unit2_id"] = units[1], ["player_unit3_id"] = units[2] });
-				p["parties"].Add(party);
-				p.Player["selected_party_id"] = party["id"];
+				for (ulong n = 1; n <= 3; n++)
+				{
+					var party = NewRow(new Row { ["player_id"] = p.Id, ["number"] = n, ["name"] = "パーティ" + n, ["player_unit1_id"] = units[0], ["player_unit2_id"] = units[1], ["player_unit3_id"] = units[2] });
+					p["parties"].Add(party);
+					if (n == 1) p.Player["selected_party_id"] = party["id"];
+				}
+				foreach (var e in (List<object>)bot.GetValueOrDefault("equipments") ?? new List<object>()) AddEquipment(p, Convert.ToUInt64(e));
 				p.Player["leader_unit_id"] = units[0];
 				p.Player["name"] = bot["name"];
 				p.Player["tutorial"] = 100UL;

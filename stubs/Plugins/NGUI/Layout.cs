@@ -204,7 +204,7 @@ public class UICenterOnChild : MonoBehaviour
 		}
 		CenterOn(best);
 	}
-	/// <summary>Springs the panel so that target is at its centre; onCenter is told at once, onFinished when the spring stops.</summary>
+	/// <summary>Springs the panel so that target is at its centre; onCenter is told at once (only of a target), onFinished when the spring stops.</summary>
 	public void CenterOn(Transform target)
 	{
 		var panel = NGUITools.FindInParents<UIPanel>(gameObject);
@@ -223,7 +223,7 @@ public class UICenterOnChild : MonoBehaviour
 			offset.z = 0f;
 			SpringPanel.Begin(panel.gameObject, pt.localPosition - offset, springStrength).onFinished = onFinished;
 		}
-		if (onCenter != null) onCenter(mCenteredObject);
+		if (onCenter != null && mCenteredObject != null) onCenter(mCenteredObject);
 	}
 }
 

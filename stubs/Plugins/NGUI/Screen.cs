@@ -1,4 +1,4 @@
-// NGUI stand-in (not the real NGUI), host side: the tap as NGUI's camera does it, and the screen printed as text.
+// NGUI stand-in (not the real NGUI), host side: the tap and the drag as NGUI's camera does them, and the screen printed as text.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -37,6 +37,17 @@ namespace NGUIStandIn
 			UICamera.lastHit = hit;
 			foreach (var b in go.GetComponents<UIButton>()) if (go) b.Press();
 			return false;
+		}
+
+		/// <summary>What NGUI's camera does on a drag of go released over surface: OnDragStart to go, then, surface hovered, OnDragEnd to go and OnDrop(go) to surface.</summary>
+		public static void Drag(GameObject go, GameObject surface)
+		{
+			UICamera.isDragging = true;
+			go.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = surface;
+			go.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			surface.SendMessage("OnDrop", go, SendMessageOptions.DontRequireReceiver);
+			UICamera.isDragging = false;
 		}
 
 		/// <summary>
