@@ -195,10 +195,13 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		{
 			UIDialogProcess.Delete();
 			RegisterAccountWithSocialAccountLink(false);
-		}, registerAccountFromStart, delegate
+		}, registerAccountFromStart, delegate(bool isAppHandledError)
 		{
 			UIDialogProcess.Delete();
-			Main.Error.Call(ErrorType.Error);
+			if (!isAppHandledError)
+			{
+				Main.Error.Call(ErrorType.Error);
+			}
 		});
 	}
 

@@ -69,4 +69,46 @@ public class StartMenuJobsTests
 			Assert.Contains ("UIPageTitleRoot(Clone)", TestData.Run ("show"));
 		}
 	}
+
+	[Fact]
+	public void ServerMaintenanceVersionAndFaultAnswersShowTheirDialogs ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			// 503 Maintenance at the start: the maintenance dialog; its site button opens the maintenance page
+			server.State.Maintenance = true;
+			server.State.Accounts [0].Uuid = "startmenu-device";
+			TestData.OpenMainScene ("startmenu", server.Port, () => {
+				PlayerPrefs.SetString ("PP_ACCOUNT_UUID_KEY", "startmenu-device");
+				PlayerPrefs.SetInt ("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
+			});
+			Assert.Contains ("DIC_MAINTENANCE_DIALOG_TITLE", TestData.Run ("event TitleGameStartClick", "show"));
+			TestData.Run ("click ButtonPositive");
+			Assert.Equal (StylishRPG.URL.MAINTENANCE, Engine.LastOpenedUrl);
+			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
+			server.State.Maintenance = false;
+
+			// 406 with a newer application version (players/self at the start): the update dialog opens the store
+			server.State.ClientVersion = "99.0.0";
+			Assert.Contains ("DIC_UPDATE_DIALOG_MESSAGE", TestData.Run ("event TitleGameStartClick", "show"));
+			TestData.Run ("click ButtonPositive");
+			Assert.Equal (StylishRPG.URL.ANDROID_APPLICATION_STORE, Engine.LastOpenedUrl);
+			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
+			server.State.ClientVersion = StylishVersion.APPLICATION_VERSION;
+
+			// 406 with a newer master data version while playing: back to the title with the update message; the
+			// next start takes the new master data
+			TestData.StartAtHome (server, "startmenu");
+			server.State.MasterDataVersion++;
+			Assert.Contains ("DIC_UPDATE_MASTERDATA_DIALOG_MESSAGE", TestData.Run ("event change_page menu", "event MenuAccountClick", "show"));
+			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
+			TestData.Run ("click ButtonPositive", "event TitleGameStartClick");
+			TestData.RunUntil (() => Main.ActiveCtrlType == typeof (HomeCtrl) && Main.IsNoLock ());
+			Assert.Equal (server.State.MasterDataVersion.ToString (), StylishVersion.MasterDataVersion);
+
+			// any other 5xx: back to the title with the network error
+			server.State.FaultStatus = 500;
+			Assert.Contains ("DIC_NETWORK_ERROR_DIALOG_MESSAGE", TestData.Run ("event change_page menu", "event MenuAccountClick", "show"));
+			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
+		}
+	}
 }

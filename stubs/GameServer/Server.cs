@@ -196,6 +196,7 @@ namespace GameServer
 			}
 
 			if (State.Maintenance) throw new ApiError(503, (ulong)ErrorCodes.Maintenance, "maintenance");
+			if (State.FaultStatus != 0) throw new ApiError(State.FaultStatus, (ulong)ErrorCodes.Unknown, "server fault");
 
 			// OAuth: the client always signs; a 3-legged request must carry a token that refresh_token handed out.
 			var oauth = ParseOAuth(r.Headers.TryGetValue("Authorization", out var auth) ? auth : null);

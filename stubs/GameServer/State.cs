@@ -26,6 +26,8 @@ namespace GameServer
 		public string InReviewVersion = "";
 		/// <summary>True: every API request answers 503 Maintenance.</summary>
 		public bool Maintenance;
+		/// <summary>Not 0: every API request answers this status (a server fault, 5xx) with no known error code.</summary>
+		public int FaultStatus;
 		public long TokenLifetimeMs = 24L * 3600 * 1000;
 		/// <summary>Words refused in names, descriptions and chat (400 IncludeNGWord).</summary>
 		public List<string> NgWords = new() { "ngword" };
