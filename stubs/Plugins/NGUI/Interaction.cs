@@ -127,6 +127,13 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	}
 }
 
+/// <summary>How a prefab wires a button to its page's method: on a click, functionName is sent up from the button to the script that has it.</summary>
+public class UIButtonMessage : MonoBehaviour
+{
+	public string functionName;
+	void OnClick() { if (enabled) SendMessageUpwards(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
+}
+
 /// <summary>Scales its target on hover/press (nothing is drawn here).</summary>
 public class UIButtonScale : MonoBehaviour
 {
