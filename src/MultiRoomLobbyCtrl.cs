@@ -172,6 +172,12 @@ public class MultiRoomLobbyCtrl : BasePageCtrl, IBackKeyEventReceiver
 
   private void OnJoinedRoom(BPJoinedRoom protocol)
   {
+    // 自分の入室が届いたら準備状態を取り直す (入室したメンバーは準備済みになる)
+    if (protocol.player_id == socket.PlayerID)
+    {
+      isReady = socket.CompletedStatusAtPlayerId(socket.PlayerID) == BPCompletedStatus.RoomLobbyAllReady;
+      RefreshRoom();
+    }
     RefreshMembers();
   }
 

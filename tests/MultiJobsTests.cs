@@ -5,13 +5,9 @@ using GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
 public class MultiJobsTests
 {
-	readonly ITestOutputHelper log;
-	public MultiJobsTests(ITestOutputHelper log) { this.log = log; }
-
 	/// <summary>The second player (a seeded player of the server) in the same process: its requests go through the
 	/// program's own ApiManager with its token (the OAuth token is the library's one, given back to the first player
 	/// after each request), its room through the program's own RoomSocket.</summary>
@@ -74,6 +70,13 @@ public class MultiJobsTests
 
 	static Room Room(Server server) { lock (server.State) return server.State.Rooms.Single(); }
 
+	/// <summary>Closes the server, so that the page holding the room's socket shows its dialog in this test, not in a later one.</summary>
+	static void Close(Server server)
+	{
+		server.Dispose();
+		TestData.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIDialogBase>().Length > 0);
+	}
+
 	[Fact]
 	public void OwnerCreatesARoomInvitesOverLineAndFightsWithASecondPlayerToTheResult()
 	{
@@ -104,6 +107,62 @@ public class MultiJobsTests
 			var battle = room.Battle;
 			Assert.True(battle.Cleared);
 			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, battle.PlayerIds);
+			Close(server);
+		}
+	}
+
+	[Fact]
+	public void PlayerSearchesARoomIsRefusedWhileItIsFullThenJoinsAndGetsReady()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "multi");
+			var owner = new Guest(server, main);
+			owner.Enter<RoomsMultiBody>(new RoomsMultiCond("ひろば", (ulong)MultiRoomTargetRoomType.Everyone, main.Model.Quest.GetNormalMultiQuestInfos()[0].id));
+			var room = Room(server);
+			TestData.Run("event change_page multi_room_type_select", "click roomSearchButton");
+			TestData.RunUntil(() => TestData.Run("show").Contains("label roomNameLabel: ひろば"));
+			Assert.Contains("button baseCell(Clone)", TestData.Run("show"));
+
+			// the places are taken before the tap: rooms/{id}/join answers 7000 (full) and the page says so, then searches again
+			var takers = new List<ulong>();
+			lock (server.State) while (room.Members.Count < GameServer.Room.Capacity) { takers.Add(server.State.NextId()); room.Members.Add(takers.Last()); }
+			Assert.Contains("label messageLabelBase(Clone): DIC_MULTI_ERROR_DIALOG_JOIN_ROOM_FULL_HOUSE_MESSAGE", TestData.Run("click baseCell(Clone)", "click enterButton", "show"));
+			lock (server.State) room.Members.RemoveAll(takers.Contains);
+			TestData.Run("click ButtonPositive");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomSearchCtrl) && TestData.Run("show").Contains("button baseCell(Clone)"));
+
+			TestData.Run("click baseCell(Clone)", "click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock() && owner.Socket.MemberIds.Length == 2);
+			Assert.Equal(new[] { owner.Id, main.Model.User.Player.Id() }, room.Members);
+			// a member who joins is counted ready; the ready button takes it back
+			Assert.Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_CANCEL_READY", TestData.Run("show"));
+			Assert.Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_READY", TestData.Run("click readyButton", "show"));
+			TestData.RunUntil(() => !owner.Socket.IsAllPlayersReady);
+			Assert.Equal(BPCompletedStatus.RoomLobbyNotReady, owner.Socket.CompletedStatusAtPlayerId(main.Model.User.Player.Id()));
+			Close(server);
+		}
+	}
+
+	[Fact]
+	public void InviteUrlOpensAPrivateRoomThatTheInvitedPlayerJoinsWithTheSameKey()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "multi");
+			var quest = main.Model.Quest.GetNormalMultiQuestInfos()[0].id;
+			TestData.Run("url " + main.Model.AppConfig.UrlScheme + "://page/multi_invite?qid=" + quest + "&key=0123abcd");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiPartySelectCtrl) && main.IsNoLock());
+			TestData.Run("click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			var room = Room(server);
+			Assert.Equal(("0123abcd", 3UL, quest), (room.PassCode, room.Target, room.QuestId));
+
+			var guest = new Guest(server, main);
+			guest.Enter<RoomsPrivateJoinBody>(new RoomsPrivateJoinCond(quest, "0123abcd"));
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
+			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, Room(server).Members);
+			Close(server);
 		}
 	}
 }
