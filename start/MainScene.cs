@@ -149,6 +149,22 @@ public static class MainScene
 		case "url":
 			OuterUrlReceiver.Open (rest);
 			break;
+		case "type":
+			var target = words.Length > 1 ? Engine.FindActive (words [1]) : null;
+			var text = words.Length > 1 ? rest.Substring (words [1].Length).Trim () : "";
+			if (target != null && target.GetComponents<UIInput> ().Length > 0) {
+				target.GetComponents<UIInput> () [0].value = text;
+			} else if (target != null && target.GetComponents<UIProgressBar> ().Length > 0) {
+				// a slider dragged to the value and let go
+				var slider = target.GetComponents<UIProgressBar> () [0];
+				slider.value = float.Parse (text, System.Globalization.CultureInfo.InvariantCulture);
+				if (slider.onDragFinished != null) {
+					slider.onDragFinished ();
+				}
+			} else {
+				output.WriteLine ("no active input or slider named " + (words.Length > 1 ? words [1] : ""));
+			}
+			break;
 		case "wait":
 			Engine.RunFor (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
 			break;
@@ -156,7 +172,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, event ARG..., url URL, type INPUT|SLIDER TEXT|VALUE, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();

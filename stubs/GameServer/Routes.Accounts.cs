@@ -187,12 +187,14 @@ namespace GameServer
 		object TransferCode(Request r, string password)
 		{
 			var p = r.Player;
-			p.TransferCode ??= "T" + (100000000 + p.Id);
+			// A code is issued when its password is first set; until then the GET answers that there is none.
+			if (password == null && p.TransferCode == null) throw new ApiError(400, (ulong)ErrorCodes.TransferCodeNotFound, "no transfer code yet");
 			if (password != null)
 			{
 				if (password.Length < 4) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "password too short");
 				p.TransferPassword = password;
 			}
+			p.TransferCode ??= "T" + (100000000 + p.Id);
 			return new Row { ["code"] = p.TransferCode };
 		}
 

@@ -51,13 +51,15 @@ namespace NGUIStandIn
 			{
 				var label = NGUITools.Get<UILabel>(go);
 				var button = NGUITools.Get<UIButton>(go);
+				var slider = NGUITools.Get<UISlider>(go);
 				bool showLabel = label != null && label.enabled && label.printedText.Length > 0;
-				if (!showLabel && button == null) continue;
+				if (!showLabel && button == null && slider == null) continue;
 				var page = PageOf(go);
 				List<string> l;
 				if (!lines.TryGetValue(page, out l)) { lines[page] = l = new List<string>(); pages.Add(page); }
 				if (button != null) l.Add("  button " + go.name + (button.isEnabled ? "" : " (disabled)"));
 				if (showLabel) l.Add("  label " + go.name + ": " + label.printedText.Replace("\r", "").Replace("\n", "\\n"));
+				if (slider != null) l.Add("  slider " + go.name + ": " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 			}
 			var sb = new StringBuilder();
 			foreach (var p in pages)
