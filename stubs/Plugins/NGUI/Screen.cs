@@ -1,4 +1,4 @@
-// NGUI stand-in (not the real NGUI), host side: the tap as NGUI's camera does it, and the screen printed as text.
+// NGUI stand-in (not the real NGUI), host side: the tap and the drag as NGUI's camera does them, and the screen printed as text.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -39,9 +39,20 @@ namespace NGUIStandIn
 			return false;
 		}
 
+		/// <summary>What NGUI's camera does on a drag of go released over surface: OnDragStart to go, then, surface hovered, OnDragEnd to go and OnDrop(go) to surface.</summary>
+		public static void Drag(GameObject go, GameObject surface)
+		{
+			UICamera.isDragging = true;
+			go.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = surface;
+			go.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			surface.SendMessage("OnDrop", go, SendMessageOptions.DontRequireReceiver);
+			UICamera.isDragging = false;
+		}
+
 		/// <summary>
 		/// The active UI as text: for each page (a top-level child of a UIRoot; outside a UIRoot, the scene root), its name,
-		/// then each active label's text as shown, without NGUI's markup (as "label NAME: TEXT") and each active button's name (as "button NAME", "(disabled)" when it can't be clicked), in hierarchy order.
+		/// then each active label's text as shown, without NGUI's markup (as "label NAME: TEXT") each active button's name (as "button NAME", "(disabled)" when it can't be clicked) and each active slider's value (as "slider NAME: VALUE"), in hierarchy order.
 		/// </summary>
 		public static string Dump()
 		{
