@@ -137,6 +137,19 @@ public static class MainScene
 		go.AddComponent<UICamera> ();
 	}
 
+	/// <summary>A tap on a text lands on what holds it and answers taps (a row of a list; NGUI's collider is on the row,
+	/// not on its label): the nearest with a button or an OnClick, up from the last active label showing that text.</summary>
+	static GameObject RowOfText (string text)
+	{
+		var label = Engine.AllActiveObjects ().LastOrDefault (g => g.GetComponents<UILabel> ().Any (l => l.printedText == text));
+		for (var t = label == null ? null : label.transform; t != null; t = t.parent) {
+			if (t.GetComponents<MonoBehaviour> ().Any (m => m is UIButton || m.GetType ().GetMethod ("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)) {
+				return t.gameObject;
+			}
+		}
+		return null;
+	}
+
 	/// <summary>Runs one command line; returns false on quit.</summary>
 	public static bool Command (string line, TextWriter output)
 	{
@@ -149,7 +162,7 @@ public static class MainScene
 		case "quit":
 			return false;
 		case "click":
-			if (!Engine.Click (rest)) {
+			if (!Engine.Click (rest) && !Engine.Click (RowOfText (rest))) {
 				output.WriteLine ("no active object named " + rest);
 			}
 			break;

@@ -111,4 +111,112 @@ public class StartMenuJobsTests
 			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
 		}
 	}
+
+	[Fact]
+	public void MenuProfileEditRefusesEmptyAndNgNamesAndRenames ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			TestData.StartAtHome (server, "startmenu");
+			TestData.Run ("event change_page menu", "event MenuOptionClick", "click updatePlayerProfileButton");
+			Assert.Equal (typeof (UpdatePlayerProfileCtrl), Main.ActiveCtrlType);
+
+			// a name of spaces is refused before any request; an NG word by the server (400)
+			Assert.Contains ("DIC_NAME_EMPTY_DIALOG_MESSAGE", TestData.Run ("type nameInput   ", "click okButton", "show"));
+			Assert.Contains ("DIC_NAME_NG_DIALOG_MESSAGE", TestData.Run ("click ButtonPositive", "type nameInput ngword", "click okButton", "show"));
+			Assert.Equal ("ボットA", server.State.Accounts [0].Player.Name);
+
+			var screen = TestData.Run ("click ButtonPositive", "type nameInput 新しい名前", "click okButton", "show");
+			Assert.Equal (typeof (MenuCtrl), Main.ActiveCtrlType);
+			Assert.Contains ("label nameLabel: 新しい名前", screen);
+			Assert.Equal ("新しい名前", server.State.Accounts [0].Player.Name);
+		}
+	}
+
+	[Fact]
+	public void MenuTransferCodeWithItsPasswordAndSnsLinkAndUnlink ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			var player = server.State.Accounts [0].Player;
+			TestData.StartAtHome (server, "startmenu");
+
+			// no code yet: the password issues one (OK only from the shortest length on)
+			Assert.Contains ("label codeLabel: DIC_ACCOUNT_LINK_DIALOG_TEXT5", TestData.Run ("event change_page menu", "event MenuAccountClick", "show"));
+			Assert.Contains ("button okButton (disabled)", TestData.Run ("click codeButton", "type passwordInput abc", "show"));
+			var screen = TestData.Run ("type passwordInput pass1234", "click okButton", "show");
+			Assert.Contains ("label codeLabel: " + player.TransferCode, screen);
+			Assert.Equal ("pass1234", player.TransferPassword);
+			Assert.Contains ("label codeLabel: " + player.TransferCode + "\\nDIC_ACCOUNT_CODE_COMPLETE_WARN", TestData.Run ("click closeButton", "event MenuAccountClick", "show"));
+
+			// link: the sign-in stand-in never succeeds
+			Assert.Contains ("DIC_SOCIAL_LOGIN_ERROR_FORMAT1", TestData.Run ("click socialGameButton", "show"));
+			TestData.Run ("click ButtonPositive");
+
+			// unlink of a linked account: social_accounts/logout, and the device forgets the link
+			PlayerPrefs.SetInt ("PP_ACCOUNT_LINK", 1);
+			player.SocialIds ["2"] = "google-id";
+			Assert.Contains ("DIC_ACCOUNT_LINK_DIALOG_TEXT1_UNLINK", TestData.Run ("event MenuAccountClick", "show"));
+			Assert.Contains ("DIC_ACCOUNT_UNLINK_SUCCESS", TestData.Run ("click socialGameButton", "show"));
+			Assert.Empty (player.SocialIds);
+			Assert.Equal (0, PlayerPrefs.GetInt ("PP_ACCOUNT_LINK"));
+		}
+	}
+
+	[Fact]
+	public void MenuSettingsAreKeptAcrossARestart ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			TestData.StartAtHome (server, "startmenu");
+			Assert.Contains ("slider bgmSlider: 0.7", TestData.Run ("event change_page menu", "event MenuOptionClick", "show"));
+			TestData.Run ("type bgmSlider 0.25", "type voiceSlider 0.5", "click qualityHighButton");
+			Assert.Equal (0.25f, AudioPlayer.GetInstance ().VolumeBGM);
+			TestData.Run ("click closeButton");
+
+			// the start again on the same data folder
+			var data = Path.GetDirectoryName (Application.persistentDataPath);
+			Engine.Reset ();
+			MainScene.Open (data);
+			TestData.Run ("event TitleGameStartClick");
+			TestData.RunUntil (() => Main.ActiveCtrlType == typeof (HomeCtrl) && Main.IsNoLock ());
+			Assert.Equal (0.25f, AudioPlayer.GetInstance ().VolumeBGM);
+			var screen = TestData.Run ("event change_page menu", "event MenuOptionClick", "show");
+			Assert.Contains ("slider bgmSlider: 0.25", screen);
+			Assert.Contains ("slider seSlider: 1", screen);
+			Assert.Contains ("slider voiceSlider: 0.5", screen);
+			Assert.Equal (SettingInfo.QualitySetting.High, UnityEngine.Object.FindObjectOfType<UIDialogSetting> ().quality);
+		}
+	}
+
+	[Fact]
+	public void MenuHelpPagesPoliciesAndOfficialLinks ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			var main = TestData.StartAtHome (server, "startmenu");
+
+			// help: the categories of the master data, a category's articles, an article
+			var screen = TestData.Run ("event change_page menu", "event MenuHelpClick", "show");
+			Assert.Contains ("label titleLabel: あそびかた", screen);
+			Assert.Contains ("label titleLabel: DIC_HELP_MENU_INQUIRY", screen);
+			Assert.Contains ("label titleLabel: パーティ編成", TestData.Run ("click あそびかた", "show"));
+			Assert.Equal (typeof (HelpSubCtrl), main.ActiveCtrlType);
+			Assert.Contains ("label descriptionLabel: 3人までのキャラクターでパーティを組みます。", TestData.Run ("click パーティ編成", "show"));
+			TestData.Run ("click closeButton", "click backButton");
+			Assert.Equal (typeof (HelpCtrl), main.ActiveCtrlType);
+			TestData.Run ("click DIC_HELP_MENU_INQUIRY");
+			Assert.Contains (main.Model.User.PlayerCode, Engine.LastOpenedUrl);
+
+			// the policies
+			TestData.Run ("event change_page menu", "event MenuUsePolicyClick");
+			Assert.Equal (typeof (PolicyListCtrl), main.ActiveCtrlType);
+			Assert.Contains ("DIC_HELP_MENU_ACCEPTABLE_USER_POLICY", TestData.Run ("event UserPolicyClick", "show"));
+			Assert.Contains ("DIC_HELP_MENU_PRIVACY_POLICY", TestData.Run ("click closeButton", "event PrivacyPolicyClick", "show"));
+			TestData.Run ("click closeButton", "event PurchaseHistoryClick");
+			Assert.NotNull (UnityEngine.Object.FindObjectOfType<UIDialogPurchaseHistory> ());
+
+			// the official links open their pages
+			TestData.Run ("event change_page menu", "event MenuOfficialClick", "click DIC_OFFICIAL_SITE_MENU_SITE");
+			Assert.Equal (StylishRPG.URL.OFFICIAL, Engine.LastOpenedUrl);
+			TestData.Run ("click DIC_OFFICIAL_SITE_MENU_SERIAL_CODE");
+			Assert.Equal (string.Format (StylishRPG.URL.SERIAL_CODE, main.Model.User.PlayerCode), Engine.LastOpenedUrl);
+		}
+	}
 }

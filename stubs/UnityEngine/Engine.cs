@@ -150,9 +150,9 @@ namespace UnityEngine.StandIn
 			return best;
 		}
 		/// <summary>A tap: the ClickHandlers, then the OnClick message. False if no such active object.</summary>
-		public static bool Click(string nameOrPath)
+		public static bool Click(string nameOrPath) { return Click(FindActive(nameOrPath)); }
+		public static bool Click(GameObject go)
 		{
-			var go = FindActive(nameOrPath);
 			if (go == null) return false;
 			foreach (var h in ClickHandlers.ToArray())
 			{
