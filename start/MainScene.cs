@@ -1,6 +1,7 @@
 // The host's part of the main scene: what the scene file would hold, laid out in code, and the commands
 // a user types.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -76,7 +77,10 @@ public static class MainScene
 
 	/// <summary>
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
-	/// give their roles): each line of views/*.txt is a prefab path, a child path in it and the components on that child.
+	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
+	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
+	/// (an array field gets the children of the child path the value names, a reference field the object at that path from the prefab's root; a button's onClick=Script.Method calls that
+	/// method of the script on the child or its nearest parent, as a delegate wired in the prefab).
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -85,10 +89,48 @@ public static class MainScene
 			foreach (var line in File.ReadAllLines (file)) {
 				var words = line.Split (new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				if (words.Length >= 2 && !words [0].StartsWith ("#")) {
-					NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1], words.Skip (2).Select (w => types [w]).ToArray ());
+					var go = words [1] == "." ? Assets.Placeholder<GameObject> (words [0]) : NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1]);
+					var counts = new Dictionary<Type, int> ();
+					foreach (var word in words.Skip (2)) {
+						var parts = word.Split (':', '=');
+						var type = types [parts [0]];
+						var n = counts [type] = counts.GetValueOrDefault (type) + 1;
+						var all = go.GetComponents (type);
+						var c = all.Length >= n ? all [n - 1] : go.AddComponent (type);
+						if (parts.Length == 3) {
+							Engine.SetField (c, parts [1], ViewValue (c, parts [1], parts [2]));
+						}
+					}
 				}
 			}
 		}
+	}
+
+	static object ViewValue (Component c, string field, string text)
+	{
+		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		if (f != null && f.FieldType == typeof (List<EventDelegate>)) {
+			// Script.Method: a delegate to that method of the script on the nearest of the child's parents that has it
+			var script = AppDomain.CurrentDomain.GetAssemblies ().Select (a => a.GetType (text.Substring (0, text.LastIndexOf ('.')))).First (t => t != null);
+			var holder = c.transform;
+			while (holder.parent != null && holder.GetComponents (script).Length == 0) {
+				holder = holder.parent;
+			}
+			var target = holder.GetComponents (script).FirstOrDefault () ?? holder.gameObject.AddComponent (script);
+			return new List<EventDelegate> { new EventDelegate ((MonoBehaviour)target, text.Substring (text.LastIndexOf ('.') + 1)) };
+		}
+		if (f != null && (f.FieldType == typeof (GameObject) || typeof (Component).IsAssignableFrom (f.FieldType))) {
+			var t = text == "." ? c.transform.root : c.transform.root.Find (text);
+			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
+		}
+		if (f == null || !f.FieldType.IsArray) {
+			return text;
+		}
+		var element = f.FieldType.GetElementType ();
+		var children = c.transform.Find (text).Cast<Transform> ().Select (t => element == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (element)).ToArray ();
+		var array = Array.CreateInstance (element, children.Length);
+		Array.Copy (children, array, children.Length);
+		return array;
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)

@@ -195,7 +195,7 @@ namespace UnityEngine
 			return s_fields[type] = l.ToArray();
 		}
 
-		static void Remap(Object copy, Dictionary<Object, Object> map)
+		static void Remap(object copy, Dictionary<Object, Object> map)
 		{
 			foreach (var f in FieldsOf(copy.GetType()))
 			{
@@ -223,11 +223,22 @@ namespace UnityEngine
 			{
 				var src = (IList)v;
 				var l = (IList)Activator.CreateInstance(type, src.Count);
-				foreach (var e in src) l.Add(e is Object ? RemapValue(e, map) : e);
+				foreach (var e in src) l.Add(e is Object ? RemapValue(e, map) : CopyPlain(e, map));
 				return l;
 			}
 			return v;
 		}
+
+		// A serialized plain class in a list (an NGUI event delegate, say) is copied with its owner, its references remapped.
+		static object CopyPlain(object e, Dictionary<Object, Object> map)
+		{
+			var type = e == null ? null : e.GetType();
+			if (type == null || !type.IsClass || !type.IsDefined(typeof(SerializableAttribute), false) || (type.Namespace ?? "").StartsWith("System")) return e;
+			var copy = s_memberwiseClone.Invoke(e, null);
+			Remap(copy, map);
+			return copy;
+		}
+		static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
 		sealed class RefEq : IEqualityComparer<Object>
 		{

@@ -11,10 +11,20 @@ public class EventDelegate
 	[NonSerialized] Callback mCallback;
 	public bool oneShot;
 
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
+
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { mCallback = call; }
-	public bool isValid { get { return mCallback != null; } }
-	public bool Execute() { if (mCallback == null) return false; mCallback(); return true; }
+	/// <summary>A delegate wired in a prefab: the named method of a script, called by name.</summary>
+	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
+	internal bool isWired { get { return mTarget != null; } }
+	public bool isValid { get { return mCallback != null || isWired; } }
+	public bool Execute()
+	{
+		if (mCallback == null && isWired) { mTarget.GetType().GetMethod(mMethodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(mTarget, null); return true; }
+		if (mCallback == null) return false; mCallback(); return true;
+	}
 	public void Set(Callback call) { mCallback = call; }
 
 	/// <summary>Runs each delegate of the list in order (one-shot ones are then removed).</summary>
@@ -83,7 +93,7 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	[SerializeField] string mNormalSprite;
 	/// <summary>A copy (Instantiate) does not keep the delegates added in code to the original, as they are not serialized.</summary>
-	public void OnAfterDeserialize() { onClick = new List<EventDelegate>(); }
+	public void OnAfterDeserialize() { onClick = onClick.FindAll(d => d != null && d.isWired); }
 	public void OnBeforeSerialize() { }
 	public string hoverSprite;
 	public string pressedSprite;
