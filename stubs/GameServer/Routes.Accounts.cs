@@ -152,6 +152,10 @@ namespace GameServer
 				p.Player["name"] = bot["name"];
 				p.Player["tutorial"] = 100UL;
 				if (bot.GetValueOrDefault("event_points") is long points) p.EventPoints[1] = (ulong)points;
+				p.Player["gold"] = Convert.ToUInt64(bot.GetValueOrDefault("gold") ?? 0L);
+				p.Player["purchased_coin_service"] = Convert.ToUInt64(bot.GetValueOrDefault("coin") ?? 0L);
+				foreach (List<object> item in (List<object>)bot.GetValueOrDefault("items") ?? new List<object>()) AddItem(p, Convert.ToUInt64(item[0]), Convert.ToUInt64(item[1]));
+				foreach (var id in (List<object>)bot.GetValueOrDefault("equipments") ?? new List<object>()) AddEquipment(p, Convert.ToUInt64(id));
 				if (bot.GetValueOrDefault("clan") is string clan)
 				{
 					var c = new Clan { Row = NewRow(new Row { ["clan_type"] = 1UL, ["name"] = clan, ["message"] = "誰でも歓迎", ["announcement"] = "", ["owner_player_id"] = p.Id, ["capacity"] = 30UL, ["is_auto_approval"] = true, ["requirement_total_power"] = 0UL }) };

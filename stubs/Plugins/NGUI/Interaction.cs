@@ -22,7 +22,7 @@ public class EventDelegate
 	public bool isValid { get { return mCallback != null || isWired; } }
 	public bool Execute()
 	{
-		if (mCallback == null && isWired) { mTarget.GetType().GetMethod(mMethodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(mTarget, null); return true; }
+		if (mCallback == null && isWired) { ((Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName))(); return true; }
 		if (mCallback == null) return false; mCallback(); return true;
 	}
 	public void Set(Callback call) { mCallback = call; }
