@@ -79,7 +79,7 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names, a reference field the object at that path from the prefab's root; a button's onClick=Script.Method calls that
+	/// (an array or list field gets the children of the child path the value names, a reference field the object at that path from the prefab's root; a button's onClick=Script.Method calls that
 	/// method of the script on the child or its nearest parent, as a delegate wired in the prefab).
 	/// </summary>
 	static void LayViews (string folder)
@@ -123,14 +123,15 @@ public static class MainScene
 			var t = text == "." ? c.transform.root : c.transform.root.Find (text);
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
-		if (f == null || !f.FieldType.IsArray) {
+		var isList = f != null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof (List<>);
+		if (f == null || !f.FieldType.IsArray && !isList) {
 			return text;
 		}
-		var element = f.FieldType.GetElementType ();
+		var element = isList ? f.FieldType.GetGenericArguments () [0] : f.FieldType.GetElementType ();
 		var children = c.transform.Find (text).Cast<Transform> ().Select (t => element == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (element)).ToArray ();
 		var array = Array.CreateInstance (element, children.Length);
 		Array.Copy (children, array, children.Length);
-		return array;
+		return isList ? Activator.CreateInstance (f.FieldType, array) : array;
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)

@@ -156,6 +156,11 @@ namespace GameServer
 				p.Player["purchased_coin_service"] = Convert.ToUInt64(bot.GetValueOrDefault("coin") ?? 0L);
 				foreach (List<object> item in (List<object>)bot.GetValueOrDefault("items") ?? new List<object>()) AddItem(p, Convert.ToUInt64(item[0]), Convert.ToUInt64(item[1]));
 				foreach (var id in (List<object>)bot.GetValueOrDefault("equipments") ?? new List<object>()) AddEquipment(p, Convert.ToUInt64(id));
+				foreach (var unit in p["player_units"].Where(u => ((List<object>)bot.GetValueOrDefault("at_max_level") ?? new List<object>()).Contains((long)u.U("character_id"))))
+				{
+					unit["level"] = UnitParameter(unit).U("max_level");
+					unit["exp"] = ExpToLeave(UnitParameter(unit).U("total_exp"), unit.U("level") - 1);
+				}
 				if (bot.GetValueOrDefault("clan") is string clan)
 				{
 					var c = new Clan { Row = NewRow(new Row { ["clan_type"] = 1UL, ["name"] = clan, ["message"] = "誰でも歓迎", ["announcement"] = "", ["owner_player_id"] = p.Id, ["capacity"] = 30UL, ["is_auto_approval"] = true, ["requirement_total_power"] = 0UL }) };

@@ -101,10 +101,10 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	[SerializeField] bool mIsEnabled = true;
 
 	public string normalSprite { get { return mNormalSprite; } set { mNormalSprite = value; if (mState == State.Normal) SetSprite(value); } }
-	/// <summary>Clickable: the component is enabled and the button not switched off.</summary>
+	/// <summary>Clickable: the component is enabled, the button not switched off and its collider, if any, enabled.</summary>
 	public bool isEnabled
 	{
-		get { return enabled && mIsEnabled; }
+		get { var col = NGUITools.Get<Collider>(gameObject); return enabled && mIsEnabled && (col == null || col.enabled); }
 		set
 		{
 			if (isEnabled == value) return;

@@ -1,0 +1,41 @@
+using System.Linq;
+using GameServer;
+using Xunit;
+
+/// <summary>
+/// The enhance menu's jobs from the start, as a user taps them: Bot A (data/start.json) holds gold, coins, items,
+/// spare equipment and リナ at her max level. A tap on "cellPrefab(Clone)" picks the list's last cell.
+/// </summary>
+public class EnhanceJobsTests
+{
+	static GameServer.PlayerState Start(GameServer.Server server)
+	{
+		TestData.StartAtHome(server, "enhance-jobs");
+		TestData.Run("event change_page enhance_top");
+		return server.State.Accounts[0].Player;
+	}
+
+	[Fact]
+	public void EvolveACharacterThenEnhanceOneWithItems()
+	{
+		using (var server = GameServer.Server.Start(0))
+		{
+			var player = Start(server);
+			var rina = player["player_units"].Single(u => u.U("character_id") == 2);
+			var screen = TestData.Run("click CharacterEvolutionButton", "click cellPrefab(Clone)", "click evolutionButton", "click ButtonPositive", "wait 5", "click screenCollider", "show");
+			// the evolved unit's description: level 1 again
+			Assert.Contains("UICharaDescription(Clone)\n", screen);
+			Assert.Contains("label levelLabel: 1\n", screen);
+			Assert.Equal((4UL, 1UL), (rina.U("rarity"), rina.U("level")));
+			Assert.Equal(7UL, player["item_inventory"].Single(i => i.U("item_id") == 11).U("count"));
+
+			// back at the menu, two books of experience for the last unit of the list, アレン
+			Assert.Contains("button CharacterEnhanceButton", TestData.Run("click backButton", "show"));
+			screen = TestData.Run("click CharacterEnhanceButton", "click cellPrefab(Clone)", "click plusButton", "click plusButton", "click enhanceButton", "click enterButton", "wait 5", "click closeButton", "show");
+			Assert.Contains("label elemAndRarityTitleLabel: アレン", screen);
+			Assert.Contains("label currentLevelLabel: 6\n", screen);
+			Assert.Equal(6UL, player["player_units"].Single(u => u.U("character_id") == 1).U("level"));
+			Assert.Equal(8UL, player["item_inventory"].Single(i => i.U("item_id") == 1).U("count"));
+		}
+	}
+}
