@@ -122,6 +122,14 @@ public static class MainScene
 		case "url":
 			OuterUrlReceiver.Open (rest);
 			break;
+		case "type":
+			var input = words.Length > 1 ? Engine.FindActive (words [1]) : null;
+			if (input == null || input.GetComponent<UIInput> () == null) {
+				output.WriteLine ("no active input named " + (words.Length > 1 ? words [1] : ""));
+				break;
+			}
+			input.GetComponent<UIInput> ().value = rest.Substring (words [1].Length).Trim ();
+			break;
 		case "wait":
 			Engine.RunFor (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
 			break;
@@ -129,7 +137,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, type INPUT TEXT, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();

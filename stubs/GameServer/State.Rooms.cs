@@ -14,11 +14,11 @@ namespace GameServer
 
 		public Clan ClanOf(PlayerState p) => p == null ? null : Clans.FirstOrDefault(c => c.Members.Contains(p.Id));
 
-		/// <summary>The clan's chat room (made on first use).</summary>
+		/// <summary>The clan's chat room (made on first use), named by the clan's id as the client names it (ChatModel.RoomId).</summary>
 		public ChatRoom ChatRoomOf(Clan c)
 		{
 			var room = ChatRooms.FirstOrDefault(r => r.ClanId == c.Id);
-			if (room == null) ChatRooms.Add(room = new ChatRoom { Id = NextId(), ClanId = c.Id });
+			if (room == null) ChatRooms.Add(room = new ChatRoom { Id = c.Id, ClanId = c.Id });
 			return room;
 		}
 
