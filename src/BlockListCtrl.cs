@@ -27,7 +27,8 @@ public abstract class BlockListCtrl : BasePageCtrl {
   public override void OnActive(Type oldCtrl, IPageEvent pageEvent) {
     base.OnActive(oldCtrl, pageEvent);
 
-    Main.Res.Load(this.items, () => {
+    // The list is the model's own (Fetch fills it), read once the page's UI is loaded.
+    Main.Model.BlockList.Fetch(() => Main.Res.Load(this.items, () => {
       var blockListInfo = Main.Model.BlockList.GetList();
       var pageBlockList = Main.Res.CreateUI(this.RES_KEY_UI).GetComponent<UIPageBlockList>();
       pageBlockList.Setup(blockListInfo, this.OnCellClick, CharaThumbnailLoadHandler);
@@ -36,7 +37,7 @@ public abstract class BlockListCtrl : BasePageCtrl {
       
       // The page is unlocked only after loading and setup complete.
       Main.PageUnlock(true);
-    });
+    }));
   }
 
   public override void OnDeactive(Type newCtrl) {

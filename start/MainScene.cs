@@ -79,7 +79,8 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names).
+	/// (an array field gets the children of the child path the value names; a GameObject or component field the prefab's
+	/// child at that path, "." the prefab itself, or else another prefab of that path, as a cell prefab).
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -108,6 +109,11 @@ public static class MainScene
 	static object ViewValue (Component c, string field, string text)
 	{
 		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		if (f != null && (f.FieldType == typeof (GameObject) || typeof (Component).IsAssignableFrom (f.FieldType))) {
+			// a reference: the prefab's child at that path ("." the prefab itself), else the prefab of that path
+			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
+			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
+		}
 		if (f == null || !f.FieldType.IsArray) {
 			return text;
 		}

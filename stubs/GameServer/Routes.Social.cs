@@ -5,7 +5,8 @@ namespace GameServer
 	{
 		void RegisterSocialRoutes()
 		{
-			On("GET", "follows", r => new Row { ["follows"] = r.Player["follows"] });
+			// the player's follows and the follows of others that target the player (their followers)
+			On("GET", "follows", r => new Row { ["follows"] = r.Player["follows"].Concat(State.Players.SelectMany(x => x["follows"]).Where(f => f.U("target_id") == r.Player.Id)).ToList() });
 			On("POST", "follows", Follow);
 			On("DELETE", "follows/{id}", r => { r.Player["follows"].Remove(Owned(r.Player, "follows", r.Id("id"))); return new Row(); });
 			On("POST", "players", r => new Row { ["players"] = r.Ids("ids").Select(State.FindPlayer).Where(x => x != null).Select(PlayerSummary).ToList() });
