@@ -79,9 +79,10 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names, a reference field the object at that path in
-	/// the prefab, else the prefab of that path, as a cell prefab); the word inactive leaves the child inactive, as a
-	/// template in a prefab.
+	/// (an array or list field gets the children of the child path the value names, a reference field the object at that
+	/// path in the prefab, else the prefab of that path, as a cell prefab, a button's onClick=Script.Method a delegate to
+	/// that method of the script on the child or its nearest parent, as wired in the prefab); the word inactive leaves the
+	/// child inactive, as a template in a prefab.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -114,19 +115,30 @@ public static class MainScene
 	static object ViewValue (Component c, string field, string text)
 	{
 		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		if (f != null && f.FieldType == typeof (List<EventDelegate>)) {
+			// Script.Method: a delegate to that method of the script on the nearest of the child's parents that has it
+			var script = AppDomain.CurrentDomain.GetAssemblies ().Select (a => a.GetType (text.Substring (0, text.LastIndexOf ('.')))).First (t => t != null);
+			var holder = c.transform;
+			while (holder.parent != null && holder.GetComponents (script).Length == 0) {
+				holder = holder.parent;
+			}
+			var target = holder.GetComponents (script).FirstOrDefault () ?? holder.gameObject.AddComponent (script);
+			return new List<EventDelegate> { new EventDelegate ((MonoBehaviour)target, text.Substring (text.LastIndexOf ('.') + 1)) };
+		}
 		if (f != null && typeof (UnityEngine.Object).IsAssignableFrom (f.FieldType)) {
 			// a reference: the object at that path in the prefab ("." the prefab itself), else the prefab of that path
 			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
-		if (f == null || !f.FieldType.IsArray) {
+		var isList = f != null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof (List<>);
+		if (f == null || !f.FieldType.IsArray && !isList) {
 			return text;
 		}
-		var element = f.FieldType.GetElementType ();
+		var element = isList ? f.FieldType.GetGenericArguments () [0] : f.FieldType.GetElementType ();
 		var children = c.transform.Find (text).Cast<Transform> ().Select (t => element == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (element)).ToArray ();
 		var array = Array.CreateInstance (element, children.Length);
 		Array.Copy (children, array, children.Length);
-		return array;
+		return isList ? Activator.CreateInstance (f.FieldType, array) : array;
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)
