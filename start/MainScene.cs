@@ -80,8 +80,9 @@ public static class MainScene
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
 	/// (an array or list field gets the children of the child path the value names, a reference field the object at that
-	/// path in the prefab, a button's onClick=Script.Method a delegate to that method of the script on the child or its
-	/// nearest parent, as wired in the prefab); the word inactive leaves the child inactive, as a template in a prefab.
+	/// path in the prefab, else the prefab of that path, as a cell prefab, a button's onClick=Script.Method a delegate to
+	/// that method of the script on the child or its nearest parent, as wired in the prefab); the word inactive leaves the
+	/// child inactive, as a template in a prefab.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -125,8 +126,8 @@ public static class MainScene
 			return new List<EventDelegate> { new EventDelegate ((MonoBehaviour)target, text.Substring (text.LastIndexOf ('.') + 1)) };
 		}
 		if (f != null && typeof (UnityEngine.Object).IsAssignableFrom (f.FieldType)) {
-			// a reference: the object at that path in the prefab ("." the prefab itself)
-			var t = text == "." ? c.transform.root : c.transform.root.Find (text);
+			// a reference: the object at that path in the prefab ("." the prefab itself), else the prefab of that path
+			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
 		var isList = f != null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof (List<>);
@@ -216,7 +217,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, drag NAME ONTO, event ARG..., url URL, type INPUT|SLIDER TEXT|VALUE, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();
