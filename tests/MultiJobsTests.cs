@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class MultiJobsTests
+{
+	/// <summary>The second player (a seeded player of the server) in the same process: its requests go through the
+	/// program's own ApiManager with its token (the OAuth token is the library's one, given back to the first player
+	/// after each request), its room through the program's own RoomSocket.</summary>
+	sealed class Guest
+	{
+		readonly Server server;
+		readonly MainCtrl main;
+		readonly Account account;
+		public ulong Id { get { return account.Player.Id; } }
+		public RoomSocket Socket;
+		public readonly List<BPProtocol> Got = new List<BPProtocol>();
+
+		public Guest(Server server, MainCtrl main, int seeded = 1)
+		{
+			this.server = server;
+			this.main = main;
+			account = server.State.Accounts[seeded];
+		}
+
+		void SetToken(Account a)
+		{
+			lock (server.State) main.Model.Api.SetToken(server.State.Encrypt(a.Token + a.Secret), (ulong)a.ExpiresAt);
+		}
+
+		/// <summary>Sends a room request as this player and opens the room's socket.</summary>
+		public void Enter<T>(BaseCond cond) where T : RoomBodyBase
+		{
+			T body = null;
+			lock (server.State) if (account.Token == null) server.State.NewToken(account);
+			SetToken(account);
+			main.Model.Api.Request(cond, (ok, handled, response) => body = new MsgPack.ObjectPacker().Unpack<T>(response.Data));
+			TestData.RunUntil(() => body != null);
+			SetToken(server.State.Accounts[0]);
+			Socket = new RoomSocket(body, Id, true);
+			Socket.OnProtocol = p => Got.Add(p);
+			var open = false;
+			Socket.Open(() => open = true, (h, e) => { });
+			TestData.RunUntil(() => open && Socket.MemberIds.Contains(Id));
+		}
+
+		/// <summary>Fights the battle with its units' attacks until it ends (the battle page of the first player loads and starts the waves).</summary>
+		public void Fight()
+		{
+			TestData.RunUntil(() => Got.OfType<BPStartedBattle>().Any());
+			Socket.Send(new BPCompleted(Id, 100, BPCompletedStatus.Completed));
+			HashSet<ulong> ours;
+			lock (server.State) ours = new HashSet<ulong>(server.State.FindPlayer(Id)["player_units"].Select(u => u.U("id")));
+			var until = DateTime.UtcNow.AddSeconds(60);
+			while (!Got.OfType<BPBattleResult>().Any() && DateTime.UtcNow < until)
+			{
+				var wave = Got.OfType<BPStartedWave>().LastOrDefault();
+				if (wave != null)
+					foreach (var u in wave.units.Where(u => ours.Contains(u.id)))
+						Socket.Send(new BPUseSkill(u.id, (ulong)SoldierSkillInfo.SkillType.Attack, null));
+				Engine.RunFor(0.5f);
+				System.Threading.Thread.Sleep(5);
+			}
+		}
+	}
+
+	static Room Room(Server server) { lock (server.State) return server.State.Rooms.Single(); }
+
+	/// <summary>Closes the server, so that the page holding the room's socket shows its dialog in this test, not in a later one.</summary>
+	static void Close(Server server)
+	{
+		server.Dispose();
+		TestData.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIDialogBase>().Length > 0);
+	}
+
+	[Fact]
+	public void OwnerCreatesARoomInvitesOverLineAndFightsWithASecondPlayerToTheResult()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "multi");
+			Assert.Contains("button createRoomButton", TestData.Run("event change_page multi_room_type_select", "show"));
+			Assert.Contains("label titleLabel: 竜の巣・前哨", TestData.Run("click createRoomButton", "show"));
+			Assert.Contains("button lineButton", TestData.Run("click bg", "show"));
+			// the invitation goes to LINE (its text is a localized format: no dictionary ships, so the key stands for it)
+			TestData.Run("click lineButton");
+			Assert.StartsWith("http://line.me/R/msg/text/?", Engine.LastOpenedUrl);
+			TestData.Run("click formRoomButton", "click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			var room = Room(server);
+			Assert.Equal(new[] { main.Model.User.Player.Id() }, room.Members);
+			Assert.Equal(1UL, room.Target);
+
+			var guest = new Guest(server, main);
+			guest.Enter<RoomsJoinBody>(new RoomsJoinCond(room.Id));
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
+			Assert.Contains("ボットA DIC_MULTI_LOBBY_LEADER DIC_MULTI_LOBBY_READY\\nDIC_COMMON_STATUS_RANK_FORMAT1 ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
+
+			TestData.Run("click startButton");
+			guest.Fight();
+			TestData.RunUntil(() => TestData.Run("show").Contains("UIPageBattleResultRoot"));
+			Assert.Equal(typeof(BattleResultCtrl), main.ActiveCtrlType);
+			var battle = room.Battle;
+			Assert.True(battle.Cleared);
+			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, battle.PlayerIds);
+			Close(server);
+		}
+	}
+
+	[Fact]
+	public void PlayerSearchesARoomIsRefusedWhileItIsFullThenJoinsAndGetsReady()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "multi");
+			var owner = new Guest(server, main);
+			owner.Enter<RoomsMultiBody>(new RoomsMultiCond("ひろば", (ulong)MultiRoomTargetRoomType.Everyone, main.Model.Quest.GetNormalMultiQuestInfos()[0].id));
+			var room = Room(server);
+			TestData.Run("event change_page multi_room_type_select", "click roomSearchButton");
+			TestData.RunUntil(() => TestData.Run("show").Contains("label roomNameLabel: ひろば"));
+			Assert.Contains("button baseCell(Clone)", TestData.Run("show"));
+
+			// the places are taken before the tap: rooms/{id}/join answers 7000 (full) and the page says so, then searches again
+			var takers = new List<ulong>();
+			lock (server.State) while (room.Members.Count < GameServer.Room.Capacity) { takers.Add(server.State.NextId()); room.Members.Add(takers.Last()); }
+			Assert.Contains("label messageLabelBase(Clone): DIC_MULTI_ERROR_DIALOG_JOIN_ROOM_FULL_HOUSE_MESSAGE", TestData.Run("click baseCell(Clone)", "click enterButton", "show"));
+			lock (server.State) room.Members.RemoveAll(takers.Contains);
+			TestData.Run("click ButtonPositive");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomSearchCtrl) && TestData.Run("show").Contains("button baseCell(Clone)"));
+
+			TestData.Run("click baseCell(Clone)", "click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock() && owner.Socket.MemberIds.Length == 2);
+			Assert.Equal(new[] { owner.Id, main.Model.User.Player.Id() }, room.Members);
+			// a member who joins is counted ready; the ready button takes it back
+			Assert.Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_CANCEL_READY", TestData.Run("show"));
+			Assert.Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_READY", TestData.Run("click readyButton", "show"));
+			TestData.RunUntil(() => !owner.Socket.IsAllPlayersReady);
+			Assert.Equal(BPCompletedStatus.RoomLobbyNotReady, owner.Socket.CompletedStatusAtPlayerId(main.Model.User.Player.Id()));
+			Close(server);
+		}
+	}
+
+	[Fact]
+	public void InviteUrlOpensAPrivateRoomThatTheInvitedPlayerJoinsWithTheSameKey()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "multi");
+			var quest = main.Model.Quest.GetNormalMultiQuestInfos()[0].id;
+			TestData.Run("url " + main.Model.AppConfig.UrlScheme + "://page/multi_invite?qid=" + quest + "&key=0123abcd");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiPartySelectCtrl) && main.IsNoLock());
+			TestData.Run("click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			var room = Room(server);
+			Assert.Equal(("0123abcd", 3UL, quest), (room.PassCode, room.Target, room.QuestId));
+
+			var guest = new Guest(server, main);
+			guest.Enter<RoomsPrivateJoinBody>(new RoomsPrivateJoinCond(quest, "0123abcd"));
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
+			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, Room(server).Members);
+			Close(server);
+		}
+	}
+}
