@@ -1,0 +1,47 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A new player from the start: the title page, the policy, the tutorial with its offline battle, the name, home.</summary>
+public class TutorialJobsTests
+{
+	/// <summary>Runs until the battle shows a hint other than the last one (the tutorial's dialogs over the flick cells).</summary>
+	static void NextHint (ref UIDialogTutorialBattle hint)
+	{
+		var last = hint;
+		TestData.RunUntil (() => Object.FindObjectOfType<UIDialogTutorialBattle> () != null && Object.FindObjectOfType<UIDialogTutorialBattle> () != last);
+		hint = Object.FindObjectOfType<UIDialogTutorialBattle> ();
+	}
+
+	[Fact]
+	public void NewPlayerPlaysTheTutorialBattleOfflineAndChoosesANameThenHome ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			var main = TestData.OpenMainScene ("tutorial-tests", server.Port);
+			TestData.Run ("event TitleGameStartClick", "click acceptButton");
+			// download, prologue and scenario 1, then the battle (TutorialConnecter, no server) stops on the flick hint
+			UIDialogTutorialBattle hint = null;
+			NextHint (ref hint);
+			var battle = main.GetComponent<TutorialConnecter> ().battleInfo;
+			TestData.Run ("wait 1", "click FlickCell2/main1SkillButton");
+			// waves 2 and 3; the boss's last blow, then the special skill hint, then the chain's
+			NextHint (ref hint);
+			Assert.Equal (3UL, battle.CurrentWaveNumber);
+			TestData.Run ("wait 1", "click FlickCell2/specialSkillButton");
+			NextHint (ref hint);
+			TestData.Run ("wait 1", "click FlickCell1/specialSkillButton", "click FlickCell3/specialSkillButton", "click FlickCell4/specialSkillButton");
+			// scenario 2, then the name
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (SignUpPlayerNameCtrl) && main.IsNoLock ());
+			Assert.True (battle.Enemies.All (e => e.HP == 0) && battle.Players.All (p => p.HP >= 1));
+
+			var account = server.State.Accounts.Last ();
+			Assert.Contains ("DIC_NAME_EMPTY_DIALOG_MESSAGE", TestData.Run ("click registerButton", "show"));
+			Assert.Equal ("", account.Player.Player ["name"] ?? "");
+			TestData.Run ("click ButtonPositive", "type nameInput Alice", "click registerButton");
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (HomeCtrl) && main.IsNoLock ());
+			Assert.Contains ("nameLabel: Alice", TestData.Run ("show", "click ButtonPositive"));
+			Assert.Equal ("Alice", account.Player.Player ["name"]);
+			Assert.Equal ((ulong)TutorialClearType.DisplayedFirstLandedHome, account.Player.Player ["tutorial"]);
+		}
+	}
+}
