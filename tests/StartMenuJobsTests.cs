@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
+using GameServer;
 using Xunit;
 
 /// <summary>The start of a known player, the menu and the server's error answers, from the start (issues 10 and 13).</summary>
@@ -217,6 +218,29 @@ public class StartMenuJobsTests
 			Assert.Equal (StylishRPG.URL.OFFICIAL, Engine.LastOpenedUrl);
 			TestData.Run ("click DIC_OFFICIAL_SITE_MENU_SERIAL_CODE");
 			Assert.Equal (string.Format (StylishRPG.URL.SERIAL_CODE, main.Model.User.PlayerCode), Engine.LastOpenedUrl);
+		}
+	}
+
+	[Fact]
+	public void DebugPanelOptionsFinishTheTutorialAndMakeANewNamedAccount ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			var player = server.State.Accounts [0].Player;
+			player.Player ["tutorial"] = 0UL;
+			TestData.StartAtHome (server, "startmenu");
+
+			// the options the debug panel lists are SROptions' methods: a tap on one calls it
+			SROptions.Current.チュートリアル機能制限をすべて解除 ();
+			TestData.RunUntil (() => player.Player.U ("tutorial") != 0);
+			Assert.Equal ((ulong)TutorialClearType.Finished, player.Player.U ("tutorial"));
+
+			var accounts = server.State.Accounts.Count;
+			SROptions.Current.チュートリアル終了後の新しいアカウントになる ();
+			TestData.RunUntil (() => server.State.Accounts.Count > accounts && server.State.Accounts [accounts].Player.Player.U ("tutorial") != 0);
+			var account = server.State.Accounts [accounts];
+			Assert.Equal (account.Uuid, PlayerPrefs.GetString ("PP_ACCOUNT_UUID_KEY"));
+			Assert.EndsWith ("のアルス", account.Player.Name);
+			Assert.Equal ((ulong)TutorialClearType.Finished, account.Player.Player.U ("tutorial"));
 		}
 	}
 }
