@@ -361,11 +361,19 @@ namespace GameServer
 				{
 					case "character":
 						var before = p["player_unit_equipments"].Count;
+						// a character already owned comes with a duplicate bonus (a special skill book)
+						var bonuses = new List<object>();
+						if (p["player_units"].Any(u => u.U("character_id") == id))
+						{
+							var book = AddItem(p, 31, 1);
+							items.Add(book);
+							bonuses.Add(new Row { ["item_inventory_id"] = book["id"], ["item_id"] = 31UL, ["count"] = 1UL });
+						}
 						var unit = AddUnit(p, id);
 						units.Add(unit);
 						slots.AddRange(p["player_unit_equipments"].Skip(before));
 						stocks.AddRange(p["equipment_inventory"].Where(e => slots.Any(s => s.N("stock_equipment_id") == e.U("id"))));
-						((List<object>)result["characters"]).Add(new Row { ["player_unit_id"] = unit["id"], ["character_id"] = id, ["rarity"] = unit["rarity"], ["is_special_skill_level_up"] = false, ["special_skill_level"] = unit["special_skill_level"] });
+						((List<object>)result["characters"]).Add(new Row { ["player_unit_id"] = unit["id"], ["character_id"] = id, ["rarity"] = unit["rarity"], ["is_special_skill_level_up"] = false, ["special_skill_level"] = unit["special_skill_level"], ["duplicate_bonuses"] = bonuses });
 						break;
 					case "equipment":
 						var stock = AddEquipment(p, id);

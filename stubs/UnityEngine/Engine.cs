@@ -149,7 +149,7 @@ namespace UnityEngine.StandIn
 			foreach (var g in ActiveObjects()) if (Matches(g, nameOrPath) && (best == null || g.m_id > best.m_id)) best = g;
 			return best;
 		}
-		/// <summary>A tap: the ClickHandlers, then the OnClick message. False if no such active object.</summary>
+		/// <summary>A tap: the ClickHandlers, then OnMouseDown (on an enabled collider) and the OnClick message. False if no such active object.</summary>
 		public static bool Click(string nameOrPath)
 		{
 			var go = FindActive(nameOrPath);
@@ -158,6 +158,8 @@ namespace UnityEngine.StandIn
 			{
 				try { if (h(go)) break; } catch (Exception e) { Debug.LogException(e); }
 			}
+			var collider = go ? go.FindComponent(typeof(Collider)) as Collider : null;
+			if (collider != null && collider.enabled) go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			if (go) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return true;
 		}

@@ -187,7 +187,7 @@ public class UICenterOnChild : MonoBehaviour
 	void Start() { Recenter(); }
 	void OnDragFinished() { if (enabled) Recenter(); }
 
-	/// <summary>Centres on the active child nearest the panel's centre.</summary>
+	/// <summary>Centres on the active child nearest the panel's centre (none: nothing happens).</summary>
 	public void Recenter()
 	{
 		var panel = NGUITools.FindInParents<UIPanel>(gameObject);
@@ -202,7 +202,7 @@ public class UICenterOnChild : MonoBehaviour
 			var d = (t.position - center).sqrMagnitude;
 			if (d < bestDist) { bestDist = d; best = t; }
 		}
-		CenterOn(best);
+		if (best != null) CenterOn(best);
 	}
 	/// <summary>Springs the panel so that target is at its centre; onCenter is told at once, onFinished when the spring stops.</summary>
 	public void CenterOn(Transform target)
