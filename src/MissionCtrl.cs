@@ -94,7 +94,9 @@ public class MissionCtrl : BasePageCtrl
 	private void OnReceive(ulong missionId)
 	{
 		UIDialogProcess.Create(Main.Res);
-		Main.Model.Mission.ReceiveMission(new[] { missionId }, (body) =>
+		// 受け取りはプレイヤーのミッション達成結果のidで送る
+		ulong resultId = Main.Model.User.PlayerMissionResults.Find(r => r.MissionId() == missionId).Id();
+		Main.Model.Mission.ReceiveMission(new[] { resultId }, (body) =>
 			{
 				UIDialogProcess.Delete();
 
