@@ -81,8 +81,10 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names, a reference field the object at that path in
-	/// the prefab); the word inactive leaves the child inactive, as a template in a prefab.
+	/// (an array or list field gets the children of the child path the value names, a reference field the object at that
+	/// path in the prefab, else the prefab of that path, as a cell prefab, a button's onClick=Script.Method a delegate to
+	/// that method of the script on the child or its nearest parent, as wired in the prefab); the word inactive leaves the
+	/// child inactive, as a template in a prefab.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -115,19 +117,30 @@ public static class MainScene
 	static object ViewValue (Component c, string field, string text)
 	{
 		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		if (f != null && f.FieldType == typeof (List<EventDelegate>)) {
+			// Script.Method: a delegate to that method of the script on the nearest of the child's parents that has it
+			var script = AppDomain.CurrentDomain.GetAssemblies ().Select (a => a.GetType (text.Substring (0, text.LastIndexOf ('.')))).First (t => t != null);
+			var holder = c.transform;
+			while (holder.parent != null && holder.GetComponents (script).Length == 0) {
+				holder = holder.parent;
+			}
+			var target = holder.GetComponents (script).FirstOrDefault () ?? holder.gameObject.AddComponent (script);
+			return new List<EventDelegate> { new EventDelegate ((MonoBehaviour)target, text.Substring (text.LastIndexOf ('.') + 1)) };
+		}
 		if (f != null && typeof (UnityEngine.Object).IsAssignableFrom (f.FieldType)) {
-			// a reference: the object at that path in the prefab ("." the prefab itself)
-			var t = text == "." ? c.transform.root : c.transform.root.Find (text);
+			// a reference: the object at that path in the prefab ("." the prefab itself), else the prefab of that path
+			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
-		if (f == null || !f.FieldType.IsArray) {
+		var isList = f != null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof (List<>);
+		if (f == null || !f.FieldType.IsArray && !isList) {
 			return text;
 		}
-		var element = f.FieldType.GetElementType ();
+		var element = isList ? f.FieldType.GetGenericArguments () [0] : f.FieldType.GetElementType ();
 		var children = c.transform.Find (text).Cast<Transform> ().Select (t => element == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (element)).ToArray ();
 		var array = Array.CreateInstance (element, children.Length);
 		Array.Copy (children, array, children.Length);
-		return array;
+		return isList ? Activator.CreateInstance (f.FieldType, array) : array;
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)
@@ -137,6 +150,19 @@ public static class MainScene
 		go.transform.parent = parent.transform;
 		go.AddComponent<Camera> ();
 		go.AddComponent<UICamera> ();
+	}
+
+	/// <summary>A tap on a text lands on what holds it and answers taps (a row of a list; NGUI's collider is on the row,
+	/// not on its label): the nearest with a button or an OnClick, up from the last active label showing that text.</summary>
+	static GameObject RowOfText (string text)
+	{
+		var label = Engine.AllActiveObjects ().LastOrDefault (g => g.GetComponents<UILabel> ().Any (l => l.printedText == text));
+		for (var t = label == null ? null : label.transform; t != null; t = t.parent) {
+			if (t.GetComponents<MonoBehaviour> ().Any (m => m is UIButton || m.GetType ().GetMethod ("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)) {
+				return t.gameObject;
+			}
+		}
+		return null;
 	}
 
 	/// <summary>Runs one command line; returns false on quit.</summary>
@@ -151,7 +177,7 @@ public static class MainScene
 		case "quit":
 			return false;
 		case "click":
-			if (!Engine.Click (rest)) {
+			if (!Engine.Click (rest) && !Engine.Click (RowOfText (rest))) {
 				output.WriteLine ("no active object named " + rest);
 			}
 			break;
@@ -170,6 +196,22 @@ public static class MainScene
 		case "url":
 			OuterUrlReceiver.Open (rest);
 			break;
+		case "type":
+			var target = words.Length > 1 ? Engine.FindActive (words [1]) : null;
+			var text = words.Length > 1 ? rest.Substring (words [1].Length).Trim () : "";
+			if (target != null && target.GetComponents<UIInput> ().Length > 0) {
+				target.GetComponents<UIInput> () [0].value = text;
+			} else if (target != null && target.GetComponents<UIProgressBar> ().Length > 0) {
+				// a slider dragged to the value and let go
+				var slider = target.GetComponents<UIProgressBar> () [0];
+				slider.value = float.Parse (text, System.Globalization.CultureInfo.InvariantCulture);
+				if (slider.onDragFinished != null) {
+					slider.onDragFinished ();
+				}
+			} else {
+				output.WriteLine ("no active input or slider named " + (words.Length > 1 ? words [1] : ""));
+			}
+			break;
 		case "wait":
 			Engine.RunFor (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
 			break;
@@ -177,7 +219,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();

@@ -11,10 +11,20 @@ public class EventDelegate
 	[NonSerialized] Callback mCallback;
 	public bool oneShot;
 
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
+
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { mCallback = call; }
-	public bool isValid { get { return mCallback != null; } }
-	public bool Execute() { if (mCallback == null) return false; mCallback(); return true; }
+	/// <summary>A delegate wired in a prefab: the named method of a script, called by name.</summary>
+	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
+	internal bool isWired { get { return mTarget != null; } }
+	public bool isValid { get { return mCallback != null || isWired; } }
+	public bool Execute()
+	{
+		if (mCallback == null && isWired) { ((Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName))(); return true; }
+		if (mCallback == null) return false; mCallback(); return true;
+	}
 	public void Set(Callback call) { mCallback = call; }
 
 	/// <summary>Runs each delegate of the list in order (one-shot ones are then removed).</summary>
@@ -83,7 +93,7 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	[SerializeField] string mNormalSprite;
 	/// <summary>A copy (Instantiate) does not keep the delegates added in code to the original, as they are not serialized.</summary>
-	public void OnAfterDeserialize() { onClick = new List<EventDelegate>(); }
+	public void OnAfterDeserialize() { onClick = onClick.FindAll(d => d != null && d.isWired); }
 	public void OnBeforeSerialize() { }
 	public string hoverSprite;
 	public string pressedSprite;
@@ -91,10 +101,10 @@ public class UIButton : UIButtonColor, ISerializationCallbackReceiver
 	[SerializeField] bool mIsEnabled = true;
 
 	public string normalSprite { get { return mNormalSprite; } set { mNormalSprite = value; if (mState == State.Normal) SetSprite(value); } }
-	/// <summary>Clickable: the component is enabled and the button not switched off.</summary>
+	/// <summary>Clickable: the component is enabled, the button not switched off and its collider, if any, enabled.</summary>
 	public bool isEnabled
 	{
-		get { return enabled && mIsEnabled; }
+		get { var col = NGUITools.Get<Collider>(gameObject); return enabled && mIsEnabled && (col == null || col.enabled); }
 		set
 		{
 			if (isEnabled == value) return;
