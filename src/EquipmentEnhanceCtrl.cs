@@ -129,7 +129,7 @@ public class EquipmentEnhanceCtrl: BasePageCtrl
             // dirty so it redraws after the move.
             equipmentListUi.Transition.OnTransitionStart = (isNext) => { Main.PageLock(); };
             equipmentListUi.Transition.OnTransitionFinish = (isNext) => {
-                Main.PageUnlock();
+                Main.PageUnlock(false);
                 equipmentListUi.Panel.SetDirty();
             };
             Main.SetBG(RES_KEY_BG);

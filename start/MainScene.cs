@@ -174,6 +174,15 @@ public static class MainScene
 				NGUIStandIn.NGUIScreen.Drag (from, to);
 			}
 			break;
+		case "hold":
+			// a long press: pressed, held a second, let go
+			if (!Engine.Send (rest, "OnPress", true)) {
+				output.WriteLine ("no active object named " + rest);
+				break;
+			}
+			Engine.RunFor (1f);
+			Engine.Send (rest, "OnPress", false);
+			break;
 		case "event":
 			MainCtrl.PostEvents (new ArgsPageEvent (words.Skip (1).ToArray ()));
 			break;
@@ -187,7 +196,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, hold NAME, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();
