@@ -285,6 +285,8 @@ public class MultiRoomLobbyCtrl : BasePageCtrl, IBackKeyEventReceiver
       UIDialogProcess.Delete();
       socket.UpdateInfo(body);
       RefreshRoom();
+      // ほかのメンバーに部屋の情報が変わったことを知らせる
+      socket.Send(new BPChangedRoomInfo());
     }, (isAppHandleError, errorCode) =>
     {
       UIDialogProcess.Delete();

@@ -107,6 +107,20 @@ public class MultiJobsTests
 			var battle = room.Battle;
 			Assert.True(battle.Cleared);
 			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, battle.PlayerIds);
+
+			// the cleared quest opens the next one: in a new room the owner picks the other quest from the lobby's list,
+			// and the member is told the room changed
+			TestData.Run("event change_page multi_room_type_select", "click createRoomButton", "click bg", "click formRoomButton", "click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			lock (server.State) room = server.State.Rooms.Last();
+			guest.Enter<RoomsJoinBody>(new RoomsJoinCond(room.Id));
+			var changed = false;
+			guest.Socket.OnChangedRoomInfo = () => changed = true;
+			var other = main.Model.Quest.GetNormalMultiQuestInfos().Single(q => q.id != room.QuestId);
+			Assert.Contains("button " + other.title, TestData.Run("click questPopupList", "show"));
+			Assert.Contains("label questTitleLabel: " + other.title, TestData.Run("click " + other.title, "show"));
+			TestData.RunUntil(() => changed);
+			Assert.Equal(other.id, room.QuestId);
 			Close(server);
 		}
 	}

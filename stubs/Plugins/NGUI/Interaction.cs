@@ -260,8 +260,22 @@ public class UIPopupList : UIWidgetContainer, ISerializationCallbackReceiver
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] string mSelectedItem;
 
+	[NonSerialized] List<GameObject> mShown = new List<GameObject>();
 	public void AddItem(string text) { AddItem(text, null); }
 	public void AddItem(string text, object data) { items.Add(text); itemData.Add(data); }
+	/// <summary>A tap opens the list: a labelled button for each item, named after it, that picks the item and closes the list.</summary>
+	void OnClick()
+	{
+		if (!enabled || mShown.Count > 0) return;
+		foreach (var text in items)
+		{
+			var item = new GameObject(text);
+			item.transform.SetParent(transform, false);
+			item.AddComponent<UILabel>().text = text;
+			EventDelegate.Add(item.AddComponent<UIButton>().onClick, () => { foreach (var go in mShown) Destroy(go); mShown.Clear(); value = text; });
+			mShown.Add(item);
+		}
+	}
 	public void Clear() { items.Clear(); itemData.Clear(); }
 	public object data { get { int i = items.IndexOf(mSelectedItem); return i >= 0 && i < itemData.Count ? itemData[i] : null; } }
 	public string value
