@@ -11,7 +11,8 @@ public class LabelActionButton : MonoBehaviour
 
 	private void Awake()
 	{
-		GetComponent<UIButton>().onClick.Add(new EventDelegate(OnClick));
+		// not named OnClick: the tap's OnClick message would run the action a second time
+		GetComponent<UIButton>().onClick.Add(new EventDelegate(OnButtonClick));
 	}
 
 	public void Setup(string text, Action onClick)
@@ -26,7 +27,7 @@ public class LabelActionButton : MonoBehaviour
 		gameObject.SetActive(false);
 	}
 
-	private void OnClick()
+	private void OnButtonClick()
 	{
 		if (onClick != null)
 		{

@@ -1,6 +1,7 @@
 using System.Linq;
 using GameServer;
 using Xunit;
+using Row = System.Collections.Generic.Dictionary<string, object>;
 
 /// <summary>The friends and clan jobs from the start, as a user reaches them from home.</summary>
 public class SocialJobsTests
@@ -15,7 +16,7 @@ public class SocialJobsTests
 			var b = server.State.Players.First(p => p.Name == "ボットB");
 			var c = server.State.Players.First(p => p.Name == "ボットC");
 			lock (server.State)
-				c["follows"].Add(new System.Collections.Generic.Dictionary<string, object> { ["id"] = server.State.NextId(), ["player_id"] = c.Id, ["target_id"] = me.Id });
+				c["follows"].Add(new Row { ["id"] = server.State.NextId(), ["player_id"] = c.Id, ["target_id"] = me.Id });
 
 			var shown = TestData.Run("event change_page menu_friend_top", "click searchButton", "type nameInput " + b.Player["player_code"], "click searchButton", "show");
 			Assert.Contains("nameLabel: ボットB", shown);
@@ -34,6 +35,129 @@ public class SocialJobsTests
 
 			shown = TestData.Run("event change_page menu_friend_top", "click blockListButton", "show");
 			Assert.Contains("nameLabel: インカ人", shown);
+		}
+	}
+
+	static Row Request(Clan clan, PlayerState p) =>
+		new Row { ["id"] = p.Id + 1, ["clan_id"] = clan.Id, ["player_id"] = p.Id };
+
+	[Fact]
+	public void OwnerEditsAnswersRequestsKicksHandsOverLeavesThenCreatesAndDisbands()
+	{
+		using (var server = Server.Start(0))
+		{
+			TestData.StartAtHome(server, "social-clan-owner");
+			var me = server.State.Accounts[0].Player;
+			var b = server.State.Players.First(p => p.Name == "ボットB");
+			var c = server.State.Players.First(p => p.Name == "ボットC");
+			var clan = server.State.ClanOf(me);
+			lock (server.State)
+				clan.Requests.AddRange(new[] { Request(clan, b), Request(clan, c) });
+
+			TestData.Run("event change_page clan_lobby", "click ConfigureButton", "type nameInput 夜明けの騎士団", "click positiveButton");
+			Assert.Equal("夜明けの騎士団", clan.Row["name"]);
+			Assert.Contains("titleLabel: 夜明けの騎士団", TestData.Run("show"));
+
+			// the requests, the last one shown first: ボットC is rejected, ボットB accepted
+			var shown = TestData.Run("click ApprovalListButton", "show");
+			Assert.Contains("nameLabel: ボットC", shown);
+			TestData.Run("click UIFriendCell(Clone)", "click ButtonOther", "click UIFriendCell(Clone)", "click ButtonPositive");
+			Assert.Empty(clan.Requests);
+			Assert.Equal(new[] { me.Id, b.Id }, clan.Members);
+
+			// ボットC joins meanwhile; the members: the last one, ボットC, is removed, ボットB gets the lead
+			lock (server.State)
+				clan.Members.Add(c.Id);
+			TestData.Run("event change_page clan_members", "click UIFriendCell(Clone)", "click ButtonPositive", "click ButtonPositive");
+			Assert.Equal(new[] { me.Id, b.Id }, clan.Members);
+			TestData.Run("click upperRightButton", "click UIFriendCell(Clone)", "click ButtonPositive");
+			Assert.Equal(b.Id, clan.Row["owner_player_id"]);
+			// one tap of the list's button asks once
+			shown = TestData.Run("event change_page clan_members", "click upperButton", "show");
+			Assert.Equal(1, shown.Split("UIDialogSelect(Clone)").Length - 1);
+			TestData.Run("click ButtonPositive");
+			Assert.Null(server.State.ClanOf(me));
+
+			TestData.Run("event change_page clan_lobby", "click createClanButton", "type nameInput 新しい団", "click positiveButton");
+			var mine = server.State.ClanOf(me);
+			Assert.Equal("新しい団", mine.Row["name"]);
+			TestData.Run("click memberListButton", "click upperLeftButton", "click ButtonPositive");
+			Assert.DoesNotContain(mine, server.State.Clans);
+		}
+	}
+
+	[Fact]
+	public void ClanFoundBySearchIsJoinedAtOnceOrAskedAndTheRequestRevoked()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "social-clan-join");
+			var me = server.State.Accounts[0].Player;
+			var b = server.State.Players.First(p => p.Name == "ボットB");
+			var clan = server.State.ClanOf(me);
+			lock (server.State)
+			{
+				clan.Members.Clear();
+				clan.Members.Add(b.Id);
+				clan.Row["owner_player_id"] = b.Id;
+			}
+
+			var shown = TestData.Run("event change_page clan_lobby", "click searchClanButton", "click positiveButton", "show");
+			Assert.Contains("nameLabel: はじまりの騎士団", shown);
+			TestData.Run("click UIClanCell(Clone)", "click ButtonPositive", "click ButtonPositive");
+			Assert.Contains(me.Id, clan.Members);
+			Assert.Equal(typeof(ClanLobbyCtrl), main.ActiveCtrlType);
+
+			// a clan that approves by hand: the join is a request, shown on the next visit, where it is revoked
+			lock (server.State)
+			{
+				clan.Members.Remove(me.Id);
+				clan.Row["is_auto_approval"] = false;
+			}
+			TestData.Run("event change_page home", "event change_page clan_lobby", "click searchClanButton", "click positiveButton", "click UIClanCell(Clone)", "click ButtonPositive", "click ButtonPositive");
+			Assert.Contains(clan.Requests, q => q.U("player_id") == me.Id);
+			Assert.Equal(typeof(HomeCtrl), main.ActiveCtrlType);
+			shown = TestData.Run("event change_page clan_lobby", "show");
+			Assert.Contains("titleLabel: DIC_CLAN_UNAPPROVED_CLAN_LIST_TITLE", shown);
+			TestData.Run("click UIClanCell(Clone)", "click ButtonPositive");
+			Assert.Empty(clan.Requests);
+			Assert.DoesNotContain(me.Id, clan.Members);
+		}
+	}
+
+	[Fact]
+	public void ClanChatShowsAMembersMessageSendsRefusesAnNgWordAndReports()
+	{
+		using (var server = Server.Start(0))
+		{
+			var main = TestData.StartAtHome(server, "social-chat");
+			var me = server.State.Accounts[0].Player;
+			var b = server.State.Players.First(p => p.Name == "ボットB");
+			var clan = server.State.ClanOf(me);
+			Row message;
+			lock (server.State)
+			{
+				clan.Members.Add(b.Id);
+				message = server.State.PostChat(server.State.ChatRoomOf(clan), b.Id, "よろしく");
+			}
+
+			TestData.Run("event change_page clan_lobby");
+			TestData.RunUntil(() => main.Model.Clan.Chat.State == ChatModel.States.Connected);
+			var shown = TestData.Run("click chatButton", "show");
+			Assert.Contains("textLabel: よろしく", shown);
+
+			TestData.Run("type textInput こんにちは", "click sendButton");
+			TestData.RunUntil(() => TestData.Run("show").Contains("textLabel: こんにちは"));
+			Assert.Contains(server.State.ChatRoomOf(clan).Messages, m => (string)m["body"] == "こんにちは");
+
+			TestData.Run("type textInput an ngword", "click sendButton");
+			TestData.RunUntil(() => TestData.Run("show").Contains("DIC_CLAN_CHAT_ERROR_MESSAGE_CONTAINS_NG_WORD"));
+			Assert.Equal(2, server.State.ChatRoomOf(clan).Messages.Count);
+
+			// another's message is tapped to report it
+			TestData.Run("click ButtonPositive", "click bg", "click ButtonPositive");
+			TestData.RunUntil(() => server.State.Reports.Count > 0);
+			Assert.Equal((me.Id, (ulong)message["id"]), server.State.Reports.Single());
 		}
 	}
 }

@@ -192,7 +192,9 @@ namespace GameServer
 		{
 			var c = State.ClanOf(p);
 			var requests = State.Clans.Sum(x => x.Requests.Count(q => q.U("player_id") == p.Id));
-			if (c == null) return new Row { ["is_join"] = false, ["join_request_count"] = requests > 0 ? (long?)requests : null };
+			// not a member: the clan asked to join, if any (the client shows it with a revoke)
+			var asked = State.Clans.FirstOrDefault(x => x.Requests.Any(q => q.U("player_id") == p.Id));
+			if (c == null) return new Row { ["is_join"] = false, ["clan"] = asked == null ? null : ClanView(asked), ["join_request_count"] = requests > 0 ? (long?)requests : null };
 			var ev = State.Table("event_chapters").FirstOrDefault(e => e.L("starts_at") <= State.NowMs && State.NowMs < e.L("ends_at"));
 			return new Row
 			{
@@ -287,6 +289,8 @@ namespace GameServer
 
 		object ClanLeave(Request r)
 		{
+			// leaving a clan only asked to join revokes the request
+			if (ClanById(r).Requests.RemoveAll(q => q.U("player_id") == r.Player.Id) > 0) return new Row();
 			RemoveMember(OwnClan(r, false), r.Player.Id);
 			return new Row();
 		}
