@@ -150,6 +150,19 @@ public static class MainScene
 		go.AddComponent<UICamera> ();
 	}
 
+	/// <summary>A tap on a text lands on what holds it and answers taps (a row of a list; NGUI's collider is on the row,
+	/// not on its label): the nearest with a button or an OnClick, up from the last active label showing that text.</summary>
+	static GameObject RowOfText (string text)
+	{
+		var label = Engine.AllActiveObjects ().LastOrDefault (g => g.GetComponents<UILabel> ().Any (l => l.printedText == text));
+		for (var t = label == null ? null : label.transform; t != null; t = t.parent) {
+			if (t.GetComponents<MonoBehaviour> ().Any (m => m is UIButton || m.GetType ().GetMethod ("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)) {
+				return t.gameObject;
+			}
+		}
+		return null;
+	}
+
 	/// <summary>Runs one command line; returns false on quit.</summary>
 	public static bool Command (string line, TextWriter output)
 	{
@@ -162,7 +175,7 @@ public static class MainScene
 		case "quit":
 			return false;
 		case "click":
-			if (!Engine.Click (rest)) {
+			if (!Engine.Click (rest) && !Engine.Click (RowOfText (rest))) {
 				output.WriteLine ("no active object named " + rest);
 			}
 			break;
@@ -182,12 +195,20 @@ public static class MainScene
 			OuterUrlReceiver.Open (rest);
 			break;
 		case "type":
-			var input = words.Length > 1 ? Engine.FindActive (words [1]) : null;
-			if (input == null || input.GetComponent<UIInput> () == null) {
-				output.WriteLine ("no active input named " + (words.Length > 1 ? words [1] : ""));
-				break;
+			var target = words.Length > 1 ? Engine.FindActive (words [1]) : null;
+			var text = words.Length > 1 ? rest.Substring (words [1].Length).Trim () : "";
+			if (target != null && target.GetComponents<UIInput> ().Length > 0) {
+				target.GetComponents<UIInput> () [0].value = text;
+			} else if (target != null && target.GetComponents<UIProgressBar> ().Length > 0) {
+				// a slider dragged to the value and let go
+				var slider = target.GetComponents<UIProgressBar> () [0];
+				slider.value = float.Parse (text, System.Globalization.CultureInfo.InvariantCulture);
+				if (slider.onDragFinished != null) {
+					slider.onDragFinished ();
+				}
+			} else {
+				output.WriteLine ("no active input or slider named " + (words.Length > 1 ? words [1] : ""));
 			}
-			input.GetComponent<UIInput> ().value = rest.Substring (words [1].Length).Trim ();
 			break;
 		case "wait":
 			Engine.RunFor (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
@@ -196,7 +217,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, type INPUT TEXT, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();
