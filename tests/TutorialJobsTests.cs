@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>A new player from the start: the title page, the policy, the tutorial with its offline battle, the name, home.</summary>
@@ -18,7 +19,10 @@ public class TutorialJobsTests
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			var main = TestData.OpenMainScene ("tutorial-tests", server.Port);
-			TestData.Run ("event TitleGameStartClick", "click acceptButton");
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (TitleCtrl) && main.IsNoLock ());
+			TestData.Run ("event TitleGameStartClick");
+			TestData.RunUntil (() => Engine.FindActive ("acceptButton") != null);
+			TestData.Run ("click acceptButton");
 			// download, prologue and scenario 1, then the battle (TutorialConnecter, no server) stops on the flick hint
 			UIDialogTutorialBattle hint = null;
 			NextHint (ref hint);
