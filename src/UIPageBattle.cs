@@ -283,7 +283,7 @@ public class UIPageBattle : MonoBehaviour
 		foreach (var pair in flickCellMap)
 		{
 			BattleCtrl.SendDelaySkill delay;
-			pair.Value.WaitingSkillNumber = delayExecSkillMap.TryGetValue(pair.Key, out delay) ? delay.skillNumber : 0;
+			pair.Value.WaitingSkillNumber = delayExecSkillMap.TryGetValue(pair.Key, out delay) ? delay.skillNumber : (ulong)SoldierSkillInfo.SkillType.None;
 		}
 	}
 

@@ -26,7 +26,8 @@ namespace GameServer
 
 	/// <summary>
 	/// One battle as the socket plays it. Players act only through their intents (UseSkill, UseSPSkill, SetTarget, StartWave,
-	/// ReplyContinue, Retire); the enemy hit strikes back at once. SP refills with time (SpPerSecond), SSP by 25 a skill.
+	/// ReplyContinue, Retire); the enemy hit strikes back at once. SP starts full (the client learns it only from the
+	/// units' views in the answers) and refills with time (SpPerSecond), SSP by 25 a skill.
 	/// Damage per hit: attack × the skill level's effect value / 100 − defence / 2, at least 1 (magic stats for an elemental effect);
 	/// effect types 100–199 heal instead. Enemies have their wave's max_hp and 20 × level attack and defence.
 	/// </summary>
@@ -70,7 +71,7 @@ namespace GameServer
 			foreach (var pid in battle.PlayerIds)
 			{
 				var p = state.FindPlayer(pid);
-				sp[pid] = (0, state.NowMs);
+				sp[pid] = (MaxSp, state.NowMs);
 				var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
 				foreach (var k in new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" })
 				{
