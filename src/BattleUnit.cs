@@ -20,8 +20,8 @@ public class BattleUnit : BaseUnit
 
     public enum UnitType
     {
-        Player,         // 自分のユニット
-        Member,         // 他プレイヤーのユニット
+        Player,         // 味方のユニット
+        Member = Player, // 味方 (TargetTypeExtension の呼び名: 敵でない側)
         Enemy,
     }
 

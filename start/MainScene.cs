@@ -79,7 +79,8 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names).
+	/// (an array field gets the children of the child path the value names, a component field the component of that child,
+	/// none when there is no such child).
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -108,6 +109,10 @@ public static class MainScene
 	static object ViewValue (Component c, string field, string text)
 	{
 		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		if (f != null && typeof (Component).IsAssignableFrom (f.FieldType)) {
+			var child = c.transform.Find (text);
+			return child == null ? null : child.GetComponent (f.FieldType);
+		}
 		if (f == null || !f.FieldType.IsArray) {
 			return text;
 		}

@@ -42,7 +42,7 @@ namespace GameServer
 		// BPUseSkillResult.ResultCodeType
 		const long Success = 0, SPNotEnough = 11, Recasting = 12, AllEnemiesAreDead = 14, InvalidTrigger = 21, SkillNotFound = 22, TargetNotFound = 23;
 		// BPBattleStateChangedType, BPValueFlagType
-		const ulong ImpositionOfSkill = 2, ImpositionOfSpecialSkill = 4, FlagDamage = 1, FlagRecovery = 2;
+		const ulong ChantStartOfSkill = 1, ImpositionOfSkill = 2, ImpositionOfSpecialSkill = 4, FlagDamage = 1, FlagRecovery = 2;
 		const ulong SpecialSkill = 200;
 		const long ContinueTimeoutMs = 30000;
 
@@ -168,6 +168,9 @@ namespace GameServer
 				trigger.Ssp = Math.Min(MaxSsp, trigger.Ssp + 25);
 			}
 			Result(Success);
+			// A skill with a cast time is announced as chanted first (the client starts its recast there).
+			if (!special && skill.U("cast_time") > 0)
+				outs.Add((BattleStateChanged, new Row { ["trigger"] = View(trigger, null), ["targets"] = new List<object>(), ["skill_id"] = number, ["type"] = ChantStartOfSkill }, true));
 			var hits = Math.Max(1UL, effect?.U("effect_count") ?? 1);
 			var magic = effect != null && effect.U("element") != 0;
 			var views = targets.Select(t => View(t, Enumerable.Range(0, (int)hits).Select(_ => heal ? Heal(trigger, t, value) : Hit(trigger, t, value, magic)).ToList())).ToList();
