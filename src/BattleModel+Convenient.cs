@@ -40,21 +40,21 @@ public partial class BattleModel
 		var leaderUnitAfter = playerUnitAfter.Find (d => d.Id () == beforeLeader.Id ());
 		if (leaderUnitAfter != null) {
 			// Reads the weapon from the already updated user inventory, not from the response.
-			var equipmentId = Model.User.GetEquipmentInventory (leaderUnitAfter.Id (), Equipments.EquipmentType.Weapon).EquipmentId();
+			var equipmentId = Model.User.GetEquipmentInventory (leaderUnitAfter.Id (), Equipments.EquipmentType.Weapon, 1).EquipmentId();
 			unitList.Add ( new BattleResultUnitInfo(beforeLeader, leaderUnitAfter, equipmentId) );
 		}
 
 		// メンバー1
 		var member1UnitAfter = playerUnitAfter.Find (d => d.Id () == beforeMember1.Id ());
 		if (member1UnitAfter != null) {
-			var equipmentId = Model.User.GetEquipmentInventory (member1UnitAfter.Id (), Equipments.EquipmentType.Weapon).EquipmentId();
+			var equipmentId = Model.User.GetEquipmentInventory (member1UnitAfter.Id (), Equipments.EquipmentType.Weapon, 1).EquipmentId();
 			unitList.Add ( new BattleResultUnitInfo(beforeMember1, member1UnitAfter, equipmentId) );
 		}
 
 		// メンバー2
 		var member2UnitAfter = playerUnitAfter.Find (d => d.Id () == beforeMember2.Id ());
 		if (member2UnitAfter != null) {
-			var equipmentId = Model.User.GetEquipmentInventory (member2UnitAfter.Id (), Equipments.EquipmentType.Weapon).EquipmentId();
+			var equipmentId = Model.User.GetEquipmentInventory (member2UnitAfter.Id (), Equipments.EquipmentType.Weapon, 1).EquipmentId();
 			unitList.Add ( new BattleResultUnitInfo(beforeMember2, member2UnitAfter, equipmentId) );
 		}
 

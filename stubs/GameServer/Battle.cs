@@ -22,6 +22,7 @@ namespace GameServer
 		}
 
 		internal Row StatusOf(Row unit) => UnitStatus(unit);
+		internal Row LeaderOf(PlayerState p) => Leader(p);
 	}
 
 	/// <summary>
@@ -74,15 +75,20 @@ namespace GameServer
 				sp[pid] = (MaxSp, state.NowMs);
 				var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
 				foreach (var k in new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" })
-				{
-					var u = p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k));
-					if (u == null) continue;
-					var s = server.StatusOf(u);
-					var unit = new Unit { Id = u.U("id"), PlayerId = pid, Hp = s.U("hp"), MaxHp = s.U("hp"), Attack = s.U("attack"), Defense = s.U("defense"), MagicAttack = s.U("magic_attack"), MagicDefense = s.U("magic_defense") };
-					foreach (var skill in server.UnitSkills(p, u)) unit.Skills[skill.U("number")] = skill;
-					players.Add(unit);
-				}
+					AddUnit(server, pid, p, p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k)));
 			}
+			// A solo room's partner lends its leader, which the player moves (and pays SP for) as one of its own.
+			if (state.FindPlayer(battle.Room.FriendId) is PlayerState partner)
+				AddUnit(server, battle.PlayerIds[0], partner, server.LeaderOf(partner));
+		}
+
+		void AddUnit(Server server, ulong pid, PlayerState p, Row u)
+		{
+			if (u == null) return;
+			var s = server.StatusOf(u);
+			var unit = new Unit { Id = u.U("id"), PlayerId = pid, Hp = s.U("hp"), MaxHp = s.U("hp"), Attack = s.U("attack"), Defense = s.U("defense"), MagicAttack = s.U("magic_attack"), MagicDefense = s.U("magic_defense") };
+			foreach (var skill in server.UnitSkills(p, u)) unit.Skills[skill.U("number")] = skill;
+			players.Add(unit);
 		}
 
 		/// <summary>Answers one intent of a player: (message type, payload, to every member or only the sender).</summary>

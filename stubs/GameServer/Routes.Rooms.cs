@@ -102,28 +102,32 @@ namespace GameServer
 			return battle;
 		}
 
-		/// <summary>RoomsBattleBody.Body: the players, the asking player's current party with its equipment, the waves.</summary>
+		/// <summary>RoomsBattleBody.Body: the players, the asking player's current party (with a solo room's partner's leader)
+		/// with its equipment, the waves.</summary>
 		object BattleBody(Request r)
 		{
 			var battle = BattleById(r);
 			var p = r.Player;
 			var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
-			var units = new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" }.Select(k => p["player_units"].FirstOrDefault(u => u.U("id") == party.U(k))).Where(u => u != null).ToList();
-			var slots = p["player_unit_equipments"].Where(e => units.Any(u => u.U("id") == e.U("player_unit_id"))).ToList();
-			var stocks = p["equipment_inventory"].Where(e => slots.Any(s => s.N("stock_equipment_id") == e.U("id"))).ToList();
+			var units = new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" }.Select(k => p["player_units"].FirstOrDefault(u => u.U("id") == party.U(k))).Where(u => u != null).Select(u => (owner: p, u)).ToList();
+			var partner = State.FindPlayer(battle.Room.FriendId);
+			if (partner != null) units.Add((partner, Leader(partner)));
+			var slots = units.SelectMany(x => x.owner["player_unit_equipments"].Where(e => x.u.U("id") == e.U("player_unit_id"))).ToList();
+			var stocks = units.SelectMany(x => x.owner["equipment_inventory"].Where(e => slots.Any(s => s.N("stock_equipment_id") == e.U("id")))).ToList();
 			return new Row
 			{
-				["players"] = battle.PlayerIds.Select(State.FindPlayer).Select(x => new Row { ["id"] = x.Id, ["name"] = x.Name, ["leader_unit_id"] = Leader(x)?["id"] }).ToList(),
+				["players"] = battle.PlayerIds.Select(State.FindPlayer).Append(partner).Where(x => x != null).Select(x => new Row { ["id"] = x.Id, ["name"] = x.Name, ["leader_unit_id"] = Leader(x)?["id"] }).ToList(),
 				["party"] = new Row
 				{
-					["player_units"] = units.Select(u =>
+					["player_units"] = units.Select(((PlayerState owner, Row u) x) =>
 					{
+						var (owner, u) = x;
 						var b = new Row(u);
 						var status = UnitStatus(u);
 						b["max_hp"] = status["hp"];
 						b["max_sp"] = 100UL; b["sp"] = 0UL; b["max_ssp"] = 100UL; b["ssp"] = 0UL;
 						b["element"] = UnitElement(u);
-						b["skills"] = UnitSkills(p, u);
+						b["skills"] = UnitSkills(owner, u);
 						return b;
 					}).ToList(),
 					["player_unit_equipments"] = slots, ["stock_equipments"] = stocks,

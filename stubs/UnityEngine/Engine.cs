@@ -145,6 +145,10 @@ namespace UnityEngine.StandIn
 		/// <summary>The active scene object with that name, or whose path ends with "A/B/C"; the last-created match wins.</summary>
 		public static GameObject FindActive(string nameOrPath)
 		{
+			// "NAME#N": the N-th of the active objects so named, in hierarchy order (as a screen lists them)
+			int hash = nameOrPath.LastIndexOf('#'), n;
+			if (hash > 0 && int.TryParse(nameOrPath.Substring(hash + 1), out n))
+				return ActiveObjects().Where(g => Matches(g, nameOrPath.Substring(0, hash))).Skip(n - 1).FirstOrDefault();
 			GameObject best = null;
 			foreach (var g in ActiveObjects()) if (Matches(g, nameOrPath) && (best == null || g.m_id > best.m_id)) best = g;
 			return best;
