@@ -79,8 +79,10 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names, a component field the component of that child,
-	/// none when there is no such child).
+	/// (an array or list field gets the children of the child path the value names, a reference field the object at that
+	/// path in the prefab, else the prefab of that path, as a cell prefab, a button's onClick=Script.Method a delegate to
+	/// that method of the script on the child or its nearest parent, as wired in the prefab); the word inactive leaves the
+	/// child inactive, as a template in a prefab; a reference field given none stays empty.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -92,6 +94,10 @@ public static class MainScene
 					var go = words [1] == "." ? Assets.Placeholder<GameObject> (words [0]) : NGUIStandIn.NGUIScreen.PrefabChild (words [0], words [1]);
 					var counts = new Dictionary<Type, int> ();
 					foreach (var word in words.Skip (2)) {
+						if (word == "inactive") {
+							go.SetActive (false);
+							continue;
+						}
 						var parts = word.Split (':', '=');
 						var type = types [parts [0]];
 						var n = counts [type] = counts.GetValueOrDefault (type) + 1;
@@ -109,18 +115,33 @@ public static class MainScene
 	static object ViewValue (Component c, string field, string text)
 	{
 		var f = c.GetType ().GetField (field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-		if (f != null && typeof (Component).IsAssignableFrom (f.FieldType)) {
-			var child = c.transform.Find (text);
-			return child == null ? null : child.GetComponent (f.FieldType);
+		if (f != null && f.FieldType == typeof (List<EventDelegate>)) {
+			// Script.Method: a delegate to that method of the script on the nearest of the child's parents that has it
+			var script = AppDomain.CurrentDomain.GetAssemblies ().Select (a => a.GetType (text.Substring (0, text.LastIndexOf ('.')))).First (t => t != null);
+			var holder = c.transform;
+			while (holder.parent != null && holder.GetComponents (script).Length == 0) {
+				holder = holder.parent;
+			}
+			var target = holder.GetComponents (script).FirstOrDefault () ?? holder.gameObject.AddComponent (script);
+			return new List<EventDelegate> { new EventDelegate ((MonoBehaviour)target, text.Substring (text.LastIndexOf ('.') + 1)) };
 		}
-		if (f == null || !f.FieldType.IsArray) {
+		if (f != null && typeof (UnityEngine.Object).IsAssignableFrom (f.FieldType)) {
+			// a reference: the object at that path in the prefab ("." the prefab itself), else the prefab of that path
+			if (text == "none") {
+				return null;
+			}
+			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
+			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
+		}
+		var isList = f != null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof (List<>);
+		if (f == null || !f.FieldType.IsArray && !isList) {
 			return text;
 		}
-		var element = f.FieldType.GetElementType ();
+		var element = isList ? f.FieldType.GetGenericArguments () [0] : f.FieldType.GetElementType ();
 		var children = c.transform.Find (text).Cast<Transform> ().Select (t => element == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (element)).ToArray ();
 		var array = Array.CreateInstance (element, children.Length);
 		Array.Copy (children, array, children.Length);
-		return array;
+		return isList ? Activator.CreateInstance (f.FieldType, array) : array;
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)
@@ -148,11 +169,28 @@ public static class MainScene
 				output.WriteLine ("no active object named " + rest);
 			}
 			break;
+		case "drag":
+			var from = Engine.FindActive (words [1]);
+			var to = words.Length > 2 ? Engine.FindActive (words [2]) : null;
+			if (from == null || to == null) {
+				output.WriteLine ("no active objects named " + rest);
+			} else {
+				NGUIStandIn.NGUIScreen.Drag (from, to);
+			}
+			break;
 		case "event":
 			MainCtrl.PostEvents (new ArgsPageEvent (words.Skip (1).ToArray ()));
 			break;
 		case "url":
 			OuterUrlReceiver.Open (rest);
+			break;
+		case "type":
+			var input = words.Length > 1 ? Engine.FindActive (words [1]) : null;
+			if (input == null || input.GetComponent<UIInput> () == null) {
+				output.WriteLine ("no active input named " + (words.Length > 1 ? words [1] : ""));
+				break;
+			}
+			input.GetComponent<UIInput> ().value = rest.Substring (words [1].Length).Trim ();
 			break;
 		case "wait":
 			Engine.RunFor (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
@@ -161,7 +199,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, type INPUT TEXT, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();

@@ -74,7 +74,7 @@ namespace GameServer
 				var p = state.FindPlayer(pid);
 				sp[pid] = (MaxSp, state.NowMs);
 				var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
-				foreach (var k in new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" })
+				foreach (var k in Server.PartySlots(battle))
 					AddUnit(server, pid, p, p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k)));
 			}
 			// A solo room's partner lends its leader, which the player moves (and pays SP for) as one of its own.

@@ -95,6 +95,9 @@ namespace GameServer
 			["expires_at"] = (ulong)room.ExpiresAt, ["token"] = playerId is ulong id ? room.Tokens[id] : null,
 		};
 
+		/// <summary>The party's places that fight: in a multi battle each player brings its leader (the battle page has four places).</summary>
+		internal static string[] PartySlots(Battle b) => b.Room.Solo ? new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" } : new[] { "player_unit1_id" };
+
 		Battle BattleById(Request r)
 		{
 			var battle = State.Battles.FirstOrDefault(b => b.Id == r.Id("id")) ?? throw new ApiError(404, (ulong)ErrorCodes.Unknown, "no such battle");
@@ -102,32 +105,45 @@ namespace GameServer
 			return battle;
 		}
 
-		/// <summary>RoomsBattleBody.Body: the players, the asking player's current party (with a solo room's partner's leader)
-		/// with its equipment, the waves.</summary>
+		/// <summary>RoomsBattleBody.Body: the players, the current parties of the battle's players (the asking player's
+		/// alone in a solo battle, with the partner's leader) with their equipment, the waves.</summary>
 		object BattleBody(Request r)
 		{
 			var battle = BattleById(r);
-			var p = r.Player;
-			var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
-			var units = new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" }.Select(k => p["player_units"].FirstOrDefault(u => u.U("id") == party.U(k))).Where(u => u != null).Select(u => (owner: p, u)).ToList();
+			var units = new List<(PlayerState p, Row u)>(); var slots = new List<Row>(); var stocks = new List<Row>();
+			foreach (var p in battle.Room.Solo ? new[] { r.Player } : battle.PlayerIds.Select(State.FindPlayer).ToArray())
+			{
+				var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
+				var own = PartySlots(battle).Select(k => p["player_units"].FirstOrDefault(u => u.U("id") == party.U(k))).Where(u => u != null).ToList();
+				var ownSlots = p["player_unit_equipments"].Where(e => own.Any(u => u.U("id") == e.U("player_unit_id"))).ToList();
+				units.AddRange(own.Select(u => (p, u)));
+				slots.AddRange(ownSlots);
+				stocks.AddRange(p["equipment_inventory"].Where(e => ownSlots.Any(s => s.N("stock_equipment_id") == e.U("id"))));
+			}
+			// a solo room's partner lends its leader
 			var partner = State.FindPlayer(battle.Room.FriendId);
-			if (partner != null) units.Add((partner, Leader(partner)));
-			var slots = units.SelectMany(x => x.owner["player_unit_equipments"].Where(e => x.u.U("id") == e.U("player_unit_id"))).ToList();
-			var stocks = units.SelectMany(x => x.owner["equipment_inventory"].Where(e => slots.Any(s => s.N("stock_equipment_id") == e.U("id")))).ToList();
+			if (partner != null)
+			{
+				var lent = Leader(partner);
+				var lentSlots = partner["player_unit_equipments"].Where(e => e.U("player_unit_id") == lent.U("id")).ToList();
+				units.Add((partner, lent));
+				slots.AddRange(lentSlots);
+				stocks.AddRange(partner["equipment_inventory"].Where(e => lentSlots.Any(s => s.N("stock_equipment_id") == e.U("id"))));
+			}
 			return new Row
 			{
 				["players"] = battle.PlayerIds.Select(State.FindPlayer).Append(partner).Where(x => x != null).Select(x => new Row { ["id"] = x.Id, ["name"] = x.Name, ["leader_unit_id"] = Leader(x)?["id"] }).ToList(),
 				["party"] = new Row
 				{
-					["player_units"] = units.Select(((PlayerState owner, Row u) x) =>
+					["player_units"] = units.Select(x =>
 					{
-						var (owner, u) = x;
+						var (p, u) = x;
 						var b = new Row(u);
 						var status = UnitStatus(u);
 						b["max_hp"] = status["hp"];
 						b["max_sp"] = 100UL; b["sp"] = 0UL; b["max_ssp"] = 100UL; b["ssp"] = 0UL;
 						b["element"] = UnitElement(u);
-						b["skills"] = UnitSkills(owner, u);
+						b["skills"] = UnitSkills(p, u);
 						return b;
 					}).ToList(),
 					["player_unit_equipments"] = slots, ["stock_equipments"] = stocks,
@@ -176,7 +192,7 @@ namespace GameServer
 			Touch(p.Player);
 			var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
 			var units = new List<object>();
-			foreach (var k in new[] { "player_unit1_id", "player_unit2_id", "player_unit3_id" })
+			foreach (var k in PartySlots(battle))
 			{
 				var u = p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k));
 				if (u == null) continue;
