@@ -25,6 +25,8 @@ public static class MainScene
 		foreach (var texts in new[] { "PageAcceptableUsePolicy", "PagePrivacyPolicy", "PageChatPolicy" }) {
 			Assets.SetFolderType (texts, typeof (TextAsset));
 		}
+		// the image cache's settings asset: its one group, the banners
+		Assets.Placeholder<DZCacheConf> ("Stylish/DZCache/CacheConf").groups = new[] { new DZCacheGroupConf { Name = "banner_images", MemoryLimitSize = 8 << 20, StorageLimitSize = 32 << 20 } };
 		LayViews (Path.Combine (AppContext.BaseDirectory, "views"));
 		Engine.OnLoadLevel = _ => Lay ();
 		Lay ();

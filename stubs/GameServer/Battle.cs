@@ -135,7 +135,8 @@ namespace GameServer
 					break;
 				case Retire:
 					outs.Add((Retired, new Row { ["player_id"] = playerId, ["retired_members"] = new List<object> { playerId } }, true));
-					Finish(false, outs, result: false);
+					// a solo client leaves the battle on the result that follows; a multi one on Retired
+					Finish(false, outs, result: Battle.Room.Solo);
 					break;
 			}
 			return outs;

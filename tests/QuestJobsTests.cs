@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// The quest jobs from the start, as a user drives them from home: the quest pages (chapters, event chapters, a key
+/// chapter, a scenario quest) and a solo quest with a helper, fought on the battle page to its result.
+/// </summary>
+public class QuestJobsTests
+{
+	/// <summary>Shows the screen until it holds the text (server answers come in on other threads); returns it.</summary>
+	static string ShowUntil (string text)
+	{
+		var screen = "";
+		TestData.RunUntil (() => (screen = TestData.Run ("show")).Contains (text));
+		Assert.Contains (text, screen);
+		return screen;
+	}
+
+	/// <summary>Home → quests → chapter 1 → the prologue (a scenario only) is cleared, and the next quest shows.</summary>
+	static void ClearPrologue ()
+	{
+		TestData.Run ("event change_page quest", "click chapterBaseCell(Clone)", "wait 5", "click baseCell(Clone)");
+		ShowUntil ("はじまりの草原");
+	}
+
+	static PlayerState Me (Server server) => server.State.Accounts [0].Player;
+
+	[Fact]
+	public void ScenarioQuestIsClearedAndAKeyChapterUnlockedOnTheQuestPages ()
+	{
+		using (var server = Server.Start (0)) {
+			// the player holds the key chapter's key (the present a new player gets)
+			var me = server.State.Accounts [0].Player;
+			me ["item_inventory"].Add (new Dictionary<string, object> { ["id"] = server.State.NextId (), ["player_id"] = me.Id, ["item_id"] = 101UL, ["count"] = 1UL });
+			TestData.StartAtHome (server, "quests-pages");
+			ClearPrologue ();
+			Assert.Contains (me ["quest_results"], q => q.U ("quest_id") == 1);
+
+			// the event tab: today's weekday chapter and the key chapter, locked until its key is used
+			var screen = TestData.Run ("click backButton", "click upperRightAreaButtonParent", "show");
+			Assert.Contains ("曜日の試練", screen);
+			Assert.Contains ("鍵の祠", screen);
+			TestData.Run ("click baseCell(Clone)#2");
+			ShowUntil ("releaseButton");
+			TestData.Run ("click releaseButton");
+			TestData.RunUntil (() => me ["player_released_chapters"].Any ());
+			Assert.Equal (5UL, me ["player_released_chapters"].Single ().U ("chapter_id"));
+			Assert.Equal (0UL, me ["item_inventory"].Single (i => i.U ("item_id") == 101).U ("count"));
+			TestData.Run ("click baseCell(Clone)#2", "wait 5");
+			ShowUntil ("鍵の祠・試練");
+		}
+	}
+
+	[Fact]
+	public void KeyChapterWithoutItsKeyIsNotReleased ()
+	{
+		using (var server = Server.Start (0)) {
+			TestData.StartAtHome (server, "quests-nokey");
+			TestData.Run ("event change_page quest", "click upperRightAreaButtonParent", "click baseCell(Clone)#2");
+			Assert.Contains ("DIC_QUEST_EVENT_NOKEY_DIALOG_MESSAGE_FORMAT1", ShowUntil ("ButtonPositive"));
+			Assert.DoesNotContain ("releaseButton", TestData.Run ("show"));
+			Assert.Empty (Me (server) ["player_released_chapters"]);
+		}
+	}
+
+	/// <summary>A flick up on the N-th unit's cell: its first main skill.</summary>
+	static void FlickUp (int cell)
+	{
+		var name = "flickCellBase(Clone)#" + cell;
+		Assert.True (Engine.Send (name, "OnPress", true));
+		Engine.Send (name, "OnDrag", new Vector2 (0, 100));
+		Engine.Send (name, "OnPress", false);
+	}
+
+	static BattleUnit[] Enemies () => UnityEngine.Object.FindObjectsOfType<BattleUnit> ().Where (u => u.Type == BattleUnit.UnitType.Enemy && u.IsAlive).ToArray ();
+
+	/// <summary>Quest 2 with a helper: from the partner list to the battle page.</summary>
+	static MainCtrl ToBattle (Server server, string name)
+	{
+		var main = TestData.StartAtHome (server, name);
+		ClearPrologue ();
+		TestData.Run ("click baseCell(Clone)#1");
+		ShowUntil ("ボットB");
+		TestData.Run ("click baseCell(Clone)#1");
+		ShowUntil ("enterButton");
+		TestData.Run ("click enterButton");
+		// the battle runs once the first wave's enemies stand
+		TestData.RunUntil (() => main.ActiveCtrlType == typeof (BattleCtrl) && Enemies ().Length > 0 && TestData.Run ("show").Contains ("pointLabel: 100"));
+		return main;
+	}
+
+	[Fact]
+	public void SoloQuestIsWonWithAHelperWhoIsFollowedFromTheResult ()
+	{
+		using (var server = Server.Start (0)) {
+			// the stand-in's enemies fall to one skill each
+			foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
+				foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
+					enemy ["max_hp"] = 1L;
+			var main = ToBattle (server, "quests-solo");
+			// the helper's leader fights beside the party
+			Assert.Contains ("ボットB", TestData.Run ("show"));
+			var gold = Me (server).Player.U ("gold");
+
+			// two waves: a target tapped and a skill flicked for each enemy
+			for (var cell = 1; main.ActiveCtrlType == typeof (BattleCtrl) && cell <= 3; cell++) {
+				var enemy = Enemies ().First ();
+				Engine.Send (main.gameObject.name, "OnTap", new TapGesture (enemy.gameObject));
+				FlickUp (cell);
+				TestData.RunUntil (() => !enemy.IsAlive || main.ActiveCtrlType != typeof (BattleCtrl));
+				TestData.RunUntil (() => Enemies ().Length > 0 || main.ActiveCtrlType != typeof (BattleCtrl));
+			}
+			var result = ShowUntil ("nextButton");
+			Assert.Equal (typeof (BattleResultCtrl), main.ActiveCtrlType);
+			Assert.Contains ("dropEquipCellBase(Clone)", result);
+			Assert.True (Me (server).Player.U ("gold") > gold);
+			Assert.Contains (Me (server) ["quest_results"], q => q.U ("quest_id") == 2);
+
+			// the quest's stamp card, then the helper, followed
+			TestData.Run ("click nextButton");
+			Assert.Contains ("はじまりの草原", ShowUntil ("closeButton"));
+			TestData.Run ("click closeButton");
+			ShowUntil ("followButton");
+			TestData.Run ("click followButton");
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (QuestCtrl));
+			var helper = server.State.Players.First (p => p.Name == "ボットB").Id;
+			Assert.Contains (Me (server) ["follows"], f => f.U ("target_id") == helper);
+		}
+	}
+
+	[Fact]
+	public void RetiredSoloQuestGoesBackToTheChapterListUncleared ()
+	{
+		using (var server = Server.Start (0)) {
+			var main = ToBattle (server, "quests-retire");
+			TestData.Run ("click menuButton");
+			ShowUntil ("ButtonPositive");
+			TestData.Run ("click ButtonPositive");
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (QuestCtrl));
+			Assert.Equal (typeof (QuestCtrl), main.ActiveCtrlType);
+			ShowUntil ("chapterBaseCell(Clone)");
+			Assert.DoesNotContain (Me (server) ["quest_results"], q => q.U ("quest_id") == 2);
+		}
+	}
+}
