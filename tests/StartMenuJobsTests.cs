@@ -18,7 +18,9 @@ public class StartMenuJobsTests
 			server.GivePresent (player, 3);
 			player ["player_mission_results"].Add (new System.Collections.Generic.Dictionary<string, object> { ["id"] = 1UL, ["player_id"] = player.Id, ["mission_id"] = 1UL, ["achieved_count"] = 3UL, ["mission_status"] = 1UL });
 
-			var main = TestData.StartAtHome (server, "startmenu");
+			// the start as typed: the title page's start reaches home (the master data's upsert is waited for)
+			var main = KnownDevice (server);
+			Assert.Contains ("UIPageHomeRoot(Clone)", TestData.Run ("event TitleGameStartClick", "show"));
 
 			// the download page put the master data into the database
 			Assert.Equal (server.State.Table ("characters").Count, CharactersPeer.RetrieveAll ().Count);
@@ -36,6 +38,16 @@ public class StartMenuJobsTests
 	}
 
 	static MainCtrl Main { get { return UnityEngine.Object.FindObjectOfType<MainCtrl> (); } }
+
+	/// <summary>The title page on a device the first seeded player has used (as TestData.StartAtHome, before the start).</summary>
+	static MainCtrl KnownDevice (GameServer.Server server)
+	{
+		server.State.Accounts [0].Uuid = "startmenu-device";
+		return TestData.OpenMainScene ("startmenu", server.Port, () => {
+			PlayerPrefs.SetString ("PP_ACCOUNT_UUID_KEY", "startmenu-device");
+			PlayerPrefs.SetInt ("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
+		});
+	}
 
 	[Fact]
 	public void MenuDownloadsAllClearsTheCacheAndGoesBackToTitle ()
@@ -77,11 +89,7 @@ public class StartMenuJobsTests
 		using (var server = GameServer.Server.Start (0)) {
 			// 503 Maintenance at the start: the maintenance dialog; its site button opens the maintenance page
 			server.State.Maintenance = true;
-			server.State.Accounts [0].Uuid = "startmenu-device";
-			TestData.OpenMainScene ("startmenu", server.Port, () => {
-				PlayerPrefs.SetString ("PP_ACCOUNT_UUID_KEY", "startmenu-device");
-				PlayerPrefs.SetInt ("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
-			});
+			KnownDevice (server);
 			Assert.Contains ("DIC_MAINTENANCE_DIALOG_TITLE", TestData.Run ("event TitleGameStartClick", "show"));
 			TestData.Run ("click ButtonPositive");
 			Assert.Equal (StylishRPG.URL.MAINTENANCE, Engine.LastOpenedUrl);
