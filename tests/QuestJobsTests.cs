@@ -68,6 +68,24 @@ public class QuestJobsTests
 		}
 	}
 
+	[Fact]
+	public void GuerrillaChapterIsListedOnlyInItsHour ()
+	{
+		using (var server = Server.Start (0)) {
+			// 12:50 in Japan, within the guerrilla event's hour (12-13)
+			var noon = new DateTimeOffset (2026, 12, 14, 12, 50, 0, TimeSpan.FromHours (9)).ToUnixTimeMilliseconds ();
+			server.State.FixedNowMs = noon;
+			TestData.StartAtHome (server, "quests-guerrilla");
+			var multiEvents = new[] { "event change_page multi_room_type_select", "click createRoomButton", "click upperRightAreaButtonParent", "show" };
+			Assert.Contains ("ゲリラ: 黄金スライム", TestData.Run (multiEvents));
+
+			// 13:10: the hour is over (the client reads the server's time from its next answer, at home)
+			server.State.FixedNowMs = noon + 20 * 60 * 1000;
+			TestData.Run ("event change_page home", "wait 1");
+			Assert.DoesNotContain ("ゲリラ: 黄金スライム", TestData.Run (multiEvents));
+		}
+	}
+
 	/// <summary>A flick up on the N-th unit's cell: its first main skill.</summary>
 	static void FlickUp (int cell)
 	{
