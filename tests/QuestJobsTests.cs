@@ -152,6 +152,29 @@ public class QuestJobsTests
 	}
 
 	[Fact]
+	public void FallenPartyContinuesTheBattle ()
+	{
+		using (var server = Server.Start (0)) {
+			// enemies whose blow fells a unit
+			foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
+				foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
+					enemy ["level"] = 1000L;
+			var main = ToBattle (server, "quests-continue");
+			var party = UnityEngine.Object.FindObjectsOfType<BattleUnit> ().Where (u => u.Type == BattleUnit.UnitType.Player && u.UnitID != 0).ToArray ();
+			for (var cell = 1; cell <= party.Length; cell++) {
+				FlickUp (cell);
+				TestData.RunUntil (() => party.Count (u => !u.IsAlive) >= cell);
+			}
+			ShowUntil ("continueButton");
+			TestData.Run ("click continueButton");
+			// the party stands again and the battle goes on
+			TestData.RunUntil (() => party.All (u => u.IsAlive) && !TestData.Run ("show").Contains ("continueButton"));
+			Assert.True (party.All (u => u.IsAlive));
+			Assert.Equal (typeof (BattleCtrl), main.ActiveCtrlType);
+		}
+	}
+
+	[Fact]
 	public void RetiredSoloQuestGoesBackToTheChapterListUncleared ()
 	{
 		using (var server = Server.Start (0)) {
