@@ -79,7 +79,7 @@ public static class MainScene
 	/// What the views' prefabs hold beyond their scripts' serialized fields (objects found by name, buttons whose names
 	/// give their roles): each line of views/*.txt is a prefab path, a child path in it ("." the prefab itself) and the
 	/// components on that child; a type named twice is two components, and Type:field=value sets that component's field
-	/// (an array field gets the children of the child path the value names, a reference field the object at that path in
+	/// (an array or list field gets the children of the child path the value names, a reference field the object at that path in
 	/// the prefab); the word inactive leaves the child inactive, as a template in a prefab.
 	/// </summary>
 	static void LayViews (string folder)
@@ -118,14 +118,15 @@ public static class MainScene
 			var t = text == "." ? c.transform.root : c.transform.root.Find (text);
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
-		if (f == null || !f.FieldType.IsArray) {
+		var list = f != null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof (List<>);
+		if (f == null || !f.FieldType.IsArray && !list) {
 			return text;
 		}
-		var element = f.FieldType.GetElementType ();
+		var element = list ? f.FieldType.GetGenericArguments () [0] : f.FieldType.GetElementType ();
 		var children = c.transform.Find (text).Cast<Transform> ().Select (t => element == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (element)).ToArray ();
 		var array = Array.CreateInstance (element, children.Length);
 		Array.Copy (children, array, children.Length);
-		return array;
+		return list ? Activator.CreateInstance (f.FieldType, array) : array;
 	}
 
 	static void AddCamera (GameObject parent, string name, string tag)
