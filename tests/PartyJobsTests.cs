@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GameServer;
 using Xunit;
@@ -25,6 +26,45 @@ public class PartyJobsTests
 			// back on the party's top, the third party's strip shows the units in their new slots
 			Assert.Contains ("button partyButton", screen);
 			Assert.EndsWith ("unit2\n  label unitTotalPowerLabel: 3300\n  label unitLevelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1\n  button unit3\n  label unitTotalPowerLabel: 3215\n  label unitLevelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1\n", screen);
+		}
+	}
+
+	[Fact]
+	public void EquipsAUnitAndSetsTheOptionalEquipment ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			TestData.StartAtHome (server, "party-jobs");
+			var player = server.State.Accounts [0].Player;
+			ulong leader = player ["parties"].Single (p => p.U ("number") == 1).U ("player_unit1_id"), other = player ["player_units"].Last ().U ("id");
+			Func<ulong, ulong, ulong?> slot = (unit, type) => player ["player_unit_equipments"].Single (e => e.U ("player_unit_id") == unit && e.U ("equipment_type") == type && e.U ("number") == 1).N ("stock_equipment_id");
+			Func<ulong?> optionalAccessory = () => player ["optional_equipments"].Single (o => o.U ("equipment_type") == 3 && o.U ("number") == 1).N ("stock_equipment_id");
+			var staff = slot (other, 1);
+			var armor = slot (leader, 2);
+			var ring = player ["equipment_inventory"].Single (e => e.U ("equipment_id") == 301001).U ("id");
+
+			// the optional accessories: the ring in the first slot
+			var screen = TestData.Run ("event change_page party", "click optionalEquipmentButton", "click accessoryTab", "click grid/baseEquipCell(Clone)",
+				"click cellPrefab(Clone)", "show");
+			Assert.Contains ("label equipmentName: 力の指輪", screen);
+			TestData.Run ("click okButton", "click enterButton");
+			Assert.Equal (ring, optionalAccessory ());
+
+			// the leader: the staff and an armour other units wear and the optional ring, each taken off where it was
+			TestData.Run ("click mainWeaponPlaceholder/baseEquipCell(Clone)", "click cellPrefab(Clone)", "click detachButton",
+				"click armorPlaceholder", "click cellPrefab(Clone)", "click detachButton", "click acce1", "click cellPrefab(Clone)", "click detachButton");
+			// leaving unsaved is held until the user agrees
+			screen = TestData.Run ("event change_page home", "show");
+			Assert.Contains ("label titleLabel: DIC_EQUIPMENT_CHANGE_DIALOG_TITLE", screen);
+			screen = TestData.Run ("click ButtonNegative", "show");
+			Assert.Contains ("UIPageEquipmentRoot(Clone)", screen);
+			screen = TestData.Run ("click enterButtton", "show");
+			Assert.Contains ("button optionalEquipmentButton", screen);
+			Assert.DoesNotContain ("label partyTotalPowerLabel: 51625", screen);
+			Assert.Equal (staff, slot (leader, 1));
+			Assert.Null (slot (other, 1));
+			Assert.NotEqual (armor, slot (leader, 2));
+			Assert.Equal (ring, slot (leader, 3));
+			Assert.Null (optionalAccessory ());
 		}
 	}
 }

@@ -125,6 +125,7 @@ namespace GameServer
 				first ??= party;
 			}
 			p.Player["selected_party_id"] = first["id"];
+			OpenOptionalSlots(p);
 			p.Player["leader_unit_id"] = units[0];
 			p.Player["gold"] = Convert.ToUInt64(State.Start["initial_gold"]);
 			p.Player["purchased_coin_service"] = Convert.ToUInt64(State.Start["initial_coin"]);
@@ -135,6 +136,14 @@ namespace GameServer
 			}
 			foreach (var m in State.Table("missions")) MissionResult(p, m.U("id"));
 			return PlayersSelf(p);
+		}
+
+		/// <summary>The optional (shared) equipment slots a player has open: two of each type, empty.</summary>
+		void OpenOptionalSlots(PlayerState p)
+		{
+			foreach (var type in new[] { EquipWeapon, EquipArmor, EquipAccessory })
+				for (ulong n = 1; n <= 2; n++)
+					p["optional_equipments"].Add(NewRow(new Row { ["player_id"] = p.Id, ["equipment_type"] = type, ["number"] = n, ["stock_equipment_id"] = null }));
 		}
 
 		/// <summary>Other players already on the server (data/start.json bots): named, initialized (three parties, the first selected), one owning a clan.</summary>
@@ -152,6 +161,7 @@ namespace GameServer
 					if (n == 1) p.Player["selected_party_id"] = party["id"];
 				}
 				foreach (var e in (List<object>)bot.GetValueOrDefault("equipments") ?? new List<object>()) AddEquipment(p, Convert.ToUInt64(e));
+				OpenOptionalSlots(p);
 				p.Player["leader_unit_id"] = units[0];
 				p.Player["name"] = bot["name"];
 				p.Player["tutorial"] = 100UL;
