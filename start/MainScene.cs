@@ -25,6 +25,8 @@ public static class MainScene
 		foreach (var texts in new[] { "PageAcceptableUsePolicy", "PagePrivacyPolicy", "PageChatPolicy" }) {
 			Assets.SetFolderType (texts, typeof (TextAsset));
 		}
+		// the image cache's settings asset: its one group, the banners
+		Assets.Placeholder<DZCacheConf> ("Stylish/DZCache/CacheConf").groups = new[] { new DZCacheGroupConf { Name = "banner_images", MemoryLimitSize = 8 << 20, StorageLimitSize = 32 << 20 } };
 		LayViews (Path.Combine (AppContext.BaseDirectory, "views"));
 		Engine.OnLoadLevel = _ => Lay ();
 		Lay ();
@@ -82,7 +84,7 @@ public static class MainScene
 	/// (an array or list field gets the children of the child path the value names, a reference field the object at that
 	/// path in the prefab, else the prefab of that path, as a cell prefab, a button's onClick=Script.Method a delegate to
 	/// that method of the script on the child or its nearest parent, as wired in the prefab); the word inactive leaves the
-	/// child inactive, as a template in a prefab.
+	/// child inactive, as a template in a prefab; a reference field given none stays empty.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -127,6 +129,9 @@ public static class MainScene
 		}
 		if (f != null && typeof (UnityEngine.Object).IsAssignableFrom (f.FieldType)) {
 			// a reference: the object at that path in the prefab ("." the prefab itself), else the prefab of that path
+			if (text == "none") {
+				return null;
+			}
 			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
@@ -188,6 +193,15 @@ public static class MainScene
 				NGUIStandIn.NGUIScreen.Drag (from, to);
 			}
 			break;
+		case "hold":
+			// a long press: pressed, held a second, let go
+			if (!Engine.Send (rest, "OnPress", true)) {
+				output.WriteLine ("no active object named " + rest);
+				break;
+			}
+			Engine.RunFor (1f);
+			Engine.Send (rest, "OnPress", false);
+			break;
 		case "event":
 			MainCtrl.PostEvents (new ArgsPageEvent (words.Skip (1).ToArray ()));
 			break;
@@ -217,7 +231,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, hold NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();

@@ -145,11 +145,15 @@ namespace UnityEngine.StandIn
 		/// <summary>The active scene object with that name, or whose path ends with "A/B/C"; the last-created match wins.</summary>
 		public static GameObject FindActive(string nameOrPath)
 		{
+			// "NAME#N": the N-th of the active objects so named, in hierarchy order (as a screen lists them)
+			int hash = nameOrPath.LastIndexOf('#'), n;
+			if (hash > 0 && int.TryParse(nameOrPath.Substring(hash + 1), out n))
+				return ActiveObjects().Where(g => Matches(g, nameOrPath.Substring(0, hash))).Skip(n - 1).FirstOrDefault();
 			GameObject best = null;
 			foreach (var g in ActiveObjects()) if (Matches(g, nameOrPath) && (best == null || g.m_id > best.m_id)) best = g;
 			return best;
 		}
-		/// <summary>A tap: the ClickHandlers, then the OnClick message. False if no such active object.</summary>
+		/// <summary>A tap: the ClickHandlers, then OnMouseDown (on an enabled collider) and the OnClick message. False if no such active object.</summary>
 		public static bool Click(string nameOrPath) { return Click(FindActive(nameOrPath)); }
 		public static bool Click(GameObject go)
 		{
@@ -158,6 +162,8 @@ namespace UnityEngine.StandIn
 			{
 				try { if (h(go)) break; } catch (Exception e) { Debug.LogException(e); }
 			}
+			var collider = go ? go.FindComponent(typeof(Collider)) as Collider : null;
+			if (collider != null && collider.enabled) go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			if (go) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return true;
 		}
