@@ -84,7 +84,7 @@ public static class MainScene
 	/// (an array or list field gets the children of the child path the value names, a reference field the object at that
 	/// path in the prefab, else the prefab of that path, as a cell prefab, a button's onClick=Script.Method a delegate to
 	/// that method of the script on the child or its nearest parent, as wired in the prefab); the word inactive leaves the
-	/// child inactive, as a template in a prefab.
+	/// child inactive, as a template in a prefab; a reference field given none stays empty.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -129,6 +129,9 @@ public static class MainScene
 		}
 		if (f != null && typeof (UnityEngine.Object).IsAssignableFrom (f.FieldType)) {
 			// a reference: the object at that path in the prefab ("." the prefab itself), else the prefab of that path
+			if (text == "none") {
+				return null;
+			}
 			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
