@@ -30,6 +30,24 @@ public class PartyJobsTests
 	}
 
 	[Fact]
+	public void LeavingThePartyUnsavedAsksAndThenDiscardsTheChange ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			var main = TestData.StartAtHome (server, "party-jobs");
+			var player = server.State.Accounts [0].Player;
+			var selected = player.Player.U ("selected_party_id");
+
+			// another party shown in the change counts as a change to the current party
+			var screen = TestData.Run ("event change_page party", "click partyButton", "click rightArrow", "event change_page home", "show");
+			Assert.Contains ("label titleLabel: DIC_PARTY_CHANGE_DIALOG_TITLE", screen);
+			TestData.Run ("click ButtonPositive");
+			Assert.Equal (typeof (HomeCtrl), main.ActiveCtrlType);
+			Assert.Equal (selected, player.Player.U ("selected_party_id"));
+			Assert.Equal (selected, main.Model.User.GetSelectedParty ().Id ());
+		}
+	}
+
+	[Fact]
 	public void EquipsAUnitAndSetsTheOptionalEquipment ()
 	{
 		using (var server = GameServer.Server.Start (0)) {
