@@ -68,4 +68,50 @@ public class EnhanceJobsTests
 			Assert.False((bool)sword["is_protected"]);
 		}
 	}
+
+	[Fact]
+	public void SellEquipmentThenExpandTheInventory()
+	{
+		using (var server = GameServer.Server.Start(0))
+		{
+			var player = Start(server);
+			var last = player["equipment_inventory"].Last();
+			var screen = TestData.Run("click SellEquipmentsButton", "click cellPrefab(Clone)", "click sellButton", "click enterButton", "show");
+			Assert.Contains("label messageLabelBase(Clone): DIC_EQUIPMENT_SALE_RESULT_DIALOG_NO_ITEMS_MESSAGE", screen);
+			Assert.DoesNotContain(last, player["equipment_inventory"]);
+			Assert.Equal(100100UL, player.Player.U("gold"));
+
+			screen = TestData.Run("click ButtonPositive", "click spreadInventoryButton", "click ButtonPositive", "show");
+			Assert.Contains("label messageLabelBase(Clone): DIC_EXPAND_BOX_DIALOG_RESULT_MESSAGE", screen);
+			Assert.Contains("label coinLabel: 9\n", screen);
+			Assert.Equal(5UL, player.Player.U("additional_equipment_inventory"));
+		}
+	}
+
+	[Fact]
+	public void AProtectedPieceIsNotPickedForSaleAndAnEquippedOneIsDetachedFirst()
+	{
+		using (var server = GameServer.Server.Start(0))
+		{
+			var player = server.State.Accounts[0].Player;
+			// the last piece of the list is リナ's weapon
+			var last = player["equipment_inventory"].Last();
+			var rina = player["player_units"].Single(u => u.U("character_id") == 2);
+			player["player_unit_equipments"].Single(e => e.U("player_unit_id") == rina.U("id") && e.U("equipment_type") == 1 && e.U("number") == 1)["stock_equipment_id"] = last["id"];
+			Start(server);
+
+			// an equipped piece asks to be detached, then it can be picked
+			var screen = TestData.Run("click SellEquipmentsButton", "click cellPrefab(Clone)", "show");
+			Assert.Contains("button detachButton", screen);
+			screen = TestData.Run("click detachButton", "click ButtonPositive", "click cellPrefab(Clone)", "show");
+			Assert.Contains("label badgeLabel: 1\n", screen);
+			Assert.Contains("button sellButton\n", screen);
+
+			// once protected (from its description, a long press away) it is no longer picked, nor can be
+			screen = TestData.Run("hold cellPrefab(Clone)", "click favoriteButton", "click backButton", "click cellPrefab(Clone)", "show");
+			Assert.True((bool)last["is_protected"]);
+			Assert.DoesNotContain("label badgeLabel", screen);
+			Assert.Contains("button sellButton (disabled)", screen);
+		}
+	}
 }
