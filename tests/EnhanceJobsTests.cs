@@ -76,6 +76,7 @@ public class EnhanceJobsTests
 		{
 			var player = Start(server);
 			var last = player["equipment_inventory"].Last();
+			var coins = player.Player.U("purchased_coin_service");
 			var screen = TestData.Run("click SellEquipmentsButton", "click cellPrefab(Clone)", "click sellButton", "click enterButton", "show");
 			Assert.Contains("label messageLabelBase(Clone): DIC_EQUIPMENT_SALE_RESULT_DIALOG_NO_ITEMS_MESSAGE", screen);
 			Assert.DoesNotContain(last, player["equipment_inventory"]);
@@ -83,7 +84,7 @@ public class EnhanceJobsTests
 
 			screen = TestData.Run("click ButtonPositive", "click spreadInventoryButton", "click ButtonPositive", "show");
 			Assert.Contains("label messageLabelBase(Clone): DIC_EXPAND_BOX_DIALOG_RESULT_MESSAGE", screen);
-			Assert.Contains("label coinLabel: 9\n", screen);
+			Assert.Contains("label coinLabel: " + (coins - 1) + "\n", screen);
 			Assert.Equal(5UL, player.Player.U("additional_equipment_inventory"));
 		}
 	}
