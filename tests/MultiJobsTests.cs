@@ -120,13 +120,14 @@ public class MultiJobsTests
 			Assert.Contains("button " + other.title, TestData.Run("click questPopupList", "show"));
 			Assert.Contains("label questTitleLabel: " + other.title, TestData.Run("click " + other.title, "show"));
 			TestData.RunUntil(() => changed);
+			Assert.True(changed);
 			Assert.Equal(other.id, room.QuestId);
 			Close(server);
 		}
 	}
 
 	[Fact]
-	public void PlayerSearchesARoomIsRefusedWhileItIsFullThenJoinsAndGetsReady()
+	public void PlayerSearchesARoomIsRefusedWhileItIsFullThenJoinsAndTogglesReady()
 	{
 		using (var server = Server.Start(0))
 		{
