@@ -108,8 +108,8 @@ public class MultiJobsTests
 			Assert.True(battle.Cleared);
 			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, battle.PlayerIds);
 
-			// the cleared quest opens the next one: in a new room the owner picks the other quest from the lobby's list,
-			// and the member is told the room changed
+			// the cleared quest opens the next one: in a new room the owner picks the other quest from the lobby's list and
+			// names the room, and the member is told each time
 			TestData.Run("event change_page multi_room_type_select", "click createRoomButton", "click bg", "click formRoomButton", "click enterButton");
 			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
 			lock (server.State) room = server.State.Rooms.Last();
@@ -122,6 +122,12 @@ public class MultiJobsTests
 			TestData.RunUntil(() => changed);
 			Assert.True(changed);
 			Assert.Equal(other.id, room.QuestId);
+			changed = false;
+			TestData.Run("click roomTitleButton", "type nameInput 竜狩り", "click okButton");
+			Assert.Contains("label roomTitleLabel: 竜狩り", TestData.Run("show"));
+			TestData.RunUntil(() => changed);
+			Assert.True(changed);
+			Assert.Equal("竜狩り", room.Title);
 			Close(server);
 		}
 	}
