@@ -25,6 +25,8 @@ public static class MainScene
 		foreach (var texts in new[] { "PageAcceptableUsePolicy", "PagePrivacyPolicy", "PageChatPolicy" }) {
 			Assets.SetFolderType (texts, typeof (TextAsset));
 		}
+		// the image cache's settings asset: its one group, the banners
+		Assets.Placeholder<DZCacheConf> ("Stylish/DZCache/CacheConf").groups = new[] { new DZCacheGroupConf { Name = "banner_images", MemoryLimitSize = 8 << 20, StorageLimitSize = 32 << 20 } };
 		LayViews (Path.Combine (AppContext.BaseDirectory, "views"));
 		Engine.OnLoadLevel = _ => Lay ();
 		Lay ();
@@ -188,6 +190,15 @@ public static class MainScene
 				NGUIStandIn.NGUIScreen.Drag (from, to);
 			}
 			break;
+		case "hold":
+			// a long press: pressed, held a second, let go
+			if (!Engine.Send (rest, "OnPress", true)) {
+				output.WriteLine ("no active object named " + rest);
+				break;
+			}
+			Engine.RunFor (1f);
+			Engine.Send (rest, "OnPress", false);
+			break;
 		case "event":
 			MainCtrl.PostEvents (new ArgsPageEvent (words.Skip (1).ToArray ()));
 			break;
@@ -217,7 +228,7 @@ public static class MainScene
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, hold NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();
