@@ -22,11 +22,13 @@ namespace GameServer
 		}
 
 		internal Row StatusOf(Row unit) => UnitStatus(unit);
+		internal Row LeaderOf(PlayerState p) => Leader(p);
 	}
 
 	/// <summary>
 	/// One battle as the socket plays it. Players act only through their intents (UseSkill, UseSPSkill, SetTarget, StartWave,
-	/// ReplyContinue, Retire); the enemy hit strikes back at once. SP refills with time (SpPerSecond), SSP by 25 a skill.
+	/// ReplyContinue, Retire); the enemy hit strikes back at once. SP starts full (the client learns it only from the
+	/// units' views in the answers) and refills with time (SpPerSecond), SSP by 25 a skill.
 	/// Damage per hit: attack × the skill level's effect value / 100 − defence / 2, at least 1 (magic stats for an elemental effect);
 	/// effect types 100–199 heal instead. Enemies have their wave's max_hp and 20 × level attack and defence.
 	/// </summary>
@@ -41,7 +43,7 @@ namespace GameServer
 		// BPUseSkillResult.ResultCodeType
 		const long Success = 0, SPNotEnough = 11, Recasting = 12, AllEnemiesAreDead = 14, InvalidTrigger = 21, SkillNotFound = 22, TargetNotFound = 23;
 		// BPBattleStateChangedType, BPValueFlagType
-		const ulong ImpositionOfSkill = 2, ImpositionOfSpecialSkill = 4, FlagDamage = 1, FlagRecovery = 2;
+		const ulong ChantStartOfSkill = 1, ImpositionOfSkill = 2, ImpositionOfSpecialSkill = 4, FlagDamage = 1, FlagRecovery = 2;
 		const ulong SpecialSkill = 200;
 		const long ContinueTimeoutMs = 30000;
 
@@ -70,18 +72,23 @@ namespace GameServer
 			foreach (var pid in battle.PlayerIds)
 			{
 				var p = state.FindPlayer(pid);
-				sp[pid] = (0, state.NowMs);
+				sp[pid] = (MaxSp, state.NowMs);
 				var party = p["parties"].First(x => x.U("id") == p.Player.U("selected_party_id"));
 				foreach (var k in Server.PartySlots(battle))
-				{
-					var u = p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k));
-					if (u == null) continue;
-					var s = server.StatusOf(u);
-					var unit = new Unit { Id = u.U("id"), PlayerId = pid, Hp = s.U("hp"), MaxHp = s.U("hp"), Attack = s.U("attack"), Defense = s.U("defense"), MagicAttack = s.U("magic_attack"), MagicDefense = s.U("magic_defense") };
-					foreach (var skill in server.UnitSkills(p, u)) unit.Skills[skill.U("number")] = skill;
-					players.Add(unit);
-				}
+					AddUnit(server, pid, p, p["player_units"].FirstOrDefault(x => x.U("id") == party.U(k)));
 			}
+			// A solo room's partner lends its leader, which the player moves (and pays SP for) as one of its own.
+			if (state.FindPlayer(battle.Room.FriendId) is PlayerState partner)
+				AddUnit(server, battle.PlayerIds[0], partner, server.LeaderOf(partner));
+		}
+
+		void AddUnit(Server server, ulong pid, PlayerState p, Row u)
+		{
+			if (u == null) return;
+			var s = server.StatusOf(u);
+			var unit = new Unit { Id = u.U("id"), PlayerId = pid, Hp = s.U("hp"), MaxHp = s.U("hp"), Attack = s.U("attack"), Defense = s.U("defense"), MagicAttack = s.U("magic_attack"), MagicDefense = s.U("magic_defense") };
+			foreach (var skill in server.UnitSkills(p, u)) unit.Skills[skill.U("number")] = skill;
+			players.Add(unit);
 		}
 
 		/// <summary>Answers one intent of a player: (message type, payload, to every member or only the sender).</summary>
@@ -128,7 +135,8 @@ namespace GameServer
 					break;
 				case Retire:
 					outs.Add((Retired, new Row { ["player_id"] = playerId, ["retired_members"] = new List<object> { playerId } }, true));
-					Finish(false, outs, result: false);
+					// a solo client leaves the battle on the result that follows; a multi one on Retired
+					Finish(false, outs, result: Battle.Room.Solo);
 					break;
 			}
 			return outs;
@@ -167,6 +175,9 @@ namespace GameServer
 				trigger.Ssp = Math.Min(MaxSsp, trigger.Ssp + 25);
 			}
 			Result(Success);
+			// A skill with a cast time is announced as chanted first (the client starts its recast there).
+			if (!special && skill.U("cast_time") > 0)
+				outs.Add((BattleStateChanged, new Row { ["trigger"] = View(trigger, null), ["targets"] = new List<object>(), ["skill_id"] = number, ["type"] = ChantStartOfSkill }, true));
 			var hits = Math.Max(1UL, effect?.U("effect_count") ?? 1);
 			var magic = effect != null && effect.U("element") != 0;
 			var views = targets.Select(t => View(t, Enumerable.Range(0, (int)hits).Select(_ => heal ? Heal(trigger, t, value) : Hit(trigger, t, value, magic)).ToList())).ToList();
