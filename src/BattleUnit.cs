@@ -21,7 +21,7 @@ public class BattleUnit : BaseUnit
     public enum UnitType
     {
         Player,         // 味方のユニット
-        Member = Player, // TargetTypeExtension names the same side Member
+        Member = Player, // 味方 (TargetTypeExtension の呼び名: 敵でない側)
         Enemy,
     }
 

@@ -106,7 +106,7 @@ namespace GameServer
 		}
 
 		/// <summary>RoomsBattleBody.Body: the players, the current parties of the battle's players (the asking player's
-		/// alone in a solo battle) with their equipment, the waves.</summary>
+		/// alone in a solo battle, with the partner's leader) with their equipment, the waves.</summary>
 		object BattleBody(Request r)
 		{
 			var battle = BattleById(r);
@@ -120,9 +120,19 @@ namespace GameServer
 				slots.AddRange(ownSlots);
 				stocks.AddRange(p["equipment_inventory"].Where(e => ownSlots.Any(s => s.N("stock_equipment_id") == e.U("id"))));
 			}
+			// a solo room's partner lends its leader
+			var partner = State.FindPlayer(battle.Room.FriendId);
+			if (partner != null)
+			{
+				var lent = Leader(partner);
+				var lentSlots = partner["player_unit_equipments"].Where(e => e.U("player_unit_id") == lent.U("id")).ToList();
+				units.Add((partner, lent));
+				slots.AddRange(lentSlots);
+				stocks.AddRange(partner["equipment_inventory"].Where(e => lentSlots.Any(s => s.N("stock_equipment_id") == e.U("id"))));
+			}
 			return new Row
 			{
-				["players"] = battle.PlayerIds.Select(State.FindPlayer).Select(x => new Row { ["id"] = x.Id, ["name"] = x.Name, ["leader_unit_id"] = Leader(x)?["id"] }).ToList(),
+				["players"] = battle.PlayerIds.Select(State.FindPlayer).Append(partner).Where(x => x != null).Select(x => new Row { ["id"] = x.Id, ["name"] = x.Name, ["leader_unit_id"] = Leader(x)?["id"] }).ToList(),
 				["party"] = new Row
 				{
 					["player_units"] = units.Select(x =>
