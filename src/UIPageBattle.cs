@@ -215,7 +215,6 @@ public class UIPageBattle : MonoBehaviour
 		foreach (var info in players)
 		{
 			var cell = U.Instantiate(flickCellBase.gameObject, flickCellTable.transform).GetComponent<UIPageBattleUnitFlickCell>();
-			cell.name = "FlickCell" + (flickCellMap.Count + 1);
 			cell.gameObject.SetActive(true);
 			cell.SetUp(info, isMulti, onUseSkill, null, info.UnitInfo.BodyID, charaThumbnailLoadHandler);
 			flickCellMap[info.UnitID] = cell;

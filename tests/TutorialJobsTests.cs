@@ -27,13 +27,13 @@ public class TutorialJobsTests
 			UIDialogTutorialBattle hint = null;
 			NextHint (ref hint);
 			var battle = main.GetComponent<TutorialConnecter> ().battleInfo;
-			TestData.Run ("wait 1", "click FlickCell2/main1SkillButton");
+			TestData.Run ("wait 1", "click main1SkillButton#2");
 			// waves 2 and 3; the boss's last blow, then the special skill hint, then the chain's
 			NextHint (ref hint);
 			Assert.Equal (3UL, battle.CurrentWaveNumber);
-			TestData.Run ("wait 1", "click FlickCell2/specialSkillButton");
+			TestData.Run ("wait 1", "click specialSkillButton#2");
 			NextHint (ref hint);
-			TestData.Run ("wait 1", "click FlickCell1/specialSkillButton", "click FlickCell3/specialSkillButton", "click FlickCell4/specialSkillButton");
+			TestData.Run ("wait 1", "click specialSkillButton#1", "click specialSkillButton#3", "click specialSkillButton#4");
 			// scenario 2, then the name
 			TestData.RunUntil (() => main.ActiveCtrlType == typeof (SignUpPlayerNameCtrl) && main.IsNoLock ());
 			Assert.True (battle.Enemies.All (e => e.HP == 0) && battle.Players.All (p => p.HP >= 1));
