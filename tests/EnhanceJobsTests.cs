@@ -115,4 +115,30 @@ public class EnhanceJobsTests
 			Assert.Contains("button sellButton (disabled)", screen);
 		}
 	}
+
+	[Fact]
+	public void EvolveAnItemListTheItemsAndDescribeACharacter()
+	{
+		using (var server = GameServer.Server.Start(0))
+		{
+			var player = Start(server);
+			// five crystals make a large one
+			var screen = TestData.Run("click ItemEvolutionListButton", "click 進化の結晶", "click evolutionButton", "show");
+			Assert.Contains("UIItemEvolutionResultDialog(Clone)\n", screen);
+			Assert.Equal(5UL, player["item_inventory"].Single(i => i.U("item_id") == 11).U("count"));
+			Assert.Equal(1UL, player["item_inventory"].Single(i => i.U("item_id") == 12).U("count"));
+
+			// the menu's item list: the items it shows, with what Bot A holds
+			screen = TestData.Run("click okButton", "event change_page menu", "event MenuItemListClick", "show");
+			Assert.Contains("UIPageItemsList(Clone)\n", screen);
+			Assert.Contains("label nameLabel: 精霊の欠片\n", screen);
+
+			// a long press on the last unit of a list (マルク, at his max level) describes him
+			screen = TestData.Run("event change_page enhance_top", "click CharacterEnhanceButton", "hold cellPrefab(Clone)", "show");
+			Assert.Contains("UICharaDescription(Clone)\n", screen);
+			Assert.Contains("label charactrDescriptionLabel: 黒魔道士\n", screen);
+			Assert.Contains("label levelLabel: DIC_LEVEL_EMPHASIZED_FORMAT1\n", screen);
+			Assert.Contains("UIPageCharacterListRoot(Clone)\n", TestData.Run("click backButton", "show"));
+		}
+	}
 }
