@@ -151,7 +151,7 @@ namespace GameServer
 		{
 			foreach (Row bot in (List<object>)State.Start["bots"])
 			{
-				var account = State.Register(null);
+				var account = State.Register(bot.GetValueOrDefault("device") as string);
 				var p = account.Player;
 				var units = ((List<object>)bot["characters"]).Select(c => AddUnit(p, Convert.ToUInt64(c)).U("id")).ToList();
 				for (ulong n = 1; n <= 3; n++)
