@@ -451,6 +451,7 @@ public sealed class MainCtrl : MonoBehaviour, IPageEventReceiver
         AddCtrl<ClanTransferAuthorityCtrl>();
         AddCtrl<ClanRequestsCtrl>();
         AddCtrl<ItemListCtrl>();
+        AddCtrl<DebugCtrl>();
     }
 
     [System.Diagnostics.Conditional("UNITY_EDITOR")]

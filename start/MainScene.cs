@@ -180,7 +180,7 @@ public static class MainScene
 		case "quit":
 			return false;
 		case "click":
-			if (!Engine.Click (rest) && !Engine.Click (RowOfText (rest))) {
+			if (!Engine.Click (rest) && !Engine.Click (RowOfText (rest)) && !ImmediateGUI.Tap (rest) && !SRDebugger.StandIn.Panel.Tap (rest)) {
 				output.WriteLine ("no active object named " + rest);
 			}
 			break;
@@ -229,6 +229,13 @@ public static class MainScene
 			break;
 		case "show":
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
+			// what OnGUI drew last frame, and the debug panel's options while it is shown
+			foreach (var button in ImmediateGUI.Buttons) {
+				output.WriteLine ("gui button " + button);
+			}
+			foreach (var option in SRDebugger.StandIn.Panel.Options) {
+				output.WriteLine ("debug panel option " + option.Name);
+			}
 			break;
 		default:
 			output.WriteLine ("commands: click NAME, hold NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");

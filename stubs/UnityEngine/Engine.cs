@@ -52,7 +52,7 @@ namespace UnityEngine.StandIn
 		public static int PendingWork { get { return Volatile.Read(ref s_work); } }
 
 		// ---- frames ----
-		/// <summary>Runs one frame: advances Time (frameCount+1, time+deltaTime), then posted actions, timed destroys, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys, level load.</summary>
+		/// <summary>Runs one frame: advances Time (frameCount+1, time+deltaTime), then posted actions, timed destroys, Start, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys, level load.</summary>
 		public static void Step()
 		{
 			s_mainThread = Environment.CurrentManagedThreadId;
@@ -67,6 +67,8 @@ namespace UnityEngine.StandIn
 			Coroutines.TickInvokes();
 			Coroutines.Tick();
 			Pass(list, "LateUpdate");
+			Pass(list, "OnGUI");
+			GUI.EndFrame();
 			Coroutines.EndOfFrame();
 			ProcessDestroys();
 			if (s_pendingLevel != null) LoadLevelNow();

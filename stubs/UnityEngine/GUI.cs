@@ -1,5 +1,5 @@
 // Engine stand-in (not the real engine): the immediate-mode GUI (GUI, GUILayout, styles and skins).
-// Headless: nothing is drawn and nothing is clicked, so buttons return false and fields return the value they were given.
+// Headless: nothing is drawn; a button answers a host's tap on its text (DebugMenu.Extra.cs), fields return the value they were given.
 using System;
 using System.Collections.Generic;
 
@@ -166,11 +166,11 @@ namespace UnityEngine
 		public static void Box(Rect position, string text) { }
 		public static void Box(Rect position, GUIContent content) { }
 		public static void Box(Rect position, string text, GUIStyle style) { }
-		public static bool Button(Rect position, string text) { return false; }
+		public static bool Button(Rect position, string text) { return Drawn(text); }
 		public static bool Button(Rect position, Texture image) { return false; }
-		public static bool Button(Rect position, GUIContent content) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
-		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return false; }
+		public static bool Button(Rect position, GUIContent content) { return Drawn(content.text); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return Drawn(text); }
+		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Drawn(content.text); }
 		public static bool RepeatButton(Rect position, string text) { return false; }
 		public static string TextField(Rect position, string text) { return text; }
 		public static string TextField(Rect position, string text, int maxLength) { return text; }
@@ -219,10 +219,10 @@ namespace UnityEngine
 		public static void Box(string text, params GUILayoutOption[] options) { }
 		public static void Box(GUIContent content, params GUILayoutOption[] options) { }
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Drawn(text); }
 		public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Drawn(content.text); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Drawn(text); }
 		public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }

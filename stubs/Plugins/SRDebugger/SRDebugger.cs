@@ -1,5 +1,9 @@
-// SRDebugger and SRF stand-in (not the maker's debug panel): the panel's visibility and open tab, with the visibility event the game listens to; nothing is drawn.
+// SRDebugger and SRF stand-in (not the maker's debug panel): the panel's visibility and open tab, with the visibility event the game listens to,
+// and its options tab: the methods of the game's SROptions.Current, listed by name and run by a host's tap while the panel is shown; nothing is drawn.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using SRDebugger;
 using SRDebugger.Services;
 
@@ -32,7 +36,37 @@ namespace SRDebugger
 		{
 			if (IsDebugPanelVisible == visible) return;
 			IsDebugPanelVisible = visible;
-			if (PanelVisibilityChanged != null) PanelVisibilityChanged(visible);
+			// a listener the engine has destroyed (a scene torn down without its OnDestroy) hears nothing
+			if (PanelVisibilityChanged != null)
+				foreach (Action<bool> h in PanelVisibilityChanged.GetInvocationList())
+					if (!(h.Target is UnityEngine.Object) || (UnityEngine.Object)h.Target) h(visible);
+		}
+	}
+}
+
+namespace SRDebugger.StandIn
+{
+	/// <summary>The host's side of the panel.</summary>
+	public static class Panel
+	{
+		static object Current { get { var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("SROptions")).FirstOrDefault(x => x != null); return t == null ? null : t.GetProperty("Current").GetValue(null); } }
+		/// <summary>The options the panel shows (none while it is hidden): the public methods without arguments of SROptions.Current.</summary>
+		public static IEnumerable<MethodInfo> Options
+		{
+			get
+			{
+				var current = DebugPanel.Panel.IsDebugPanelVisible ? Current : null;
+				if (current == null) return new MethodInfo[0];
+				return current.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(m => !m.IsSpecialName && m.GetParameters().Length == 0);
+			}
+		}
+		/// <summary>A tap on the option of that name: runs it; false if the panel shows no such option.</summary>
+		public static bool Tap(string name)
+		{
+			var option = Options.FirstOrDefault(m => m.Name == name);
+			if (option == null) return false;
+			option.Invoke(Current, null);
+			return true;
 		}
 	}
 }

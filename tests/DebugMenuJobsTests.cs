@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using GameServer;
+using Xunit;
+
+/// <summary>The debug menu's grants (DebugCtrl through the SRDebugger panel's SROptions), from the start (issue 13).</summary>
+public class DebugMenuJobsTests
+{
+	static MainCtrl Main { get { return UnityEngine.Object.FindObjectOfType<MainCtrl> (); } }
+
+	[Fact]
+	public void TitleButtonOpensTheDebugMenuWhoseGrantsLandOnTheServer ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			var player = server.State.Accounts [0].Player;
+			TestData.StartAtHome (server, "debugmenu");
+			// the debug button is drawn on the title page only
+			Assert.DoesNotContain ("gui button デバッグへ", TestData.Run ("show"));
+			Assert.Contains ("gui button デバッグへ", TestData.Run ("event change_page menu", "event MenuToTitleClick", "show"));
+
+			// the title's button opens the debug page on the SRDebugger panel, whose option opens the old menu
+			Assert.Contains ("debug panel option 旧デバッグ画面を開く", TestData.Run ("click デバッグへ", "show"));
+			Assert.Equal (typeof (DebugCtrl), Main.ActiveCtrlType);
+			Assert.Contains ("gui button ゲーム内設定", TestData.Run ("click 旧デバッグ画面を開く", "show"));
+
+			// the grants: gold, then every item a hundred, each with its success dialog
+			var screen = TestData.Run ("click ゲーム内設定", "click お金付与", "show");
+			Assert.Contains ("label messageLabelBase(Clone): 999999999 gold Added!", screen);
+			Assert.DoesNotContain ("gui button", screen);
+			Assert.Equal (999999999UL, player.Player.U ("gold"));
+			screen = TestData.Run ("click ButtonPositive", "click アイテム付与(全種類 * 100)", "show");
+			var items = server.State.Table ("items");
+			Assert.Contains ("label messageLabelBase(Clone): " + items.Count + " items Added!", screen);
+			Assert.All (items, i => Assert.True (player ["item_inventory"].Single (r => r.U ("item_id") == i.U ("id")).U ("count") >= 100));
+
+			// back to the game: the title page with its debug button
+			Assert.Contains ("gui button デバッグへ", TestData.Run ("click ButtonPositive", "click メニューへ", "click ゲームへ戻る", "show"));
+			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
+		}
+	}
+}
