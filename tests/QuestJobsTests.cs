@@ -68,6 +68,24 @@ public class QuestJobsTests
 		}
 	}
 
+	[Fact]
+	public void GuerrillaChapterIsListedOnlyInItsHour ()
+	{
+		using (var server = Server.Start (0)) {
+			// 12:50 in Japan, within the guerrilla event's hour (12-13)
+			var noon = new DateTimeOffset (2026, 12, 14, 12, 50, 0, TimeSpan.FromHours (9)).ToUnixTimeMilliseconds ();
+			server.State.FixedNowMs = noon;
+			TestData.StartAtHome (server, "quests-guerrilla");
+			var multiEvents = new[] { "event change_page multi_room_type_select", "click createRoomButton", "click upperRightAreaButtonParent", "show" };
+			Assert.Contains ("ゲリラ: 黄金スライム", TestData.Run (multiEvents));
+
+			// 13:10: the hour is over (the client reads the server's time from its next answer, at home)
+			server.State.FixedNowMs = noon + 20 * 60 * 1000;
+			TestData.Run ("event change_page home", "wait 1");
+			Assert.DoesNotContain ("ゲリラ: 黄金スライム", TestData.Run (multiEvents));
+		}
+	}
+
 	/// <summary>A flick up on the N-th unit's cell: its first main skill.</summary>
 	static void FlickUp (int cell)
 	{
@@ -130,6 +148,29 @@ public class QuestJobsTests
 			TestData.RunUntil (() => main.ActiveCtrlType == typeof (QuestCtrl));
 			var helper = server.State.Players.First (p => p.Name == "ボットB").Id;
 			Assert.Contains (Me (server) ["follows"], f => f.U ("target_id") == helper);
+		}
+	}
+
+	[Fact]
+	public void FallenPartyContinuesTheBattle ()
+	{
+		using (var server = Server.Start (0)) {
+			// enemies whose blow fells a unit
+			foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
+				foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
+					enemy ["level"] = 1000L;
+			var main = ToBattle (server, "quests-continue");
+			var party = UnityEngine.Object.FindObjectsOfType<BattleUnit> ().Where (u => u.Type == BattleUnit.UnitType.Player && u.UnitID != 0).ToArray ();
+			for (var cell = 1; cell <= party.Length; cell++) {
+				FlickUp (cell);
+				TestData.RunUntil (() => party.Count (u => !u.IsAlive) >= cell);
+			}
+			ShowUntil ("continueButton");
+			TestData.Run ("click continueButton");
+			// the party stands again and the battle goes on
+			TestData.RunUntil (() => party.All (u => u.IsAlive) && !TestData.Run ("show").Contains ("continueButton"));
+			Assert.True (party.All (u => u.IsAlive));
+			Assert.Equal (typeof (BattleCtrl), main.ActiveCtrlType);
 		}
 	}
 
