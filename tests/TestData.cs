@@ -15,6 +15,7 @@ static class TestData
 	{
 		Engine.Reset ();
 		Unibill.StandIn.TestStore.Reset ();
+		if (SRDebug.Instance != null) SRDebug.Instance.HideDebugPanel (); // a new program starts with the debug panel hidden
 		var data = Path.Combine (Path.GetTempPath (), name + "-" + Guid.NewGuid ().ToString ("N"));
 		var streaming = Path.Combine (data, "StreamingAssets");
 		Directory.CreateDirectory (streaming);
