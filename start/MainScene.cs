@@ -225,7 +225,16 @@ public static class MainScene
 			}
 			break;
 		case "wait":
-			Engine.RunFor (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
+			// as a user waits: the frames keep pace with the clock, so the server's answers over the sockets come in meanwhile
+			var seconds = double.Parse (rest, System.Globalization.CultureInfo.InvariantCulture);
+			var clock = System.Diagnostics.Stopwatch.StartNew ();
+			for (var waited = 0.0; waited < seconds; waited += Engine.FrameDelta) {
+				Engine.Step ();
+				var ahead = waited - clock.Elapsed.TotalSeconds;
+				if (ahead > 0) {
+					System.Threading.Thread.Sleep (TimeSpan.FromSeconds (ahead));
+				}
+			}
 			break;
 		case "show":
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
