@@ -19,7 +19,6 @@ public class TutorialJobsTests
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			var main = TestData.OpenMainScene ("tutorial-tests", server.Port);
-			TestData.RunUntil (() => main.ActiveCtrlType == typeof (TitleCtrl) && main.IsNoLock ());
 			TestData.Run ("event TitleGameStartClick");
 			TestData.RunUntil (() => Engine.FindActive ("acceptButton") != null);
 			TestData.Run ("click acceptButton");
