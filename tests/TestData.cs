@@ -15,6 +15,10 @@ static class TestData
 	{
 		Engine.Reset ();
 		Unibill.StandIn.TestStore.Reset ();
+		// a new program starts with the debug panel closed
+		if (SRDebug.Instance != null) {
+			SRDebug.Instance.HideDebugPanel ();
+		}
 		var data = Path.Combine (Path.GetTempPath (), name + "-" + Guid.NewGuid ().ToString ("N"));
 		var streaming = Path.Combine (data, "StreamingAssets");
 		Directory.CreateDirectory (streaming);

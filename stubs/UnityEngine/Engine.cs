@@ -50,6 +50,8 @@ namespace UnityEngine.StandIn
 		public static void BeginWork() { Interlocked.Increment(ref s_work); }
 		public static void EndWork() { if (Interlocked.Decrement(ref s_work) < 0) Interlocked.Exchange(ref s_work, 0); }
 		public static int PendingWork { get { return Volatile.Read(ref s_work); } }
+		/// <summary>Counts the Resets; outside work begun before the last one ends without posting or counting.</summary>
+		public static int Generation { get; private set; }
 
 		// ---- frames ----
 		/// <summary>Runs one frame: advances Time (frameCount+1, time+deltaTime), then posted actions, timed destroys, Start, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys, level load.</summary>
@@ -195,6 +197,7 @@ namespace UnityEngine.StandIn
 			PlayerPrefs.Forget();
 			Application.ResetState();
 			LastOpenedUrl = null; QuitRequested = false;
+			Generation++;
 		}
 
 		// ---- internals used by the engine types ----

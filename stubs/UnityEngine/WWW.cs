@@ -118,6 +118,7 @@ namespace UnityEngine
 
 			Engine.BeginWork();
 			string file = cacheFile;
+			int generation = Engine.Generation;
 			Task.Run(async () =>
 			{
 				byte[] got = null;
@@ -150,6 +151,7 @@ namespace UnityEngine
 				}
 				catch (OperationCanceledException) { fail = "Aborted"; }
 				catch (Exception e) { fail = e.InnerException != null ? e.InnerException.Message : e.Message; }
+				if (generation != Engine.Generation) return;
 				Engine.Post(() =>
 				{
 					respHeaders = hs;

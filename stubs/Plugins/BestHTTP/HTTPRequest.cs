@@ -52,11 +52,12 @@ namespace BestHTTP
 		{
 			State = HTTPRequestStates.Processing;
 			Engine.BeginWork();
-			Task.Run(() => Run());
+			var generation = Engine.Generation;
+			Task.Run(() => Run(generation));
 			return this;
 		}
 
-		async Task Run()
+		async Task Run(int generation)
 		{
 			HTTPResponse response = null;
 			using (var timeout = new CancellationTokenSource(Timeout))
@@ -93,7 +94,8 @@ namespace BestHTTP
 					response = null;
 				}
 			}
-			Engine.Post(() => { try { if (callback != null) callback(this, response); } finally { Engine.EndWork(); } });
+			if (generation == Engine.Generation)
+				Engine.Post(() => { try { if (callback != null) callback(this, response); } finally { Engine.EndWork(); } });
 		}
 
 		static HttpClient Client(TimeSpan connectTimeout)
