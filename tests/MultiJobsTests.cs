@@ -85,7 +85,7 @@ public class MultiJobsTests
 			var main = TestData.StartAtHome(server, "multi");
 			Assert.Contains("button createRoomButton", TestData.Run("event change_page multi_room_type_select", "show"));
 			Assert.Contains("label titleLabel: 竜の巣・前哨", TestData.Run("click createRoomButton", "show"));
-			Assert.Contains("button lineButton", TestData.Run("click bg", "show"));
+			Assert.Contains("button lineButton", TestData.Run("click baseCell(Clone)", "show"));
 			// the invitation goes to LINE (its text is a localized format: no dictionary ships, so the key stands for it)
 			TestData.Run("click lineButton");
 			Assert.StartsWith("http://line.me/R/msg/text/?", Engine.LastOpenedUrl);
@@ -108,12 +108,12 @@ public class MultiJobsTests
 			Assert.True(battle.Cleared);
 			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, battle.PlayerIds);
 
-			// the cleared quest opens the next one: in a new room the owner picks the other quest from the lobby's list and
-			// names the room, and the member is told each time
-			TestData.Run("event change_page multi_room_type_select", "click createRoomButton", "click bg", "click formRoomButton", "click enterButton");
+			// the result leads back to the reopened room (the other player offered to follow on the way); the cleared quest
+			// opened the next one: the owner picks it from the lobby's list and names the room, and the member is told each time
+			Assert.Contains("button followButton", TestData.Run("click nextButton", "show"));
+			TestData.Run("click okButton");
 			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
-			lock (server.State) room = server.State.Rooms.Last();
-			guest.Enter<RoomsJoinBody>(new RoomsJoinCond(room.Id));
+			Assert.Contains("ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
 			var changed = false;
 			guest.Socket.OnChangedRoomInfo = () => changed = true;
 			var other = main.Model.Quest.GetNormalMultiQuestInfos().Single(q => q.id != room.QuestId);
