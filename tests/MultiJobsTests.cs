@@ -113,6 +113,7 @@ public class MultiJobsTests
 			Assert.Contains("button followButton", TestData.Run("click nextButton", "show"));
 			TestData.Run("click okButton");
 			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB DIC_MULTI_LOBBY_READY"));
 			Assert.Contains("ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
 			var changed = false;
 			guest.Socket.OnChangedRoomInfo = () => changed = true;
