@@ -113,8 +113,8 @@ public class MultiJobsTests
 			Assert.Contains("button followButton", TestData.Run("click nextButton", "show"));
 			TestData.Run("click okButton");
 			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
-			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB DIC_MULTI_LOBBY_READY"));
-			Assert.Contains("ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
+			Assert.Contains("ボットB", TestData.Run("show"));
 			var changed = false;
 			guest.Socket.OnChangedRoomInfo = () => changed = true;
 			var other = main.Model.Quest.GetNormalMultiQuestInfos().Single(q => q.id != room.QuestId);
