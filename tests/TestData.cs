@@ -15,7 +15,10 @@ static class TestData
 	{
 		Engine.Reset ();
 		Unibill.StandIn.TestStore.Reset ();
-		if (SRDebug.Instance != null) SRDebug.Instance.HideDebugPanel (); // a new program starts with the debug panel hidden
+		// a new program starts with the debug panel closed
+		if (SRDebug.Instance != null) {
+			SRDebug.Instance.HideDebugPanel ();
+		}
 		var data = Path.Combine (Path.GetTempPath (), name + "-" + Guid.NewGuid ().ToString ("N"));
 		var streaming = Path.Combine (data, "StreamingAssets");
 		Directory.CreateDirectory (streaming);
