@@ -14,7 +14,7 @@ public class TutorialJobsTests
 		hint = Object.FindObjectOfType<UIDialogTutorialBattle> ();
 	}
 
-	[Fact (Skip = "passes alone; in the whole suite the title page sometimes stays locked after an earlier test (state left behind, not found yet)")]
+	[Fact]
 	public void NewPlayerPlaysTheTutorialBattleOfflineAndChoosesANameThenHome ()
 	{
 		using (var server = GameServer.Server.Start (0)) {
