@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -16,16 +15,10 @@ public class StartTests
 
 			MainScene.Open (data);
 			Engine.RunUntilIdle ();
-			var screen = new StringWriter ();
-			MainScene.Command ("show", screen);
-			Assert.Contains ("UIPageTitleRoot(Clone)", screen.ToString ());
+			Assert.Contains ("UIPageTitleRoot(Clone)", TestData.Run ("show"));
+			Assert.Contains ("button acceptButton", TestData.Run ("event TitleGameStartClick", "show"));
 
-			MainScene.Command ("event TitleGameStartClick", screen);
-			screen = new StringWriter ();
-			MainScene.Command ("show", screen);
-			Assert.Contains ("button acceptButton", screen.ToString ());
-
-			MainScene.Command ("click acceptButton", screen);
+			TestData.Run ("click acceptButton");
 			var main = UnityEngine.Object.FindObjectOfType<MainCtrl> ();
 			var until = DateTime.UtcNow.AddSeconds (30);
 			while (DateTime.UtcNow < until && main.ActiveCtrlType != typeof (DownloadCtrl) && main.ActiveCtrlType != typeof (TutorialCtrl)) {
