@@ -157,7 +157,8 @@ public class MultiJobsTests
 			TestData.Run("click baseCell(Clone)", "click enterButton");
 			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock() && owner.Socket.MemberIds.Length == 2);
 			Assert.Equal(new[] { owner.Id, main.Model.User.Player.Id() }, room.Members);
-			// a member who joins is counted ready; the ready button takes it back
+			// a member who joins is counted ready (the room's status tells it so); the ready button takes it back
+			TestData.RunUntil(() => TestData.Run("show").Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_CANCEL_READY"));
 			Assert.Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_CANCEL_READY", TestData.Run("show"));
 			Assert.Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_READY", TestData.Run("click readyButton", "show"));
 			TestData.RunUntil(() => !owner.Socket.IsAllPlayersReady);

@@ -196,6 +196,7 @@ namespace UnityEngine.StandIn
 			Assets.Clear();
 			PlayerPrefs.Forget();
 			Application.ResetState();
+			Input.ResetInputAxes();
 			LastOpenedUrl = null; QuitRequested = false;
 			Generation++;
 		}
