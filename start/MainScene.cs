@@ -168,6 +168,11 @@ public static class MainScene
 		return null;
 	}
 
+	static bool InUI (Transform t)
+	{
+		return t != null && (t.GetComponents<UIRoot> ().Length > 0 || InUI (t.parent));
+	}
+
 	/// <summary>Runs one command line; returns false on quit.</summary>
 	public static bool Command (string line, TextWriter output)
 	{
@@ -201,6 +206,14 @@ public static class MainScene
 			}
 			Engine.RunFor (1f);
 			Engine.Send (rest, "OnPress", false);
+			break;
+		case "tap":
+			// a tap on a 3D object of the world (an enemy, a unit at home): the scene's FingerGestures tap recognizer sits on
+			// MainCtrl's object and sends it OnTap with the object under the finger
+			var tapped = Engine.FindActive (rest);
+			if (tapped == null || !Engine.Send (Main.name, "OnTap", new TapGesture (tapped))) {
+				output.WriteLine ("no active object named " + rest);
+			}
 			break;
 		case "event":
 			MainCtrl.PostEvents (new ArgsPageEvent (words.Skip (1).ToArray ()));
@@ -238,6 +251,10 @@ public static class MainScene
 			break;
 		case "show":
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
+			// the world's objects that a tap can select (they have a collider and are outside the NGUI root)
+			foreach (var world in Engine.AllActiveObjects ().Where (g => g.GetComponents<Collider> ().Length > 0 && !InUI (g.transform))) {
+				output.WriteLine ("object " + world.name);
+			}
 			// what OnGUI drew last frame, and the debug panel's options while it is shown
 			foreach (var button in ImmediateGUI.Buttons) {
 				output.WriteLine ("gui button " + button);
@@ -247,7 +264,7 @@ public static class MainScene
 			}
 			break;
 		default:
-			output.WriteLine ("commands: click NAME, hold NAME, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
+			output.WriteLine ("commands: click NAME, hold NAME, tap OBJECT, type INPUT|SLIDER TEXT|VALUE, drag NAME ONTO, event ARG..., url URL, wait SECONDS, show, quit");
 			break;
 		}
 		Engine.RunUntilIdle ();

@@ -125,12 +125,14 @@ public class QuestJobsTests
 			Assert.Contains ("ボットB", TestData.Run ("show"));
 			var gold = Me (server).Player.U ("gold");
 
-			// two waves: a target tapped and a skill flicked for each enemy
+			// two waves: a target tapped (not the first enemy, whom the battle aims at by itself) and a skill flicked for each enemy
 			for (var cell = 1; main.ActiveCtrlType == typeof (BattleCtrl) && cell <= 3; cell++) {
-				var enemy = Enemies ().First ();
-				Engine.Send (main.gameObject.name, "OnTap", new TapGesture (enemy.gameObject));
+				var enemy = Enemies ().Last ();
+				Assert.Contains ("object " + enemy.name, TestData.Run ("show"));
+				TestData.Run ("tap " + enemy.name);
 				FlickUp (cell);
 				TestData.RunUntil (() => !enemy.IsAlive || main.ActiveCtrlType != typeof (BattleCtrl));
+				Assert.False (enemy.IsAlive);
 				TestData.RunUntil (() => Enemies ().Length > 0 || main.ActiveCtrlType != typeof (BattleCtrl));
 			}
 			var result = ShowUntil ("nextButton");
