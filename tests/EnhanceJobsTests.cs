@@ -139,6 +139,8 @@ public class EnhanceJobsTests
 			Assert.Contains("label charactrDescriptionLabel: 黒魔道士\n", screen);
 			Assert.Contains("label levelLabel: DIC_LEVEL_EMPHASIZED_FORMAT1\n", screen);
 			Assert.Contains("UIPageCharacterListRoot(Clone)\n", TestData.Run("click backButton", "show"));
+			// opened again, it shows the same
+			Assert.Equal(screen, TestData.Run("hold cellPrefab(Clone)", "show"));
 		}
 	}
 }

@@ -120,7 +120,8 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
-			foreach (var g in Tree(includeInactive)) { var c = g.FindComponent(type); if (c != null) return c; }
+			// a placeholder's script found again gets new references for those its page destroyed meanwhile
+			foreach (var g in Tree(includeInactive)) { var c = g.FindComponent(type); if (c != null) { if (g.m_placeholder) Placeholders.Fill(c); return c; } }
 			return m_placeholder && CanAdd(type) ? AddComponent(type) : null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
