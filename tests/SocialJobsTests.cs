@@ -158,6 +158,8 @@ public class SocialJobsTests
 			TestData.Run("click ButtonPositive", "click bg", "click ButtonPositive");
 			TestData.RunUntil(() => server.State.Reports.Count > 0);
 			Assert.Equal((me.Id, (ulong)message["id"]), server.State.Reports.Single());
+			// leaving the lobby closes its chat (a chat closed by the server later would ask to reconnect in the next test)
+			TestData.Run("event change_page home");
 		}
 	}
 }

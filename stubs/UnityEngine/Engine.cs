@@ -182,10 +182,12 @@ namespace UnityEngine.StandIn
 		/// <summary>Active scene objects in hierarchy order: roots in creation order, children in sibling order.</summary>
 		public static IEnumerable<GameObject> AllActiveObjects() { return ActiveObjects(); }
 
-		/// <summary>Destroys every scene object at once without callbacks; clears queues, time, caches and PlayerPrefs memory.</summary>
+		/// <summary>Ends the program (OnApplicationQuit), then destroys every scene object at once without other callbacks; clears queues, time, caches and PlayerPrefs memory.</summary>
 		public static void Reset()
 		{
-			// Objects kept across level loads (DontDestroyOnLoad) stay, as the process's statics that point at them do.
+			// The program before quits (its queued main-thread work is dropped). Objects kept across level loads
+			// (DontDestroyOnLoad) stay, as the process's statics that point at them do.
+			foreach (var mb in s_behaviours.ToArray()) if (!mb.m_destroyed) Guard(() => Life.Call(mb, "OnApplicationQuit"));
 			foreach (var g in s_objects) { if (g.transform.root.gameObject.m_dontDestroyOnLoad) continue; g.m_destroyed = true; foreach (var c in g.m_components) c.m_destroyed = true; }
 			s_objects.RemoveAll(g => g.m_destroyed); s_behaviours.RemoveAll(b => b.m_destroyed); s_destroyQueue.Clear(); s_timedDestroys.Clear();
 			Action a; while (s_posted.TryDequeue(out a)) { }
