@@ -168,11 +168,6 @@ public static class MainScene
 		return null;
 	}
 
-	static bool InUI (Transform t)
-	{
-		return t != null && (t.GetComponents<UIRoot> ().Length > 0 || InUI (t.parent));
-	}
-
 	/// <summary>Runs one command line; returns false on quit.</summary>
 	public static bool Command (string line, TextWriter output)
 	{
@@ -252,7 +247,7 @@ public static class MainScene
 		case "show":
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
 			// the world's objects that a tap can select (they have a collider and are outside the NGUI root)
-			foreach (var world in Engine.AllActiveObjects ().Where (g => g.GetComponents<Collider> ().Length > 0 && !InUI (g.transform))) {
+			foreach (var world in Engine.AllActiveObjects ().Where (g => g.GetComponents<Collider> ().Length > 0 && g.GetComponentInParent<UIRoot> () == null)) {
 				output.WriteLine ("object " + world.name);
 			}
 			// what OnGUI drew last frame, and the debug panel's options while it is shown
