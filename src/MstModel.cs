@@ -48,10 +48,9 @@ public class MstModel : BaseModel {
           return;
       }
       // 非同期でデータベースのupsert
-      // (BeginInvoke has no .NET counterpart: called on this thread, so the frames wait for it; its callbacks still go through MainThreadTask)
       var asyncTask = new MasterDataSyncDelegate(MasterDataSync);
-      asyncTask(response, response.GetFirstHeaderValue("X-MasterData-Version"),
-        onUpdatingCallback, onCompleteCallback, onFailCallback);
+      System.Threading.Tasks.Task.Run(() => asyncTask(response, response.GetFirstHeaderValue("X-MasterData-Version"),
+        onUpdatingCallback, onCompleteCallback, onFailCallback));
     });
   }
 

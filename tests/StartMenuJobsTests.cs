@@ -18,9 +18,11 @@ public class StartMenuJobsTests
 			server.GivePresent (player, 3);
 			player ["player_mission_results"].Add (new System.Collections.Generic.Dictionary<string, object> { ["id"] = 1UL, ["player_id"] = player.Id, ["mission_id"] = 1UL, ["achieved_count"] = 3UL, ["mission_status"] = 1UL });
 
-			// the start as typed: the title page's start reaches home (the master data's upsert is waited for)
+			// the start as typed: the title page's start, the download page (the master data's upsert runs in the background), home
 			var main = KnownDevice (server);
-			Assert.Contains ("UIPageHomeRoot(Clone)", TestData.Run ("event TitleGameStartClick", "show"));
+			TestData.Run ("event TitleGameStartClick");
+			TestData.RunUntil (() => TestData.Run ("show").Contains ("UIPageHomeRoot(Clone)"));
+			Assert.Contains ("UIPageHomeRoot(Clone)", TestData.Run ("show"));
 
 			// the download page put the master data into the database
 			Assert.Equal (server.State.Table ("characters").Count, CharactersPeer.RetrieveAll ().Count);
