@@ -21,6 +21,6 @@ public class AppConfig
     public static AppConfig Load()
     {
         var json = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "AppConfig.json"));
-        return System.Text.Json.JsonSerializer.Deserialize<AppConfig>(json, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
+        return JsonUtility.FromJson<AppConfig>(json);
     }
 }
