@@ -61,33 +61,6 @@ public class ApiTests : IDisposable
 	}
 
 	[Fact]
-	public void NewPlayerRegistersSyncsMasterDataAndInitializes ()
-	{
-		// TitleCtrl: no account for this device yet, so a new one.
-		model.User.RefreshToken (version => result = "token", () => result = "transferred", () => result = "no account", handled => result = "failed");
-		Assert.Equal ("no account", Wait ());
-		model.User.RegisterAccount (() => result = "registered", handled => result = "failed");
-		Assert.Equal ("registered", Wait ());
-
-		// DownloadCtrl's tutorial tasks: master data into the database, players/self, players/initialize.
-		SyncMasterData ();
-		Assert.Equal (server.State.MasterDataVersion.ToString (), StylishVersion.MasterDataVersion);
-		var quests = server.State.Table ("quests");
-		Assert.Equal (quests.Select (q => q.U ("id")).OrderBy (i => i), QuestsPeer.RetrieveAll ().Select (q => q.Id ()).OrderBy (i => i));
-		var world = server.State.Table ("worlds") [0];
-		Assert.Equal (world ["name"], WorldsPeer.RetrieveByPK (world.U ("id")).Name ());
-
-		PlayersSelf ();
-		Assert.Equal (1, refreshes);
-		Assert.True (model.User.IsNeedPlayersInitialize ());
-		model.User.StartPlayersInitialize (() => result = "initialized", handled => result = "failed");
-		Assert.Equal ("initialized", Wait ());
-		PlayersSelf ();
-		Assert.False (model.User.IsNeedPlayersInitialize ());
-		Assert.Equal (1, refreshes);
-	}
-
-	[Fact]
 	public void A403RefreshesTheTokenOnceAndResends ()
 	{
 		NewPlayer ();

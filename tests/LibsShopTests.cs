@@ -30,7 +30,7 @@ public class LibsShopTests : IDisposable
 	string Wait () { return TestData.Take (ref result); }
 
 	[Fact]
-	public void PurchaseIsRefusedAsUnpaidAndOnlyAPaidOneIsDelivered ()
+	public void PaidPurchaseIsDelivered ()
 	{
 		model.User.RegisterAccount (() => result = "registered", handled => result = "failed");
 		Assert.Equal ("registered", Wait ());
@@ -45,10 +45,6 @@ public class LibsShopTests : IDisposable
 		model.Shop.GetPurchasableProducts (products => { list = products.ToArray (); result = "listed"; }, handled => result = "failed");
 		Assert.Equal ("listed", Wait ());
 		Assert.NotEmpty (list);
-
-		model.Shop.Purchase (list[0]);
-		Assert.Equal (ShopModel.PurchaseError.Error.ToString (), Wait ());
-		Assert.False (PlayerPrefs.HasKey ("PP_RECEIPT"));
 
 		Unibill.StandIn.TestStore.PayNext (payload => server.State.MarkPaid (payload));
 		model.Shop.Purchase (list[0]);

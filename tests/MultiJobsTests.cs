@@ -163,7 +163,11 @@ public class MultiJobsTests
 			Assert.Contains("label readyButtonLabel: DIC_MULTI_LOBBY_BUTTON_READY", TestData.Run("click readyButton", "show"));
 			TestData.RunUntil(() => !owner.Socket.IsAllPlayersReady);
 			Assert.Equal(BPCompletedStatus.RoomLobbyNotReady, owner.Socket.CompletedStatusAtPlayerId(main.Model.User.Player.Id()));
-			Close(server);
+			// leaving the lobby leaves the room: the owner sees the member go
+			TestData.Run("event change_page multi_room_type_select");
+			TestData.RunUntil(() => owner.Socket.MemberIds.Length == 1);
+			Assert.Equal(new[] { owner.Id }, owner.Socket.MemberIds);
+			owner.Socket.Close();
 		}
 	}
 

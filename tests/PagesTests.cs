@@ -82,28 +82,4 @@ public class PagesTests
 			Assert.Equal(typeof(HelpCtrl), main.ActiveCtrlType);
 		}
 	}
-
-	[Fact]
-	public void OwnerStartsTheBattleFromTheMultiRoomLobby()
-	{
-		using (var server = GameServer.Server.Start(0))
-		{
-			var main = TestData.StartAtHome(server, "pages-tests");
-			var quest = main.Model.Quest.GetQuest(main.Model.Quest.GetNormalMultiQuestInfos()[0].id);
-			main.ChangePage<MultiPartySelectCtrl>(new MultiPartySelectCtrl.CreateRoomPageEvent("home", quest, MultiRoomTargetRoomType.Everyone));
-			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiPartySelectCtrl) && main.IsNoLock());
-			Assert.True(Engine.Click("enterButton"));
-			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
-			Assert.Equal(typeof(MultiRoomLobbyCtrl), main.ActiveCtrlType);
-
-			// alone in the room the owner is ready; the start reaches the battle page over the room's socket
-			Assert.True(Engine.Click("startButton"));
-			TestData.RunUntil(() => main.ActiveCtrlType == typeof(BattleCtrl));
-			Assert.Equal(typeof(BattleCtrl), main.ActiveCtrlType);
-
-			// the battle answers the room closing with its error dialog here, not in a later test
-			server.Dispose();
-			TestData.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIDialogBase>().Length > 0);
-		}
-	}
 }

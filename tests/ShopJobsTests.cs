@@ -74,6 +74,8 @@ public class ShopJobsTests
 			// the purchase history, from the menu's policies
 			var history = TestData.Run ("click ButtonPositive", "event change_page menu", "event MenuUsePolicyClick", "event PurchaseHistoryClick", "show");
 			Assert.Contains ("UIDialogPurchaseHistory(Clone)\n", history);
+			// the refused purchase left no receipt to send again
+			Assert.False (PlayerPrefs.HasKey ("PP_RECEIPT"));
 		}
 	}
 

@@ -35,6 +35,10 @@ public class SocialJobsTests
 
 			shown = TestData.Run("event change_page menu_friend_top", "click blockListButton", "show");
 			Assert.Contains("nameLabel: インカ人", shown);
+			// the rows in the list's order, each with its level; a row's unblock asks about that row's player
+			Assert.True(shown.IndexOf("nameLabel: インカ人") < shown.IndexOf("nameLabel: ジャワ原人"));
+			Assert.Contains("levelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1", shown);
+			Assert.Contains("titleLabel: ジャワ原人", TestData.Run("click unblockButton", "show"));
 		}
 	}
 

@@ -45,6 +45,8 @@ public class TutorialJobsTests
 			Assert.Contains ("nameLabel: Alice", TestData.Run ("show", "click ButtonPositive"));
 			Assert.Equal ("Alice", account.Player.Player ["name"]);
 			Assert.Equal ((ulong)TutorialClearType.DisplayedFirstLandedHome, account.Player.Player ["tutorial"]);
+			// the device keeps the new account, so the next start is this player's
+			Assert.Equal (account.Uuid, PlayerPrefs.GetString ("PP_ACCOUNT_UUID_KEY"));
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using NGUIStandIn;
 using UnityEngine;
@@ -87,26 +86,5 @@ public class UiTests
 		UIDialog.Create (res, UIDialog.DialogType.Select).Setup ("t", "m", pressed.Add);
 		Engine.Click ("ButtonPositive");
 		Assert.Equal (new[] { UIDialog.ButtonType.Negative, UIDialog.ButtonType.Positive }, pressed);
-	}
-
-	[Fact]
-	public void BlockListShowsEachBlockedPlayerAndARowsUnblockTapReportsThatRowsPlayer ()
-	{
-		var page = CreateView<UIPageBlockList> ("PageBlockList/UIPageBlockListRoot");
-		var thumbnails = new List<ulong> ();
-		var unblocked = new List<ulong> ();
-		page.Setup (new[] {
-			new BlockUserInfo (11, "Alice", 3, DateTime.Now, 1200, 101, 20),
-			new BlockUserInfo (22, "Bob", 5, DateTime.Now, 3400, 102, 40),
-		}, unblocked.Add, (charaId, set) => thumbnails.Add (charaId));
-		Engine.Step ();
-
-		var screen = NGUIScreen.Dump ();
-		Assert.True (screen.IndexOf ("label nameLabel: Alice\n") < screen.IndexOf ("label nameLabel: Bob\n"));
-		Assert.Contains ("label levelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1\n", screen);
-		Assert.Equal (new ulong[] { 101, 102 }, thumbnails);
-
-		Assert.True (Engine.Click ("unblockButton"));   // the last row's
-		Assert.Equal (new ulong[] { 22 }, unblocked);
 	}
 }
