@@ -81,6 +81,7 @@ public class EnhanceJobsTests
 			Assert.Contains("label messageLabelBase(Clone): DIC_EQUIPMENT_SALE_RESULT_DIALOG_NO_ITEMS_MESSAGE", screen);
 			Assert.DoesNotContain(last, player["equipment_inventory"]);
 			Assert.Equal(100100UL, player.Player.U("gold"));
+			Assert.Contains("label goldLabel: DIC_GOLD_FORMAT1 100100\n", screen);
 
 			screen = TestData.Run("click ButtonPositive", "click spreadInventoryButton", "click ButtonPositive", "show");
 			Assert.Contains("label messageLabelBase(Clone): DIC_EXPAND_BOX_DIALOG_RESULT_MESSAGE", screen);
@@ -137,7 +138,7 @@ public class EnhanceJobsTests
 			screen = TestData.Run("event change_page enhance_top", "click CharacterEnhanceButton", "hold cellPrefab(Clone)", "show");
 			Assert.Contains("UICharaDescription(Clone)\n", screen);
 			Assert.Contains("label charactrDescriptionLabel: 黒魔道士\n", screen);
-			Assert.Contains("label levelLabel: DIC_LEVEL_EMPHASIZED_FORMAT1\n", screen);
+			Assert.Contains("label levelLabel: DIC_LEVEL_EMPHASIZED_FORMAT1 50\n", screen);
 			Assert.Contains("UIPageCharacterListRoot(Clone)\n", TestData.Run("click backButton", "show"));
 			// opened again, it shows the same
 			Assert.Equal(screen, TestData.Run("hold cellPrefab(Clone)", "show"));

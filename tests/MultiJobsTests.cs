@@ -98,7 +98,7 @@ public class MultiJobsTests
 			var guest = new Guest(server, main);
 			guest.Enter<RoomsJoinBody>(new RoomsJoinCond(room.Id));
 			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
-			Assert.Contains("ボットA DIC_MULTI_LOBBY_LEADER DIC_MULTI_LOBBY_READY\\nDIC_COMMON_STATUS_RANK_FORMAT1 ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
+			Assert.Contains("ボットA DIC_MULTI_LOBBY_LEADER DIC_MULTI_LOBBY_READY\\nDIC_COMMON_STATUS_RANK_FORMAT1 1 ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
 
 			TestData.Run("click startButton");
 			guest.Fight();

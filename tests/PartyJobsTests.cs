@@ -25,7 +25,7 @@ public class PartyJobsTests
 			Assert.Equal (third.U ("id"), main.Model.User.GetSelectedParty ().Id ());
 			// back on the party's top, the third party's strip shows the units in their new slots
 			Assert.Contains ("button partyButton", screen);
-			Assert.EndsWith ("unit2\n  label unitTotalPowerLabel: 3300\n  label unitLevelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1\n  button unit3\n  label unitTotalPowerLabel: 3215\n  label unitLevelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1\n", screen);
+			Assert.EndsWith ("unit2\n  label unitTotalPowerLabel: 3300\n  label unitLevelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1 1\n  button unit3\n  label unitTotalPowerLabel: 3215\n  label unitLevelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1 1\n", screen);
 		}
 	}
 

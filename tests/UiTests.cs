@@ -103,7 +103,7 @@ public class UiTests
 
 		var screen = NGUIScreen.Dump ();
 		Assert.True (screen.IndexOf ("label nameLabel: Alice\n") < screen.IndexOf ("label nameLabel: Bob\n"));
-		Assert.Contains ("label levelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1\n", screen);
+		Assert.Contains ("label levelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1 20\n", screen);
 		Assert.Equal (new ulong[] { 101, 102 }, thumbnails);
 
 		Assert.True (Engine.Click ("unblockButton"));   // the last row's

@@ -141,8 +141,10 @@ public static class Localization
 		string val;
 		return mDictionary.TryGetValue(key, out val) ? val : key;
 	}
+	/// <summary>The entry formatted with the arguments; with no entry, the key followed by its arguments.</summary>
 	public static string Format(string key, params object[] parameters)
 	{
+		if (!Exists(key)) return parameters.Length == 0 ? key : key + " " + string.Join(" ", parameters);
 		var text = Get(key);
 		try { return string.Format(text, parameters); }
 		catch (FormatException) { return text; }
