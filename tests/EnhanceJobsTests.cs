@@ -55,6 +55,7 @@ public class EnhanceJobsTests
 			// at its max level it evolves; its description follows, where it is protected
 			screen = TestData.Run("click backButton", "click backButton", "click EquipmentEvolutionButton", "click cellPrefab(Clone)", "click evolutionButton", "click ButtonPositive", "wait 5", "click screenCollider", "show");
 			Assert.Contains("UIEquipmentDescription(Clone)\n", screen);
+			Assert.Contains("slider expSlider: 0\n", screen);
 			Assert.Equal((101002UL, 1UL), (sword.U("equipment_id"), sword.U("level")));
 			Assert.Equal(8UL, player["item_inventory"].Single(i => i.U("item_id") == 11).U("count"));
 			TestData.Run("click favoriteButton");
