@@ -34,9 +34,15 @@ public class DebugMenuJobsTests
 			Assert.Contains ("label messageLabelBase(Clone): " + items.Count + " items Added!", screen);
 			Assert.All (items, i => Assert.True (player ["item_inventory"].Single (r => r.U ("item_id") == i.U ("id")).U ("count") >= 100));
 
-			// back to the game: the title page with its debug button
+			// every character, the tutorial's cast too
+			TestData.Run ("click ButtonPositive", "click キャラクター付与(全キャラ)");
+			Assert.All (server.State.Table ("characters"), c => Assert.Contains (player ["player_units"], u => u.U ("character_id") == c.U ("id")));
+
+			// back to the game: the title page with its debug button; then a character list holds them all
 			Assert.Contains ("gui button デバッグへ", TestData.Run ("click ButtonPositive", "click メニューへ", "click ゲームへ戻る", "show"));
 			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
+			screen = TestData.Run ("event TitleGameStartClick", "event change_page enhance_top", "click CharacterEnhanceButton", "show");
+			Assert.Equal (player ["player_units"].Count, screen.Split ('\n').Count (l => l == "  button cellPrefab(Clone)"));
 		}
 	}
 }
