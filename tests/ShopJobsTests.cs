@@ -154,6 +154,8 @@ public class ShopJobsTests
 			var players = TestData.Run ("click upperRightAreaButtonParent", "show");
 			Assert.Contains ("label tilteLabel: 収穫祭", players);
 			Assert.Contains ("label nameLabel: ボットA\n  label statusTitle: DIC_RANKING_STATUS_EVENT_POINT\n  label statusLabel: 300", players);
+			var clans = TestData.Run ("click upperRightAreaButtonParent", "show");
+			Assert.Contains ("label nameLabel: はじまりの騎士団\n  label statusTitle: DIC_RANKING_STATUS_EVENT_POINT\n  label statusLabel: 300", clans);
 		}
 	}
 

@@ -154,7 +154,7 @@ namespace GameServer
 		Row Score(long rank, long value, PlayerState p, Clan c) => new()
 		{
 			["rank"] = rank, ["value"] = value,
-			["player"] = p == null ? null : new Row { ["id"] = p.Id, ["name"] = p.Name, ["leader_unit"] = LeaderUnit(p) },
+			["player"] = p == null || c != null ? null : new Row { ["id"] = p.Id, ["name"] = p.Name, ["leader_unit"] = LeaderUnit(p) },
 			["clan"] = c == null ? null : new Row { ["id"] = c.Id, ["name"] = c.Row["name"], ["leader_unit"] = p == null ? null : LeaderUnit(p) },
 		};
 
