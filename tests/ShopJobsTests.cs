@@ -18,8 +18,14 @@ public class ShopJobsTests
 			var player = server.State.Accounts [0].Player;
 			var units = player ["player_units"].Count;
 
-			// a single draw: the animation, tapped through, then the result page (a duplicate's bonus dialog closed)
-			var single = TestData.Run ("event change_page gacha", "click drawButtonSingle", "click gacha_animation_object(Clone)", "show");
+			// the second tab, the equipment gacha: ten draws for gold (the header shows it), ten equipment cells
+			var equipment = TestData.Run ("event change_page gacha", "click headerButtonBase(Clone)#2", "click drawButtonMulti", "wait 1", "click gacha_animation_object(Clone)", "show");
+			Assert.Contains ("label goldLabel: DIC_GOLD_FORMAT1 90000\n", equipment);
+			Assert.Equal (10, equipment.Split ('\n').Count (l => l == "  button equipmentCellBase(Clone)"));
+
+			// back to the top, rebuilt with the shown gacha's tab first, the character gacha's tab, then a single draw: the
+			// animation, tapped through, then the result page (a duplicate's bonus dialog closed)
+			var single = TestData.Run ("click backButton", "click headerButtonBase(Clone)#2", "click drawButtonSingle", "click gacha_animation_object(Clone)", "show");
 			Assert.Equal (55UL, Coins (player));
 			Assert.Equal (units + 1, player ["player_units"].Count);
 			Assert.Contains ("UIPageGachaResultRoot(Clone)\n", single);
