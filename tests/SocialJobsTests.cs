@@ -107,6 +107,7 @@ public class SocialJobsTests
 			TestData.Run("click UIClanCell(Clone)", "click ButtonPositive", "click ButtonPositive");
 			Assert.Contains(me.Id, clan.Members);
 			Assert.Equal(typeof(ClanLobbyCtrl), main.ActiveCtrlType);
+			Assert.DoesNotContain("UIClanCell", TestData.Run("show"));
 
 			// a clan that approves by hand: the join is a request, shown on the next visit, where it is revoked
 			lock (server.State)
