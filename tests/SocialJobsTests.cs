@@ -54,8 +54,9 @@ public class SocialJobsTests
 			lock (server.State)
 				clan.Requests.AddRange(new[] { Request(clan, b), Request(clan, c) });
 
-			TestData.Run("event change_page clan_lobby", "click ConfigureButton", "type nameInput 夜明けの騎士団", "click positiveButton");
+			TestData.Run("event change_page clan_lobby", "click ConfigureButton", "type nameInput 夜明けの騎士団", "click manualApprovalToggle", "click positiveButton");
 			Assert.Equal("夜明けの騎士団", clan.Row["name"]);
+			Assert.Equal(false, clan.Row["is_auto_approval"]);
 			Assert.Contains("titleLabel: 夜明けの騎士団", TestData.Run("show"));
 
 			// the requests, the last one shown first: ボットC is rejected, ボットB accepted

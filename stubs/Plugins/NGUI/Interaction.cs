@@ -152,28 +152,33 @@ public class UIButtonScale : MonoBehaviour
 	public float duration = 0.2f;
 }
 
-/// <summary>A checkbox: keeps its value and calls onChange when it changes.</summary>
+/// <summary>A checkbox: keeps its value and calls onChange when it changes; the active toggles of one group (not 0) are radio buttons.</summary>
 public class UIToggle : UIWidgetContainer, ISerializationCallbackReceiver
 {
 	public void OnAfterDeserialize() { onChange = new List<EventDelegate>(); }
 	public void OnBeforeSerialize() { }
 	public static UIToggle current;
+	public static List<UIToggle> list = new List<UIToggle>();
 	public int group;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] bool mValue;
 
+	void OnEnable() { list.Add(this); }
+	void OnDisable() { list.Remove(this); }
 	public bool value
 	{
 		get { return mValue; }
-		set
-		{
-			if (mValue == value) return;
-			mValue = value;
-			var was = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = was; }
-		}
+		set { if (group == 0 || value) Set(value); }
+	}
+	void Set(bool state)
+	{
+		if (mValue == state) return;
+		if (state && group != 0) foreach (var t in list.ToArray()) if (t != this && t.group == group) t.Set(false);
+		mValue = state;
+		var was = current;
+		current = this;
+		try { EventDelegate.Execute(onChange); }
+		finally { current = was; }
 	}
 	void OnClick() { if (enabled) value = !value; }
 }

@@ -52,7 +52,7 @@ namespace NGUIStandIn
 
 		/// <summary>
 		/// The active UI as text: for each page (a top-level child of a UIRoot; outside a UIRoot, the scene root), its name,
-		/// then each active label's text as shown, without NGUI's markup (as "label NAME: TEXT") each active button's name (as "button NAME", "(disabled)" when it can't be clicked) and each active slider's value (as "slider NAME: VALUE"), in hierarchy order.
+		/// then each active label's text as shown, without NGUI's markup (as "label NAME: TEXT") each active button's name (as "button NAME", "(disabled)" when it can't be clicked), each active slider's value (as "slider NAME: VALUE") and each active toggle's state (as "toggle NAME: on|off"), in hierarchy order.
 		/// </summary>
 		public static string Dump()
 		{
@@ -63,14 +63,16 @@ namespace NGUIStandIn
 				var label = NGUITools.Get<UILabel>(go);
 				var button = NGUITools.Get<UIButton>(go);
 				var slider = NGUITools.Get<UISlider>(go);
+				var toggle = NGUITools.Get<UIToggle>(go);
 				bool showLabel = label != null && label.enabled && label.printedText.Length > 0;
-				if (!showLabel && button == null && slider == null) continue;
+				if (!showLabel && button == null && slider == null && toggle == null) continue;
 				var page = PageOf(go);
 				List<string> l;
 				if (!lines.TryGetValue(page, out l)) { lines[page] = l = new List<string>(); pages.Add(page); }
 				if (button != null) l.Add("  button " + go.name + (button.isEnabled ? "" : " (disabled)"));
 				if (showLabel) l.Add("  label " + go.name + ": " + label.printedText.Replace("\r", "").Replace("\n", "\\n"));
 				if (slider != null) l.Add("  slider " + go.name + ": " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+				if (toggle != null) l.Add("  toggle " + go.name + ": " + (toggle.value ? "on" : "off"));
 			}
 			var sb = new StringBuilder();
 			foreach (var p in pages)
