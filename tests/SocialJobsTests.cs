@@ -37,7 +37,7 @@ public class SocialJobsTests
 			Assert.Contains("nameLabel: インカ人", shown);
 			// the rows in the list's order, each with its level; a row's unblock asks about that row's player
 			Assert.True(shown.IndexOf("nameLabel: インカ人") < shown.IndexOf("nameLabel: ジャワ原人"));
-			Assert.Contains("levelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1", shown);
+			Assert.Contains("levelLabel: DIC_COMMON_STATUS_LEVEL_FORMAT1 10\n", shown);
 			Assert.Contains("titleLabel: ジャワ原人", TestData.Run("click unblockButton", "show"));
 		}
 	}
@@ -58,8 +58,9 @@ public class SocialJobsTests
 			lock (server.State)
 				clan.Requests.AddRange(new[] { Request(clan, b), Request(clan, c) });
 
-			TestData.Run("event change_page clan_lobby", "click ConfigureButton", "type nameInput 夜明けの騎士団", "click positiveButton");
+			TestData.Run("event change_page clan_lobby", "click ConfigureButton", "type nameInput 夜明けの騎士団", "click manualApprovalToggle", "click positiveButton");
 			Assert.Equal("夜明けの騎士団", clan.Row["name"]);
+			Assert.Equal(false, clan.Row["is_auto_approval"]);
 			Assert.Contains("titleLabel: 夜明けの騎士団", TestData.Run("show"));
 
 			// the requests, the last one shown first: ボットC is rejected, ボットB accepted
@@ -111,6 +112,7 @@ public class SocialJobsTests
 			TestData.Run("click UIClanCell(Clone)", "click ButtonPositive", "click ButtonPositive");
 			Assert.Contains(me.Id, clan.Members);
 			Assert.Equal(typeof(ClanLobbyCtrl), main.ActiveCtrlType);
+			Assert.DoesNotContain("UIClanCell", TestData.Run("show"));
 
 			// a clan that approves by hand: the join is a request, shown on the next visit, where it is revoked
 			lock (server.State)
