@@ -41,7 +41,9 @@ public class DebugMenuJobsTests
 			// back to the game: the title page with its debug button; then a character list holds them all
 			Assert.Contains ("gui button デバッグへ", TestData.Run ("click ButtonPositive", "click メニューへ", "click ゲームへ戻る", "show"));
 			Assert.Equal (typeof (TitleCtrl), Main.ActiveCtrlType);
-			screen = TestData.Run ("event TitleGameStartClick", "event change_page enhance_top", "click CharacterEnhanceButton", "show");
+			TestData.Run ("event TitleGameStartClick");
+			TestData.RunUntil (() => Main.ActiveCtrlType == typeof (HomeCtrl) && Main.IsNoLock ());
+			screen = TestData.Run ("event change_page enhance_top", "click CharacterEnhanceButton", "show");
 			Assert.Equal (player ["player_units"].Count, screen.Split ('\n').Count (l => l == "  button cellPrefab(Clone)"));
 		}
 	}
