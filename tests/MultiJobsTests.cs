@@ -48,8 +48,9 @@ public class MultiJobsTests
 			TestData.RunUntil(() => open && Socket.MemberIds.Contains(Id));
 		}
 
-		/// <summary>Fights the battle with its units' attacks until it ends (the battle page of the first player loads and starts the waves).</summary>
-		public void Fight()
+		/// <summary>Fights the battle with its units' attacks until it ends (the battle page of the first player loads and starts the waves);
+		/// started runs once the first wave stands.</summary>
+		public void Fight(Action started = null)
 		{
 			TestData.RunUntil(() => Got.OfType<BPStartedBattle>().Any());
 			Socket.Send(new BPCompleted(Id, 100, BPCompletedStatus.Completed));
@@ -59,6 +60,7 @@ public class MultiJobsTests
 			while (!Got.OfType<BPBattleResult>().Any() && DateTime.UtcNow < until)
 			{
 				var wave = Got.OfType<BPStartedWave>().LastOrDefault();
+				if (wave != null && started != null) { started(); started = null; }
 				if (wave != null)
 					foreach (var u in wave.units.Where(u => ours.Contains(u.id)))
 						Socket.Send(new BPUseSkill(u.id, (ulong)SoldierSkillInfo.SkillType.Attack, null));
@@ -97,16 +99,33 @@ public class MultiJobsTests
 
 			var guest = new Guest(server, main);
 			guest.Enter<RoomsJoinBody>(new RoomsJoinCond(room.Id));
-			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
+			var quitter = new Guest(server, main, 2);
+			quitter.Enter<RoomsJoinBody>(new RoomsJoinCond(room.Id));
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットC"));
 			Assert.Contains("ボットA DIC_MULTI_LOBBY_LEADER DIC_MULTI_LOBBY_READY\\nDIC_COMMON_STATUS_RANK_FORMAT1 ボットB DIC_MULTI_LOBBY_READY", TestData.Run("show"));
 
 			TestData.Run("click startButton");
-			guest.Fight();
+			TestData.RunUntil(() => quitter.Got.OfType<BPStartedBattle>().Any());
+			quitter.Socket.Send(new BPCompleted(quitter.Id, 100, BPCompletedStatus.Completed));
+			// in the battle a member's chat shows on the owner's page, and the owner's own as the room sends it back; a member
+			// retires (the others are told) and the rest fight on to their result
+			guest.Fight(() =>
+			{
+				quitter.Socket.Send(new BPChat(quitter.Id, "よろしく"));
+				TestData.RunUntil(() => TestData.Run("show").Contains("label label: よろしく"));
+				Assert.Contains("label label: よろしく", TestData.Run("show"));
+				TestData.Run("type chatInput いくぞ", "click sendButton");
+				TestData.RunUntil(() => TestData.Run("show").Contains("textLabel: いくぞ"));
+				Assert.Contains("textLabel: いくぞ", TestData.Run("show"));
+				quitter.Socket.Send(new BPRetire());
+				TestData.RunUntil(() => TestData.Run("show").Contains("textLabel: DIC_BATTLE_RETIRE_RETIRED_ANY_PLAYER_MESSAGE"));
+				Assert.Contains("textLabel: DIC_BATTLE_RETIRE_RETIRED_ANY_PLAYER_MESSAGE", TestData.Run("show"));
+			});
 			TestData.RunUntil(() => TestData.Run("show").Contains("UIPageBattleResultRoot"));
 			Assert.Equal(typeof(BattleResultCtrl), main.ActiveCtrlType);
 			var battle = room.Battle;
 			Assert.True(battle.Cleared);
-			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id }, battle.PlayerIds);
+			Assert.Equal(new[] { main.Model.User.Player.Id(), guest.Id, quitter.Id }, battle.PlayerIds);
 
 			// the result leads back to the reopened room (the other player offered to follow on the way); the cleared quest
 			// opened the next one: the owner picks it from the lobby's list and names the room, and the member is told each time
@@ -115,6 +134,7 @@ public class MultiJobsTests
 			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
 			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB"));
 			Assert.Contains("ボットB", TestData.Run("show"));
+			Assert.DoesNotContain("ボットC", TestData.Run("show"));
 			var changed = false;
 			guest.Socket.OnChangedRoomInfo = () => changed = true;
 			var other = main.Model.Quest.GetNormalMultiQuestInfos().Single(q => q.id != room.QuestId);

@@ -59,6 +59,7 @@ namespace GameServer
 		public readonly Battle Battle;
 		public ulong Status = BeforeStart;
 		public readonly HashSet<ulong> Loaded = new();
+		readonly HashSet<ulong> retired = new();
 		readonly State state;
 		readonly List<Unit> players = new();
 		List<Unit> enemies = new();
@@ -134,9 +135,12 @@ namespace GameServer
 					outs.Add((Continued, new Row { ["bonuses"] = new List<object>(), ["count"] = (ulong)wave, ["units"] = players.Select(u => View(u, null)).ToList() }, true));
 					break;
 				case Retire:
-					outs.Add((Retired, new Row { ["player_id"] = playerId, ["retired_members"] = new List<object> { playerId } }, true));
-					// a solo client leaves the battle on the result that follows; a multi one on Retired
-					Finish(false, outs, result: Battle.Room.Solo);
+					retired.Add(playerId);
+					// the member leaves the room: its client goes back to the multi pages
+					Battle.Room.Members.Remove(playerId);
+					outs.Add((Retired, new Row { ["player_id"] = playerId, ["retired_members"] = retired.Cast<object>().ToList() }, true));
+					// a solo client leaves the battle on the result that follows; a multi one on Retired, while the others fight on
+					if (Battle.PlayerIds.All(retired.Contains)) Finish(false, outs, result: Battle.Room.Solo);
 					break;
 			}
 			return outs;
@@ -206,7 +210,7 @@ namespace GameServer
 				Status = BetweenWaves;
 				outs.Add((EndWave, new Row { ["won"] = true, ["continue_timeout"] = 0UL }, true));
 			}
-			else if (!players.Any(u => u.Alive))
+			else if (!players.Any(u => u.Alive && !retired.Contains(u.PlayerId)))
 			{
 				var continuable = state.Find("quests", Battle.QuestId)?.B("is_continuable") == true;
 				outs.Add((EndWave, new Row { ["won"] = false, ["continue_timeout"] = continuable ? (ulong)(state.NowMs + ContinueTimeoutMs) : 0UL }, true));
