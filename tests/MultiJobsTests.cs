@@ -144,7 +144,12 @@ public class MultiJobsTests
 			Assert.True(changed);
 			Assert.Equal(other.id, room.QuestId);
 			changed = false;
-			TestData.Run("click roomTitleButton", "type nameInput 竜狩り", "click okButton");
+			// an empty name is refused: the ok button is disabled and a tap on it does nothing
+			var dialog = TestData.Run("click roomTitleButton", "type nameInput", "show");
+			Assert.Contains("label errorLabel: DIC_ROOM_NAME_INPUT_DIALOG_ERROR_MESSAGE_EMPTY", dialog);
+			Assert.Contains("button okButton (disabled)", dialog);
+			Assert.Contains("UIDialogInputMultiRoomName", TestData.Run("click okButton", "show"));
+			TestData.Run("type nameInput 竜狩り", "click okButton");
 			Assert.Contains("label roomTitleLabel: 竜狩り", TestData.Run("show"));
 			TestData.RunUntil(() => changed);
 			Assert.True(changed);

@@ -17,7 +17,7 @@ namespace UnityEngine.StandIn
 		public static TextWriter Log { get; set; } = Console.Out;
 		/// <summary>Called after Application.LoadLevel has destroyed the scene (argument: the level name, or its index as text); lays the scene out again.</summary>
 		public static Action<string> OnLoadLevel;
-		/// <summary>Called in order by Click before the OnClick message; a handler returning true stops the later handlers.</summary>
+		/// <summary>Called in order by Click before the OnClick message; a handler returning true takes the tap: the later handlers, OnMouseDown and OnClick are not run (a tap that reaches nothing).</summary>
 		public static readonly List<Func<GameObject, bool>> ClickHandlers = new List<Func<GameObject, bool>>();
 		public static string LastOpenedUrl { get; set; }
 		public static bool QuitRequested { get; set; }
@@ -164,7 +164,7 @@ namespace UnityEngine.StandIn
 			if (go == null) return false;
 			foreach (var h in ClickHandlers.ToArray())
 			{
-				try { if (h(go)) break; } catch (Exception e) { Debug.LogException(e); }
+				try { if (h(go)) return true; } catch (Exception e) { Debug.LogException(e); }
 			}
 			var collider = go ? go.FindComponent(typeof(Collider)) as Collider : null;
 			if (collider != null && collider.enabled) go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);

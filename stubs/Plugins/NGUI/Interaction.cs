@@ -213,7 +213,7 @@ public class UISlider : UIProgressBar { }
 /// <summary>A text field: keeps its value, shows it on its label, calls onChange and onSubmit.</summary>
 public class UIInput : MonoBehaviour, ISerializationCallbackReceiver
 {
-	public void OnAfterDeserialize() { onChange = new List<EventDelegate>(); onSubmit = new List<EventDelegate>(); }
+	public void OnAfterDeserialize() { onChange = onChange.FindAll(d => d != null && d.isWired); onSubmit = onSubmit.FindAll(d => d != null && d.isWired); }
 	public void OnBeforeSerialize() { }
 	public static UIInput current;
 	/// <summary>The label showing the text (wired in the prefab).</summary>

@@ -19,9 +19,12 @@ namespace NGUIStandIn
 			Engine.ClickHandlers.Add(Tap);
 		}
 
-		/// <summary>What NGUI's camera does on a tap of go before OnClick: sets UICamera.current/currentCamera/hoveredObject/selectedObject/lastHit, then runs the onClick delegates of go's enabled buttons.</summary>
+		/// <summary>What NGUI's camera does on a tap of go before OnClick: sets UICamera.current/currentCamera/hoveredObject/selectedObject/lastHit, then runs the onClick delegates of go's enabled buttons; true (the tap reaches nothing) on a disabled button.</summary>
 		public static bool Tap(GameObject go)
 		{
+			// a disabled button's collider is off: the tap reaches nothing
+			var button = NGUITools.Get<UIButton>(go);
+			if (button != null && !button.isEnabled) return true;
 			UICamera cam = null;
 			UICamera.list.RemoveAll(c => !c);
 			foreach (var c in UICamera.list) if (c.cachedCamera == null || (c.cachedCamera.cullingMask & (1 << go.layer)) != 0) { cam = c; break; }
