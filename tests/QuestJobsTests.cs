@@ -167,7 +167,8 @@ public class QuestJobsTests
 				FlickUp (cell);
 				TestData.RunUntil (() => party.Count (u => !u.IsAlive) >= cell);
 			}
-			ShowUntil ("continueButton");
+			// the time left to answer, in seconds
+			Assert.Contains ("label timeoutLabel: 30", ShowUntil ("continueButton"));
 			TestData.Run ("click continueButton");
 			// the party stands again and the battle goes on
 			TestData.RunUntil (() => party.All (u => u.IsAlive) && !TestData.Run ("show").Contains ("continueButton"));

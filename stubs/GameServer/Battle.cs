@@ -45,7 +45,8 @@ namespace GameServer
 		// BPBattleStateChangedType, BPValueFlagType
 		const ulong ChantStartOfSkill = 1, ImpositionOfSkill = 2, ImpositionOfSpecialSkill = 4, FlagDamage = 1, FlagRecovery = 2;
 		const ulong SpecialSkill = 200;
-		const long ContinueTimeoutMs = 30000;
+		// BPEndWave.continue_timeout: the time left to answer, in seconds, as the client reads it
+		const ulong ContinueTimeoutSeconds = 30;
 
 		sealed class Unit
 		{
@@ -213,7 +214,7 @@ namespace GameServer
 			else if (!players.Any(u => u.Alive && !retired.Contains(u.PlayerId)))
 			{
 				var continuable = state.Find("quests", Battle.QuestId)?.B("is_continuable") == true;
-				outs.Add((EndWave, new Row { ["won"] = false, ["continue_timeout"] = continuable ? (ulong)(state.NowMs + ContinueTimeoutMs) : 0UL }, true));
+				outs.Add((EndWave, new Row { ["won"] = false, ["continue_timeout"] = continuable ? ContinueTimeoutSeconds : 0UL }, true));
 				if (continuable) Status = ContinueWaiting;
 				else Finish(false, outs);
 			}
