@@ -135,6 +135,10 @@ public static class MainScene
 			var t = text == "." ? c.transform.root : c.transform.root.Find (text) ?? Assets.Placeholder<GameObject> (text).transform;
 			return f.FieldType == typeof (GameObject) ? (object)t.gameObject : t.GetComponent (f.FieldType);
 		}
+		if (f != null && f.FieldType == typeof (string[])) {
+			// words: an EventButton's args, separated by commas
+			return text.Split (',');
+		}
 		var isList = f != null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof (List<>);
 		if (f == null || !f.FieldType.IsArray && !isList) {
 			return text;

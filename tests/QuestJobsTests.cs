@@ -102,6 +102,12 @@ public class QuestJobsTests
 	{
 		var main = TestData.StartAtHome (server, name);
 		ClearPrologue ();
+		return Enter (main);
+	}
+
+	/// <summary>The newest quest of the listed chapter with a helper: to the battle page.</summary>
+	static MainCtrl Enter (MainCtrl main)
+	{
 		TestData.Run ("click baseCell(Clone)#1");
 		ShowUntil ("ボットB");
 		TestData.Run ("click baseCell(Clone)#1");
@@ -189,6 +195,55 @@ public class QuestJobsTests
 			Assert.Equal (typeof (QuestCtrl), main.ActiveCtrlType);
 			ShowUntil ("chapterBaseCell(Clone)");
 			Assert.DoesNotContain (Me (server) ["quest_results"], q => q.U ("quest_id") == 2);
+		}
+	}
+
+	/// <summary>Flicks a skill at each enemy until the battle is over (the stand-in's enemies fall to one skill each).</summary>
+	static void Win (MainCtrl main)
+	{
+		for (var cell = 1; main.ActiveCtrlType == typeof (BattleCtrl) && cell <= 3; cell++) {
+			var enemy = Enemies ().First ();
+			FlickUp (cell);
+			TestData.RunUntil (() => !enemy.IsAlive || main.ActiveCtrlType != typeof (BattleCtrl));
+			TestData.RunUntil (() => Enemies ().Length > 0 || main.ActiveCtrlType != typeof (BattleCtrl));
+		}
+		ShowUntil ("nextButton");
+		TestData.Run ("click nextButton");
+		ShowUntil ("okButton");
+		TestData.Run ("click okButton");
+	}
+
+	[Fact]
+	public void ClearingQuests211And313UnlocksTheEventQuestsThenMulti ()
+	{
+		using (var server = Server.Start (0)) {
+			foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
+				foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
+					enemy ["max_hp"] = 1L;
+			// a player just past the tutorial who has cleared chapter 1 and the first quests of chapter 2
+			Me (server).Player ["tutorial"] = (ulong)TutorialClearType.DisplayedFirstLandedHome;
+			foreach (var quest in new ulong[] { 1, 2, 3, 4, 5 })
+				server.ClearQuest (Me (server), server.State.Find ("quests", quest));
+			var main = TestData.StartAtHome (server, "quests-unlock");
+			TestData.Run ("click multiTab");
+			Assert.Contains ("DIC_TUTORIAL_LOCK_DIALOG_MULTI_QUEST_MESSAGE", ShowUntil ("ButtonPositive"));
+
+			TestData.Run ("click ButtonPositive", "event change_page quest", "click chapterBaseCell(Clone)#1");
+			ShowUntil ("森の祭壇");
+			Win (Enter (main));
+			Assert.Contains ("DIC_TUTORIAL_CLEAR_DIALOG_OPEN_EVENT_QUEST_DESC", ShowUntil ("UITutorialClearDialog"));
+			TestData.Run ("click ButtonPositive", "click upperRightAreaButtonParent");
+			ShowUntil ("曜日の試練");
+
+			TestData.Run ("click upperRightAreaButtonParent", "click chapterBaseCell(Clone)#1");
+			ShowUntil ("森の主");
+			Win (Enter (main));
+			Assert.Contains ("DIC_TUTORIAL_CLEAR_DIALOG_OPEN_MULTI_QUEST_DESC", ShowUntil ("UITutorialClearDialog"));
+			TestData.Run ("click ButtonPositive");
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (HomeCtrl) && main.IsNoLock ());
+			TestData.Run ("click multiTab");
+			ShowUntil ("createRoomButton");
+			Assert.Equal ((ulong)TutorialClearType.DisplayedMultiQuest, Me (server).Player ["tutorial"]);
 		}
 	}
 }
