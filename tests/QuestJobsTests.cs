@@ -118,14 +118,19 @@ public class QuestJobsTests
 		return main;
 	}
 
+	/// <summary>The stand-in's enemies fall to one skill each.</summary>
+	static void EnemiesFallToOneSkill (Server server)
+	{
+		foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
+			foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
+				enemy ["max_hp"] = 1L;
+	}
+
 	[Fact]
 	public void SoloQuestIsWonWithAHelperWhoIsFollowedFromTheResult ()
 	{
 		using (var server = Server.Start (0)) {
-			// the stand-in's enemies fall to one skill each
-			foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
-				foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
-					enemy ["max_hp"] = 1L;
+			EnemiesFallToOneSkill (server);
 			var main = ToBattle (server, "quests-solo");
 			// the helper's leader fights beside the party
 			Assert.Contains ("ボットB", TestData.Run ("show"));
@@ -198,7 +203,7 @@ public class QuestJobsTests
 		}
 	}
 
-	/// <summary>Flicks a skill at each enemy until the battle is over (the stand-in's enemies fall to one skill each).</summary>
+	/// <summary>Flicks a skill at each enemy until the battle is over (its enemies fall to one skill each).</summary>
 	static void Win (MainCtrl main)
 	{
 		for (var cell = 1; main.ActiveCtrlType == typeof (BattleCtrl) && cell <= 3; cell++) {
@@ -217,9 +222,7 @@ public class QuestJobsTests
 	public void ClearingQuests211And313UnlocksTheEventQuestsThenMulti ()
 	{
 		using (var server = Server.Start (0)) {
-			foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
-				foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
-					enemy ["max_hp"] = 1L;
+			EnemiesFallToOneSkill (server);
 			// a player just past the tutorial who has cleared chapter 1 and the first quests of chapter 2
 			Me (server).Player ["tutorial"] = (ulong)TutorialClearType.DisplayedFirstLandedHome;
 			foreach (var quest in new ulong[] { 1, 2, 3, 4, 5 })
