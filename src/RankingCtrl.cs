@@ -162,7 +162,7 @@ public class RankingCtrl : BasePageCtrl
 			Board next = (Board)(((int)this.board + 1) % BOARD_LABEL_KEYS.Length);
 			upperRightArea = HomeCtrl.UpperRightAreaSetting.Button(Localization.Get(BOARD_LABEL_KEYS[(int)next]), OnBoardButtonClick);
 		}
-		Main.Pages.HomeCtrl.SetupHeaderFooter(true, true, true, false, null, this.backPage, null, upperRightArea);
+		Main.Pages.HomeCtrl.SetupHeaderFooter(true, true, true, false, HomeCtrl.TitleSetting.Localize("DIC_TITLE_RANKING"), this.backPage, null, upperRightArea);
 	}
 
 	private void OnBoardButtonClick()

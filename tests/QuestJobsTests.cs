@@ -134,6 +134,8 @@ public class QuestJobsTests
 			var main = ToBattle (server, "quests-solo");
 			// the helper's leader fights beside the party
 			Assert.Contains ("ボットB", TestData.Run ("show"));
+			// the title view (the quest's name, a tip, the loading cells) is hidden once the battle runs: the page opens with the wave
+			Assert.Contains ("UIPageBattleRoot(Clone)\n  label waveNumberLabel", TestData.Run ("show"));
 			var gold = Me (server).Player.U ("gold");
 
 			// two waves: a target tapped (not the first enemy, whom the battle aims at by itself) and a skill flicked for each enemy

@@ -158,12 +158,18 @@ public class ShopJobsTests
 			var daily = TestData.Run ("click rankingButton", "show");
 			Assert.Contains ("label tilteLabel: DIC_RANKING_TITLE_DAILY", daily);
 			Assert.Contains ("label nameLabel: ボットB", daily);
+			// a player's description (its player code at the upper right), closed: the ranking's own title again, and no code
+			var closed = TestData.Run ("click charaBaseCell(Clone)#2", "click backButton", "show");
+			Assert.Contains ("label titleLabel: DIC_TITLE_RANKING", closed);
+			Assert.DoesNotContain ("upperRightAreaTextLabel", closed);
 
 			var players = TestData.Run ("click upperRightAreaButtonParent", "show");
 			Assert.Contains ("label tilteLabel: 収穫祭", players);
 			Assert.Contains ("label nameLabel: ボットA\n  label statusTitle: DIC_RANKING_STATUS_EVENT_POINT\n  label statusLabel: 300", players);
 			var clans = TestData.Run ("click upperRightAreaButtonParent", "show");
 			Assert.Contains ("label nameLabel: はじまりの騎士団\n  label statusTitle: DIC_RANKING_STATUS_EVENT_POINT\n  label statusLabel: 300", clans);
+			// home's header keeps nothing of the ranking's upper right button
+			Assert.DoesNotContain ("upperRightAreaButton", TestData.Run ("click backButton", "show"));
 		}
 	}
 
