@@ -46,7 +46,8 @@ public class QuestJobsTests
 			Assert.Contains ("曜日の試練", screen);
 			Assert.Contains ("鍵の祠", screen);
 			TestData.Run ("click baseCell(Clone)#2");
-			ShowUntil ("releaseButton");
+			// the key's value (seconds): the chapter opens for an hour
+			Assert.Contains ("DIC_QUEST_EVENT_UNLOCK_TIME_HOURS_FORMAT1 1", ShowUntil ("releaseButton"));
 			TestData.Run ("click releaseButton");
 			TestData.RunUntil (() => me ["player_released_chapters"].Any ());
 			Assert.Equal (5UL, me ["player_released_chapters"].Single ().U ("chapter_id"));

@@ -139,16 +139,24 @@ public class SocialJobsTests
 			var main = TestData.StartAtHome(server, "social-chat");
 			var me = server.State.Accounts[0].Player;
 			var b = server.State.Players.First(p => p.Name == "ボットB");
+			var c = server.State.Players.First(p => p.Name == "ボットC");
 			var clan = server.State.ClanOf(me);
 			Row message;
 			lock (server.State)
 			{
 				clan.Members.Add(b.Id);
 				message = server.State.PostChat(server.State.ChatRoomOf(clan), b.Id, "よろしく");
+				// a clan ahead in the event's ranking: ボットC's 1000 points against ボットA's 300 and ボットB's 100
+				var rival = new Clan { Row = new Row { ["id"] = server.State.NextId(), ["name"] = "宵の団" } };
+				rival.Members.Add(c.Id);
+				server.State.Clans.Add(rival);
+				c.EventPoints[1] = 1000;
 			}
 
 			TestData.Run("event change_page clan_lobby");
 			TestData.RunUntil(() => main.Model.Clan.Chat.State == ChatModel.States.Connected);
+			// the event balloon: second, 600 points behind
+			Assert.Contains("baloonLabel: DIC_CLAN_LOBBY_EVENT_BALOON_TITLE\\nDIC_CLAN_LOBBY_EVENT_BALOON_RANK_FORMAT1 2\\nDIC_CLAN_LOBBY_EVENT_BALOON_POINT_FORMAT1 600\n", TestData.Run("show"));
 			var shown = TestData.Run("click chatButton", "show");
 			Assert.Contains("textLabel: よろしく", shown);
 

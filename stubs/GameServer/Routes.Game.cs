@@ -597,8 +597,8 @@ namespace GameServer
 			var now = State.NowMs;
 			if (ev == null || now < ev.L("starts_at") || now >= ev.L("ends_at")) throw new ApiError(400, (ulong)ErrorCodes.DisabledKeyEventChapter, "event not open");
 			SpendItem(p, key.U("item_id"), 1);
-			var hours = Convert.ToInt64(State.Start.GetValueOrDefault("key_chapter_hours") ?? 1L);
-			var released = NewRow(new Row { ["player_id"] = p.Id, ["chapter_id"] = chapterId, ["starts_at"] = now, ["ends_at"] = now + hours * 3600 * 1000 });
+			// the key's value: the seconds the chapter stays open (the client's release dialog shows it)
+			var released = NewRow(new Row { ["player_id"] = p.Id, ["chapter_id"] = chapterId, ["starts_at"] = now, ["ends_at"] = now + State.Find("items", key.U("item_id")).L("value") * 1000 });
 			p["player_released_chapters"].Add(released);
 			return new Row { ["player_released_chapter"] = released, ["stock_item"] = p["item_inventory"].First(i => i.U("item_id") == key.U("item_id")) };
 		}

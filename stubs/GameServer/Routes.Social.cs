@@ -14,7 +14,7 @@ namespace GameServer
 			On("GET", "players/{id}", PlayerDetail);
 			On("GET", "rankings/player_units/daily", DailyRanking);
 			On("GET", "rankings/event/{id}/player", r => EventRanking(r, State.Players.Select(x => (x, (object)x)).ToList(), "player"));
-			On("GET", "rankings/event/{id}/clan", r => EventRanking(r, State.Clans.Select(c => (c.Members.Select(State.FindPlayer).FirstOrDefault(), (object)c)).ToList(), "clan"));
+			On("GET", "rankings/event/{id}/clan", r => EventRanking(r, ClanEntries(), "clan"));
 
 			On("GET", "clans/lobby", r => Lobby(r.Player));
 			On("POST", "clans/create", ClanCreate);
@@ -170,15 +170,21 @@ namespace GameServer
 		/// <summary>Event points: the quest points earned in the event chapter's quests (a player's, or a clan's members' sum).</summary>
 		object EventRanking(Request r, List<(PlayerState leader, object who)> entries, string kind)
 		{
-			var ev = State.Find("event_chapters", r.Id("id")) ?? throw new ApiError(404, (ulong)ErrorCodes.Unknown, "no event");
-			long Points(object who) => who is Clan c
-				? c.Members.Select(State.FindPlayer).Where(x => x != null).Sum(x => (long)x.EventPoints.GetValueOrDefault(ev.U("id")))
-				: (long)((PlayerState)who).EventPoints.GetValueOrDefault(ev.U("id"));
-			var ranked = entries.Select(e => (e.leader, e.who, points: Points(e.who))).Where(e => e.points > 0).OrderByDescending(e => e.points).ToList();
+			var ranked = Ranked(State.Find("event_chapters", r.Id("id")) ?? throw new ApiError(404, (ulong)ErrorCodes.Unknown, "no event"), entries);
 			var scores = ranked.Select((e, i) => Score(i + 1, e.points, e.leader, e.who as Clan)).ToList();
 			var mine = kind == "player" ? (object)r.Player : State.ClanOf(r.Player);
 			return new Row { ["top_ranking"] = scores.Take(100).ToList(), ["self_ranking"] = scores.Where((s, i) => ranked[i].who == mine).ToList() };
 		}
+
+		List<(PlayerState leader, object who, long points)> Ranked(Row ev, List<(PlayerState leader, object who)> entries)
+		{
+			long Points(object who) => who is Clan c
+				? c.Members.Select(State.FindPlayer).Where(x => x != null).Sum(x => (long)x.EventPoints.GetValueOrDefault(ev.U("id")))
+				: (long)((PlayerState)who).EventPoints.GetValueOrDefault(ev.U("id"));
+			return entries.Select(e => (e.leader, e.who, points: Points(e.who))).Where(e => e.points > 0).OrderByDescending(e => e.points).ToList();
+		}
+
+		List<(PlayerState leader, object who)> ClanEntries() => State.Clans.Select(c => (c.Members.Select(State.FindPlayer).FirstOrDefault(), (object)c)).ToList();
 
 		// ---- clans ----
 
@@ -196,6 +202,9 @@ namespace GameServer
 			var asked = State.Clans.FirstOrDefault(x => x.Requests.Any(q => q.U("player_id") == p.Id));
 			if (c == null) return new Row { ["is_join"] = false, ["clan"] = asked == null ? null : ClanView(asked), ["join_request_count"] = requests > 0 ? (long?)requests : null };
 			var ev = State.Table("event_chapters").FirstOrDefault(e => e.L("starts_at") <= State.NowMs && State.NowMs < e.L("ends_at"));
+			// the clan's place in the event's clan ranking (0: not ranked) and the points it lacks to the clan above (0 for the first)
+			var ranked = ev == null ? new() : Ranked(ev, ClanEntries());
+			var i = ranked.FindIndex(e => e.who == c);
 			return new Row
 			{
 				["is_join"] = true, ["clan"] = ClanView(c), ["current_event_chapter_id"] = ev?["id"],
@@ -210,7 +219,7 @@ namespace GameServer
 						["weapon_id"] = Slot(EquipWeapon, 1), ["effectual_armor_id"] = Slot(EquipArmor, 1), ["appearance_armor_id"] = Slot(EquipArmor, 2),
 					};
 				}).ToList(),
-				["ranking"] = new Row { ["is_in_session"] = ev != null, ["rank"] = 0UL, ["next_score_diff"] = 0L },
+				["ranking"] = new Row { ["is_in_session"] = ev != null, ["rank"] = (ulong)(i + 1), ["next_score_diff"] = i > 0 ? ranked[i - 1].points - ranked[i].points : 0L },
 			};
 		}
 
