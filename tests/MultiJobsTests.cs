@@ -154,6 +154,28 @@ public class MultiJobsTests
 			TestData.RunUntil(() => changed);
 			Assert.True(changed);
 			Assert.Equal("竜狩り", room.Title);
+
+			// a second battle, whose enemies' blow fells a unit: the member retires, the owner's party falls, and giving up
+			// goes back to the lobby (the retired member's units are out)
+			lock (server.State)
+				foreach (List<object> waves in server.State.BattleData.Values)
+					foreach (Dictionary<string, object> wave in waves)
+						foreach (Dictionary<string, object> enemy in (List<object>)wave["enemies"])
+							enemy["level"] = 1000L;
+			guest.Socket.Send(new BPCompleted(guest.Id, 0, BPCompletedStatus.RoomLobbyAllReady));
+			TestData.RunUntil(() => TestData.Run("show").Contains("ボットB DIC_MULTI_LOBBY_READY"));
+			TestData.Run("click startButton");
+			TestData.RunUntil(() => guest.Got.OfType<BPStartedBattle>().Count() == 2);
+			guest.Socket.Send(new BPCompleted(guest.Id, 100, BPCompletedStatus.Completed));
+			TestData.RunUntil(() => TestData.Run("show").Contains("pointLabel: 100"));
+			guest.Socket.Send(new BPRetire());
+			TestData.RunUntil(() => TestData.Run("show").Contains("textLabel: DIC_BATTLE_RETIRE_RETIRED_ANY_PLAYER_MESSAGE"));
+			for (var cell = 1; !TestData.Run("show").Contains("giveupButton") && cell <= 3; cell++)
+				TestData.Run("click main1SkillButton#" + cell, "wait 2");
+			TestData.Run("click giveupButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			Assert.Equal(typeof(MultiRoomLobbyCtrl), main.ActiveCtrlType);
+			Assert.False(room.Battle.Cleared);
 			Close(server);
 		}
 	}

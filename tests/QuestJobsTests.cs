@@ -172,19 +172,36 @@ public class QuestJobsTests
 			foreach (Dictionary<string, object> wave in (List<object>)server.State.BattleData ["default"])
 				foreach (Dictionary<string, object> enemy in (List<object>)wave ["enemies"])
 					enemy ["level"] = 1000L;
+			// coins for one continue (5 each)
+			Me (server).Player ["purchased_coin_service"] = 7UL;
 			var main = ToBattle (server, "quests-continue");
 			var party = UnityEngine.Object.FindObjectsOfType<BattleUnit> ().Where (u => u.Type == BattleUnit.UnitType.Player && u.UnitID != 0).ToArray ();
-			for (var cell = 1; cell <= party.Length; cell++) {
-				FlickUp (cell);
-				TestData.RunUntil (() => party.Count (u => !u.IsAlive) >= cell);
+			void Fall ()
+			{
+				for (var cell = 1; cell <= party.Length; cell++) {
+					FlickUp (cell);
+					TestData.RunUntil (() => party.Count (u => !u.IsAlive) >= cell);
+				}
 			}
+			Fall ();
 			// the time left to answer, in seconds
 			Assert.Contains ("label timeoutLabel: 30", ShowUntil ("continueButton"));
 			TestData.Run ("click continueButton");
-			// the party stands again and the battle goes on
+			// the party stands again and the battle goes on, 5 coins less
 			TestData.RunUntil (() => party.All (u => u.IsAlive) && !TestData.Run ("show").Contains ("continueButton"));
 			Assert.True (party.All (u => u.IsAlive));
 			Assert.Equal (typeof (BattleCtrl), main.ActiveCtrlType);
+			Assert.Equal (2UL, Me (server).Player.U ("purchased_coin_service"));
+
+			// with 2 coins a continue fails (its dialog), and the player gives up: back to the quests
+			TestData.Run ("wait 8");
+			Fall ();
+			ShowUntil ("continueButton");
+			TestData.Run ("click continueButton");
+			Assert.Contains ("DIC_BATTLE_CONTINUE_ERROR_DIALOG_MESSAGE_FAILED", ShowUntil ("ButtonPositive"));
+			TestData.Run ("click ButtonPositive", "click giveupButton");
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (QuestCtrl));
+			Assert.Equal (2UL, Me (server).Player.U ("purchased_coin_service"));
 		}
 	}
 

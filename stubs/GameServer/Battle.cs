@@ -23,6 +23,7 @@ namespace GameServer
 
 		internal Row StatusOf(Row unit) => UnitStatus(unit);
 		internal Row LeaderOf(PlayerState p) => Leader(p);
+		internal bool TakeCoins(PlayerState p, ulong coins) { try { SpendCoin(p, coins); return true; } catch (ApiError) { return false; } }
 	}
 
 	/// <summary>
@@ -39,14 +40,16 @@ namespace GameServer
 		public const ulong BetweenWaves = 1, Running = 2, ContinueWaiting = 3, Ended = 5, BeforeStart = 99;
 		// BPMsgType
 		const int StartWave = 23, StartedWave = 24, UseSkill = 25, BattleStateChanged = 26, EndWave = 27, BattleResult = 28, SetTarget = 29,
-			SPSkillInvoked = 32, UseSPSkill = 33, SkillChainExpired = 34, ReplyContinue = 35, RepliedContinue = 36, Continued = 38, Retire = 41, Retired = 42, UseSkillResult = 43;
+			SPSkillInvoked = 32, UseSPSkill = 33, SkillChainExpired = 34, ReplyContinue = 35, RepliedContinue = 36, Continued = 38, Retire = 41, Retired = 42, UseSkillResult = 43, Error = 255;
 		// BPUseSkillResult.ResultCodeType
 		const long Success = 0, SPNotEnough = 11, Recasting = 12, AllEnemiesAreDead = 14, InvalidTrigger = 21, SkillNotFound = 22, TargetNotFound = 23;
 		// BPBattleStateChangedType, BPValueFlagType
-		const ulong ChantStartOfSkill = 1, ImpositionOfSkill = 2, ImpositionOfSpecialSkill = 4, FlagDamage = 1, FlagRecovery = 2;
+		const ulong ChantStartOfSkill = 1, ImpositionOfSkill = 2, RecoveryStatusAilment = 3, ImpositionOfSpecialSkill = 4, FlagDamage = 1, FlagRecovery = 2;
 		const ulong SpecialSkill = 200;
 		// BPEndWave.continue_timeout: the time left to answer, in seconds, as the client reads it
 		const ulong ContinueTimeoutSeconds = 30;
+		// the coins a continue takes from its player, as the client takes them (BattleCtrl); BPErrorCodeType.ContinueFailed with fewer
+		const ulong ContinueCoins = 5, ContinueFailed = 2002;
 
 		sealed class Unit
 		{
@@ -62,6 +65,7 @@ namespace GameServer
 		public readonly HashSet<ulong> Loaded = new();
 		readonly HashSet<ulong> retired = new();
 		readonly State state;
+		readonly Server server;
 		readonly List<Unit> players = new();
 		List<Unit> enemies = new();
 		int wave;
@@ -71,6 +75,7 @@ namespace GameServer
 		{
 			Battle = battle;
 			state = server.State;
+			this.server = server;
 			foreach (var pid in battle.PlayerIds)
 			{
 				var p = state.FindPlayer(pid);
@@ -125,21 +130,33 @@ namespace GameServer
 				case ReplyContinue:
 					if (Status != ContinueWaiting) break;
 					var continued = p.GetValueOrDefault("continued") is bool b && b;
+					if (continued && !server.TakeCoins(state.FindPlayer(playerId), ContinueCoins))
+					{
+						outs.Add((Error, new Row { ["code"] = ContinueFailed, ["message"] = "not enough coins" }, false));
+						break;
+					}
 					outs.Add((RepliedContinue, new Row { ["player_id"] = playerId, ["continued"] = continued }, true));
 					if (!continued)
 					{
 						Finish(false, outs);
 						break;
 					}
-					foreach (var u in players) u.Hp = u.MaxHp;
+					var standing = players.Where(u => !retired.Contains(u.PlayerId)).ToList();
+					foreach (var u in standing) u.Hp = u.MaxHp;
 					Status = Running;
-					outs.Add((Continued, new Row { ["bonuses"] = new List<object>(), ["count"] = (ulong)wave, ["units"] = players.Select(u => View(u, null)).ToList() }, true));
+					outs.Add((Continued, new Row { ["bonuses"] = new List<object>(), ["count"] = (ulong)wave, ["units"] = standing.Select(u => View(u, null)).ToList() }, true));
 					break;
 				case Retire:
 					retired.Add(playerId);
 					// the member leaves the room: its client goes back to the multi pages
 					Battle.Room.Members.Remove(playerId);
 					outs.Add((Retired, new Row { ["player_id"] = playerId, ["retired_members"] = retired.Cast<object>().ToList() }, true));
+					// its units are out (HP 0), as the others' clients count a wipe over every unit (they learn an HP from a unit's view)
+					foreach (var u in players.Where(u => u.PlayerId == playerId && u.Alive))
+					{
+						u.Hp = 0;
+						outs.Add((BattleStateChanged, new Row { ["trigger"] = View(u, null), ["targets"] = new List<object>(), ["skill_id"] = 0UL, ["type"] = RecoveryStatusAilment }, true));
+					}
 					// a solo client leaves the battle on the result that follows; a multi one on Retired, while the others fight on
 					if (Battle.PlayerIds.All(retired.Contains)) Finish(false, outs, result: Battle.Room.Solo);
 					break;
@@ -211,7 +228,7 @@ namespace GameServer
 				Status = BetweenWaves;
 				outs.Add((EndWave, new Row { ["won"] = true, ["continue_timeout"] = 0UL }, true));
 			}
-			else if (!players.Any(u => u.Alive && !retired.Contains(u.PlayerId)))
+			else if (!players.Any(u => u.Alive))
 			{
 				var continuable = state.Find("quests", Battle.QuestId)?.B("is_continuable") == true;
 				outs.Add((EndWave, new Row { ["won"] = false, ["continue_timeout"] = continuable ? ContinueTimeoutSeconds : 0UL }, true));
