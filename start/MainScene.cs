@@ -84,7 +84,8 @@ public static class MainScene
 	/// (an array or list field gets the children of the child path the value names, a reference field the object at that
 	/// path in the prefab, else the prefab of that path, as a cell prefab, a button's onClick=Script.Method a delegate to
 	/// that method of the script on the child or its nearest parent, as wired in the prefab); the word inactive leaves the
-	/// child inactive, as a template in a prefab; a reference field given none stays empty.
+	/// child inactive, as a template in a prefab; the word plain makes it hold only the components given it (a placeholder
+	/// adds any asked of it); a reference field given none stays empty.
 	/// </summary>
 	static void LayViews (string folder)
 	{
@@ -98,6 +99,10 @@ public static class MainScene
 					foreach (var word in words.Skip (2)) {
 						if (word == "inactive") {
 							go.SetActive (false);
+							continue;
+						}
+						if (word == "plain") {
+							Assets.Plain (go);
 							continue;
 						}
 						var parts = word.Split (':', '=');
@@ -250,9 +255,13 @@ public static class MainScene
 			break;
 		case "show":
 			output.Write (NGUIStandIn.NGUIScreen.Dump ());
-			// the world's objects that a tap can select (they have a collider and are outside the NGUI root)
+			// the world's objects that a tap can select (they have a collider and are outside the NGUI root), each with the texts
+			// shown on it (home's present box: its badge's count)
 			foreach (var world in Engine.AllActiveObjects ().Where (g => g.GetComponents<Collider> ().Length > 0 && g.GetComponentInParent<UIRoot> () == null)) {
 				output.WriteLine ("object " + world.name);
+				foreach (var mesh in world.GetComponentsInChildren<TextMesh> ().Where (m => m.text.Length > 0)) {
+					output.WriteLine ("  text " + mesh.name + ": " + mesh.text);
+				}
 			}
 			// what OnGUI drew last frame, and the debug panel's options while it is shown
 			foreach (var button in ImmediateGUI.Buttons) {

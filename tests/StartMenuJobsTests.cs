@@ -31,11 +31,16 @@ public class StartMenuJobsTests
 			// home's badges: players/self/status (presents, missions) and clans/lobby (the clan's event is on)
 			var screen = TestData.Run ("show");
 			Assert.Contains ("label missionNewLabel: 1", screen);
-			var space = UnityEngine.Object.FindObjectOfType<HomeSpace> ();
-			Assert.Equal ("2", space.GetComponentsInChildren<TextMesh> (true).Single ().text);
+			Assert.Contains ("object questGlobeObject\nobject presentBoxObject\n  text presentBadgeText: 2\n", screen);
 			Assert.Equal ("はじまりの騎士団", main.Model.Clan.MyClan.Name);
 			Assert.NotNull (Engine.FindActive ("clanNewMark"));
 			Assert.NotNull (Engine.FindActive ("missionNewMark"));
+			// a tap on the globe opens the quests; the battle's tap (on the same object) finds no unit there
+			var logged = "";
+			Application.logMessageReceived += (text, trace, type) => logged += type + " ";
+			TestData.Run ("tap questGlobeObject");
+			Assert.Equal (typeof (QuestCtrl), main.ActiveCtrlType);
+			Assert.DoesNotContain ("Exception", logged);
 		}
 	}
 

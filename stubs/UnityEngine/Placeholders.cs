@@ -45,6 +45,8 @@ namespace UnityEngine.StandIn
 		public static GameObject NewPrefab(string name) { return new GameObject(name, false) { m_placeholder = true }; }
 		/// <summary>True for a placeholder object (a placeholder prefab, a copy of one, or a child made for it).</summary>
 		public static bool IsPlaceholder(GameObject go) { return go != null && go.m_placeholder; }
+		/// <summary>Makes a placeholder plain: it holds only the components given it, as an object its prefab lays out in full.</summary>
+		public static void Plain(GameObject go) { go.m_placeholder = false; }
 
 		static Type Concrete(Type type)
 		{
