@@ -51,8 +51,11 @@ public class PartyJobsTests
 	public void EquipsAUnitAndSetsTheOptionalEquipment ()
 	{
 		using (var server = GameServer.Server.Start (0)) {
-			TestData.StartAtHome (server, "party-jobs");
 			var player = server.State.Accounts [0].Player;
+			// リナ bare-handed already: the bare hand stays on her when another unit is left without a weapon, and is sent back as her main weapon
+			ulong bare = player ["equipment_inventory"].Single (e => e.U ("equipment_id") == 1000000000).U ("id"), rina = player ["player_units"].Single (u => u.U ("character_id") == 2).U ("id");
+			player ["player_unit_equipments"].Single (e => e.U ("player_unit_id") == rina && e.U ("equipment_type") == 1 && e.U ("number") == 1) ["stock_equipment_id"] = bare;
+			TestData.StartAtHome (server, "party-jobs");
 			ulong leader = player ["parties"].Single (p => p.U ("number") == 1).U ("player_unit1_id"), other = player ["player_units"].Last ().U ("id");
 			Func<ulong, ulong, ulong?> slot = (unit, type) => player ["player_unit_equipments"].Single (e => e.U ("player_unit_id") == unit && e.U ("equipment_type") == type && e.U ("number") == 1).N ("stock_equipment_id");
 			Func<ulong?> optionalAccessory = () => player ["optional_equipments"].Single (o => o.U ("equipment_type") == 3 && o.U ("number") == 1).N ("stock_equipment_id");
@@ -77,12 +80,19 @@ public class PartyJobsTests
 			Assert.Contains ("UIPageEquipmentRoot(Clone)", screen);
 			screen = TestData.Run ("click enterButtton", "show");
 			Assert.Contains ("button optionalEquipmentButton", screen);
-			Assert.DoesNotContain ("label partyTotalPowerLabel: 51625", screen);
+			Assert.DoesNotContain ("label partyTotalPowerLabel: 50425", screen);
 			Assert.Equal (staff, slot (leader, 1));
-			Assert.Null (slot (other, 1));
+			// the unit whose staff was taken wears the bare hand, as リナ, whose armour was taken, still does
+			Assert.Equal (new ulong? [] { bare, bare }, new[] { slot (other, 1), slot (rina, 1) });
 			Assert.NotEqual (armor, slot (leader, 2));
 			Assert.Equal (ring, slot (leader, 3));
 			Assert.Null (optionalAccessory ());
+
+			// the unit left without a weapon (マルク) shows with the unarmed motions: its evolution and the description after it
+			screen = TestData.Run ("event change_page enhance_top", "click CharacterEvolutionButton", "click cellPrefab(Clone)", "show");
+			Assert.Contains ("label elemAndRarityTitleLabel: マルク", screen);
+			Assert.DoesNotContain ("DIC_NETWORK_ERROR", screen);
+			Assert.Contains ("UICharaDescription(Clone)\n", TestData.Run ("click evolutionButton", "click ButtonPositive", "wait 5", "click screenCollider", "show"));
 		}
 	}
 }

@@ -132,6 +132,10 @@ public class QuestJobsTests
 	{
 		using (var server = Server.Start (0)) {
 			EnemiesFallToOneSkill (server);
+			// the third unit bare-handed (no weapon), at home, in the battle and on the result with the unarmed motions; the helper fights in its place
+			var third = Me (server) ["parties"].Single (p => p.U ("id") == Me (server).Player.U ("selected_party_id")).U ("player_unit3_id");
+			Me (server) ["player_unit_equipments"].Single (e => e.U ("player_unit_id") == third && e.U ("equipment_type") == 1 && e.U ("number") == 1) ["stock_equipment_id"] =
+				Me (server) ["equipment_inventory"].Single (e => e.U ("equipment_id") == 1000000000).U ("id");
 			var main = ToBattle (server, "quests-solo");
 			// the helper's leader fights beside the party
 			Assert.Contains ("ボットB", TestData.Run ("show"));
@@ -144,7 +148,7 @@ public class QuestJobsTests
 				var enemy = Enemies ().Last ();
 				Assert.Contains ("object " + enemy.name, TestData.Run ("show"));
 				TestData.Run ("tap " + enemy.name);
-				FlickUp (cell);
+				FlickUp (cell == 3 ? 4 : cell);
 				TestData.RunUntil (() => !enemy.IsAlive || main.ActiveCtrlType != typeof (BattleCtrl));
 				Assert.False (enemy.IsAlive);
 				TestData.RunUntil (() => Enemies ().Length > 0 || main.ActiveCtrlType != typeof (BattleCtrl));

@@ -41,6 +41,7 @@ namespace GameServer
 			if (string.IsNullOrEmpty(uuid)) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "data is not an encrypted uuid");
 			if (State.Accounts.Any(a => a.Uuid == uuid)) throw new ApiError(400, (ulong)ErrorCodes.Unknown, "uuid already registered");
 			var account = State.Register(uuid);
+			AddEquipment(account.Player, BareHandId);
 			foreach (var id in (List<object>)State.Start["initial_presents"]) GivePresent(account.Player, Convert.ToUInt64(id));
 			return TokenBody(account, State.NewToken(account));
 		}
@@ -153,6 +154,7 @@ namespace GameServer
 			{
 				var account = State.Register(bot.GetValueOrDefault("device") as string);
 				var p = account.Player;
+				AddEquipment(p, BareHandId);
 				var units = ((List<object>)bot["characters"]).Select(c => AddUnit(p, Convert.ToUInt64(c)).U("id")).ToList();
 				for (ulong n = 1; n <= 3; n++)
 				{

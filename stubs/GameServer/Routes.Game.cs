@@ -94,12 +94,14 @@ namespace GameServer
 			var units = r.Indexed("player_unit_id");
 			var changed = new List<Row>();
 			var optional = new List<Row>();
+			var bare = BareHand(p);
 			for (var i = 0; i < units.Count; i++)
 			{
 				var unitId = Owned(p, "player_units", Request.Parse(units[i])).U("id");
 				var slots = new List<(ulong type, ulong number, ulong? stock)>
 				{
-					(EquipWeapon, 1, Equippable(p, OptId(r.Str("main_weapon_id[" + i + "]")), EquipWeapon)),
+					// an empty main weapon is the bare hand (which is of no weapon type)
+					(EquipWeapon, 1, OptId(r.Str("main_weapon_id[" + i + "]")) is ulong w && w != bare ? Equippable(p, w, EquipWeapon) : bare),
 					(EquipWeapon, 2, Equippable(p, OptId(r.Str("sub_weapon_id[" + i + "]")), EquipWeapon)),
 					(EquipArmor, 1, Equippable(p, OptId(r.Str("effectual_armor_id[" + i + "]")), EquipArmor) ?? 0),
 					(EquipArmor, 2, Equippable(p, OptId(r.Str("appearance_armor_id[" + i + "]")), EquipArmor)),
@@ -108,8 +110,8 @@ namespace GameServer
 					slots.Add((EquipAccessory, (ulong)j + 1, Equippable(p, OptId(r.Str("accessory_id[" + i + "][" + j + "]")), EquipAccessory)));
 				foreach (var (type, number, stock) in slots)
 				{
-					// One stock equipment is worn in one place: it leaves any other slot first.
-					if (stock is ulong s && s != 0)
+					// One stock equipment is worn in one place: it leaves any other slot first (the bare hand is worn by any).
+					if (stock is ulong s && s != 0 && s != bare)
 						foreach (var e in Unequip(p, s)) (e.ContainsKey("player_unit_id") ? changed : optional).Add(e);
 					changed.Add(SetSlot(p, unitId, type, number, stock));
 				}
@@ -677,6 +679,10 @@ namespace GameServer
 		}
 
 		const ulong EquipWeapon = 1, EquipArmor = 2, EquipAccessory = 3;
+
+		/// <summary>The bare hand (equipment_type 10): each player has one stock of it from the start, the main weapon of a unit without one.</summary>
+		const ulong BareHandId = 1000000000;
+		static ulong BareHand(PlayerState p) => p["equipment_inventory"].First(e => e.U("equipment_id") == BareHandId).U("id");
 
 		/// <summary>Sets (or makes) the unit's slot row; returns it.</summary>
 		Row SetSlot(PlayerState p, ulong unitId, ulong type, ulong number, ulong? stockId)
