@@ -52,6 +52,8 @@ namespace UnityEngine.StandIn
 		public static int PendingWork { get { return Volatile.Read(ref s_work); } }
 		/// <summary>Counts the Resets; outside work begun before the last one ends without posting or counting.</summary>
 		public static int Generation { get; private set; }
+		/// <summary>Runs the actions posted so far, as a frame does first; no frame runs, so Time stays.</summary>
+		public static void RunPosted() { for (int n = s_posted.Count; n > 0; n--) { Action a; if (!s_posted.TryDequeue(out a)) break; Guard(a); } }
 
 		// ---- frames ----
 		/// <summary>Runs one frame: advances Time (frameCount+1, time+deltaTime), then posted actions, timed destroys, Start, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys, level load.</summary>
@@ -59,7 +61,7 @@ namespace UnityEngine.StandIn
 		{
 			s_mainThread = Environment.CurrentManagedThreadId;
 			Time.Advance();
-			for (int n = s_posted.Count; n > 0; n--) { Action a; if (!s_posted.TryDequeue(out a)) break; Guard(a); }
+			RunPosted();
 			for (int i = s_timedDestroys.Count - 1; i >= 0; i--)
 				if (s_timedDestroys[i].Key <= Time.s_time + 1e-6) { var o = s_timedDestroys[i].Value; s_timedDestroys.RemoveAt(i); if (o) QueueDestroy(o); }
 			var list = s_behaviours.ToArray();
