@@ -16,6 +16,10 @@ public class PartyJobsTests
 			var second = third.U ("player_unit2_id");
 			var last = third.U ("player_unit3_id");
 
+			// the first party, shown first: マルク dragged onto its third slot, then enter
+			TestData.Run ("event change_page party", "click partyButton", "drag cellPrefab(Clone)#2 unit3", "click partyChangeButton");
+			Assert.Equal (player ["player_units"].Single (u => u.U ("character_id") == 3).U ("id"), player ["parties"].Single (p => p.U ("number") == 1).U ("player_unit3_id"));
+
 			// the change, to the third party, a unit dragged onto its third slot, then enter
 			var screen = TestData.Run ("event change_page party", "click partyButton", "click rightArrow", "click rightArrow",
 				"drag cellPrefab(Clone) unit3", "click partyChangeButton", "show");

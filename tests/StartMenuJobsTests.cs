@@ -133,7 +133,7 @@ public class StartMenuJobsTests
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			TestData.StartAtHome (server, "startmenu");
-			TestData.Run ("event change_page menu", "event MenuOptionClick", "click updatePlayerProfileButton");
+			Assert.Contains ("input nameInput: ボットA\n", TestData.Run ("event change_page menu", "event MenuOptionClick", "click updatePlayerProfileButton", "show"));
 			Assert.Equal (typeof (UpdatePlayerProfileCtrl), Main.ActiveCtrlType);
 
 			// a name of spaces is refused before any request; an NG word by the server (400)

@@ -19,6 +19,8 @@ namespace UnityEngine.StandIn
 		public static Action<string> OnLoadLevel;
 		/// <summary>Called in order by Click before the OnClick message; a handler returning true takes the tap: the later handlers, OnMouseDown and OnClick are not run (a tap that reaches nothing).</summary>
 		public static readonly List<Func<GameObject, bool>> ClickHandlers = new List<Func<GameObject, bool>>();
+		/// <summary>Whether the screen (the UI's stand-in) lists an object: FindActive prefers those of a name many share.</summary>
+		public static Func<GameObject, bool> Listed = g => false;
 		public static string LastOpenedUrl { get; set; }
 		public static bool QuitRequested { get; set; }
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
@@ -148,16 +150,14 @@ namespace UnityEngine.StandIn
 		}
 
 		// ---- input ----
-		/// <summary>The active scene object with that name, or whose path ends with "A/B/C"; the last-created match wins.</summary>
+		/// <summary>The active scene object with that name, or whose path ends with "A/B/C"; the last-created of the matches the screen lists wins, else the last-created match.</summary>
 		public static GameObject FindActive(string nameOrPath)
 		{
 			// "NAME#N": the N-th of the active objects so named, in hierarchy order (as a screen lists them)
 			int hash = nameOrPath.LastIndexOf('#'), n;
 			if (hash > 0 && int.TryParse(nameOrPath.Substring(hash + 1), out n))
 				return ActiveObjects().Where(g => Matches(g, nameOrPath.Substring(0, hash))).Skip(n - 1).FirstOrDefault();
-			GameObject best = null;
-			foreach (var g in ActiveObjects()) if (Matches(g, nameOrPath) && (best == null || g.m_id > best.m_id)) best = g;
-			return best;
+			return ActiveObjects().Where(g => Matches(g, nameOrPath)).OrderBy(Listed).ThenBy(g => g.m_id).LastOrDefault();
 		}
 		/// <summary>A tap: the ClickHandlers, then OnMouseDown (on an enabled collider) and the OnClick message. False if no such active object.</summary>
 		public static bool Click(string nameOrPath) { return Click(FindActive(nameOrPath)); }

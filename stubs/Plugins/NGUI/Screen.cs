@@ -11,12 +11,13 @@ namespace NGUIStandIn
 	{
 		static bool s_installed;
 
-		/// <summary>Registers the tap with the engine (once): Engine.Click then runs the clicked object's enabled UIButton onClick delegates before the OnClick message.</summary>
+		/// <summary>Registers the tap with the engine (once): Engine.Click then runs the clicked object's enabled UIButton onClick delegates before the OnClick message; and what the screen lists, which Engine.FindActive prefers.</summary>
 		public static void Install()
 		{
 			if (s_installed) return;
 			s_installed = true;
 			Engine.ClickHandlers.Add(Tap);
+			Engine.Listed = go => Lines(go).Count > 0;
 		}
 
 		/// <summary>What NGUI's camera does on a tap of go before OnClick: sets UICamera.current/currentCamera/hoveredObject/selectedObject/lastHit, then runs the onClick delegates of go's enabled buttons; true (the tap reaches nothing) on a disabled button.</summary>
@@ -55,7 +56,7 @@ namespace NGUIStandIn
 
 		/// <summary>
 		/// The active UI as text: for each page (a top-level child of a UIRoot; outside a UIRoot, the scene root), its name,
-		/// then each active label's text as shown, without NGUI's markup (as "label NAME: TEXT") each active button's name (as "button NAME", "(disabled)" when it can't be clicked), each active slider's value (as "slider NAME: VALUE") and each active toggle's state (as "toggle NAME: on|off"), in hierarchy order.
+		/// then each active label's text as shown, without NGUI's markup (as "label NAME: TEXT") each active button's name (as "button NAME", "(disabled)" when it can't be clicked), each active slider's value (as "slider NAME: VALUE"), each active toggle's state (as "toggle NAME: on|off") and each active input's text (as "input NAME: TEXT"), in hierarchy order.
 		/// </summary>
 		public static string Dump()
 		{
@@ -63,19 +64,12 @@ namespace NGUIStandIn
 			var lines = new Dictionary<GameObject, List<string>>();
 			foreach (var go in Engine.AllActiveObjects())
 			{
-				var label = NGUITools.Get<UILabel>(go);
-				var button = NGUITools.Get<UIButton>(go);
-				var slider = NGUITools.Get<UISlider>(go);
-				var toggle = NGUITools.Get<UIToggle>(go);
-				bool showLabel = label != null && label.enabled && label.printedText.Length > 0;
-				if (!showLabel && button == null && slider == null && toggle == null) continue;
+				var own = Lines(go);
+				if (own.Count == 0) continue;
 				var page = PageOf(go);
 				List<string> l;
 				if (!lines.TryGetValue(page, out l)) { lines[page] = l = new List<string>(); pages.Add(page); }
-				if (button != null) l.Add("  button " + go.name + (button.isEnabled ? "" : " (disabled)"));
-				if (showLabel) l.Add("  label " + go.name + ": " + label.printedText.Replace("\r", "").Replace("\n", "\\n"));
-				if (slider != null) l.Add("  slider " + go.name + ": " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
-				if (toggle != null) l.Add("  toggle " + go.name + ": " + (toggle.value ? "on" : "off"));
+				l.AddRange(own);
 			}
 			var sb = new StringBuilder();
 			foreach (var p in pages)
@@ -84,6 +78,23 @@ namespace NGUIStandIn
 				foreach (var s in lines[p]) sb.Append(s).Append('\n');
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>What Dump prints of go (nothing: the screen does not list it).</summary>
+		static List<string> Lines(GameObject go)
+		{
+			var l = new List<string>();
+			var label = NGUITools.Get<UILabel>(go);
+			var button = NGUITools.Get<UIButton>(go);
+			var slider = NGUITools.Get<UISlider>(go);
+			var toggle = NGUITools.Get<UIToggle>(go);
+			var input = NGUITools.Get<UIInput>(go);
+			if (button != null) l.Add("  button " + go.name + (button.isEnabled ? "" : " (disabled)"));
+			if (label != null && label.enabled && label.printedText.Length > 0) l.Add("  label " + go.name + ": " + label.printedText.Replace("\r", "").Replace("\n", "\\n"));
+			if (slider != null) l.Add("  slider " + go.name + ": " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+			if (toggle != null) l.Add("  toggle " + go.name + ": " + (toggle.value ? "on" : "off"));
+			if (input != null) l.Add("  input " + go.name + ": " + input.value);
+			return l;
 		}
 
 		/// <summary>
