@@ -136,9 +136,10 @@ public class ShopJobsTests
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			var player = server.State.Accounts [0].Player;
-			var result = new System.Collections.Generic.Dictionary<string, object> { ["id"] = server.State.NextId (), ["player_id"] = player.Id, ["mission_id"] = 2UL, ["achieved_count"] = 1UL, ["mission_status"] = 1UL, ["created_at"] = 0L, ["updated_at"] = 0L };
-			player ["player_mission_results"].Add (result);
+			server.Progress (player, 2, 1);
+			var result = player ["player_mission_results"].Single (r => r.U ("mission_id") == 2);
 			var books = player ["item_inventory"].Single (i => i.U ("item_id") == 1).U ("count");
+			var gold = player.Player.U ("gold");
 			TestData.StartAtHome (server, "shop-missions");
 
 			var screen = TestData.Run ("click missionButton", "click MissionCell2", "show");
@@ -146,6 +147,12 @@ public class ShopJobsTests
 			Assert.Contains ("label messageLabelBase(Clone): ガチャを引こう", screen);
 			Assert.Equal (2UL, result.U ("mission_status"));
 			Assert.Equal (books + 3, player ["item_inventory"].Single (i => i.U ("item_id") == 1).U ("count"));
+
+			// the beginner missions: the party change, then the character enhance list, each cleared and received
+			var visits = TestData.Run ("click ButtonPositive", "event change_page party", "click partyButton", "event change_page enhance_top", "click CharacterEnhanceButton",
+				"event change_page home", "click missionButton", "click MissionCell45", "click ButtonPositive", "click MissionCell46", "show");
+			Assert.Contains ("label messageLabelBase(Clone): キャラ育成を見てみよう", visits);
+			Assert.Equal (gold + 2000, player.Player.U ("gold"));
 		}
 	}
 

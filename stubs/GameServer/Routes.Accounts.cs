@@ -164,6 +164,7 @@ namespace GameServer
 				}
 				foreach (var e in (List<object>)bot.GetValueOrDefault("equipments") ?? new List<object>()) AddEquipment(p, Convert.ToUInt64(e));
 				OpenOptionalSlots(p);
+				foreach (var m in State.Table("missions")) MissionResult(p, m.U("id"));
 				p.Player["leader_unit_id"] = units[0];
 				p.Player["name"] = bot["name"];
 				p.Player["tutorial"] = 100UL;
