@@ -22,7 +22,7 @@ public static class MainScene
 		// what the project's asset folders hold: the backgrounds are textures, the policies texts
 		Assets.SetFolderType ("Backgrounds", typeof (Texture2D));
 		Assets.SetFolderType ("backgrounds", typeof (Texture2D));
-		foreach (var texts in new[] { "PageAcceptableUsePolicy", "PagePrivacyPolicy", "PageChatPolicy" }) {
+		foreach (var texts in new[] { "PageAcceptableUsePolicy", "PagePrivacyPolicy", "PageChatPolicy", "PageActOnSettlement", "PageActOnSpecifiedCommercialTransactions" }) {
 			Assets.SetFolderType (texts, typeof (TextAsset));
 		}
 		// the image cache's settings asset: its one group, the banners

@@ -168,6 +168,9 @@ public class QuestJobsTests
 			TestData.RunUntil (() => main.ActiveCtrlType == typeof (QuestCtrl));
 			var helper = server.State.Players.First (p => p.Name == "ボットB").Id;
 			Assert.Contains (Me (server) ["follows"], f => f.U ("target_id") == helper);
+			// back on the list, the quest's stamp card with the clear, and its clear conditions
+			Assert.Contains ("questTitleLabel: はじまりの草原\n  label incentiveCountLabel: 1\n", TestData.Run ("click stampButton", "show"));
+			Assert.Contains ("label label: 誰も倒れずにクリア", TestData.Run ("click closeButton", "click incentiveButton", "show"));
 		}
 	}
 
@@ -271,6 +274,8 @@ public class QuestJobsTests
 			TestData.Run ("click multiTab");
 			ShowUntil ("createRoomButton");
 			Assert.Equal ((ulong)TutorialClearType.DisplayedMultiQuest, Me (server).Player ["tutorial"]);
+			// the multi quests' row has the same "?"
+			Assert.Contains ("UIDialogQuestIncentive(Clone)\n  label titleLabel: 竜の巣・前哨", TestData.Run ("click createRoomButton", "click incentiveButton", "show"));
 		}
 	}
 }

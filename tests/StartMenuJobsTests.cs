@@ -61,6 +61,8 @@ public class StartMenuJobsTests
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			var main = TestData.StartAtHome (server, "startmenu");
+			// no mission reward waits: the badge is hidden with its count
+			Assert.DoesNotContain ("missionNewLabel", TestData.Run ("show"));
 			TestData.Run ("event change_page menu");
 			Assert.Equal (typeof (MenuCtrl), main.ActiveCtrlType);
 
@@ -225,6 +227,8 @@ public class StartMenuJobsTests
 			Assert.Equal (typeof (PolicyListCtrl), main.ActiveCtrlType);
 			Assert.Contains ("DIC_HELP_MENU_ACCEPTABLE_USER_POLICY", TestData.Run ("event UserPolicyClick", "show"));
 			Assert.Contains ("DIC_HELP_MENU_PRIVACY_POLICY", TestData.Run ("click closeButton", "event PrivacyPolicyClick", "show"));
+			Assert.Contains ("titleLabel: DIC_HELP_MENU_ACT_ON_SETTLEMENT", TestData.Run ("click closeButton", "event ActOnSettlementClick", "show"));
+			Assert.Contains ("titleLabel: DIC_HELP_MENU_ACT_ON_SPECIFIED_COMMERCIAL_TRANSACTIONS", TestData.Run ("click closeButton", "event ActOnSpecifiedCommercialTransactionsClick", "show"));
 			TestData.Run ("click closeButton", "event PurchaseHistoryClick");
 			Assert.NotNull (UnityEngine.Object.FindObjectOfType<UIDialogPurchaseHistory> ());
 

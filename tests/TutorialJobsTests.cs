@@ -32,7 +32,10 @@ public class TutorialJobsTests
 			Assert.Equal (3UL, battle.CurrentWaveNumber);
 			TestData.Run ("wait 1", "click specialSkillButton#2");
 			NextHint (ref hint);
-			TestData.Run ("wait 1", "click specialSkillButton#1", "click specialSkillButton#3", "click specialSkillButton#4");
+			// the chain's count shows with its panel: hidden after the leader's skill alone, then each unit that joins
+			Assert.DoesNotContain ("chainCountLabel", TestData.Run ("show"));
+			Assert.Contains ("chainCountLabel: 2", TestData.Run ("wait 1", "click specialSkillButton#1", "show"));
+			TestData.Run ("click specialSkillButton#3", "click specialSkillButton#4");
 			// scenario 2, then the name
 			TestData.RunUntil (() => main.ActiveCtrlType == typeof (SignUpPlayerNameCtrl) && main.IsNoLock ());
 			Assert.True (battle.Enemies.All (e => e.HP == 0) && battle.Players.All (p => p.HP >= 1));
