@@ -174,7 +174,7 @@ public class ShopJobsTests
 	}
 
 	[Fact]
-	public void ListsTheNewsAndShowsOnesDetail ()
+	public void ListsTheNewsShowsOnesDetailAndOpensTheGachaOfTheGachaNews ()
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			TestData.StartAtHome (server, "shop-news");
@@ -186,6 +186,11 @@ public class ShopJobsTests
 
 			var detail = TestData.Run ("click 協力クエスト開催中", "show");
 			Assert.Contains ("UIDialogNewsDetail(Clone)\n  label titleLabel: 協力クエスト開催中\n  label noImageTextLabel: 竜の巣に挑もう。", detail);
+
+			// the gacha news opens the gacha it names, the equipment gacha, where a draw takes gold
+			var gacha = TestData.Run ("click closeButton", "click サービス開始のお知らせ", "click transitionButton", "click drawButtonSingle", "wait 1", "click gacha_animation_object(Clone)", "show");
+			Assert.Contains ("UIPageGachaResultRoot(Clone)\n", gacha);
+			Assert.Contains ("label goldLabel: DIC_GOLD_FORMAT1 99000\n", gacha);
 		}
 	}
 }

@@ -146,11 +146,12 @@ public class SocialJobsTests
 			{
 				clan.Members.Add(b.Id);
 				message = server.State.PostChat(server.State.ChatRoomOf(clan), b.Id, "よろしく");
-				// a clan ahead in the event's ranking: ボットC's 1000 points against ボットA's 300 and ボットB's 100
+				// a clan ahead in the ranking of the clan's event (5, 竜王祭): ボットC's 1000 points against ボットA's 400
 				var rival = new Clan { Row = new Row { ["id"] = server.State.NextId(), ["name"] = "宵の団" } };
 				rival.Members.Add(c.Id);
 				server.State.Clans.Add(rival);
-				c.EventPoints[1] = 1000;
+				c.EventPoints[5] = 1000;
+				me.EventPoints[5] = 400;
 			}
 
 			TestData.Run("event change_page clan_lobby");
@@ -172,8 +173,9 @@ public class SocialJobsTests
 			TestData.Run("click ButtonPositive", "click bg", "click ButtonPositive");
 			TestData.RunUntil(() => server.State.Reports.Count > 0);
 			Assert.Equal((me.Id, (ulong)message["id"]), server.State.Reports.Single());
-			// leaving the lobby closes its chat (a chat closed by the server later would ask to reconnect in the next test)
-			TestData.Run("event change_page home");
+			// the event button opens the clan's event's multi quests; leaving the lobby closes its chat (a chat closed by the server
+			// later would ask to reconnect in the next test)
+			Assert.Contains("label titleLabel: 竜王祭・討伐", TestData.Run("click EventButton", "show"));
 		}
 	}
 }

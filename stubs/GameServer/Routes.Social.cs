@@ -201,7 +201,8 @@ namespace GameServer
 			// not a member: the clan asked to join, if any (the client shows it with a revoke)
 			var asked = State.Clans.FirstOrDefault(x => x.Requests.Any(q => q.U("player_id") == p.Id));
 			if (c == null) return new Row { ["is_join"] = false, ["clan"] = asked == null ? null : ClanView(asked), ["join_request_count"] = requests > 0 ? (long?)requests : null };
-			var ev = State.Table("event_chapters").FirstOrDefault(e => e.L("starts_at") <= State.NowMs && State.NowMs < e.L("ends_at"));
+			// the clan's event: the first running multi event of a period (world 4; not the guerrilla, open only in its hours)
+			var ev = State.Table("event_chapters").FirstOrDefault(e => e.U("event_type") == 0 && State.Find("chapters", e.U("chapter_id")).U("world_id") == 4 && e.L("starts_at") <= State.NowMs && State.NowMs < e.L("ends_at"));
 			// the clan's place in the event's clan ranking (0: not ranked) and the points it lacks to the clan above (0 for the first)
 			var ranked = ev == null ? new() : Ranked(ev, ClanEntries());
 			var i = ranked.FindIndex(e => e.who == c);
