@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Stylish;
 using UnityEngine;
@@ -6,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// ランキングのコントローラ.
 /// デイリー(総戦力), イベントのプレイヤー, イベントのクランの3種類を, ヘッダー右上のボタンで切り替える.
-/// イベントのランキングは, ランキングを出すイベント章があるときだけ選べる.
+/// イベントのランキングは, ランキングを出すイベント章があるときだけ選べる. 章はヘッダーのタブで選ぶ.
 /// </summary>
 public class RankingCtrl : BasePageCtrl
 {
@@ -45,6 +46,8 @@ public class RankingCtrl : BasePageCtrl
 	private string backPage = "home";
 	private Board board;
 	private EventChapters eventChapter;
+	private List<EventChapters> eventChapters;
+	private List<UIRankingHeaderButton> headerButtons = new List<UIRankingHeaderButton>();
 
 	/// <summary>
 	/// 切り替えを重ねたときに, 古い応答を捨てるための番号
@@ -74,8 +77,10 @@ public class RankingCtrl : BasePageCtrl
 		Main.Res.Load(this.items, () =>
 		{
 			Main.SetBG(RES_KEY_BG);
-			this.table = Main.Res.CreateUI(RES_KEY_UI).GetComponentInChildren<UIRankingTableView>();
+			var ui = Main.Res.CreateUI(RES_KEY_UI);
+			this.table = ui.GetComponentInChildren<UIRankingTableView>();
 			this.eventChapter = GetEventChapter();
+			AddHeaderButtons(ui.GetComponentInChildren<UIRankingHeaderButton>(true));
 			Main.PageUnlock();
 			ShowBoard();
 		});
@@ -99,6 +104,7 @@ public class RankingCtrl : BasePageCtrl
 		ulong nowMilliSec = Main.Model.Api.ServerUnixTimestampMilliSecNow;
 		DateTime nowUtc = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(nowMilliSec);
 		var chapters = EventChaptersPeer.RetrieveNeedShowRanking(nowUtc, nowMilliSec);
+		this.eventChapters = chapters;
 		if (chapters.Count == 0)
 		{
 			return null;
@@ -107,9 +113,41 @@ public class RankingCtrl : BasePageCtrl
 		return chapters.FirstOrDefault(c => c.Id() == selectedId) ?? chapters[0];
 	}
 
+	/// <summary>
+	/// ランキングを出すイベント章ごとのタブを, テンプレートの隣に並べる
+	/// </summary>
+	private void AddHeaderButtons(UIRankingHeaderButton template)
+	{
+		this.headerButtons.Clear();
+		foreach (var chapter in this.eventChapters)
+		{
+			var button = NGUITools.AddChild(template.transform.parent.gameObject, template.gameObject).GetComponent<UIRankingHeaderButton>();
+			button.gameObject.SetActive(true);
+			button.Setup(chapter.Id(), chapter.RankingTitle, OnHeaderButtonClick);
+			this.headerButtons.Add(button);
+		}
+	}
+
+	/// <summary>
+	/// タブを押したらその章のイベントのランキングを出す (デイリーからはイベントのプレイヤーへ)
+	/// </summary>
+	private void OnHeaderButtonClick(ulong eventChapterId)
+	{
+		this.eventChapter = this.eventChapters.First(c => c.Id() == eventChapterId);
+		if (this.board == Board.Daily)
+		{
+			this.board = Board.EventPlayer;
+		}
+		ShowBoard();
+	}
+
 	private void ShowBoard()
 	{
 		SetupHeaderAndFooter();
+		foreach (var button in this.headerButtons)
+		{
+			button.Selected = button.EventChapterID == this.eventChapter.Id();
+		}
 
 		UIDialogProcess.Create(Main.Res);
 		int request = ++this.requestCount;

@@ -161,6 +161,8 @@ public class ShopJobsTests
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			TestData.StartAtHome (server, "shop-rankings");
+			// ボットA's points in the clan's event (5, 竜王祭)
+			lock (server.State) server.State.Accounts [0].Player.EventPoints [5] = 100;
 
 			var daily = TestData.Run ("click rankingButton", "show");
 			Assert.Contains ("label tilteLabel: DIC_RANKING_TITLE_DAILY", daily);
@@ -175,8 +177,15 @@ public class ShopJobsTests
 			Assert.Contains ("label nameLabel: ボットA\n  label statusTitle: DIC_RANKING_STATUS_EVENT_POINT\n  label statusLabel: 300", players);
 			var clans = TestData.Run ("click upperRightAreaButtonParent", "show");
 			Assert.Contains ("label nameLabel: はじまりの騎士団\n  label statusTitle: DIC_RANKING_STATUS_EVENT_POINT\n  label statusLabel: 300", clans);
+			// the tab of the clan's event: its clans
+			Assert.Contains ("button headerButton(Clone)\n  label tabTitleLabel: 竜王祭", clans);
+			var dragon = TestData.Run ("click 竜王祭", "show");
+			Assert.Contains ("label tilteLabel: 竜王祭", dragon);
+			Assert.Contains ("label nameLabel: はじまりの騎士団\n  label statusTitle: DIC_RANKING_STATUS_EVENT_POINT\n  label statusLabel: 100", dragon);
 			// home's header keeps nothing of the ranking's upper right button
 			Assert.DoesNotContain ("upperRightAreaButton", TestData.Run ("click backButton", "show"));
+			// opened again, the ranking's event is the one chosen
+			Assert.Contains ("label tilteLabel: 竜王祭", TestData.Run ("click rankingButton", "click upperRightAreaButtonParent", "show"));
 		}
 	}
 
