@@ -1516,8 +1516,7 @@ public class BattleCtrl : BasePageCtrl, IBackKeyEventReceiver
                     }
                     SoldierSkillInfo skillInfo = triggerSoldierInfo.SkillInfo(spSkillInvoked.skill_id);
 
-                    // Here 5f is passed, not Time.time + 5 as at the start of the chain.
-                    ui.UpdateSpecialSkillChainPanel(spSkillInvoked.chain.count, 5f, spSkillInvoked.trigger.id, false);
+                    ui.UpdateSpecialSkillChainPanel(spSkillInvoked.chain.count, Time.time + 5, spSkillInvoked.trigger.id, false);
                     yield return StartCoroutine(StartSpecialSkillPreProcess(spSkillInvoked));
                     // The attack motion starts from the movie's end callback and is not awaited.
                     // The next link can start its movie while this motion is still running.

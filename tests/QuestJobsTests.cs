@@ -141,6 +141,10 @@ public class QuestJobsTests
 			Assert.Contains ("ボットB", TestData.Run ("show"));
 			// the title view (the quest's name, a tip, the loading cells) is hidden once the battle runs: the page opens with the wave
 			Assert.Contains ("UIPageBattleRoot(Clone)\n  label waveNumberLabel", TestData.Run ("show"));
+			// each cell's skill buttons: the sub weapons' (none here) and the bare-handed third unit's main skills can't be used
+			var screen = TestData.Run ("show");
+			Assert.Contains ("  button specialSkillButton\n  button main1SkillButton\n  button main2SkillButton\n  button sub1SkillButton (disabled)\n  button sub2SkillButton (disabled)\n", screen);
+			Assert.Contains ("  button specialSkillButton\n  button main1SkillButton (disabled)\n  button main2SkillButton (disabled)\n", screen);
 			var gold = Me (server).Player.U ("gold");
 
 			// two waves: a target tapped (not the first enemy, whom the battle aims at by itself) and a skill flicked for each enemy
@@ -220,6 +224,18 @@ public class QuestJobsTests
 	{
 		using (var server = Server.Start (0)) {
 			var main = ToBattle (server, "quests-retire");
+			// four skills of the first unit charge its special (the server's clock passes each recast); its chain's count shows
+			// on the battle page until the chain ends
+			server.State.FixedNowMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds ();
+			for (var n = 0; n < 4; n++) {
+				server.State.FixedNowMs += 15000;
+				TestData.Run ("click main1SkillButton#1", "wait 1");
+				Engine.RunFor (12);
+			}
+			TestData.Run ("click specialSkillButton#1");
+			Assert.Contains ("label chainCountLabel: 1", ShowUntil ("chainCountLabel"));
+			TestData.RunUntil (() => !TestData.Run ("show").Contains ("chainCountLabel"));
+			Assert.DoesNotContain ("chainCountLabel", TestData.Run ("show"));
 			TestData.Run ("click menuButton");
 			ShowUntil ("ButtonPositive");
 			TestData.Run ("click ButtonPositive");

@@ -32,8 +32,8 @@ public class TutorialJobsTests
 			Assert.Equal (3UL, battle.CurrentWaveNumber);
 			TestData.Run ("wait 1", "click specialSkillButton#2");
 			NextHint (ref hint);
-			// the chain's count shows with its panel: hidden after the leader's skill alone, then each unit that joins
-			Assert.DoesNotContain ("chainCountLabel", TestData.Run ("show"));
+			// the chain's count shows with its panel: hidden once the leader's skill alone has held it its 5 s, then each unit that joins
+			Assert.DoesNotContain ("chainCountLabel", TestData.Run ("wait 1", "show"));
 			Assert.Contains ("chainCountLabel: 2", TestData.Run ("wait 1", "click specialSkillButton#1", "show"));
 			TestData.Run ("click specialSkillButton#3", "click specialSkillButton#4");
 			// scenario 2, then the name

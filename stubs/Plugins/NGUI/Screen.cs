@@ -90,6 +90,13 @@ namespace NGUIStandIn
 			var toggle = NGUITools.Get<UIToggle>(go);
 			var input = NGUITools.Get<UIInput>(go);
 			if (button != null) l.Add("  button " + go.name + (button.isEnabled ? "" : " (disabled)"));
+			// the game's own buttons that are no UIButton (the battle's skill buttons) say themselves whether they can be used: operable, with a skill
+			foreach (var mb in go.GetComponents<MonoBehaviour>())
+			{
+				var operable = mb.GetType().GetProperty("IsOperable");
+				var skill = mb.GetType().GetProperty("SkillInfo");
+				if (operable != null && skill != null) l.Add("  button " + go.name + ((bool)operable.GetValue(mb) && skill.GetValue(mb) != null ? "" : " (disabled)"));
+			}
 			if (label != null && label.enabled && label.printedText.Length > 0) l.Add("  label " + go.name + ": " + label.printedText.Replace("\r", "").Replace("\n", "\\n"));
 			if (slider != null) l.Add("  slider " + go.name + ": " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 			if (toggle != null) l.Add("  toggle " + go.name + ": " + (toggle.value ? "on" : "off"));
