@@ -120,7 +120,11 @@ public class SocialJobsTests
 				clan.Members.Remove(me.Id);
 				clan.Row["is_auto_approval"] = false;
 			}
-			TestData.Run("event change_page home", "event change_page clan_lobby", "click searchClanButton", "click positiveButton", "click UIClanCell(Clone)", "click ButtonPositive", "click ButtonPositive");
+			// the search shows its own three approval toggles, one choice: the last tapped, manual, finds it
+			shown = TestData.Run("event change_page home", "event change_page clan_lobby", "click searchClanButton", "click searchAutoApprovalToggle", "click searchManualApprovalToggle", "show");
+			Assert.Contains("toggle searchManualApprovalToggle: on", shown);
+			Assert.DoesNotContain("toggle autoApprovalToggle", shown);
+			TestData.Run("click positiveButton", "click UIClanCell(Clone)", "click ButtonPositive", "click ButtonPositive");
 			Assert.Contains(clan.Requests, q => q.U("player_id") == me.Id);
 			Assert.Equal(typeof(HomeCtrl), main.ActiveCtrlType);
 			shown = TestData.Run("event change_page clan_lobby", "show");
