@@ -263,9 +263,12 @@ public static class MainScene
 					output.WriteLine ("  text " + mesh.name + ": " + mesh.text);
 				}
 			}
-			// what OnGUI drew last frame, and the debug panel's options while it is shown
+			// what OnGUI drew last frame, and the debug panel's close and options while it is shown
 			foreach (var button in ImmediateGUI.Buttons) {
 				output.WriteLine ("gui button " + button);
+			}
+			if (SRDebugger.StandIn.Panel.Shown) {
+				output.WriteLine (SRDebugger.StandIn.Panel.Close);
 			}
 			foreach (var option in SRDebugger.StandIn.Panel.Options) {
 				output.WriteLine ("debug panel option " + option.Name);

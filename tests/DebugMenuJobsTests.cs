@@ -19,13 +19,23 @@ public class DebugMenuJobsTests
 			Assert.DoesNotContain ("gui button デバッグへ", TestData.Run ("show"));
 			Assert.Contains ("gui button デバッグへ", TestData.Run ("event change_page menu", "event MenuToTitleClick", "show"));
 
-			// the title's button opens the debug page on the SRDebugger panel, whose option opens the old menu
+			// the title's button opens the debug page on the SRDebugger panel, whose close restarts the application to the title page
+			var main = Main;
+			var screen = TestData.Run ("click デバッグへ", "show");
+			Assert.Contains ("debug panel close", screen);
+			Assert.Equal (typeof (DebugCtrl), Main.ActiveCtrlType);
+			screen = TestData.Run ("click debug panel close", "show");
+			Assert.Contains ("UIPageTitleRoot(Clone)", screen);
+			Assert.Contains ("gui button デバッグへ", screen);
+			Assert.NotSame (main, Main);
+
+			// the panel's option opens the old menu
 			Assert.Contains ("debug panel option 旧デバッグ画面を開く", TestData.Run ("click デバッグへ", "show"));
 			Assert.Equal (typeof (DebugCtrl), Main.ActiveCtrlType);
 			Assert.Contains ("gui button ゲーム内設定", TestData.Run ("click 旧デバッグ画面を開く", "show"));
 
 			// the grants: gold, then every item a hundred, each with its success dialog
-			var screen = TestData.Run ("click ゲーム内設定", "click お金付与", "show");
+			screen = TestData.Run ("click ゲーム内設定", "click お金付与", "show");
 			Assert.Contains ("label messageLabelBase(Clone): 999999999 gold Added!", screen);
 			Assert.DoesNotContain ("gui button", screen);
 			Assert.Equal (999999999UL, player.Player.U ("gold"));

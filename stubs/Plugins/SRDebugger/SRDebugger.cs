@@ -1,5 +1,5 @@
 // SRDebugger and SRF stand-in (not the maker's debug panel): the panel's visibility and open tab, with the visibility event the game listens to,
-// and its options tab: the methods of the game's SROptions.Current, listed by name and run by a host's tap while the panel is shown; nothing is drawn.
+// and its options tab: the methods of the game's SROptions.Current, listed by name and run by a host's tap while the panel is shown, with its close; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,9 +60,13 @@ namespace SRDebugger.StandIn
 				return current.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(m => !m.IsSpecialName && m.GetParameters().Length == 0);
 			}
 		}
-		/// <summary>A tap on the option of that name: runs it; false if the panel shows no such option.</summary>
+		/// <summary>The panel's close button, shown with it.</summary>
+		public const string Close = "debug panel close";
+		public static bool Shown { get { return DebugPanel.Panel.IsDebugPanelVisible; } }
+		/// <summary>A tap on the option of that name: runs it; on the close: hides the panel (its visibility event says so); false if the panel shows no such option.</summary>
 		public static bool Tap(string name)
 		{
+			if (name == Close && Shown) { DebugPanel.Panel.HideDebugPanel(); return true; }
 			var option = Options.FirstOrDefault(m => m.Name == name);
 			if (option == null) return false;
 			option.Invoke(Current, null);
