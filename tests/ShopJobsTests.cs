@@ -194,9 +194,12 @@ public class ShopJobsTests
 	{
 		using (var server = GameServer.Server.Start (0)) {
 			TestData.StartAtHome (server, "shop-news");
+			// home's banner cell shows the image the server stand-in serves under the static address (fetched on another thread)
+			TestData.RunUntil (() => GameObject.Find ("0/cellTexture") != null);
+			Assert.NotNull (GameObject.Find ("0/cellTexture")?.GetComponent<UITexture> ().mainTexture);
 
 			var list = TestData.Run ("click newsButton", "wait 1", "show");
-			Assert.Contains ("label cellLabel: サービス開始のお知らせ", list);
+			Assert.Contains ("label badgeLabel: DIC_NEWS_BADGE_GACHA", list);
 			Assert.Contains ("label cellLabel: 協力クエスト開催中", list);
 			Assert.DoesNotContain ("終了したお知らせ", list);
 
@@ -204,7 +207,7 @@ public class ShopJobsTests
 			Assert.Contains ("UIDialogNewsDetail(Clone)\n  label titleLabel: 協力クエスト開催中\n  label noImageTextLabel: 竜の巣に挑もう。", detail);
 
 			// the gacha news opens the gacha it names, the equipment gacha, where a draw takes gold
-			var gacha = TestData.Run ("click closeButton", "click サービス開始のお知らせ", "click transitionButton", "click drawButtonSingle", "wait 1", "click gacha_animation_object(Clone)", "show");
+			var gacha = TestData.Run ("click closeButton", "click DIC_NEWS_BADGE_GACHA", "click transitionButton", "click drawButtonSingle", "wait 1", "click gacha_animation_object(Clone)", "show");
 			Assert.Contains ("UIPageGachaResultRoot(Clone)\n", gacha);
 			Assert.Contains ("label goldLabel: DIC_GOLD_FORMAT1 99000\n", gacha);
 		}

@@ -75,7 +75,7 @@ namespace GameServer
 		object Announcements(Request r)
 		{
 			var now = State.NowMs;
-			return new Row { ["domain"] = BaseUrl + "/static", ["entries"] = State.Announcements.Where(a => a.L("starts_at") <= now && now < a.L("ends_at")).ToList() };
+			return new Row { ["domain"] = BaseUrl + "/static/", ["entries"] = State.Announcements.Where(a => a.L("starts_at") <= now && now < a.L("ends_at")).ToList() };
 		}
 
 		object MasterData()
@@ -242,11 +242,12 @@ namespace GameServer
 		// ---- files: asset bundles and static images ----
 
 		/// <summary>bundles/[sub_dir/]platform/file: the manifest from data/bundles.txt when there is one
-		/// (named assets for the engine stand-in), else placeholder bytes. static/...: a placeholder image.</summary>
+		/// (named assets for the engine stand-in), else placeholder bytes. static/announcements/...: a placeholder image; no other
+		/// static image (no event chapter banners), so the event chapters keep their titles.</summary>
 		object ServeFile(Request r)
 		{
 			var file = r.Path.Substring(r.Path.LastIndexOf('/') + 1);
-			if (r.Path.StartsWith("static/")) return PlaceholderPng;
+			if (r.Path.StartsWith("static/")) return r.Path.StartsWith("static/announcements/") ? PlaceholderPng : throw new ApiError(404, (ulong)ErrorCodes.Unknown, "no image " + file);
 			if (!State.Table("client_asset_bundle_versions").Any(b => b.S("file_name") == file)) throw new ApiError(404, (ulong)ErrorCodes.Unknown, "no bundle " + file);
 			return State.BundleFiles.GetValueOrDefault(file) ?? System.Text.Encoding.UTF8.GetBytes("StandIn placeholder bundle " + file + "\n");
 		}
