@@ -55,7 +55,7 @@ namespace SRDebugger.StandIn
 		{
 			get
 			{
-				var current = DebugPanel.Panel.IsDebugPanelVisible ? Current : null;
+				var current = Shown ? Current : null;
 				if (current == null) return new MethodInfo[0];
 				return current.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(m => !m.IsSpecialName && m.GetParameters().Length == 0);
 			}
