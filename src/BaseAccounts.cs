@@ -287,9 +287,9 @@ public class BaseAccounts : IEntityBase
     /// </returns>
     public void SetExpiresAt(System.DateTime v)
     {
-        // Converts to epoch milliseconds and drops fractions; a non-UTC DateTime is subtracted as
-        // is, with no time zone shift.
-        var ts = v - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        // Converts to epoch milliseconds and drops fractions; a Local DateTime is converted to UTC
+        // first, an Unspecified one is taken as UTC.
+        var ts = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         this.SetExpiresAt((long)ts.TotalMilliseconds);
     }
 
@@ -345,7 +345,7 @@ public class BaseAccounts : IEntityBase
     /// </returns>
     public void SetCreatedAt(System.DateTime v)
     {
-        var ts = v - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        var ts = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         this.SetCreatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -381,7 +381,7 @@ public class BaseAccounts : IEntityBase
     /// </returns>
     public void SetUpdatedAt(System.DateTime v)
     {
-        var ts = v - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        var ts = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         this.SetUpdatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -470,8 +470,9 @@ public class BaseAccounts : IEntityBase
                     con.Close(true);
                 }
 
-                // After a failure isAlreadyInSave stays true, so later Replace or Save calls on
-                // this object do nothing.
+                // After a failure isAlreadyInSave is cleared, so later Replace or Save calls on
+                // this object run again.
+                this.isAlreadyInSave = false;
                 throw e;
             }
             this.isInDB = true;
@@ -509,6 +510,8 @@ public class BaseAccounts : IEntityBase
             unshift = true;
         }
 
+        var wasInDB = this.isInDB;
+        var wasModified = this.isModified;
         con.BeginTransaction();
 
         try
@@ -519,6 +522,9 @@ public class BaseAccounts : IEntityBase
         }
         catch (System.Exception e)
         {
+            this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             con.RollBack();
 
             if (unshift)
