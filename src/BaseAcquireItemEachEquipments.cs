@@ -102,8 +102,8 @@ public class BaseAcquireItemEachEquipments : IEntityBase
     this.created_at = v;
   }  
   public void SetCreatedAt(DateTime v) {
-    // A DateTime that is not UTC is subtracted as if it were, since only ticks are compared.
-    TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    // A Local DateTime is converted to UTC first; an Unspecified one is taken as UTC.
+    TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     // The cast drops fractional milliseconds, so a round trip through this setter keeps whole
     // milliseconds only.
     SetCreatedAt((long)ts.TotalMilliseconds);
@@ -113,7 +113,7 @@ public class BaseAcquireItemEachEquipments : IEntityBase
     this.updated_at = v;
   }  
   public void SetUpdatedAt(DateTime v) {
-    TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     SetUpdatedAt((long)ts.TotalMilliseconds);
   }
 #endregion
@@ -168,8 +168,9 @@ public class BaseAcquireItemEachEquipments : IEntityBase
         if (hasTransaction) {
           con.Close(true);
         }
-        // On failure isAlreadyInSave stays true, so later Replace and Save calls on this object
-        // skip writing.
+        // On failure isAlreadyInSave is cleared, so later Replace and Save calls on this object
+        // write again.
+        isAlreadyInSave = false;
         throw e;
       }
       isInDB = true;
@@ -197,12 +198,16 @@ public class BaseAcquireItemEachEquipments : IEntityBase
       con = DataBaseManager.Instance.GetConnection();
       hasTransaction = true;
     }
+    bool wasInDB = isInDB;
+    bool wasModified = isModified;
     con.BeginTransaction();
     try {
       DoSave(con);
       con.Commit();
     } catch (Exception e) {
       con.RollBack();
+      isInDB = wasInDB;
+      isModified = wasModified;
       if (hasTransaction) {
         con.Close(true);
       }
@@ -216,6 +221,7 @@ public class BaseAcquireItemEachEquipments : IEntityBase
   {
     if (!isAlreadyInSave) {
       isAlreadyInSave = true;
+      try {
             
       // A stored object that is unchanged writes nothing; a new one is always inserted.
       if (isInDB) {
@@ -227,6 +233,10 @@ public class BaseAcquireItemEachEquipments : IEntityBase
         // INSERT
         BaseAcquireItemEachEquipmentsPeer.DoInsert(this, con);
         isInDB = true;
+      }
+      } catch (Exception) {
+        isAlreadyInSave = false;
+        throw;
       }
       isModified = false;
       isAlreadyInSave = false;
