@@ -57,9 +57,9 @@ public class BaseAcquireItemEachRarityAndElements : IEntityBase
 	/// Converts to epoch milliseconds, and any fraction below one millisecond is dropped. The epoch
 	/// is UTC, so a UTC DateTime round-trips through CreatedAtDateTime.
 	/// </summary>
-	public void SetCreatedAt(DateTime v){TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((Int64)span.TotalMilliseconds);}
+	public void SetCreatedAt(DateTime v){TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((Int64)span.TotalMilliseconds);}
 	public void SetUpdatedAt (Int64 v){if (this.updated_at != v) {isModified = true; this.updated_at = v;}}
-	public void SetUpdatedAt(DateTime v){TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((Int64)span.TotalMilliseconds);}
+	public void SetUpdatedAt(DateTime v){TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((Int64)span.TotalMilliseconds);}
 	
 	
 	/**
@@ -122,13 +122,14 @@ public class BaseAcquireItemEachRarityAndElements : IEntityBase
 				BaseAcquireItemEachRarityAndElementsPeer.DoUpsert(this, con);
 				con.Commit();
 			} catch (Exception e) {
+				isAlreadyInSave = false;
 				con.RollBack();
 				if (isNeedClose)
 					con.Close(true);
 				throw e;
 			}
 			// The flags are reset only after the commit. If an exception is thrown,
-			// isAlreadyInSave stays true and later Replace or Save calls do nothing.
+			// only isAlreadyInSave is reset.
 			isInDB = true;
 			isDeleted = false;
 			isModified = false;
@@ -156,12 +157,16 @@ public class BaseAcquireItemEachRarityAndElements : IEntityBase
 		}
 
 
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try {
 			DoSave(con);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			if (isNeedClose)
 				con.Close(true);
 			throw e;
@@ -177,6 +182,7 @@ public class BaseAcquireItemEachRarityAndElements : IEntityBase
 	{
 		if (!isAlreadyInSave) {
 			isAlreadyInSave = true;
+			try {
 			// A row already in the table is updated only if a setter changed something. A new row
 			// is always inserted, whatever isModified says.
 			if (isInDB) {
@@ -188,7 +194,9 @@ public class BaseAcquireItemEachRarityAndElements : IEntityBase
 				isInDB = true;
 			}
 			isModified = false;
-			isAlreadyInSave = false;
+			} finally {
+				isAlreadyInSave = false;
+			}
 		}
 	}
 	
