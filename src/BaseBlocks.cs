@@ -77,9 +77,9 @@ public class BaseBlocks : IEntityBase {
     }
     public void SetCreatedAt (DateTime v)
     {
-        // A DateTime whose Kind is Local is subtracted without converting it to UTC first. Any
+        // A DateTime whose Kind is Local is converted to UTC before the subtraction. Any
         // fraction of a millisecond is truncated by the cast.
-        var ts = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        var ts = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         SetCreatedAt((long) ts.TotalMilliseconds);
     }
     public void SetUpdatedAt (long v)
@@ -91,7 +91,7 @@ public class BaseBlocks : IEntityBase {
     }
     public void SetUpdatedAt (DateTime v)
     {
-        var ts = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        var ts = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         SetUpdatedAt((long) ts.TotalMilliseconds);
     }
     public void Delete(SQLiteConnection con = null)
@@ -141,8 +141,8 @@ public class BaseBlocks : IEntityBase {
         }
         
         // isAlreadyInSave stops a nested call on the same object from writing it a second time. If
-        // the upsert throws, the flag stays true, so later Replace and Save calls on this object
-        // write nothing.
+        // the upsert throws, the flag is cleared before the exception is passed on, so later
+        // Replace and Save calls on this object still write.
         if (!this.isAlreadyInSave) {
             this.isAlreadyInSave = true;
             
@@ -153,6 +153,7 @@ public class BaseBlocks : IEntityBase {
             }
             catch (Exception e)
             {
+                this.isAlreadyInSave = false;
                 con.RollBack();
                 if (isCon)
                 {
@@ -188,6 +189,8 @@ public class BaseBlocks : IEntityBase {
             isCon = true;
         }
         
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try {
             DoSave(con);
@@ -196,6 +199,8 @@ public class BaseBlocks : IEntityBase {
         catch (Exception e)
         {
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if (isCon)
             {
                 con.Close(true);
@@ -216,21 +221,25 @@ public class BaseBlocks : IEntityBase {
     { 
         if (!this.isAlreadyInSave) {
             this.isAlreadyInSave = true;
-            if (isInDB) 
-            {
-                if (isModified) 
+            try {
+                if (isInDB) 
                 {
-                    BaseBlocksPeer.DoUpdate(this, con);
+                    if (isModified) 
+                    {
+                        BaseBlocksPeer.DoUpdate(this, con);
+                    }
                 }
+                else
+                {
+                    BaseBlocksPeer.DoInsert(this, con);
+                    isInDB = true;
+                }
+                
+                this.isModified = false;
             }
-            else
-            {
-                BaseBlocksPeer.DoInsert(this, con);
-                isInDB = true;
+            finally {
+                this.isAlreadyInSave = false;
             }
-            
-            this.isModified = false;
-            this.isAlreadyInSave = false;
         }
     }
     /// <summary>
