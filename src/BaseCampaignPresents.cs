@@ -107,12 +107,12 @@ public class BaseCampaignPresents : IEntityBase
     }
 
     /// <summary>
-    /// A DateTime of Local or Unspecified kind is subtracted as if it were UTC, so pass UTC values.
+    /// A DateTime of Local kind is converted to UTC first; one of Unspecified kind is taken as UTC.
     /// Sub-millisecond ticks are truncated by the cast, so 1.9 ms is stored as 1.
     /// </summary>
     public void SetCreatedAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)time.TotalMilliseconds);
     }
 
@@ -128,7 +128,7 @@ public class BaseCampaignPresents : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)time.TotalMilliseconds);
     }
 
@@ -203,6 +203,7 @@ public class BaseCampaignPresents : IEntityBase
             }
             catch (Exception e)
             {
+                this.isAlreadyInSave = false;
                 con.RollBack();
                 if (doClose)
                 {
@@ -238,6 +239,8 @@ public class BaseCampaignPresents : IEntityBase
             doClose = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -246,6 +249,9 @@ public class BaseCampaignPresents : IEntityBase
         }
         catch (Exception e)
         {
+            this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             con.RollBack();
             if (doClose)
             {
@@ -263,7 +269,7 @@ public class BaseCampaignPresents : IEntityBase
 
     /// <summary>
     /// Inserts when the object has not been stored yet, and updates only when it is both stored and
-    /// modified. If the peer call throws, isAlreadyInSave stays true and later saves become no-ops.
+    /// modified. If the peer call throws, Save clears isAlreadyInSave so later saves still write.
     /// </summary>
     protected void DoSave(SQLiteConnection con)
     {
