@@ -639,12 +639,12 @@ public class BaseCharacterParameters : IEntityBase
 	}
 	
 	/// <summary>
-	/// DateTime subtraction ignores Kind, so a local or unspecified value is counted as if it were
+	/// A local value is converted to UTC first; an unspecified value is counted as if it were
 	/// already UTC.
 	/// </summary>
 	public void SetCreatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
 		// The cast drops fractional milliseconds; for example, 1.9 ms is stored as 1.
 		SetCreatedAt( (long)span.TotalMilliseconds );
 	}
@@ -663,7 +663,7 @@ public class BaseCharacterParameters : IEntityBase
 	/// </summary>
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
 		SetUpdatedAt( (long)span.TotalMilliseconds );
 	}
 	
@@ -737,6 +737,7 @@ public class BaseCharacterParameters : IEntityBase
 			}
 			catch( Exception e )
 			{
+				isAlreadyInSave = false;
 				con.RollBack ();
 				if( autoCommit )
 				{
@@ -780,6 +781,8 @@ public class BaseCharacterParameters : IEntityBase
 		
 		// The whole save runs in one transaction, so an insert or update that fails is rolled back
 		// as a unit.
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction ();
 		try
 		{
@@ -788,6 +791,9 @@ public class BaseCharacterParameters : IEntityBase
 		}
 		catch( Exception e )
 		{
+			isAlreadyInSave = false;
+			isInDB = wasInDB;
+			isModified = wasModified;
 			con.RollBack ();
 			if( autoCommit )
 			{
@@ -829,8 +835,8 @@ public class BaseCharacterParameters : IEntityBase
 				isInDB = true;
 			}
 		    
-		    // These flags are cleared only after the peer call returns; if it throws, they keep
-		    // their values.
+		    // These flags are cleared only after the peer call returns; if it throws, isModified
+		    // keeps its value and Save clears the guard.
 		    isModified = false;
 			isAlreadyInSave = false;
 		}
