@@ -186,9 +186,9 @@ public class BaseCharacters : IEntityBase
 
   public void SetCreatedAt(DateTime v)
   {
-    // DateTime subtraction ignores Kind, so a local-time value is counted as if it were UTC.
+    // A local-time value is converted to UTC first; an unspecified one is counted as UTC.
     // Fractions of a millisecond are truncated by the cast.
-    TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     SetCreatedAt((long)ts.TotalMilliseconds);
   }
 
@@ -200,7 +200,7 @@ public class BaseCharacters : IEntityBase
 
   public void SetUpdatedAt(DateTime v)
   {
-    TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     SetUpdatedAt((long)ts.TotalMilliseconds);
   }
 
@@ -258,6 +258,7 @@ public class BaseCharacters : IEntityBase
       }
       catch (Exception e) {
         con.RollBack();
+        isAlreadyInSave = false;
         if (dbLocallyCreated) {
           con.Close(true);
         }
@@ -288,6 +289,8 @@ public class BaseCharacters : IEntityBase
       dbLocallyCreated = true;
     }
 
+    bool wasInDB      = isInDB;
+    bool wasModified  = isModified;
     con.BeginTransaction();
     try {
       DoSave(con);
@@ -295,6 +298,8 @@ public class BaseCharacters : IEntityBase
     }
     catch (Exception e) {
       con.RollBack();
+      isInDB          = wasInDB;
+      isModified      = wasModified;
       if (dbLocallyCreated) {
         con.Close(true);
       }
@@ -312,17 +317,20 @@ public class BaseCharacters : IEntityBase
     // always inserted, whatever isModified says.
     if (!isAlreadyInSave) {
       isAlreadyInSave = true;
-      if (isInDB) {
-        if (isModified) {
-          BaseCharactersPeer.DoUpdate(this, con);
+      try {
+        if (isInDB) {
+          if (isModified) {
+            BaseCharactersPeer.DoUpdate(this, con);
+          }
+        } else {
+          BaseCharactersPeer.DoInsert(this, con);
+          // Marked as stored only after the insert returned without throwing.
+          isInDB = true;
         }
-      } else {
-        BaseCharactersPeer.DoInsert(this, con);
-        // Marked as stored only after the insert returned without throwing.
-        isInDB = true;
+        isModified      = false;
+      } finally {
+        isAlreadyInSave = false;
       }
-      isModified      = false;
-      isAlreadyInSave = false;
     }
   }
 
