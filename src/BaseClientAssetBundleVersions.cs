@@ -202,7 +202,7 @@ public class BaseClientAssetBundleVersions : IEntityBase
     /// </summary>
     public void SetCreatedAt(DateTime v) 
     {
-        TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt((long)span.TotalMilliseconds);
     }
 
@@ -217,7 +217,7 @@ public class BaseClientAssetBundleVersions : IEntityBase
 
     public void SetUpdatedAt(DateTime v) 
     {
-        TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
     
@@ -294,8 +294,9 @@ public class BaseClientAssetBundleVersions : IEntityBase
                 {
                     con.Close(true);
                 }
-                // On failure isAlreadyInSave stays true, so later Replace or Save calls on this
-                // instance write nothing.
+                // On failure isAlreadyInSave is cleared, so later Replace or Save calls on this
+                // instance can write again.
+                isAlreadyInSave = false;
                 throw e;
             }
             isInDB = true;
@@ -327,6 +328,8 @@ public class BaseClientAssetBundleVersions : IEntityBase
             isOriginalCon = true;
 		}
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
 
         try
@@ -337,6 +340,8 @@ public class BaseClientAssetBundleVersions : IEntityBase
         catch (Exception e)
         {
             con.RollBack();
+            isInDB = wasInDB;
+            isModified = wasModified;
             if(isOriginalCon) 
 		    {
                 con.Close(true);
@@ -355,6 +360,8 @@ public class BaseClientAssetBundleVersions : IEntityBase
         if (!isAlreadyInSave)
         {
             isAlreadyInSave = true;
+            try
+            {
             // A stored object that has not been modified issues no SQL, yet its flags are still
             // reset.
             if(isInDB) 
@@ -369,6 +376,12 @@ public class BaseClientAssetBundleVersions : IEntityBase
                 BaseClientAssetBundleVersionsPeer.DoInsert(this, con);
                 // Set after the insert so an exception leaves the object marked as not stored.
                 isInDB = true;
+            }
+            }
+            catch
+            {
+                isAlreadyInSave = false;
+                throw;
             }
             isModified = false;
             isAlreadyInSave = false;
