@@ -105,9 +105,9 @@ public class BaseClientVersions : IEntityBase {
 	}
 
 	public void SetCreatedAt(DateTime v) {
-		// A DateTime with Kind Local or Unspecified is subtracted as-is with no UTC conversion,
-		// and the fraction below one millisecond is truncated by the cast.
-		TimeSpan ts = v - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// A DateTime with Kind Local is converted to UTC first, one with Kind Unspecified is taken
+		// as UTC, and the fraction below one millisecond is truncated by the cast.
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt ((long)ts.TotalMilliseconds);
 	}
 
@@ -119,7 +119,7 @@ public class BaseClientVersions : IEntityBase {
 	}
 
 	public void SetUpdatedAt(DateTime v) {
-		TimeSpan ts = v - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt ((long)ts.TotalMilliseconds);
 	}
 
@@ -178,6 +178,7 @@ public class BaseClientVersions : IEntityBase {
 				BaseClientVersionsPeer.DoUpsert(this, con);
 				con.Commit();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (implicitConnection) {
 					con.Close(true);
@@ -209,12 +210,16 @@ public class BaseClientVersions : IEntityBase {
 			implicitConnection = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction ();
 		try {
 			this.DoSave (con);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (implicitConnection) {
 				con.Close (true);
 			}
@@ -231,17 +236,20 @@ public class BaseClientVersions : IEntityBase {
 		// and then counts as stored.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
-			if (this.isInDB) {
-				if (this.isModified) {
-					BaseClientVersionsPeer.DoUpdate (this, con);
+			try {
+				if (this.isInDB) {
+					if (this.isModified) {
+						BaseClientVersionsPeer.DoUpdate (this, con);
+					}
+				} else {
+					BaseClientVersionsPeer.DoInsert (this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BaseClientVersionsPeer.DoInsert (this, con);
-				this.isInDB = true;
-			}
 
-			this.isModified = false;
-			this.isAlreadyInSave = false;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
+			}
 		}
 	}
 
