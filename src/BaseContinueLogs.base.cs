@@ -119,9 +119,9 @@ public class BaseContinueLogs : IEntityBase {
 	}
 
 	public void SetCreatedAt(DateTime v) {
-		// The DateTime is not converted to UTC before subtracting, so a local time is stored
-		// shifted by its offset. Sub-millisecond parts are dropped.
-		TimeSpan ts = v - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// A local DateTime is converted to UTC before subtracting, so it is stored unshifted.
+		// Sub-millisecond parts are dropped.
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt ((long)ts.TotalMilliseconds);
 	}
 
@@ -133,7 +133,7 @@ public class BaseContinueLogs : IEntityBase {
 	}
 
 	public void SetUpdatedAt(DateTime v) {
-		TimeSpan ts = v - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - (new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt ((long)ts.TotalMilliseconds);
 	}
 
@@ -189,6 +189,7 @@ public class BaseContinueLogs : IEntityBase {
 				BaseContinueLogsPeer.DoUpsert(this, con);
 				con.Commit();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (implicitConnection) {
 					con.Close(true);
@@ -217,12 +218,16 @@ public class BaseContinueLogs : IEntityBase {
 			implicitConnection = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction ();
 		try {
 			this.DoSave (con);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (implicitConnection) {
 				con.Close (true);
 			}
@@ -239,17 +244,20 @@ public class BaseContinueLogs : IEntityBase {
 		// against reentrant saves.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
-			if (this.isInDB) {
-				if (this.isModified) {
-					BaseContinueLogsPeer.DoUpdate (this, con);
+			try {
+				if (this.isInDB) {
+					if (this.isModified) {
+						BaseContinueLogsPeer.DoUpdate (this, con);
+					}
+				} else {
+					BaseContinueLogsPeer.DoInsert (this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BaseContinueLogsPeer.DoInsert (this, con);
-				this.isInDB = true;
-			}
 
-			this.isModified = false;
-			this.isAlreadyInSave = false;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
+			}
 		}
 	}
 
