@@ -45,17 +45,17 @@ public class BaseDailyMissions : IEntityBase
     public void SetMissionId(UInt64 v) { if (this.mission_id != v) { this.isModified = true; } this.mission_id = v; }
     public void SetStartsAt(Int64 v) { if (this.starts_at != v) { this.isModified = true; } this.starts_at = v; }
     /// <summary>
-    /// A DateTime of Local or Unspecified kind is subtracted as if it were UTC. Sub-millisecond
-    /// ticks are truncated by the cast.
+    /// A DateTime of Local kind is converted to UTC first; one of Unspecified kind is taken as UTC.
+    /// Sub-millisecond ticks are truncated by the cast.
     /// </summary>
-    public void SetStartsAt(DateTime v) { TimeSpan span = v.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetStartsAt( (Int64)(span.TotalMilliseconds) ); }
+    public void SetStartsAt(DateTime v) { TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v).Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetStartsAt( (Int64)(span.TotalMilliseconds) ); }
     public void SetEndsAt(Int64 v) { if (this.ends_at != v) { this.isModified = true; } this.ends_at = v; }
-    public void SetEndsAt(DateTime v) { TimeSpan span = v.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetEndsAt( (Int64)(span.TotalMilliseconds) ); }
+    public void SetEndsAt(DateTime v) { TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v).Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetEndsAt( (Int64)(span.TotalMilliseconds) ); }
     public void SetWeekday(UInt64 v) { if (this.weekday != v) { this.isModified = true; } this.weekday = v; }
     public void SetCreatedAt(Int64 v) { if (this.created_at != v) { this.isModified = true; } this.created_at = v; }
-    public void SetCreatedAt(DateTime v) { TimeSpan span = v.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt( (Int64)(span.TotalMilliseconds) ); }
+    public void SetCreatedAt(DateTime v) { TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v).Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt( (Int64)(span.TotalMilliseconds) ); }
     public void SetUpdatedAt(Int64 v) { if (this.updated_at != v) { this.isModified = true; } this.updated_at = v; }
-    public void SetUpdatedAt(DateTime v) { TimeSpan span = v.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt( (Int64)(span.TotalMilliseconds) ); }
+    public void SetUpdatedAt(DateTime v) { TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v).Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt( (Int64)(span.TotalMilliseconds) ); }
 
 
 	public void Delete(SQLiteConnection con = null) {
@@ -98,8 +98,8 @@ public class BaseDailyMissions : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			localCon = true;
 		}
-		// isAlreadyInSave blocks re-entry while a save is in progress. After an exception it stays
-		// true, and later Replace and Save calls skip the write.
+		// isAlreadyInSave blocks re-entry while a save is in progress. After an exception it is
+		// cleared, so later Replace and Save calls write again.
 		if (!isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 			con.BeginTransaction();
@@ -107,6 +107,7 @@ public class BaseDailyMissions : IEntityBase
 				BaseDailyMissionsPeer.DoUpsert(this, con);			
 				con.Commit();
 			} catch(Exception ex) {
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (localCon) {
 					con.Close(true);
@@ -139,12 +140,17 @@ public class BaseDailyMissions : IEntityBase
 			localCon = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			
 			DoSave(con);	
 			con.Commit();
 		} catch(Exception ex) {
+			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			con.RollBack();
 			if (localCon) {
 				con.Close(true);
