@@ -144,9 +144,9 @@ public class BaseEncounterEnemies : IEntityBase
 
 	public void SetCreatedAt( DateTime v)
 	{
-		// A DateTime with Kind Local or Unspecified is subtracted as though it were UTC, with no
-		// conversion. The cast to long drops any fraction of a millisecond.
-		var ts = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// A DateTime with Kind Local is converted to UTC first; one with Kind Unspecified is
+		// subtracted as though it were UTC. The cast to long drops any fraction of a millisecond.
+		var ts = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -161,7 +161,7 @@ public class BaseEncounterEnemies : IEntityBase
 
 	public void SetUpdatedAt( DateTime v)
 	{
-		var ts = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		var ts = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -232,6 +232,7 @@ public class BaseEncounterEnemies : IEntityBase
 			catch (Exception e)
 			{
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (autoclose)
 				{
 					con.Close(true); // broken connection
@@ -264,6 +265,8 @@ public class BaseEncounterEnemies : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			autoclose = true;
 		}
+		var wasInDB = this.isInDB;
+		var wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -273,6 +276,8 @@ public class BaseEncounterEnemies : IEntityBase
 		catch (Exception e)
 		{
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (autoclose)
 			{
 				con.Close(true); // broken connection
@@ -287,20 +292,23 @@ public class BaseEncounterEnemies : IEntityBase
 
 	protected void DoSave(SQLiteConnection con)
 	{
-		// isAlreadyInSave is left true if the insert or update throws, so later saves of this
-		// instance skip silently.
+		// isAlreadyInSave is cleared even if the insert or update throws, so later saves of this
+		// instance still write.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
-			if(this.isInDB) {
-				if(this.isModified) {
-					BaseEncounterEnemiesPeer.DoUpdate(this, con);
+			try {
+				if(this.isInDB) {
+					if(this.isModified) {
+						BaseEncounterEnemiesPeer.DoUpdate(this, con);
+					}
+				} else {
+					BaseEncounterEnemiesPeer.DoInsert(this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BaseEncounterEnemiesPeer.DoInsert(this, con);
-				this.isInDB = true;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
 			}
-			this.isModified = false;
-			this.isAlreadyInSave = false;
 		}
 	}
 
