@@ -127,9 +127,9 @@ public class BaseEnemies : IEntityBase
 
 	public void SetCreatedAt( DateTime v)
 	{
-		// A non-UTC DateTime is treated as UTC, with no offset applied. Sub-millisecond ticks are
-		// truncated.
-		var ts = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// A local DateTime is converted to UTC first; an unspecified one is treated as UTC.
+		// Sub-millisecond ticks are truncated.
+		var ts = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -144,7 +144,7 @@ public class BaseEnemies : IEntityBase
 
 	public void SetUpdatedAt( DateTime v)
 	{
-		var ts = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		var ts = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -205,14 +205,15 @@ public class BaseEnemies : IEntityBase
 			catch (Exception e)
 			{
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (autoclose)
 				{
 					con.Close(true); // broken connection
 				}
 				throw e;
 			}
-			// These flags are reset only after a successful upsert. An exception leaves
-			// isAlreadyInSave true.
+			// These flags are reset only after a successful upsert. An exception clears only
+			// isAlreadyInSave.
 			this.isInDB = true;
 			this.isDeleted = false;
 			this.isModified = false;
@@ -236,6 +237,8 @@ public class BaseEnemies : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			autoclose = true;
 		}
+		var wasInDB = this.isInDB;
+		var wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -245,6 +248,8 @@ public class BaseEnemies : IEntityBase
 		catch (Exception e)
 		{
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (autoclose)
 			{
 				con.Close(true); // broken connection
@@ -259,20 +264,23 @@ public class BaseEnemies : IEntityBase
 
 	protected void DoSave(SQLiteConnection con)
 	{
-		// This guard skips a write when the record is already inside a save. Because the guard is
-		// not cleared when the insert or update throws, later saves of this instance are skipped.
+		// This guard skips a write when the record is already inside a save. The guard is
+		// cleared even when the insert or update throws.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
-			if(this.isInDB) {
-				if(this.isModified) {
-					BaseEnemiesPeer.DoUpdate(this, con);
+			try {
+				if(this.isInDB) {
+					if(this.isModified) {
+						BaseEnemiesPeer.DoUpdate(this, con);
+					}
+				} else {
+					BaseEnemiesPeer.DoInsert(this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BaseEnemiesPeer.DoInsert(this, con);
-				this.isInDB = true;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
 			}
-			this.isModified = false;
-			this.isAlreadyInSave = false;
 		}
 	}
 
