@@ -161,12 +161,12 @@ public class BaseEnemyCharacters : IEntityBase{
 
 	/**
 	 * Sets the created_at field of this object from a DateTime object.
-	 * @warn This will assume the input DateTime is UTC and be stored as millisecond since the epoch.
+	 * @warn A local DateTime is converted to UTC; any other is assumed to be UTC. Stored as millisecond since the epoch.
 	 */
 	public void SetCreatedAt(DateTime v){
-		// The DateTime's Kind is ignored, so a local time is stored as if it were UTC; fractions
+		// A local time is converted to UTC first, an unspecified one is taken as UTC; fractions
 		// of a millisecond are cut off.
-		TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan t = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)(t.TotalMilliseconds));
 	}
 
@@ -185,10 +185,10 @@ public class BaseEnemyCharacters : IEntityBase{
 
 	/**
 	 * Sets the updated_at field of this object from a DateTime object.
-	 * @warn This will assume the input DateTime is UTC and be stored as millisecond since the epoch.
+	 * @warn A local DateTime is converted to UTC; any other is assumed to be UTC. Stored as millisecond since the epoch.
 	 */
 	public void SetUpdatedAt(DateTime v){
-		TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan t = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)(t.TotalMilliseconds));
 	}
 
@@ -258,6 +258,7 @@ public class BaseEnemyCharacters : IEntityBase{
 			}
 			catch(Exception e){
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if(shouldClose){
 					con.Close(true);
 				}
@@ -295,6 +296,8 @@ public class BaseEnemyCharacters : IEntityBase{
 			shouldClose = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try{
 			DoSave(con);
@@ -302,6 +305,8 @@ public class BaseEnemyCharacters : IEntityBase{
 		}
 		catch(Exception e){
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if(shouldClose){
 				con.Close(true);
 			}
@@ -321,18 +326,24 @@ public class BaseEnemyCharacters : IEntityBase{
 	protected void DoSave(SQLiteConnection con){
 		if(!isAlreadyInSave){
 			isAlreadyInSave = true;
-			// A stored object with no changes makes no query but still counts as saved.
-			if(isInDB){
-				if(this.isModified){
-					BaseEnemyCharactersPeer.DoUpdate(this, con);
+			try{
+				// A stored object with no changes makes no query but still counts as saved.
+				if(isInDB){
+					if(this.isModified){
+						BaseEnemyCharactersPeer.DoUpdate(this, con);
+					}
+				}
+				else{
+					BaseEnemyCharactersPeer.DoInsert(this, con);
+					this.isInDB = true;
 				}
 			}
-			else{
-				BaseEnemyCharactersPeer.DoInsert(this, con);
-				this.isInDB = true;
+			catch(Exception){
+				isAlreadyInSave = false;
+				throw;
 			}
-			// The flags are reset only when the write succeeds; an exception leaves
-			// isAlreadyInSave true, and later saves of this object then do nothing.
+			// The modified flag is reset only when the write succeeds; an exception clears
+			// only isAlreadyInSave, so later saves of this object write again.
 			this.isModified = false;
 			isAlreadyInSave = false;
 		}
