@@ -213,12 +213,12 @@ public class BaseEnemyDrops : IEntityBase{
 
 	/**
 	 * Sets the created_at field of this object from a DateTime object.
-	 * @warn This will assume the input DateTime is UTC and be stored as millisecond since the epoch.
+	 * @warn A local DateTime is converted to UTC; any other is assumed to be UTC. Stored as millisecond since the epoch.
 	 */
 	public void SetCreatedAt(DateTime v){
-		// The Kind of v is ignored; a local time is stored as if it were UTC, and fractions of a
-		// millisecond are cut off.
-		TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A local v is converted to UTC first, an unspecified one is taken as UTC, and fractions of
+		// a millisecond are cut off.
+		TimeSpan t = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)(t.TotalMilliseconds));
 	}
 
@@ -237,10 +237,10 @@ public class BaseEnemyDrops : IEntityBase{
 
 	/**
 	 * Sets the updated_at field of this object from a DateTime object.
-	 * @warn This will assume the input DateTime is UTC and be stored as millisecond since the epoch.
+	 * @warn A local DateTime is converted to UTC; any other is assumed to be UTC. Stored as millisecond since the epoch.
 	 */
 	public void SetUpdatedAt(DateTime v){
-		TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan t = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)(t.TotalMilliseconds));
 	}
 
@@ -308,6 +308,7 @@ public class BaseEnemyDrops : IEntityBase{
 				con.Commit();
 			}
 			catch(Exception e){
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if(shouldClose){
 					con.Close(true);
@@ -344,6 +345,8 @@ public class BaseEnemyDrops : IEntityBase{
 			shouldClose = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try{
 			DoSave(con);
@@ -351,6 +354,8 @@ public class BaseEnemyDrops : IEntityBase{
 		}
 		catch(Exception e){
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if(shouldClose){
 				con.Close(true);
 			}
@@ -370,20 +375,23 @@ public class BaseEnemyDrops : IEntityBase{
 	protected void DoSave(SQLiteConnection con){
 		if(!isAlreadyInSave){
 			isAlreadyInSave = true;
-			// A stored, unmodified object is written nowhere.
-			if(isInDB){
-				if(this.isModified){
-					BaseEnemyDropsPeer.DoUpdate(this, con);
+			try{
+				// A stored, unmodified object is written nowhere.
+				if(isInDB){
+					if(this.isModified){
+						BaseEnemyDropsPeer.DoUpdate(this, con);
+					}
 				}
+				else{
+					BaseEnemyDropsPeer.DoInsert(this, con);
+					this.isInDB = true;
+				}
+				// An exception skips this reset, so the object stays marked as modified.
+				this.isModified = false;
 			}
-			else{
-				BaseEnemyDropsPeer.DoInsert(this, con);
-				this.isInDB = true;
+			finally{
+				isAlreadyInSave = false;
 			}
-			// An exception skips these resets, leaving isAlreadyInSave true, so later saves of
-			// this object do nothing.
-			this.isModified = false;
-			isAlreadyInSave = false;
 		}
 	}
 	
