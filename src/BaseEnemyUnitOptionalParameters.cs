@@ -134,12 +134,13 @@ public class BaseEnemyUnitOptionalParameters : IEntityBase {
 	
 	
 	/// <summary>
-	/// v is subtracted from a UTC epoch without being converted first, so a local-kind DateTime is
-	/// read as if it were UTC. Any fraction of a millisecond is dropped by the cast to long.
+	/// v is subtracted from a UTC epoch; a local-kind DateTime is converted to UTC first, an
+	/// unspecified one is read as if it were UTC. Any fraction of a millisecond is dropped by the
+	/// cast to long.
 	/// </summary>
 	public  void SetCreatedAt( DateTime v )
 	{
-		TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan t = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)t.TotalMilliseconds);
 	}
 	
@@ -158,7 +159,7 @@ public class BaseEnemyUnitOptionalParameters : IEntityBase {
 	
 	public  void SetUpdatedAt( DateTime v )
 	{
-		TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan t = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)t.TotalMilliseconds);
 	}
 
@@ -250,6 +251,7 @@ public class BaseEnemyUnitOptionalParameters : IEntityBase {
 			catch ( Exception e )
 			{
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if ( isClosable )
 				{
 					con.Close(true);
@@ -257,9 +259,8 @@ public class BaseEnemyUnitOptionalParameters : IEntityBase {
 				throw e;
 			}
 
-			// The flags are updated only after a successful commit. A failure leaves
-			// isAlreadyInSave true, so later Replace or Save calls on this object will skip the
-			// write.
+			// The flags are updated only after a successful commit. A failure only clears
+			// isAlreadyInSave, so later Replace or Save calls on this object can write again.
 			this.isInDB = true;
 			this.isDeleted = false;
 			this.isModified = false;
@@ -288,6 +289,8 @@ public class BaseEnemyUnitOptionalParameters : IEntityBase {
 			isClosable = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 
 		try
@@ -299,6 +302,9 @@ public class BaseEnemyUnitOptionalParameters : IEntityBase {
 		catch ( Exception e )
 		{
 			con.RollBack();
+			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if ( isClosable )
 			{
 				con.Close(true);
