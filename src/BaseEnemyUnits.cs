@@ -18,8 +18,8 @@ public class BaseEnemyUnits : IEntityBase
     protected bool isModified;
     protected bool isDeleted;
     /// <summary>
-    /// Guards DoSave and Replace against re-entry; it is cleared only on the success path, so after
-    /// a thrown exception it stays true and later saves of this object do nothing.
+    /// Guards DoSave and Replace against re-entry; both clear it on every exit, also after a thrown
+    /// exception, so later saves still write.
     /// </summary>
     protected bool isAlreadyInSave;
     protected ulong id;
@@ -124,12 +124,12 @@ public class BaseEnemyUnits : IEntityBase
     public void SetMemo(string v) { if (memo != v) { isModified = true; } memo = v; }
     public void SetCreatedAt(long v) { if (created_at != v) { isModified = true; } created_at = v; }
     /// <summary>
-    /// A DateTime of Local or Unspecified kind is subtracted as if it were UTC, with no conversion,
+    /// A DateTime of Local kind is converted to UTC first, one of Unspecified kind is taken as UTC,
     /// and fractional milliseconds are truncated by the cast.
     /// </summary>
-    public void SetCreatedAt(DateTime v) { var ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((long)ts.TotalMilliseconds); }
+    public void SetCreatedAt(DateTime v) { var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((long)ts.TotalMilliseconds); }
     public void SetUpdatedAt(long v) { if (updated_at != v) { isModified = true; } updated_at = v; }
-    public void SetUpdatedAt(DateTime v) { var ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((long)ts.TotalMilliseconds); }
+    public void SetUpdatedAt(DateTime v) { var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((long)ts.TotalMilliseconds); }
 
     /// <summary>
     /// Deletes this object from the database.
@@ -191,13 +191,14 @@ public class BaseEnemyUnits : IEntityBase
             }
             catch (Exception e)
             {
+                isAlreadyInSave = false;
                 con.RollBack();
                 if (!isOriginalConShared) { con.Close(true); }
                 throw e;
             }
 
-            // These flags are updated only after a successful commit; on failure they keep their
-            // previous values.
+            // These flags are updated only after a successful commit; on failure only
+            // isAlreadyInSave is cleared and the others keep their previous values.
             isInDB = true;
             isDeleted = false;
             isModified = false;
@@ -217,6 +218,8 @@ public class BaseEnemyUnits : IEntityBase
         var isOriginalConShared = false;
         if (con == null) { con = DataBaseManager.Instance.GetConnection(); } else { isOriginalConShared = true; }
 
+        var wasInDB = isInDB;
+        var wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -227,6 +230,8 @@ public class BaseEnemyUnits : IEntityBase
         catch (Exception e)
         {
             con.RollBack();
+            isInDB = wasInDB;
+            isModified = wasModified;
             if (!isOriginalConShared) { con.Close(true); }
             throw e;
         }
@@ -242,6 +247,8 @@ public class BaseEnemyUnits : IEntityBase
         if (!isAlreadyInSave)
         {
             isAlreadyInSave = true;
+            try
+            {
 
             // An object already in the database that is not modified produces no SQL, but
             // isModified is still reset below.
@@ -261,7 +268,11 @@ public class BaseEnemyUnits : IEntityBase
             }
 
             isModified = false;
-            isAlreadyInSave = false;
+            }
+            finally
+            {
+                isAlreadyInSave = false;
+            }
         }
     }
 
