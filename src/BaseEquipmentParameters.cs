@@ -12,8 +12,8 @@ public class BaseEquipmentParameters : IEntityBase
 	protected bool isDeleted = false;
 	/// <summary>
 	/// Re-entry guard for DoSave and Replace: while set, a nested call on the same object does
-	/// nothing. It is cleared only on success, so after a thrown exception it stays true and later
-	/// saves of this object are silently skipped.
+	/// nothing. DoSave and Replace clear it on every exit, also after a thrown exception, so later
+	/// saves of this object still write.
 	/// </summary>
 	protected bool isAlreadyInSave = false;
 
@@ -514,11 +514,10 @@ public class BaseEquipmentParameters : IEntityBase
 
 	public void SetCreatedAt(DateTime v)
 	{
-		// A local DateTime is subtracted from the UTC epoch without conversion, so pass a UTC
-		// value or the stored time is shifted by the local offset. Fractional milliseconds are
-		// truncated by the cast.
+		// A local DateTime is converted to UTC before it is subtracted from the UTC epoch; an
+		// unspecified one is taken as UTC. Fractional milliseconds are truncated by the cast.
 		DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan span = v - dt;
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - dt;
 		this.SetCreatedAt((long)span.TotalMilliseconds);
 	}
 
@@ -534,7 +533,7 @@ public class BaseEquipmentParameters : IEntityBase
 	public void SetUpdatedAt(DateTime v)
 	{
 		DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan span = v - dt;
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - dt;
 		this.SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 
@@ -609,6 +608,7 @@ public class BaseEquipmentParameters : IEntityBase
 			}
 			catch (Exception e)
 			{
+				isAlreadyInSave = false;
 				con.RollBack();			
 				if (doClose)
 				{
@@ -646,6 +646,8 @@ public class BaseEquipmentParameters : IEntityBase
 			doClose = true;
 		}
 
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -655,6 +657,8 @@ public class BaseEquipmentParameters : IEntityBase
 		catch (Exception e)
 		{
 			con.RollBack();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			
 			if (doClose)
 			{
@@ -676,27 +680,33 @@ public class BaseEquipmentParameters : IEntityBase
 		{
 			this.isAlreadyInSave = true;
 			
-			// An object already in the table is written only when a setter changed a field; an
-			// unchanged object causes no query at all.
-			if (this.isInDB)
+			try
 			{
-				if (this.isModified)
+				// An object already in the table is written only when a setter changed a field; an
+				// unchanged object causes no query at all.
+				if (this.isInDB)
 				{
-					BaseEquipmentParametersPeer.DoUpdate(this, con);
+					if (this.isModified)
+					{
+						BaseEquipmentParametersPeer.DoUpdate(this, con);
+					}
 				}
+				else
+				{
+					BaseEquipmentParametersPeer.DoInsert(this, con);
+					// Must follow DoInsert so that a failed insert leaves the object marked as not
+					// stored and the next Save tries the insert again.
+					isInDB = true; // after DoInsert()
+				}
+				
+				// Reached only when the write did not throw; on an exception isModified stays set so
+				// the change is not lost.
+				isModified = false;
 			}
-			else
+			finally
 			{
-				BaseEquipmentParametersPeer.DoInsert(this, con);
-				// Must follow DoInsert so that a failed insert leaves the object marked as not
-				// stored and the next Save tries the insert again.
-				isInDB = true; // after DoInsert()
+				isAlreadyInSave = false;
 			}
-			
-			// Reached only when the write did not throw; on an exception isModified stays set so
-			// the change is not lost.
-			isModified = false;
-			isAlreadyInSave = false;
 		}
 	}
 
