@@ -157,9 +157,9 @@ public void SetStartsAt(long v)
 }
 public void SetStartsAt(DateTime v)
 {
-	// A Local or Unspecified DateTime is subtracted by ticks alone with no zone shift, so pass a
-	// UTC value. Fractional milliseconds are truncated.
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	// A Local DateTime is converted to UTC first; an Unspecified one is subtracted by ticks alone
+	// with no zone shift. Fractional milliseconds are truncated.
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetStartsAt((long)span.TotalMilliseconds);
 }
 public void SetEndsAt(long v)
@@ -172,7 +172,7 @@ public void SetEndsAt(long v)
 }
 public void SetEndsAt(DateTime v)
 {
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetEndsAt((long)span.TotalMilliseconds);
 }
 public void SetCreatedAt(long v)
@@ -185,7 +185,7 @@ public void SetCreatedAt(long v)
 }
 public void SetCreatedAt(DateTime v)
 {
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetCreatedAt((long)span.TotalMilliseconds);
 }
 public void SetUpdatedAt(long v)
@@ -198,7 +198,7 @@ public void SetUpdatedAt(long v)
 }
 public void SetUpdatedAt(DateTime v)
 {
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetUpdatedAt((long)span.TotalMilliseconds);
 }
 
@@ -266,6 +266,7 @@ public void SetUpdatedAt(DateTime v)
             catch (Exception e)
             {
                 con.RollBack();
+                this.isAlreadyInSave = false;
                 if (doClose)
                 {
                  con.Close(true);
@@ -273,8 +274,8 @@ public void SetUpdatedAt(DateTime v)
                 throw e;
             }
 
-            // These flags are reset only on success. After an exception isAlreadyInSave stays true
-            // and later Replace or Save calls skip the write.
+            // These flags are reset only on success. After an exception only isAlreadyInSave is
+            // cleared, so later Replace or Save calls still write.
             this.isInDB = true;
             this.isDeleted = false;
             this.isModified = false;
@@ -299,6 +300,8 @@ public void SetUpdatedAt(DateTime v)
             doClose = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -308,6 +311,9 @@ public void SetUpdatedAt(DateTime v)
         catch (Exception e)
         {
             con.RollBack();
+            this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if (doClose)
             {
              con.Close(true);
