@@ -51,9 +51,9 @@ public class BaseEvolutionTypes : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// The DateTime kind is ignored, so local times keep their offset. Sub-millisecond
+		// A local time is converted to UTC first; an unspecified one is taken as UTC. Sub-millisecond
 		// precision is dropped by the cast.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v)
@@ -64,7 +64,7 @@ public class BaseEvolutionTypes : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -132,13 +132,14 @@ public class BaseEvolutionTypes : IEntityBase
 			}
 			catch (Exception e)
 			{
+				isAlreadyInSave = false;
 				con.RollBack();
 				
 				if (shouldClose)			
 					con.Close(true);
 				
-				// isAlreadyInSave stays true after a failure, so later saves of this object do
-				// nothing.
+				// isAlreadyInSave is cleared after a failure, so later saves of this object can
+				// still run.
 				throw e;
 			}
 			
@@ -167,6 +168,8 @@ public class BaseEvolutionTypes : IEntityBase
 			shouldClose = true;
 		}
 		
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -175,6 +178,9 @@ public class BaseEvolutionTypes : IEntityBase
 		}
 		catch (Exception e)
 		{
+			isAlreadyInSave = false;
+			isInDB = wasInDB;
+			isModified = wasModified;
 			con.RollBack();
 			if (shouldClose)
 				con.Close(true);
