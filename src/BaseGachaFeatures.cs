@@ -129,12 +129,12 @@ public class BaseGachaFeatures : IEntityBase
     }
     
     /// <summary>
-    /// A Local or Unspecified DateTime is subtracted as it stands, with no conversion to UTC.
+    /// A Local DateTime is converted to UTC first; an Unspecified one is taken as UTC.
     /// Sub-millisecond parts are dropped by the cast to long.
     /// </summary>
     public void SetStartsAt(DateTime v)
     {
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetStartsAt((long)ts.TotalMilliseconds);
     }
     public void SetEndsAt(long v)
@@ -149,7 +149,7 @@ public class BaseGachaFeatures : IEntityBase
     
     public void SetEndsAt(DateTime v)
     {
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetEndsAt((long)ts.TotalMilliseconds);
     }
     public void SetCreatedAt(long v)
@@ -164,7 +164,7 @@ public class BaseGachaFeatures : IEntityBase
     
     public void SetCreatedAt(DateTime v)
     {
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt((long)ts.TotalMilliseconds);
     }
     public void SetUpdatedAt(long v)
@@ -179,7 +179,7 @@ public class BaseGachaFeatures : IEntityBase
     
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -226,8 +226,8 @@ public class BaseGachaFeatures : IEntityBase
 
     /// <summary>
     /// Writes with INSERT OR REPLACE whatever isInDB says. isAlreadyInSave blocks re-entry while a
-    /// write is in progress; a nested call then does nothing. After a failure the flag stays true,
-    /// so later Replace and Save calls do nothing.
+    /// write is in progress; a nested call then does nothing. After a failure the flag is cleared
+    /// again, so later Replace and Save calls still write.
     /// </summary>
     public void Replace(SQLiteConnection con = null)
     {
@@ -249,6 +249,7 @@ public class BaseGachaFeatures : IEntityBase
             }
             catch (System.Exception e)
             {
+                isAlreadyInSave = false;
                 con.RollBack();
                 if (wasNull)
                 {
@@ -283,6 +284,8 @@ public class BaseGachaFeatures : IEntityBase
             wasNull = true;
         }
         
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -292,6 +295,8 @@ public class BaseGachaFeatures : IEntityBase
         catch (Exception e)
         {
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if (wasNull)
             {
                 con.Close(true);
@@ -314,21 +319,27 @@ public class BaseGachaFeatures : IEntityBase
         if (!isAlreadyInSave)
         {
             isAlreadyInSave = true;
-            if (this.isInDB)
+            try
             {
-                if (this.isModified)
+                if (this.isInDB)
                 {
-                    BaseGachaFeaturesPeer.DoUpdate(this, con);
+                    if (this.isModified)
+                    {
+                        BaseGachaFeaturesPeer.DoUpdate(this, con);
+                    }
                 }
-            }
-            else
-            {
-                BaseGachaFeaturesPeer.DoInsert(this, con);
-                this.isInDB = true;
-            }
+                else
+                {
+                    BaseGachaFeaturesPeer.DoInsert(this, con);
+                    this.isInDB = true;
+                }
 
-            this.isModified = false;
-            isAlreadyInSave = false;
+                this.isModified = false;
+            }
+            finally
+            {
+                isAlreadyInSave = false;
+            }
         }
     }
 
