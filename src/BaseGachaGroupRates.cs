@@ -140,9 +140,9 @@ public class BaseGachaGroupRates : IEntityBase
 		public void SetStartsAt (DateTime v)
 		{
 				var baseDate = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				var span = v - baseDate;
-				// The cast truncates toward zero, so sub-millisecond parts are dropped; a non-UTC
-				// DateTime is subtracted as-is without conversion.
+				var span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseDate;
+				// The cast truncates toward zero, so sub-millisecond parts are dropped; a Local
+				// DateTime is converted to UTC first.
 				SetStartsAt ((long)span.TotalMilliseconds);
 		}
 
@@ -157,7 +157,7 @@ public class BaseGachaGroupRates : IEntityBase
 		public void SetEndsAt (DateTime v)
 		{
 				var baseDate = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				var span = v - baseDate;
+				var span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseDate;
 				SetEndsAt ((long)span.TotalMilliseconds);
 		}
 
@@ -172,7 +172,7 @@ public class BaseGachaGroupRates : IEntityBase
 		public void SetCreatedAt (DateTime v)
 		{
 				var baseDate = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				var span = v - baseDate;
+				var span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseDate;
 				SetCreatedAt ((long)span.TotalMilliseconds);
 		}
 
@@ -187,7 +187,7 @@ public class BaseGachaGroupRates : IEntityBase
 		public void SetUpdatedAt (DateTime v)
 		{
 				var baseDate = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				var span = v - baseDate;
+				var span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseDate;
 				SetUpdatedAt ((long)span.TotalMilliseconds);
 		}
 
@@ -237,7 +237,7 @@ public class BaseGachaGroupRates : IEntityBase
 				}
 				
 				// The flags are reset only after a successful upsert; after a failure
-				// isAlreadyInSave stays true, and later calls skip the write.
+				// only isAlreadyInSave is cleared, so a later call can retry the write.
 				if (!this.isAlreadyInSave) {
 						this.isAlreadyInSave = true;
 						
@@ -247,6 +247,7 @@ public class BaseGachaGroupRates : IEntityBase
 								BaseGachaGroupRatesPeer.DoUpsert (this, con);
 								con.Commit ();
 						} catch (Exception e) {
+								this.isAlreadyInSave = false;
 								con.RollBack ();
 								if (ownConnection) {
 										con.Close (true);
@@ -280,6 +281,8 @@ public class BaseGachaGroupRates : IEntityBase
 					ownConnection = true;
 			}
 
+			bool wasInDB = this.isInDB;
+			bool wasModified = this.isModified;
 			con.BeginTransaction ();
 			
 			try {
@@ -287,6 +290,8 @@ public class BaseGachaGroupRates : IEntityBase
 					con.Commit ();
 			} catch (Exception e) {
 					con.RollBack ();
+					this.isInDB = wasInDB;
+					this.isModified = wasModified;
 					if (ownConnection) {
 							con.Close (true);
 					}
@@ -302,17 +307,22 @@ public class BaseGachaGroupRates : IEntityBase
 	{
 			if (!this.isAlreadyInSave) {
 					this.isAlreadyInSave = true;
-					if (this.isInDB) {
-							if (this.isModified) {
-									BaseGachaGroupRatesPeer.DoUpdate (this, con);
+					try {
+							if (this.isInDB) {
+									if (this.isModified) {
+											BaseGachaGroupRatesPeer.DoUpdate (this, con);
+									}
+							} else {
+									BaseGachaGroupRatesPeer.DoInsert (this, con);
+									this.isInDB = true;
 							}
-					} else {
-							BaseGachaGroupRatesPeer.DoInsert (this, con);
-							this.isInDB = true;
+					} catch {
+							this.isAlreadyInSave = false;
+							throw;
 					}
 					
-					// Flags clear only after the peer call returns; an exception leaves
-					// isAlreadyInSave set and blocks later saves.
+					// isModified clears only after the peer call returns; an exception clears
+					// only isAlreadyInSave, so a later save can retry.
 					this.isModified = false;
 					this.isAlreadyInSave = false;
 			}
