@@ -127,9 +127,9 @@ public class BaseGachaItemEachCharacters : IEntityBase
 		public void SetCreatedAt (DateTime v)
 		{
 				var baseDate = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				var span = v - baseDate;
-				// Fractions of a millisecond are truncated; the DateTime kind is ignored in the
-				// subtraction.
+				var span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseDate;
+				// Fractions of a millisecond are truncated; a Local DateTime is converted to UTC
+				// first.
 				SetCreatedAt ((long)span.TotalMilliseconds);
 		}
 
@@ -144,7 +144,7 @@ public class BaseGachaItemEachCharacters : IEntityBase
 		public void SetUpdatedAt (DateTime v)
 		{
 				var baseDate = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				var span = v - baseDate;
+				var span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseDate;
 				SetUpdatedAt ((long)span.TotalMilliseconds);
 		}
 
@@ -191,8 +191,8 @@ public class BaseGachaItemEachCharacters : IEntityBase
 						ownConnection = true;
 				}
 				
-				// After a failed upsert isAlreadyInSave stays true, so later Replace calls skip
-				// the write silently.
+				// isAlreadyInSave blocks nested writes while the upsert runs and is cleared on
+				// failure.
 				if (!this.isAlreadyInSave) {
 						this.isAlreadyInSave = true;
 						
@@ -202,6 +202,7 @@ public class BaseGachaItemEachCharacters : IEntityBase
 								BaseGachaItemEachCharactersPeer.DoUpsert (this, con);
 								con.Commit ();
 						} catch (Exception e) {
+								this.isAlreadyInSave = false;
 								con.RollBack ();
 								if (ownConnection) {
 										con.Close (true);
@@ -232,6 +233,8 @@ public class BaseGachaItemEachCharacters : IEntityBase
 					ownConnection = true;
 			}
 
+			bool wasInDB = this.isInDB;
+			bool wasModified = this.isModified;
 			con.BeginTransaction ();
 			
 			try {
@@ -239,6 +242,8 @@ public class BaseGachaItemEachCharacters : IEntityBase
 					con.Commit ();
 			} catch (Exception e) {
 					con.RollBack ();
+					this.isInDB = wasInDB;
+					this.isModified = wasModified;
 					if (ownConnection) {
 							con.Close (true);
 					}
@@ -258,6 +263,7 @@ public class BaseGachaItemEachCharacters : IEntityBase
 	{
 			if (!this.isAlreadyInSave) {
 					this.isAlreadyInSave = true;
+					try {
 					if (this.isInDB) {
 							if (this.isModified) {
 									BaseGachaItemEachCharactersPeer.DoUpdate (this, con);
@@ -268,7 +274,9 @@ public class BaseGachaItemEachCharacters : IEntityBase
 					}
 					
 					this.isModified = false;
+					} finally {
 					this.isAlreadyInSave = false;
+					}
 			}
 	}
 
