@@ -105,9 +105,9 @@ public class BaseGachaTickets: IEntityBase
 
 	public void SetCreatedAt(System.DateTime v)
 	{
-		// A DateTime that is not UTC is subtracted as if it were, so local times are stored
-		// shifted by the zone offset; fractions of a millisecond are truncated by the cast.
-		System.TimeSpan timeSpan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// A Local DateTime is converted to UTC first; fractions of a millisecond are truncated
+		// by the cast.
+		System.TimeSpan timeSpan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt((System.Int64)timeSpan.TotalMilliseconds);
 	}
 
@@ -122,7 +122,7 @@ public class BaseGachaTickets: IEntityBase
 
 	public void SetUpdatedAt(System.DateTime v)
 	{
-		System.TimeSpan timeSpan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		System.TimeSpan timeSpan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt((System.Int64)timeSpan.TotalMilliseconds);
 	}
 
@@ -194,6 +194,7 @@ public class BaseGachaTickets: IEntityBase
 			}
 			catch (Exception ex)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (doClose)
 				{
@@ -228,6 +229,8 @@ public class BaseGachaTickets: IEntityBase
 			doClose = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{			DoSave(con);
@@ -236,6 +239,8 @@ public class BaseGachaTickets: IEntityBase
 		catch (Exception ex)
 		{
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (doClose)
 			{
 				con.Close(true);
@@ -258,18 +263,24 @@ public class BaseGachaTickets: IEntityBase
 		if (!this.isAlreadyInSave)
 		{
 			this.isAlreadyInSave = true;
-			if (isInDB)
+			try
 			{
-				if (isModified)
+				if (isInDB)
 				{
-					BaseGachaTicketsPeer.DoUpdate(this, con);
+					if (isModified)
+					{
+						BaseGachaTicketsPeer.DoUpdate(this, con);
+					}
+				} else {
+					BaseGachaTicketsPeer.DoInsert(this, con);
+					isInDB = true;
 				}
-			} else {
-				BaseGachaTicketsPeer.DoInsert(this, con);
-				isInDB = true;
+				isModified = false;
 			}
-			isModified = false;
-			isAlreadyInSave = false;
+			finally
+			{
+				isAlreadyInSave = false;
+			}
 		}
 	}
 
