@@ -208,7 +208,7 @@ public class BaseGachas: IEntityBase
 
 	public void SetStartsAt(System.DateTime v)
 	{
-		System.TimeSpan timeSpan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		System.TimeSpan timeSpan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		// Same UTC conversion as SetCreatedAt(DateTime); this overload cannot clear the value, use
 		// the Int64? overload with null for that.
 		this.SetStartsAt((System.Int64)timeSpan.TotalMilliseconds);
@@ -225,7 +225,7 @@ public class BaseGachas: IEntityBase
 
 	public void SetEndsAt(System.DateTime v)
 	{
-		System.TimeSpan timeSpan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		System.TimeSpan timeSpan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetEndsAt((System.Int64)timeSpan.TotalMilliseconds);
 	}
 
@@ -276,7 +276,7 @@ public class BaseGachas: IEntityBase
 
 	public void SetCreatedAt(System.DateTime v)
 	{
-		System.TimeSpan timeSpan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		System.TimeSpan timeSpan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt((System.Int64)timeSpan.TotalMilliseconds);
 	}
 
@@ -291,7 +291,7 @@ public class BaseGachas: IEntityBase
 
 	public void SetUpdatedAt(System.DateTime v)
 	{
-		System.TimeSpan timeSpan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		System.TimeSpan timeSpan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt((System.Int64)timeSpan.TotalMilliseconds);
 	}
 
@@ -356,6 +356,7 @@ public class BaseGachas: IEntityBase
 			}
 			catch (Exception ex)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (doClose)
 				{
@@ -390,6 +391,8 @@ public class BaseGachas: IEntityBase
 			doClose = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{			DoSave(con);
@@ -398,6 +401,8 @@ public class BaseGachas: IEntityBase
 		catch (Exception ex)
 		{
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (doClose)
 			{
 				con.Close(true);
@@ -419,18 +424,24 @@ public class BaseGachas: IEntityBase
 		if (!this.isAlreadyInSave)
 		{
 			this.isAlreadyInSave = true;
-			if (isInDB)
+			try
 			{
-				if (isModified)
+				if (isInDB)
 				{
-					BaseGachasPeer.DoUpdate(this, con);
+					if (isModified)
+					{
+						BaseGachasPeer.DoUpdate(this, con);
+					}
+				} else {
+					BaseGachasPeer.DoInsert(this, con);
+					isInDB = true;
 				}
-			} else {
-				BaseGachasPeer.DoInsert(this, con);
-				isInDB = true;
+				isModified = false;
 			}
-			isModified = false;
-			isAlreadyInSave = false;
+			finally
+			{
+				isAlreadyInSave = false;
+			}
 		}
 	}
 
