@@ -117,9 +117,8 @@ public class BaseGambits : IEntityBase {
 		this.created_at = v;
 	}
 	public void SetCreatedAt(DateTime v) {
-		// The cast drops fractional milliseconds. A DateTime that is not UTC is subtracted as it
-		// stands, with no conversion.
-		TimeSpan ts = v - (new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// The cast drops fractional milliseconds. A Local DateTime is converted to UTC first.
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - (new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -129,7 +128,7 @@ public class BaseGambits : IEntityBase {
 		this.updated_at = v;
 	}
 	public void SetUpdatedAt(DateTime v) {
-		TimeSpan ts = v - (new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - (new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -185,6 +184,7 @@ public class BaseGambits : IEntityBase {
 				con.Commit();
 			} catch (Exception e) {
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if(conIsMine) {
 					con.Close(true);
 				}
@@ -216,12 +216,16 @@ public class BaseGambits : IEntityBase {
 			conIsMine = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave(con);			
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if(conIsMine) {
 				con.Close(true);
 			}
@@ -238,17 +242,20 @@ public class BaseGambits : IEntityBase {
 		if(!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 			
-			if(this.isInDB) {
-				if(this.isModified) {
-					BaseGambitsPeer.DoUpdate(this, con);
+			try {
+				if(this.isInDB) {
+					if(this.isModified) {
+						BaseGambitsPeer.DoUpdate(this, con);
+					}
+				} else {
+					BaseGambitsPeer.DoInsert(this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BaseGambitsPeer.DoInsert(this, con);
-				this.isInDB = true;
-			}
 			
-			this.isModified = false;
-			this.isAlreadyInSave = false;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
+			}
 		}
 	}
 	
