@@ -89,12 +89,12 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 		this.created_at = v;
 	}
 	/// <summary>
-	/// The DateTime is subtracted from a UTC epoch without converting its Kind, so pass UTC values;
+	/// The DateTime is subtracted from a UTC epoch, a Local one converted to UTC first;
 	/// fractions of a millisecond are truncated by the cast.
 	/// </summary>
 	public void SetCreatedAt(DateTime v) {
 		DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan span = (v - epoch);
+		TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - epoch);
 		this.SetCreatedAt((long)span.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v) {
@@ -105,7 +105,7 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 	}
 	public void SetUpdatedAt(DateTime v) {
 		DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan span = (v - epoch);
+		TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - epoch);
 		this.SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 	
@@ -160,13 +160,14 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 				con.Commit();
 			} catch (System.Exception ex) {
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (isSelfConnected) {
 					con.Close(true);
 				}
 				throw ex;
 			}
-			// Flags are reset only after a successful commit; on failure the exception leaves
-			// isAlreadyInSave true, which blocks later Replace and Save calls on this object.
+			// Flags are reset only after a successful commit; on failure only isAlreadyInSave is
+			// cleared before the exception is rethrown.
 			this.isInDB = true;
 			this.isDeleted = false;
 			this.isModified = false;
@@ -187,6 +188,8 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 			isSelfConnected = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			// The peer calls open their own transactions on the same connection inside this one.
@@ -194,6 +197,8 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 			con.Commit();
 		} catch (System.Exception ex) {
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (isSelfConnected) {
 				con.Close(true);
 			}
@@ -207,6 +212,7 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 	protected void DoSave(SQLiteConnection con) {
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
+			try {
 			// If the object is in DB,
 			if (this.isInDB) {
 				// An unmodified record already in the DB is not written at all.
@@ -221,7 +227,9 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 				this.isInDB = true;
 			}
 			this.isModified = false;
-			this.isAlreadyInSave = false;
+			} finally {
+				this.isAlreadyInSave = false;
+			}
 		}
 	}
 
