@@ -97,11 +97,11 @@ public class BaseGuerrillaEvents : IEntityBase {
 		this.created_at = v;
 	}
 	/// <summary>
-	/// Pass UTC values; the Kind of v is not converted before subtracting the UTC epoch.
+	/// A Local v is converted to UTC before subtracting the UTC epoch.
 	/// </summary>
 	public void SetCreatedAt(DateTime v) {
 		DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan span = (v - epoch);
+		TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - epoch);
 		this.SetCreatedAt((long)span.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v) {
@@ -112,7 +112,7 @@ public class BaseGuerrillaEvents : IEntityBase {
 	}
 	public void SetUpdatedAt(DateTime v) {
 		DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan span = (v - epoch);
+		TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - epoch);
 		this.SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 	
@@ -155,9 +155,8 @@ public class BaseGuerrillaEvents : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 			isSelfConnected = true;
 		}
-		// Skips the write on re-entry; the flags reset only after a successful commit, so after a
-		// failure isAlreadyInSave stays true and later Replace or Save calls on this object do
-		// nothing.
+		// Skips the write on re-entry; the flags reset after a successful commit, and after a
+		// failure isAlreadyInSave is cleared so later Replace or Save calls still write.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 			con.BeginTransaction();
@@ -165,6 +164,7 @@ public class BaseGuerrillaEvents : IEntityBase {
 				BaseGuerrillaEventsPeer.DoUpsert(this, con);
 				con.Commit();
 			} catch (System.Exception ex) {
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (isSelfConnected) {
 					con.Close(true);
@@ -191,12 +191,16 @@ public class BaseGuerrillaEvents : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 			isSelfConnected = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			DoSave(con);
 			con.Commit();
 		} catch (System.Exception ex) {
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (isSelfConnected) {
 				con.Close(true);
 			}
@@ -210,20 +214,23 @@ public class BaseGuerrillaEvents : IEntityBase {
 	protected void DoSave(SQLiteConnection con) {
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
-			// If the object is in DB,
-			if (this.isInDB) {
-				if (this.isModified) {
-					BaseGuerrillaEventsPeer.DoUpdate(this, con);
+			try {
+				// If the object is in DB,
+				if (this.isInDB) {
+					if (this.isModified) {
+						BaseGuerrillaEventsPeer.DoUpdate(this, con);
+					}
+				} else {
+					BaseGuerrillaEventsPeer.DoInsert(this, con);
+					// Set the flag isInDB to true to ensure that the next time
+					// we call save() on the same object, we don't end up doing
+					// another insert.
+					this.isInDB = true;
 				}
-			} else {
-				BaseGuerrillaEventsPeer.DoInsert(this, con);
-				// Set the flag isInDB to true to ensure that the next time
-				// we call save() on the same object, we don't end up doing
-				// another insert.
-				this.isInDB = true;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
 			}
-			this.isModified = false;
-			this.isAlreadyInSave = false;
 		}
 	}
 
