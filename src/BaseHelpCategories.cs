@@ -90,12 +90,12 @@ public class BaseHelpCategories : IEntityBase
 		}
 
 		/// <summary>
-		/// v is subtracted from a UTC epoch without converting v's Kind, so a local-time DateTime
-		/// is treated as if it were UTC. Fractional milliseconds are truncated by the cast.
+		/// v is subtracted from a UTC epoch, a local-time DateTime converted to UTC first.
+		/// Fractional milliseconds are truncated by the cast.
 		/// </summary>
 		public void SetCreatedAt (DateTime v)
 		{
-				System.TimeSpan diff = v - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+				System.TimeSpan diff = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 				this.SetCreatedAt ((Int64)diff.TotalMilliseconds);
 		}
 
@@ -109,7 +109,7 @@ public class BaseHelpCategories : IEntityBase
 
 		public void SetUpdatedAt (DateTime v)
 		{
-				System.TimeSpan diff = v - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+				System.TimeSpan diff = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 				this.SetUpdatedAt ((Int64)diff.TotalMilliseconds);
 		}
 
@@ -178,6 +178,7 @@ public class BaseHelpCategories : IEntityBase
 								isAlreadyInSave = false;
 						} catch (Exception e) {
 								con.RollBack ();
+								isAlreadyInSave = false;
 						
 								if (shouldCloseCon) {
 										con.Close (true);
@@ -205,6 +206,8 @@ public class BaseHelpCategories : IEntityBase
 						shouldCloseCon = true;
 				}
 
+				bool wasInDB = isInDB;
+				bool wasModified = isModified;
 				con.BeginTransaction ();
 				
 				try {
@@ -213,6 +216,8 @@ public class BaseHelpCategories : IEntityBase
 						con.Commit ();
 				} catch (Exception e) {
 						con.RollBack ();
+						isInDB = wasInDB;
+						isModified = wasModified;
 						
 						if (shouldCloseCon) {
 								con.Close (true);
@@ -230,19 +235,22 @@ public class BaseHelpCategories : IEntityBase
 		{
 				if (isAlreadyInSave == false) {
 						isAlreadyInSave = true;
-						// A row already in the database is written only if it changed. A new
-						// object is inserted whether or not it changed, and inserting an id that
-						// already exists is expected to fail in SQLite.
-						if (isInDB) {
-								if (isModified) {
-										 BaseHelpCategoriesPeer.DoUpdate(this,  con);
+						try {
+								// A row already in the database is written only if it changed. A new
+								// object is inserted whether or not it changed, and inserting an id that
+								// already exists is expected to fail in SQLite.
+								if (isInDB) {
+										if (isModified) {
+												 BaseHelpCategoriesPeer.DoUpdate(this,  con);
+										}
+								} else {
+										 BaseHelpCategoriesPeer.DoInsert(this,  con);
+										isInDB = true;
 								}
-						} else {
-								 BaseHelpCategoriesPeer.DoInsert(this,  con);
-								isInDB = true;
+								isModified = false;
+						} finally {
+								isAlreadyInSave = false;
 						}
-						isModified = false;
-						isAlreadyInSave = false;
 				}
 		}
 
