@@ -131,9 +131,9 @@ public class BaseHelps : IEntityBase
 
 		public void SetCreatedAt (DateTime v)
 		{
-				// The Kind of v is ignored, so a local DateTime is stored as though it were UTC.
+				// A local DateTime is converted to UTC first.
 				// Sub-millisecond precision is lost in the cast.
-				System.TimeSpan diff = v - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+				System.TimeSpan diff = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 				this.SetCreatedAt ((Int64)diff.TotalMilliseconds);
 		}
 
@@ -147,7 +147,7 @@ public class BaseHelps : IEntityBase
 
 		public void SetUpdatedAt (DateTime v)
 		{
-				System.TimeSpan diff = v - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+				System.TimeSpan diff = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 				this.SetUpdatedAt ((Int64)diff.TotalMilliseconds);
 		}
 
@@ -199,8 +199,8 @@ public class BaseHelps : IEntityBase
 						shouldCloseCon = true;
 				}
 				
-				// The guard blocks re-entry during a write. A failure leaves it set, after which
-				// Save and Replace on this object become no-ops.
+				// The guard blocks re-entry during a write. A failure clears it, so later Save and
+				// Replace calls on this object still write.
 				if (isAlreadyInSave == false) {
 						isAlreadyInSave = true;
 						con.BeginTransaction ();
@@ -213,6 +213,7 @@ public class BaseHelps : IEntityBase
 								isModified = false;
 								isAlreadyInSave = false;
 						} catch (Exception e) {
+								isAlreadyInSave = false;
 								con.RollBack ();
 						
 								if (shouldCloseCon) {
@@ -241,6 +242,8 @@ public class BaseHelps : IEntityBase
 						shouldCloseCon = true;
 				}
 
+				bool wasInDB = isInDB;
+				bool wasModified = isModified;
 				con.BeginTransaction ();
 				
 				try {
@@ -249,6 +252,8 @@ public class BaseHelps : IEntityBase
 						con.Commit ();
 				} catch (Exception e) {
 						con.RollBack ();
+						isInDB = wasInDB;
+						isModified = wasModified;
 						
 						if (shouldCloseCon) {
 								con.Close (true);
@@ -266,6 +271,7 @@ public class BaseHelps : IEntityBase
 		{
 				if (isAlreadyInSave == false) {
 						isAlreadyInSave = true;
+						try {
 						// A stored row is updated only when dirty; a new object is always
 						// inserted, and a duplicate id makes the insert fail.
 						if (isInDB) {
@@ -277,7 +283,9 @@ public class BaseHelps : IEntityBase
 								isInDB = true;
 						}
 						isModified = false;
+						} finally {
 						isAlreadyInSave = false;
+						}
 				}
 		}
 
