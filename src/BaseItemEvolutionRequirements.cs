@@ -137,9 +137,9 @@ public class BaseItemEvolutionRequirements : IEntityBase
 
 	public void SetCreatedAt(DateTime val)
 	{
-		// A DateTime whose Kind is not Utc is subtracted as if it were UTC, without any
-		// conversion. The cast to long drops fractions of a millisecond.
-		TimeSpan ts = val - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A DateTime whose Kind is Local is converted to UTC first. The cast to long drops
+		// fractions of a millisecond.
+		TimeSpan ts = (val.Kind == DateTimeKind.Local ? val.ToUniversalTime() : val) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -154,7 +154,7 @@ public class BaseItemEvolutionRequirements : IEntityBase
 
 	public void SetUpdatedAt(DateTime val)
 	{
-		TimeSpan ts = val - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (val.Kind == DateTimeKind.Local ? val.ToUniversalTime() : val) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -227,12 +227,13 @@ public class BaseItemEvolutionRequirements : IEntityBase
             catch (Exception err)
             {
                 con.RollBack();
+                isAlreadyInSave = false;
                 if (isConXNull)
                 {
                     con.Close(true);
                 }
-                // After a failure isAlreadyInSave stays true, so later Replace and Save calls on
-                // this instance write nothing.
+                // After a failure isAlreadyInSave is cleared, so later Replace and Save calls on
+                // this instance can write again.
                 throw err;
             }
             this.isInDB = true;
@@ -267,6 +268,8 @@ public class BaseItemEvolutionRequirements : IEntityBase
             con = DataBaseManager.Instance.GetConnection();
             isConXNull = true; ;
         }
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -276,6 +279,8 @@ public class BaseItemEvolutionRequirements : IEntityBase
         catch(Exception err)
         {
             con.RollBack();
+            isInDB = wasInDB;
+            isModified = wasModified;
             if(isConXNull)
             {
                 con.Close(true);
@@ -297,6 +302,8 @@ public class BaseItemEvolutionRequirements : IEntityBase
         if (this.isAlreadyInSave == false)
         {
             this.isAlreadyInSave = true;
+            try
+            {
             // A stored row that has not been modified is not written at all.
             if (isInDB == true)
             {
@@ -310,8 +317,14 @@ public class BaseItemEvolutionRequirements : IEntityBase
                 BaseItemEvolutionRequirementsPeer.DoInsert(this, con);
                 isInDB = true; // set saved mode...
             }
+            }
+            catch
+            {
+                isAlreadyInSave = false;
+                throw;
+            }
             // isModified is cleared even when no update ran. If the peer call throws,
-            // isAlreadyInSave stays true.
+            // isAlreadyInSave is cleared before the exception is rethrown.
             this.isModified =false;
             isAlreadyInSave = false;
         }
