@@ -91,7 +91,7 @@ public class BaseKeyItemChapters : IEntityBase
 	public void SetCreatedAt(DateTime v)
 	{
 		DateTime _1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan now = (v - _1970);
+		TimeSpan now = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - _1970);
 		SetCreatedAt((Int64)now.TotalMilliseconds);
 	}
 
@@ -105,7 +105,7 @@ public class BaseKeyItemChapters : IEntityBase
 	public void SetUpdatedAt(DateTime v)
 	{
 		DateTime _1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan now = (v - _1970);
+		TimeSpan now = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - _1970);
 		SetUpdatedAt((Int64)now.TotalMilliseconds);
 	}
 
@@ -161,6 +161,7 @@ public class BaseKeyItemChapters : IEntityBase
 			}
 			catch(Exception e)
 			{
+				isAlreadyInSave = false;
 				con.RollBack();
 				if (isReleaseConnection)
 					con.Close(true);
@@ -188,6 +189,8 @@ public class BaseKeyItemChapters : IEntityBase
 			isReleaseConnection = true;
 		}
 
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -198,6 +201,8 @@ public class BaseKeyItemChapters : IEntityBase
 		catch(Exception e)
 		{
 			con.RollBack();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			if (isReleaseConnection)
 				con.Close(true);
 			throw e;
@@ -211,17 +216,20 @@ public class BaseKeyItemChapters : IEntityBase
 	{
 		if (!isAlreadyInSave) {
 			isAlreadyInSave = true;
-			if (isInDB) {
-				if (isModified) {
-					BaseKeyItemChaptersPeer.DoUpdate(this, con);
+			try {
+				if (isInDB) {
+					if (isModified) {
+						BaseKeyItemChaptersPeer.DoUpdate(this, con);
+					}
+				} else {
+					BaseKeyItemChaptersPeer.DoInsert(this, con);
+					isInDB = true;
 				}
-			} else {
-				BaseKeyItemChaptersPeer.DoInsert(this, con);
-				isInDB = true;
+					
+				isModified = false;
+			} finally {
+				isAlreadyInSave = false;
 			}
-				
-			isModified = false;
-			isAlreadyInSave = false;
 		}
 	}
 
