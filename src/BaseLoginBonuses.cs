@@ -91,9 +91,9 @@ public class BaseLoginBonuses : IEntityBase
           }
       
           public void SetStartsAt(DateTime v) {
-              // A local or unspecified DateTime is subtracted as given, without conversion to UTC,
-              // so pass UTC values. Sub-millisecond ticks are cut off by the cast to long.
-              TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+              // A local DateTime is converted to UTC before the subtraction. Sub-millisecond ticks
+              // are cut off by the cast to long.
+              TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
               SetStartsAt((long)span.TotalMilliseconds);
           }
       
@@ -105,7 +105,7 @@ public class BaseLoginBonuses : IEntityBase
           }
       
           public void SetEndsAt(DateTime v) {
-              TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+              TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
               SetEndsAt((long)span.TotalMilliseconds);
           }
       
@@ -124,7 +124,7 @@ public class BaseLoginBonuses : IEntityBase
           }
       
           public void SetCreatedAt(DateTime v) {
-              TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+              TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
               SetCreatedAt((long)span.TotalMilliseconds);
           }
       
@@ -136,7 +136,7 @@ public class BaseLoginBonuses : IEntityBase
           }
       
           public void SetUpdatedAt(DateTime v) {
-              TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+              TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
               SetUpdatedAt((long)span.TotalMilliseconds);
           }
       
@@ -200,8 +200,9 @@ public class BaseLoginBonuses : IEntityBase
                 con.Commit();
             }
             catch (Exception e) {
-                // On failure isAlreadyInSave stays true, so later Replace and Save calls on this
-                // object return without writing.
+                // On failure isAlreadyInSave is cleared, so later Replace and Save calls on this
+                // object write again.
+                this.isAlreadyInSave = false;
                 con.RollBack();
                 if (doClose) con.Close(true);
                 throw e;
@@ -229,6 +230,8 @@ public class BaseLoginBonuses : IEntityBase
                 doClose = true;
             }
             
+            bool wasInDB = this.isInDB;
+            bool wasModified = this.isModified;
             con.BeginTransaction();
             try {
                 this.DoSave(con);
@@ -236,6 +239,8 @@ public class BaseLoginBonuses : IEntityBase
             }
             catch (Exception e) {
                 con.RollBack();
+                this.isInDB = wasInDB;
+                this.isModified = wasModified;
                 if (doClose) con.Close(true);
                 throw e;
             }
@@ -251,11 +256,17 @@ public class BaseLoginBonuses : IEntityBase
             
             // A new object is always inserted, even when nothing was set; an object already in the
             // database is written only when a setter changed a value.
-            if (this.isInDB != true) {
-                BaseLoginBonusesPeer.DoInsert(this, con);
-                this.isInDB = true;
-            } else if (this.isModified == true) {
-                BaseLoginBonusesPeer.DoUpdate(this, con);
+            try {
+                if (this.isInDB != true) {
+                    BaseLoginBonusesPeer.DoInsert(this, con);
+                    this.isInDB = true;
+                } else if (this.isModified == true) {
+                    BaseLoginBonusesPeer.DoUpdate(this, con);
+                }
+            }
+            catch {
+                this.isAlreadyInSave = false;
+                throw;
             }
             
             this.isModified = false;
