@@ -77,7 +77,7 @@ public class BaseMasterDataVersions : IEntityBase
           }
       
           public void SetCreatedAt(DateTime v) {
-              TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+              TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
               SetCreatedAt((long)span.TotalMilliseconds);
           }
       
@@ -89,7 +89,7 @@ public class BaseMasterDataVersions : IEntityBase
           }
       
           public void SetUpdatedAt(DateTime v) {
-              TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+              TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
               SetUpdatedAt((long)span.TotalMilliseconds);
           }
       
@@ -127,8 +127,8 @@ public class BaseMasterDataVersions : IEntityBase
                 doClose = true;
             }
             
-            // A Replace or Save that failed leaves this flag true, and every later write on the
-            // object then returns without doing anything.
+            // This flag is true only while a Replace or Save on the object is running; a nested
+            // write during that time returns without doing anything.
             if (this.isAlreadyInSave) {
                 if (doClose) con.Close();
                 return;
@@ -143,6 +143,7 @@ public class BaseMasterDataVersions : IEntityBase
             }
             catch (Exception e) {
                 con.RollBack();
+                this.isAlreadyInSave = false;
                 if (doClose) con.Close(true);
                 throw e;
             }
@@ -166,6 +167,8 @@ public class BaseMasterDataVersions : IEntityBase
                 doClose = true;
             }
             
+            bool wasInDB = this.isInDB;
+            bool wasModified = this.isModified;
             con.BeginTransaction();
             try {
                 this.DoSave(con);
@@ -173,6 +176,9 @@ public class BaseMasterDataVersions : IEntityBase
             }
             catch (Exception e) {
                 con.RollBack();
+                this.isInDB = wasInDB;
+                this.isModified = wasModified;
+                this.isAlreadyInSave = false;
                 if (doClose) con.Close(true);
                 throw e;
             }
