@@ -131,12 +131,12 @@ public class BaseMissionIncentives : IEntityBase
 		this.created_at = v;
 	}
 	/// <summary>
-	/// Fractional milliseconds are truncated by the cast. A DateTime of Local or Unspecified kind
-	/// is subtracted as if it were UTC, because DateTime subtraction ignores Kind.
+	/// Fractional milliseconds are truncated by the cast. A DateTime of Local kind is converted to
+	/// UTC first.
 	/// </summary>
 	public void SetCreatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt( (long)ts.TotalMilliseconds );
 	}
 	public void SetUpdatedAt(long v)
@@ -148,7 +148,7 @@ public class BaseMissionIncentives : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt( (long)ts.TotalMilliseconds );
 	}
 
@@ -219,14 +219,15 @@ public class BaseMissionIncentives : IEntityBase
 
 			}
 			catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack();
 			
 				if( isLocalConnection ) {
 					con.Close(true);
 				}
 			
-				// On failure isAlreadyInSave stays true, so later Replace and Save calls on this
-				// object are skipped.
+				// On failure isAlreadyInSave is cleared, so later Replace and Save calls on this
+				// object still run.
 				throw e;
 			}
 
@@ -256,6 +257,8 @@ public class BaseMissionIncentives : IEntityBase
 			isLocalConnection = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		
 		try
@@ -267,6 +270,8 @@ public class BaseMissionIncentives : IEntityBase
 		}
 		catch (Exception e) {
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			
 			if( isLocalConnection ) {
 				con.Close(true);
@@ -288,6 +293,7 @@ public class BaseMissionIncentives : IEntityBase
 			this.isAlreadyInSave = true;
 			// An object already in the database with no changes is not written, but isModified is
 			// still cleared below.
+			try {
 			if( isInDB ) {
 				if( isModified ) {
 		
@@ -297,9 +303,14 @@ public class BaseMissionIncentives : IEntityBase
 			else {
 
 				BaseMissionIncentivesPeer.DoInsert(this, con);
-				// Set only after the insert succeeds; on failure isAlreadyInSave stays true and
-				// further saves are skipped.
+				// Set only after the insert succeeds; on failure isAlreadyInSave is cleared so
+				// further saves still run.
 				isInDB = true;
+			}
+			}
+			catch {
+				this.isAlreadyInSave = false;
+				throw;
 			}
 			this.isModified = false;
 			this.isAlreadyInSave = false;
