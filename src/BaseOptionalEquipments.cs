@@ -143,9 +143,9 @@ public class BaseOptionalEquipments : IEntityBase
 	
 	public void SetCreatedAt(System.DateTime v)
 	{
-		// Local or unspecified DateTime values are not converted to UTC before the subtraction.
+		// Local DateTime values are converted to UTC before the subtraction; unspecified ones are taken as UTC.
 		// The cast drops sub-millisecond fractions.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -161,7 +161,7 @@ public class BaseOptionalEquipments : IEntityBase
 	
 	public void SetUpdatedAt(System.DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -237,8 +237,9 @@ public class BaseOptionalEquipments : IEntityBase
 			BaseOptionalEquipmentsPeer.DoUpsert(this, con);
 			con.Commit();
 		} catch (System.Exception transactionex) {
-			// After a failure isAlreadyInSave stays true, and later Save or Replace calls on this
-			// object silently do nothing.
+			// After a failure isAlreadyInSave is cleared, so later Save or Replace calls on this
+			// object run normally.
+			this.isAlreadyInSave = false;
 			con.RollBack();
 			if (autocon)
 			{
@@ -279,12 +280,17 @@ public class BaseOptionalEquipments : IEntityBase
 			autocon = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
 			DoSave(con);
 			con.Commit();
 		} catch (System.Exception transactionex) {
+			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			con.RollBack();
 			if (autocon)
 			{
