@@ -198,9 +198,9 @@ public class BaseParties
      */
     public void SetCreatedAt(DateTime v)
     {
-        // DateTime subtraction ignores Kind, so a Local value is counted as if it were UTC. The
-        // cast drops fractions. For example, 00:00:01.5 gives 1500.
-        TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        // A Local value is converted to UTC first. The cast drops fractions. For example,
+        // 00:00:01.5 gives 1500.
+        TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt((long)span.TotalMilliseconds);
     }
 
@@ -219,7 +219,7 @@ public class BaseParties
      */
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
     #endregion
@@ -292,6 +292,7 @@ public class BaseParties
             catch (Exception e)
             {
                 con.RollBack();
+                this.isAlreadyInSave = false;
 
                 if (shouldCloseConnection)
                     con.Close(true);
@@ -323,6 +324,8 @@ public class BaseParties
             con = DataBaseManager.Instance.GetConnection();
             shouldCloseConnection = true;
         }
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -332,6 +335,9 @@ public class BaseParties
         catch (Exception e)
         {
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
+            this.isAlreadyInSave = false;
 
             if (shouldCloseConnection)
                 con.Close(true);
