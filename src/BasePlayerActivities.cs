@@ -136,9 +136,8 @@ public class BasePlayerActivities : IEntityBase
 
 	public void SetLastLoginBonusReceivedAt (DateTime v)
 	{
-		// A DateTime whose Kind is not UTC is subtracted as is, with no time zone conversion, so
-		// the value must already be UTC to round-trip.
-		TimeSpan epochedTime = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		// A DateTime whose Kind is Local is converted to UTC first.
+		TimeSpan epochedTime = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		// The cast truncates fractional milliseconds toward zero.
 		SetLastLoginBonusReceivedAt((long)epochedTime.TotalMilliseconds);
 	}
@@ -154,7 +153,7 @@ public class BasePlayerActivities : IEntityBase
 
 	public void SetCreatedAt (DateTime v)
 	{
-		TimeSpan epochedTime = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		TimeSpan epochedTime = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		SetCreatedAt((long)epochedTime.TotalMilliseconds);
 	}
 
@@ -169,7 +168,7 @@ public class BasePlayerActivities : IEntityBase
 
 	public void SetUpdatedAt (DateTime v)
 	{
-		TimeSpan epochedTime = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		TimeSpan epochedTime = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		SetUpdatedAt((long)epochedTime.TotalMilliseconds);
 	}
 
@@ -239,8 +238,9 @@ public class BasePlayerActivities : IEntityBase
 				if (doClose) {
 					con.Close(true);
 				}
-				// The flag stays true after a failure, so later Replace and Save calls on this
-				// object silently do nothing.
+				// The flag is cleared after a failure, so later Replace and Save calls on this
+				// object still write.
+				this.isAlreadyInSave = false;
 				throw e;
 			}
 			
@@ -272,12 +272,16 @@ public class BasePlayerActivities : IEntityBase
 			doClose = true;
 		}
 	
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave(con);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (doClose) {
 				con.Close(true);
 			}
@@ -291,10 +295,11 @@ public class BasePlayerActivities : IEntityBase
 	
 	protected void DoSave (SQLiteConnection con)
 	{
-		// If an earlier save failed midway, isAlreadyInSave stays true and every later save is
-		// skipped.
+		// If an earlier save failed midway, isAlreadyInSave is cleared so later saves still
+		// write.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
+			try {
 			if (this.isInDB) {
 				if (this.isModified) {
 					BasePlayerActivitiesPeer.DoUpdate(this, con);
@@ -304,6 +309,10 @@ public class BasePlayerActivities : IEntityBase
 				// isInDB is set only after the insert returns, so a failed insert is attempted
 				// again as an insert next time.
 				this.isInDB = true;
+			}
+			} catch (Exception) {
+				this.isAlreadyInSave = false;
+				throw;
 			}
 			this.isModified = false;
 			this.isAlreadyInSave = false;
