@@ -149,12 +149,12 @@ public class BasePlayerLinkAccounts : IEntityBase
 	}
 	
 	/// <summary>
-	/// The subtraction does not look at v.Kind, so a local time is stored as if it were UTC.
+	/// A local time is converted to UTC before the subtraction.
 	/// Fractions of a millisecond are truncated by the long cast.
 	/// </summary>
 	public void SetCreatedAt(System.DateTime v)
 	{
-		var epochTimeSpan = v - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		var epochTimeSpan = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		this.SetCreatedAt((long)epochTimeSpan.TotalMilliseconds);
 	}
 	
@@ -169,7 +169,7 @@ public class BasePlayerLinkAccounts : IEntityBase
 	
 	public void SetUpdatedAt(System.DateTime v)
 	{
-		var epochTimeSpan = v - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		var epochTimeSpan = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		this.SetUpdatedAt((long)epochTimeSpan.TotalMilliseconds);
 	}
 
@@ -233,6 +233,7 @@ public class BasePlayerLinkAccounts : IEntityBase
 			}
 			catch (Exception e) {
 				con.RollBack();
+				isAlreadyInSave = false;
 				if (shouldCloseConnection) {
 					con.Close (true);
 				}
@@ -266,6 +267,8 @@ public class BasePlayerLinkAccounts : IEntityBase
 			shouldCloseConnection = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		
 		try {
@@ -274,6 +277,8 @@ public class BasePlayerLinkAccounts : IEntityBase
 		}
 		catch (Exception e) {
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (shouldCloseConnection) {
 				con.Close (true);
 			}
@@ -292,19 +297,22 @@ public class BasePlayerLinkAccounts : IEntityBase
 		if (!isAlreadyInSave) {
 			isAlreadyInSave = true;
 
-			if (this.isInDB) {
-				if (this.isModified) {
-					BasePlayerLinkAccountsPeer.DoUpdate(this, con);
+			try {
+				if (this.isInDB) {
+					if (this.isModified) {
+						BasePlayerLinkAccountsPeer.DoUpdate(this, con);
+					}
 				}
+				else {
+					BasePlayerLinkAccountsPeer.DoInsert(this, con);
+					this.isInDB = true;
+				}
+				
+				this.isModified = false;
 			}
-			else {
-				BasePlayerLinkAccountsPeer.DoInsert(this, con);
-				this.isInDB = true;
+			finally {
+				isAlreadyInSave = false;
 			}
-			
-			this.isModified = false;
-			
-			isAlreadyInSave = false;
 		}
 	}
 	
