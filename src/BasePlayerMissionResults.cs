@@ -140,8 +140,8 @@ public class BasePlayerMissionResults : IEntityBase
 
 	public void SetCreatedAt(DateTime v)
 	{
-		// Subtracting DateTimes ignores Kind, so a local time is counted as if it were UTC.
-		TimeSpan timeSpan = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A local time is converted to UTC before the subtraction.
+		TimeSpan timeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		// Truncation toward zero drops sub-millisecond ticks, for example 2.7 ms becomes 2.
 		this.SetCreatedAt((long) timeSpan.TotalMilliseconds);
 	}
@@ -157,7 +157,7 @@ public class BasePlayerMissionResults : IEntityBase
 
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan timeSpan = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan timeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long) timeSpan.TotalMilliseconds);
 	}
 
@@ -217,13 +217,13 @@ public class BasePlayerMissionResults : IEntityBase
 			}
 			catch (Exception exception)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (flag)
 				{
 					con.Close(true);
 				}
-				// isAlreadyInSave is not cleared on failure, so this object ignores every later
-				// Replace or Save.
+				// isAlreadyInSave is cleared on failure, so later Replace or Save calls still write.
 				throw exception;
 			}
 			this.isInDB = true;
@@ -251,6 +251,8 @@ public class BasePlayerMissionResults : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			flag = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -260,6 +262,8 @@ public class BasePlayerMissionResults : IEntityBase
 		catch (Exception exception)
 		{
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (flag)
 			{
 				con.Close(true);
@@ -277,23 +281,29 @@ public class BasePlayerMissionResults : IEntityBase
 		if (!this.isAlreadyInSave)
 		{
 			this.isAlreadyInSave = true;
-			// A new object is inserted; a stored object is updated only if a setter changed a
-			// value.
-			if (this.isInDB)
+			try
 			{
-				if (this.isModified)
+				// A new object is inserted; a stored object is updated only if a setter changed a
+				// value.
+				if (this.isInDB)
 				{
-					BasePlayerMissionResultsPeer.DoUpdate(this, con);
+					if (this.isModified)
+					{
+						BasePlayerMissionResultsPeer.DoUpdate(this, con);
+					}
 				}
+				else
+				{
+					BasePlayerMissionResultsPeer.DoInsert(this, con);
+					this.isInDB = true;
+				}
+				// isModified is cleared on both paths so a repeated Save writes nothing.
+				this.isModified = false;
 			}
-			else
+			finally
 			{
-				BasePlayerMissionResultsPeer.DoInsert(this, con);
-				this.isInDB = true;
+				this.isAlreadyInSave = false;
 			}
-			// isModified is cleared on both paths so a repeated Save writes nothing.
-			this.isModified = false;
-			this.isAlreadyInSave = false;
 		}
 	}
 
