@@ -104,9 +104,9 @@ public class BasePlayerPresents : IEntityBase
 
    public void SetCreatedAt( DateTime v )
    {
-      // The subtraction ignores DateTimeKind, so a local time is treated as if it were UTC. The
-      // cast truncates fractions: 1.9 ms is stored as 1.
-      TimeSpan ts = v - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
+      // A local time is converted to UTC before the subtraction. The cast truncates fractions:
+      // 1.9 ms is stored as 1.
+      TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
       SetCreatedAt( (long)ts.TotalMilliseconds );
    }
    
@@ -118,7 +118,7 @@ public class BasePlayerPresents : IEntityBase
 
    public void SetUpdatedAt( DateTime v )
    {
-      TimeSpan ts = v - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
+      TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
       SetUpdatedAt( (long)ts.TotalMilliseconds );
    }
    
@@ -173,6 +173,7 @@ public class BasePlayerPresents : IEntityBase
          }
          catch (Exception ex)
          {
+            this.isAlreadyInSave = false;
             con.RollBack();
             if ( shouldClose ) { con.Close(true); }
             throw ex;
@@ -201,6 +202,8 @@ public class BasePlayerPresents : IEntityBase
          con = DataBaseManager.Instance.GetConnection();
          shouldClose = true;
       }
+      bool wasInDB = this.isInDB;
+      bool wasModified = this.isModified;
       con.BeginTransaction();
       
       try
@@ -211,6 +214,8 @@ public class BasePlayerPresents : IEntityBase
       catch (Exception ex)
       {
          con.RollBack();
+         this.isInDB = wasInDB;
+         this.isModified = wasModified;
          if ( shouldClose ) { con.Close(true); }
          throw ex;
       }
@@ -229,13 +234,20 @@ public class BasePlayerPresents : IEntityBase
       if (!this.isAlreadyInSave) {
          this.isAlreadyInSave = true;
 
-         if( this.isInDB ) {        
-            if( this.isModified ) {
-               PlayerPresentsPeer.DoUpdate( this, con );
+         try {
+            if( this.isInDB ) {        
+               if( this.isModified ) {
+                  PlayerPresentsPeer.DoUpdate( this, con );
+               }
+            } else {
+               PlayerPresentsPeer.DoInsert( this, con );
+               this.isInDB = true;
             }
-         } else {
-            PlayerPresentsPeer.DoInsert( this, con );
-            this.isInDB = true;
+         }
+         catch
+         {
+            this.isAlreadyInSave = false;
+            throw;
          }
 
          this.isModified = false;
