@@ -79,9 +79,8 @@ public class BasePlayerPromotionPresents : IEntityBase
 
    public void SetCreatedAt( DateTime v )
    {
-      // DateTimeKind is ignored, so local times are stored as if they were UTC. Sub-millisecond
-      // parts are truncated.
-      TimeSpan ts = v - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
+      // A local time is converted to UTC first. Sub-millisecond parts are truncated.
+      TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
       SetCreatedAt( (long)ts.TotalMilliseconds );
    }
    
@@ -93,7 +92,7 @@ public class BasePlayerPromotionPresents : IEntityBase
 
    public void SetUpdatedAt( DateTime v )
    {
-      TimeSpan ts = v - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
+      TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
       SetUpdatedAt( (long)ts.TotalMilliseconds );
    }
    
@@ -148,6 +147,7 @@ public class BasePlayerPromotionPresents : IEntityBase
          }
          catch (Exception ex)
          {
+            this.isAlreadyInSave = false;
             con.RollBack();
             if ( shouldClose ) { con.Close(true); }
             throw ex;
@@ -175,6 +175,8 @@ public class BasePlayerPromotionPresents : IEntityBase
          con = DataBaseManager.Instance.GetConnection();
          shouldClose = true;
       }
+      bool wasInDB = this.isInDB;
+      bool wasModified = this.isModified;
       con.BeginTransaction();
       
       try
@@ -185,6 +187,8 @@ public class BasePlayerPromotionPresents : IEntityBase
       catch (Exception ex)
       {
          con.RollBack();
+         this.isInDB = wasInDB;
+         this.isModified = wasModified;
          if ( shouldClose ) { con.Close(true); }
          throw ex;
       }
@@ -203,13 +207,20 @@ public class BasePlayerPromotionPresents : IEntityBase
       if (!this.isAlreadyInSave) {
          this.isAlreadyInSave = true;
 
-         if( this.isInDB ) {        
-            if( this.isModified ) {
-               PlayerPromotionPresentsPeer.DoUpdate( this, con );
+         try {
+            if( this.isInDB ) {        
+               if( this.isModified ) {
+                  PlayerPromotionPresentsPeer.DoUpdate( this, con );
+               }
+            } else {
+               PlayerPromotionPresentsPeer.DoInsert( this, con );
+               this.isInDB = true;
             }
-         } else {
-            PlayerPromotionPresentsPeer.DoInsert( this, con );
-            this.isInDB = true;
+         }
+         catch
+         {
+            this.isAlreadyInSave = false;
+            throw;
          }
 
          this.isModified = false;
