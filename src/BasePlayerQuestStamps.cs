@@ -109,9 +109,9 @@ public class BasePlayerQuestStamps : IEntityBase {
 	}
 
 	public void SetCreatedAt(DateTime v) {
-		// Converts to epoch milliseconds with fractions dropped; a DateTime of Local or
-		// Unspecified kind is subtracted as is, without conversion to UTC.
-		TimeSpan ts = v - new DateTime(1970,1,1,0,0,0,0,System.DateTimeKind.Utc);
+		// Converts to epoch milliseconds with fractions dropped; a DateTime of Local kind is
+		// converted to UTC first, one of Unspecified kind is subtracted as is.
+		TimeSpan ts = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970,1,1,0,0,0,0,System.DateTimeKind.Utc);
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -124,7 +124,7 @@ public class BasePlayerQuestStamps : IEntityBase {
 	}
 
 	public void SetUpdatedAt(DateTime v) {
-		TimeSpan ts = v - new DateTime(1970,1,1,0,0,0,0,System.DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970,1,1,0,0,0,0,System.DateTimeKind.Utc);
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -193,11 +193,12 @@ public class BasePlayerQuestStamps : IEntityBase {
 			
 			} catch (Exception e) {
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (shouldClose) {
 					con.Close(true);
 				}
-				// On failure isAlreadyInSave stays true, so later Replace and DoSave calls on this
-				// object do nothing.
+				// On failure isAlreadyInSave is cleared, so later Replace and DoSave calls on this
+				// object can write again.
 				throw e;
 			}
 	
@@ -227,6 +228,8 @@ public class BasePlayerQuestStamps : IEntityBase {
 			shouldClose = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave(con);
@@ -234,6 +237,8 @@ public class BasePlayerQuestStamps : IEntityBase {
 			
 		} catch (Exception e) {
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (shouldClose) {
 				con.Close(true);
 			}
@@ -252,7 +257,7 @@ public class BasePlayerQuestStamps : IEntityBase {
 		// row in the database writes nothing.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
-			
+			try {
 			if (this.isInDB) {
 				if (this.isModified) {
 					BasePlayerQuestStampsPeer.DoUpdate(this, con);
@@ -262,6 +267,9 @@ public class BasePlayerQuestStamps : IEntityBase {
 			} else {
 				BasePlayerQuestStampsPeer.DoInsert(this, con);
 				this.isInDB = true;
+			}
+			} finally {
+				this.isAlreadyInSave = false;
 			}
 			// Cleared after either path so the next Save writes only after another setter changes
 			// a value.
