@@ -123,12 +123,12 @@ public class BasePlayerRankings : IEntityBase
 		this.date = v;
 	}
 	/// <summary>
-	/// Converts to epoch milliseconds and drops any fractional millisecond. A DateTime that is not
-	/// UTC is subtracted as is, with no zone conversion.
+	/// Converts to epoch milliseconds and drops any fractional millisecond. A Local DateTime is
+	/// converted to UTC first; an Unspecified one is subtracted as is.
 	/// </summary>
 	public void SetDate(DateTime v)
 	{
-		TimeSpan span = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetDate ((long)span.TotalMilliseconds);
 	}
 
@@ -273,6 +273,7 @@ public class BasePlayerRankings : IEntityBase
 
 				con.Commit ();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack ();
 				if (isManaged) {
 					con.Close (true);
@@ -306,6 +307,8 @@ public class BasePlayerRankings : IEntityBase
 			isManaged = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction ();
 		try {
 			this.DoSave (con);
@@ -313,6 +316,8 @@ public class BasePlayerRankings : IEntityBase
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (isManaged) {
 				con.Close (true);
 			}
@@ -326,23 +331,26 @@ public class BasePlayerRankings : IEntityBase
 
 	protected void DoSave(SQLiteConnection con)
 	{
-		// isAlreadyInSave is cleared only on success. If DoInsert or DoUpdate throws, it stays
-		// true, and later Save calls on this instance do nothing.
+		// isAlreadyInSave is cleared when the write finishes, whether or not DoInsert or
+		// DoUpdate throws.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 
-			// A stored record that has not been modified skips the UPDATE.
-			if (this.isInDB) {
-				if (this.isModified) {
-					BasePlayerRankingsPeer.DoUpdate (this, con);
+			try {
+				// A stored record that has not been modified skips the UPDATE.
+				if (this.isInDB) {
+					if (this.isModified) {
+						BasePlayerRankingsPeer.DoUpdate (this, con);
+					}
+				} else {
+					BasePlayerRankingsPeer.DoInsert (this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BasePlayerRankingsPeer.DoInsert (this, con);
-				this.isInDB = true;
-			}
 
-			this.isModified = false;
-			this.isAlreadyInSave = false;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
+			}
 		}
 	}
 
