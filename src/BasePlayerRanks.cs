@@ -96,7 +96,7 @@ public class BasePlayerRanks : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt ((long)span.TotalMilliseconds);
 	}
 
@@ -109,7 +109,7 @@ public class BasePlayerRanks : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt ((long)span.TotalMilliseconds);
 	}
 
@@ -165,6 +165,7 @@ public class BasePlayerRanks : IEntityBase
 
 				con.Commit ();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack ();
 				if (isManaged) {
 					con.Close (true);
@@ -195,6 +196,8 @@ public class BasePlayerRanks : IEntityBase
 			isManaged = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction ();
 		try {
 			this.DoSave (con);
@@ -202,6 +205,8 @@ public class BasePlayerRanks : IEntityBase
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (isManaged) {
 				con.Close (true);
 			}
@@ -214,24 +219,27 @@ public class BasePlayerRanks : IEntityBase
 	}
 
 	/// <summary>
-	/// A failure leaves isAlreadyInSave set, so later saves on this instance do nothing.
+	/// isAlreadyInSave is cleared again when the save ends, whether or not it succeeds.
 	/// </summary>
 	protected void DoSave(SQLiteConnection con)
 	{
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 
-			if (this.isInDB) {
-				if (this.isModified) {
-					BasePlayerRanksPeer.DoUpdate (this, con);
+			try {
+				if (this.isInDB) {
+					if (this.isModified) {
+						BasePlayerRanksPeer.DoUpdate (this, con);
+					}
+				} else {
+					BasePlayerRanksPeer.DoInsert (this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BasePlayerRanksPeer.DoInsert (this, con);
-				this.isInDB = true;
-			}
 
-			this.isModified = false;
-			this.isAlreadyInSave = false;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
+			}
 		}
 	}
 
