@@ -106,9 +106,9 @@ public class BasePlayerReleasedChapters : IEntityBase
         starts_at = v ;
     }
     public void SetStartsAt( DateTime v ) {
-        // A DateTime with Local or Unspecified kind is subtracted as if it were UTC, with no
-        // conversion. Casting to long drops any fractional milliseconds.
-        TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        // A DateTime with Local kind is converted to UTC first; one with Unspecified kind is
+        // subtracted as if it were UTC. Casting to long drops any fractional milliseconds.
+        TimeSpan t = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         SetStartsAt((long)(t.TotalMilliseconds));
     }
 
@@ -120,7 +120,7 @@ public class BasePlayerReleasedChapters : IEntityBase
     }
 
     public void SetEndsAt( DateTime v ) {
-        TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        TimeSpan t = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         SetEndsAt((long)(t.TotalMilliseconds));
     }
 
@@ -132,7 +132,7 @@ public class BasePlayerReleasedChapters : IEntityBase
     }
 
     public void SetCreatedAt( DateTime v ) {
-        TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        TimeSpan t = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         SetCreatedAt((long)(t.TotalMilliseconds));
     }
 
@@ -144,7 +144,7 @@ public class BasePlayerReleasedChapters : IEntityBase
     }
 
     public void SetUpdatedAt( DateTime v ) {
-        TimeSpan t = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        TimeSpan t = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         SetUpdatedAt((long)(t.TotalMilliseconds));
     }
 
@@ -211,8 +211,9 @@ public class BasePlayerReleasedChapters : IEntityBase
                 {
                     con.Close(true);
                 }
-                // If the commit fails, isAlreadyInSave stays true, and later Replace and Save
-                // calls on this object then write nothing.
+                // If the upsert or commit fails, isAlreadyInSave is cleared so later Replace and
+                // Save calls on this object still write.
+                isAlreadyInSave = false;
                 throw e;
             }
             isInDB = true;
@@ -238,6 +239,8 @@ public class BasePlayerReleasedChapters : IEntityBase
             con =  DataBaseManager.Instance.GetConnection();
             writeClose = true;
         }
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
         try 
         {
@@ -247,6 +250,8 @@ public class BasePlayerReleasedChapters : IEntityBase
         catch (Exception e)
         {
             con.RollBack();
+            isInDB = wasInDB;
+            isModified = wasModified;
             if (writeClose) 
             {
                 con.Close(true);
@@ -264,6 +269,7 @@ public class BasePlayerReleasedChapters : IEntityBase
         if (!isAlreadyInSave) {
             isAlreadyInSave = true;
             
+            try {
             // A row already stored with no changes writes nothing; a new row is always inserted,
             // whether or not it was modified.
             if (isInDB) 
@@ -279,7 +285,9 @@ public class BasePlayerReleasedChapters : IEntityBase
                 isInDB = true;
             }
             isModified = false;
-            isAlreadyInSave = false;
+            } finally {
+                isAlreadyInSave = false;
+            }
         }
     }
 
