@@ -96,9 +96,9 @@ public class BasePlayerStamps : IEntityBase
 
 	public void SetCreatedAt (DateTime v)
 	{
-		// A Local or Unspecified DateTime is subtracted without time zone conversion; fractional
-		// milliseconds are truncated by the cast.
-		TimeSpan dateTimeSpan = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A Local DateTime is converted to UTC before subtracting; fractional milliseconds are
+		// truncated by the cast.
+		TimeSpan dateTimeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt ((long)dateTimeSpan.TotalMilliseconds);
 	}
 
@@ -112,7 +112,7 @@ public class BasePlayerStamps : IEntityBase
 
 	public void SetUpdatedAt (DateTime v)
 	{
-		TimeSpan dateTimeSpan = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan dateTimeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt ((long)dateTimeSpan.TotalMilliseconds);
 	}
 
@@ -173,6 +173,7 @@ public class BasePlayerStamps : IEntityBase
 				con.Commit ();
 			} catch (Exception e) {
 				con.RollBack ();
+				this.isAlreadyInSave = false;
 				if (commitOnClose) {
 					con.Close (true);
 				}
@@ -203,12 +204,16 @@ public class BasePlayerStamps : IEntityBase
 			con = DataBaseManager.Instance.GetConnection ();
 			commitOnClose = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction ();
 		try {
 			this.DoSave (con);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (commitOnClose) {
 				con.Close (true);
 			}
@@ -231,16 +236,19 @@ public class BasePlayerStamps : IEntityBase
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 		
-			if (this.isInDB) {
-				if (this.isModified) {
-					BasePlayerStampsPeer.DoUpdate (this, con);
+			try {
+				if (this.isInDB) {
+					if (this.isModified) {
+						BasePlayerStampsPeer.DoUpdate (this, con);
+					}
+				} else {
+					BasePlayerStampsPeer.DoInsert (this, con);
+					isInDB = true;
 				}
-			} else {
-				BasePlayerStampsPeer.DoInsert (this, con);
-				isInDB = true;
+				this.isModified = false;
+			} finally {
+				this.isAlreadyInSave = false;
 			}
-			this.isModified = false;
-			this.isAlreadyInSave = false;
 		}
 	}
 
