@@ -123,7 +123,7 @@ public class BasePlayerUnitEquipments : IEntityBase
 
 	public void SetCreatedAt (DateTime v)
 	{
-		TimeSpan dateTimeSpan = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan dateTimeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt ((long)dateTimeSpan.TotalMilliseconds);
 	}
 
@@ -137,9 +137,9 @@ public class BasePlayerUnitEquipments : IEntityBase
 
 	public void SetUpdatedAt (DateTime v)
 	{
-		// No time zone conversion is done before subtracting; fractional milliseconds are
+		// A Local DateTime is converted to UTC before subtracting; fractional milliseconds are
 		// truncated.
-		TimeSpan dateTimeSpan = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan dateTimeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt ((long)dateTimeSpan.TotalMilliseconds);
 	}
 
@@ -196,6 +196,7 @@ public class BasePlayerUnitEquipments : IEntityBase
 				BasePlayerUnitEquipmentsPeer.DoUpsert (this, con);
 				con.Commit ();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack ();
 				if (commitOnClose) {
 					con.Close (true);
@@ -227,12 +228,16 @@ public class BasePlayerUnitEquipments : IEntityBase
 			con = DataBaseManager.Instance.GetConnection ();
 			commitOnClose = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction ();
 		try {
 			this.DoSave (con);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (commitOnClose) {
 				con.Close (true);
 			}
@@ -255,13 +260,18 @@ public class BasePlayerUnitEquipments : IEntityBase
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 		
-			if (this.isInDB) {
-				if (this.isModified) {
-					BasePlayerUnitEquipmentsPeer.DoUpdate (this, con);
+			try {
+				if (this.isInDB) {
+					if (this.isModified) {
+						BasePlayerUnitEquipmentsPeer.DoUpdate (this, con);
+					}
+				} else {
+					BasePlayerUnitEquipmentsPeer.DoInsert (this, con);
+					isInDB = true;
 				}
-			} else {
-				BasePlayerUnitEquipmentsPeer.DoInsert (this, con);
-				isInDB = true;
+			} catch {
+				this.isAlreadyInSave = false;
+				throw;
 			}
 			this.isModified = false;
 			this.isAlreadyInSave = false;
