@@ -287,9 +287,9 @@ public class BasePlayerUnits : IEntityBase
     }
     public void SetCreatedAt(DateTime v)
     {
-        // A Local or Unspecified DateTime is subtracted without conversion, so its clock value is
-        // treated as UTC. Fractions of a millisecond are truncated by the cast.
-        TimeSpan ts = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        // A Local DateTime is converted to UTC first; an Unspecified one's clock value is treated
+        // as UTC. Fractions of a millisecond are truncated by the cast.
+        TimeSpan ts = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         this.SetCreatedAt((Int64)ts.TotalMilliseconds);
     }
     public void SetUpdatedAt(Int64 v)
@@ -304,7 +304,7 @@ public class BasePlayerUnits : IEntityBase
     }
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan ts = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        TimeSpan ts = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         this.SetUpdatedAt((Int64)ts.TotalMilliseconds);
     }
 
@@ -384,8 +384,9 @@ public class BasePlayerUnits : IEntityBase
                     con.Close(true);
                 }
                 
-	            // When an exception is thrown, isAlreadyInSave stays true, so later Replace and
-	            // DoSave calls on this instance do nothing.
+	            // When an exception is thrown, isAlreadyInSave is cleared so later Replace and
+	            // DoSave calls on this instance still write.
+	            this.isAlreadyInSave = false;
 	            throw e;
 	        }
 
@@ -419,6 +420,8 @@ public class BasePlayerUnits : IEntityBase
             shouldCloseCon = true;
         }
         
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -428,6 +431,8 @@ public class BasePlayerUnits : IEntityBase
         catch (Exception e)
         {
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             
             if (shouldCloseCon)
             {
@@ -446,11 +451,13 @@ public class BasePlayerUnits : IEntityBase
     protected void DoSave(SQLiteConnection con)
     {
 		// Stops a re-entrant call on the same instance from writing twice. If the peer throws,
-		// this flag stays set, and later saves are skipped.
+		// this flag is cleared before the exception propagates.
 		if (!this.isAlreadyInSave)
 		{
             this.isAlreadyInSave = true;
 
+            try
+            {
 			// A row already in the database that has no changes costs no query at all.
 			if (this.isInDB)
 			{
@@ -462,10 +469,16 @@ public class BasePlayerUnits : IEntityBase
 			else
 			{
                 BasePlayerUnitsPeer.DoInsert(this, con);
-                // isInDB is set only after the insert succeeds. A later rollback by an outer
-                // transaction does not clear it.
+                // isInDB is set only after the insert succeeds. Save puts it back if its commit
+                // fails; a later rollback by an outer transaction does not clear it.
                 this.isInDB = true;
 			}
+            }
+            catch
+            {
+                this.isAlreadyInSave = false;
+                throw;
+            }
             
             this.isModified = false;
             
