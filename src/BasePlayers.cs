@@ -279,7 +279,7 @@ public class BasePlayers : IEntityBase
 	
 	public void SetCreatedAt(DateTime v)
 	{
-		TimeSpan dt = v - new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
+		TimeSpan dt = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
 		SetCreatedAt((long)dt.TotalMilliseconds);
 	}
 	
@@ -291,7 +291,7 @@ public class BasePlayers : IEntityBase
 	
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan dt = v - new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
+		TimeSpan dt = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
 		SetUpdatedAt((long)dt.TotalMilliseconds);
 	}
 
@@ -348,6 +348,7 @@ public class BasePlayers : IEntityBase
 				con.Commit();
 			} catch (Exception e) {
 				con.RollBack();
+				isAlreadyInSave = false;
 				if (useTransaction) {
 					con.Close(true);
 				}
@@ -373,12 +374,16 @@ public class BasePlayers : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			useTransaction = true;
 		}
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try {
 			DoSave(con);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			if (useTransaction) {
 				con.Close(true);
 			}
@@ -391,22 +396,27 @@ public class BasePlayers : IEntityBase
 
 	/// <summary>
 	/// Expects an open connection with a transaction already begun. The isAlreadyInSave guard makes
-	/// a nested save of the same object do nothing. If the peer call throws, isAlreadyInSave stays
-	/// true and later saves of this object do nothing.
+	/// a nested save of the same object do nothing. If the peer call throws, isAlreadyInSave is
+	/// cleared so later saves of this object can write again.
 	/// </summary>
 	protected void DoSave(SQLiteConnection con)
 	{
 		if (!isAlreadyInSave) {
 			isAlreadyInSave = true;
 			
-			if (isInDB) {
-				if (isModified) {
-					BasePlayersPeer.DoUpdate(this, con);
+			try {
+				if (isInDB) {
+					if (isModified) {
+						BasePlayersPeer.DoUpdate(this, con);
+					}
 				}
-			}
-			else {
-				BasePlayersPeer.DoInsert(this, con);
-				isInDB = true;
+				else {
+					BasePlayersPeer.DoInsert(this, con);
+					isInDB = true;
+				}
+			} catch (Exception e) {
+				isAlreadyInSave = false;
+				throw (e);
 			}
 			// isModified is cleared even when no UPDATE ran, because the object was already in the
 			// database and unchanged.
