@@ -108,7 +108,7 @@ public class BasePresents : IEntityBase {
 	/// Setter for created_at in DateTime
 	/// </summary>
 	/// <param name="v">value.</param>
-	public void SetCreatedAt(DateTime v) { TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((long)ts.TotalMilliseconds); }
+	public void SetCreatedAt(DateTime v) { TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((long)ts.TotalMilliseconds); }
 	/// <summary>
 	/// Setter for updated_at
 	/// </summary>
@@ -119,7 +119,7 @@ public class BasePresents : IEntityBase {
 	/// Setter for updated_at in DateTime
 	/// </summary>
 	/// <param name="v">value.</param>
-	public void SetUpdatedAt(DateTime v) { TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((long)ts.TotalMilliseconds); }
+	public void SetUpdatedAt(DateTime v) { TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((long)ts.TotalMilliseconds); }
 	
 	/// <summary>
 	/// Delete from the database and set a flag to prevent it from being saved duplicately.
@@ -180,12 +180,12 @@ public class BasePresents : IEntityBase {
 			catch(Exception e)
 			{
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (DbClose) { con.Close(true); }
 				throw e;
 			}
-			// The flags are reset only after a successful commit. If an exception is thrown,
-			// isAlreadyInSave stays true and later Replace or DoSave calls on this object write
-			// nothing.
+			// The stored-state flags are set only after a successful commit. If an exception is
+			// thrown, isAlreadyInSave is cleared so a later Replace or DoSave can write again.
 			this.isInDB = true;
 			this.isDeleted = false;
 			this.isModified = false;
@@ -213,6 +213,8 @@ public class BasePresents : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 			DbClose = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -222,6 +224,8 @@ public class BasePresents : IEntityBase {
 		catch(Exception e)
 		{
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (DbClose) { con.Close(true); }
 			throw e;
 		}
@@ -236,19 +240,25 @@ public class BasePresents : IEntityBase {
 	{
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
-			// A row already in the database is written only if a setter changed a value. A new
-			// object is always inserted.
-			if (this.isInDB) {
-				if (this.isModified) {
-					BasePresentsPeer.DoUpdate(this, con);
+			try
+			{
+				// A row already in the database is written only if a setter changed a value. A new
+				// object is always inserted.
+				if (this.isInDB) {
+					if (this.isModified) {
+						BasePresentsPeer.DoUpdate(this, con);
+					}
+				} else {
+					BasePresentsPeer.DoInsert(this, con);
+					this.isInDB = true;
 				}
-			} else {
-				BasePresentsPeer.DoInsert(this, con);
-				this.isInDB = true;
+				// isModified is cleared even when no write happened.
+				this.isModified = false;
 			}
-			// isModified is cleared even when no write happened.
-			this.isModified = false;
-			this.isAlreadyInSave = false;
+			finally
+			{
+				this.isAlreadyInSave = false;
+			}
 		}
 	}
 	
