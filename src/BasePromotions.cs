@@ -107,9 +107,9 @@ public class BasePromotions : IEntityBase
 	
 	public void SetStartsAt(DateTime v)
 	{
-		// The DateTime is treated as UTC without conversion, and fractions of a millisecond are
+		// A local DateTime is converted to UTC first, and fractions of a millisecond are
 		// dropped.
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetStartsAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -124,7 +124,7 @@ public class BasePromotions : IEntityBase
 	
 	public void SetEndsAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetEndsAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -139,7 +139,7 @@ public class BasePromotions : IEntityBase
 	
 	public void SetCreatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -154,7 +154,7 @@ public class BasePromotions : IEntityBase
 	
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -201,7 +201,7 @@ public class BasePromotions : IEntityBase
 			automanaged = true;
 		}
 		
-		// If a previous upsert threw, isAlreadyInSave stays true and this call does nothing.
+		// isAlreadyInSave guards against re-entry and is cleared again if the upsert throws.
 		if (this.isAlreadyInSave == false)
 		{
 			this.isAlreadyInSave = true;
@@ -216,6 +216,7 @@ public class BasePromotions : IEntityBase
 			}
 			catch (Exception e)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (automanaged) con.Close(true);
 				throw e;
@@ -243,6 +244,8 @@ public class BasePromotions : IEntityBase
 			automanaged = true;
 		}
 		
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         
         try
@@ -253,7 +256,10 @@ public class BasePromotions : IEntityBase
         }
         catch (Exception e)
         {
+            this.isAlreadyInSave = false;
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 			if (automanaged) con.Close(true);
             throw e;
         }
