@@ -68,16 +68,16 @@ public class BaseQuestIncentiveConditions : IEntityBase {
 	public void SetCreatedAt(DateTime v)
 	{
 		DateTime baseTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		// A DateTime with Kind Local or Unspecified is subtracted as-is, without conversion to
-		// UTC. Fractional milliseconds are dropped by the cast.
-		TimeSpan span = v - baseTime;
+		// A DateTime with Kind Local is converted to UTC before the subtraction. Fractional
+		// milliseconds are dropped by the cast.
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseTime;
 		SetCreatedAt((long)span.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v) { if (this.updated_at != v) { this.isModified = true; } this.updated_at = v; }
 	public void SetUpdatedAt(DateTime v)
 	{
 		DateTime baseTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		TimeSpan span = v - baseTime;
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - baseTime;
 		SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 
@@ -115,7 +115,7 @@ public class BaseQuestIncentiveConditions : IEntityBase {
             shouldCloseConnection = true;
         }
         // While a save is in progress the call is skipped but the connection is still closed. If
-        // the upsert throws, the flag stays true and later Replace and DoSave calls do nothing.
+        // the upsert throws, the flag is cleared so later Replace and DoSave calls still run.
         if (!isAlreadyInSave) {
             isAlreadyInSave = true;
             // Replace
@@ -125,6 +125,7 @@ public class BaseQuestIncentiveConditions : IEntityBase {
                 con.Commit();
             } catch (System.Exception e) {
                 con.RollBack();
+                isAlreadyInSave = false;
                 if (shouldCloseConnection) {
                     con.Close(true);
                 }
@@ -150,12 +151,16 @@ public class BaseQuestIncentiveConditions : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 			shouldCloseConnection = true;
 		}
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try {
 			DoSave(con);
 			con.Commit();
 		} catch (System.Exception e) {
 			con.RollBack();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			if (shouldCloseConnection) {
 				con.Close(true);
 			}
@@ -170,6 +175,7 @@ public class BaseQuestIncentiveConditions : IEntityBase {
     {
         if (!isAlreadyInSave) {
             isAlreadyInSave = true;
+            try {
             // A stored entity with no changes writes nothing, but its flags are still reset.
             if (isInDB) {
                 if (isModified) {
@@ -183,7 +189,9 @@ public class BaseQuestIncentiveConditions : IEntityBase {
             }
 			
 			isModified = false;
+            } finally {
 			isAlreadyInSave = false;
+            }
         }
     }
 	
