@@ -113,9 +113,9 @@ public class BaseQuestResults : IEntityBase
 	}
 	
 	public void SetCreatedAt(DateTime v){
-		// The subtraction does not look at the Kind of v, so pass a UTC value. The cast truncates
+		// A local v is converted to UTC before the subtraction. The cast truncates
 		// toward zero, so 1.9 ms is stored as 1.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -128,7 +128,7 @@ public class BaseQuestResults : IEntityBase
 	}
 	
 	public void SetUpdatedAt(DateTime v){
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -215,6 +215,7 @@ public class BaseQuestResults : IEntityBase
             catch (Exception ex)
             {
                 con.RollBack();
+                this.isAlreadyInSave = false;
                 if (isNew)
                 {
                     con.Close(true);
@@ -261,6 +262,8 @@ public class BaseQuestResults : IEntityBase
 			isNew = true;
 		}
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -270,6 +273,8 @@ public class BaseQuestResults : IEntityBase
         catch (Exception ex)
         {
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if (isNew)
             {
                 con.Close(true);
@@ -292,6 +297,7 @@ public class BaseQuestResults : IEntityBase
 			
 			this.isAlreadyInSave = true;
 			
+			try {
 			// if isInDB is true, then we should just
 			// go ahead an do an update
 			if ( this.isInDB ) {
@@ -314,9 +320,11 @@ public class BaseQuestResults : IEntityBase
 			// object to the DB
 			this.isModified = false;
 			
+			} finally {
 			// always have to set isAlreadyInSave to
 			// false
 			this.isAlreadyInSave = false;
+			}
 		}
 		
 	}
