@@ -113,9 +113,9 @@ public class BaseQuestStampIncentives : IEntityBase
 	}
 	
 	public void SetCreatedAt(DateTime v){
-		// The subtraction does not look at the Kind of v, so pass a UTC value. The cast truncates,
+		// A local v is converted to UTC before the subtraction. The cast truncates,
 		// so 2.7 ms is stored as 2.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -128,7 +128,7 @@ public class BaseQuestStampIncentives : IEntityBase
 	}
 	
 	public void SetUpdatedAt(DateTime v){
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -212,6 +212,7 @@ public class BaseQuestStampIncentives : IEntityBase
             }
             catch (Exception ex)
             {
+                this.isAlreadyInSave = false;
                 con.RollBack();
                 if (isNew)
                 {
@@ -258,6 +259,8 @@ public class BaseQuestStampIncentives : IEntityBase
 			isNew = true;
 		}
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -266,7 +269,10 @@ public class BaseQuestStampIncentives : IEntityBase
         }
         catch (Exception ex)
         {
+            this.isAlreadyInSave = false;
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if (isNew)
             {
                 con.Close(true);
