@@ -270,10 +270,9 @@ public class BaseQuests : IEntityBase
 	/// </summary>
 	public void SetCreatedAt(DateTime v)
 	{
-		// DateTime subtraction ignores Kind, so pass a UTC value; a local time would be stored
-		// shifted by the zone offset. The cast drops fractional milliseconds: 1.9 ms is stored as
-		// 1.
-		TimeSpan elapsedTime = (v-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// A local time is converted to UTC before the subtraction. The cast drops fractional
+		// milliseconds: 1.9 ms is stored as 1.
+		TimeSpan elapsedTime = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v)-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt((long)elapsedTime.TotalMilliseconds);
 	}
 
@@ -295,7 +294,7 @@ public class BaseQuests : IEntityBase
 	/// </summary>
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan elapsedTime = (v-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		TimeSpan elapsedTime = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v)-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt((long)elapsedTime.TotalMilliseconds);
 	}
 
@@ -387,6 +386,7 @@ public class BaseQuests : IEntityBase
 			}
 			catch (Exception ex)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (isSelfManaged)
 				{
@@ -439,6 +439,8 @@ public class BaseQuests : IEntityBase
 		}
 
 		// DoSave and the INSERT or UPDATE it issues share this connection.
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 
 		try
@@ -449,7 +451,10 @@ public class BaseQuests : IEntityBase
 		}
 		catch (Exception ex)
 		{
+			this.isAlreadyInSave = false;
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (isSelfManaged)
 			{
 				con.Close(true);
