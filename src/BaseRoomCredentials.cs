@@ -177,9 +177,9 @@ public class BaseRoomCredentials : IEntityBase
 	/// </summary>
 	public void SetExpiresAt(DateTime v)
 	{
-		// DateTime subtraction ignores Kind, so pass a UTC value. The cast drops fractional
+		// A local time is converted to UTC before the subtraction. The cast drops fractional
 		// milliseconds.
-		TimeSpan elapsedTime = (v-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		TimeSpan elapsedTime = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v)-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetExpiresAt((long)elapsedTime.TotalMilliseconds);
 	}
 
@@ -201,7 +201,7 @@ public class BaseRoomCredentials : IEntityBase
 	/// </summary>
 	public void SetCreatedAt(DateTime v)
 	{
-		TimeSpan elapsedTime = (v-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		TimeSpan elapsedTime = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v)-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetCreatedAt((long)elapsedTime.TotalMilliseconds);
 	}
 
@@ -223,7 +223,7 @@ public class BaseRoomCredentials : IEntityBase
 	/// </summary>
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan elapsedTime = (v-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		TimeSpan elapsedTime = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v)-new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		this.SetUpdatedAt((long)elapsedTime.TotalMilliseconds);
 	}
 
@@ -312,6 +312,7 @@ public class BaseRoomCredentials : IEntityBase
 			}
 			catch (Exception ex)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (isSelfManaged)
 				{
@@ -363,6 +364,8 @@ public class BaseRoomCredentials : IEntityBase
 			isSelfManaged = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 
 		try
@@ -373,7 +376,10 @@ public class BaseRoomCredentials : IEntityBase
 		}
 		catch (Exception ex)
 		{
+			this.isAlreadyInSave = false;
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (isSelfManaged)
 			{
 				con.Close(true);
