@@ -536,9 +536,9 @@ public class BaseRooms: IEntityBase
 
     public void SetExpiresAt(DateTime v)
     {
-        // Only the difference from the UTC epoch is taken and the Kind of v is ignored, so a local
-        // time is stored as if it were UTC. Fractional milliseconds are cut off by the cast.
-        TimeSpan timespan = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        // A local time is converted to UTC before the difference from the UTC epoch is taken.
+        // Fractional milliseconds are cut off by the cast.
+        TimeSpan timespan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetExpiresAt((long)timespan.TotalMilliseconds);
     }    
     
@@ -660,7 +660,7 @@ public class BaseRooms: IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        TimeSpan timespan = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan timespan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt((long)timespan.TotalMilliseconds);
     }    
     
@@ -688,7 +688,7 @@ public class BaseRooms: IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan timespan = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan timespan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt((long)timespan.TotalMilliseconds);
     }    
     //------------------------------------------------------
@@ -759,6 +759,7 @@ public class BaseRooms: IEntityBase
 
                 con.Commit();
             } catch (Exception exc) {
+                this.isAlreadyInSave = false;
                 con.RollBack();
 
                 if (conCreated) {
@@ -795,6 +796,9 @@ public class BaseRooms: IEntityBase
             conCreated = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
+
         con.BeginTransaction();
 
         try {
@@ -803,6 +807,8 @@ public class BaseRooms: IEntityBase
             con.Commit();
         } catch (Exception exc) {
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 
             // Only a connection opened here is force-closed; a caller's connection is rolled back
             // and left open.
@@ -828,19 +834,22 @@ public class BaseRooms: IEntityBase
         if (!isAlreadyInSave) {
             this.isAlreadyInSave = true;
 
-            if (isInDB) {
-                if (isModified) {
-                    RoomsPeer.DoUpdate(this, con);
+            try {
+                if (isInDB) {
+                    if (isModified) {
+                        RoomsPeer.DoUpdate(this, con);
+                    }
+                } else {
+                    RoomsPeer.DoInsert(this, con);
+                    this.isInDB = true;
                 }
-            } else {
-                RoomsPeer.DoInsert(this, con);
-                this.isInDB = true;
-            }
 
-            // If the insert or update throws, these two resets are skipped, so isAlreadyInSave
-            // stays true and every later Save on this object silently writes nothing.
-            this.isModified = false;
-            this.isAlreadyInSave = false;
+                // isModified is cleared only after the write succeeds; isAlreadyInSave is cleared
+                // even when the insert or update throws.
+                this.isModified = false;
+            } finally {
+                this.isAlreadyInSave = false;
+            }
         }
     }
     //------------------------------------------------------
