@@ -158,9 +158,8 @@ public class BaseSerialCodes : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // The epoch here has Unspecified kind, so a local-time argument is not converted to UTC
-        // before subtracting.
-        var ts = v - new DateTime(1970, 1, 1);
+        // A local-time argument is converted to UTC before subtracting.
+        var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1);
         SetCreatedAt((long)ts.TotalMilliseconds);
     }
     public void SetUpdatedAt(long v)
@@ -175,7 +174,7 @@ public class BaseSerialCodes : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        var ts = v - new DateTime(1970, 1, 1);
+        var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1);
         SetUpdatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -253,6 +252,7 @@ public class BaseSerialCodes : IEntityBase
             }
             catch (Exception e)
             {
+                isAlreadyInSave = false;
                 con.RollBack();
                 if (doClose)
                 {
@@ -292,6 +292,8 @@ public class BaseSerialCodes : IEntityBase
             doClose = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -301,6 +303,8 @@ public class BaseSerialCodes : IEntityBase
         catch (Exception e)
         {
             con.RollBack();
+            isInDB = wasInDB;
+            isModified = wasModified;
             if (doClose)
             {
                 con.Close(true);
@@ -320,23 +324,29 @@ public class BaseSerialCodes : IEntityBase
         if (!isAlreadyInSave)
         {
             isAlreadyInSave = true;
-            if (isInDB)
+            try
             {
-                // An unmodified record already in the database causes no query.
-                if (isModified)
+                if (isInDB)
                 {
-                    BaseSerialCodesPeer.DoUpdate(this, con);
+                    // An unmodified record already in the database causes no query.
+                    if (isModified)
+                    {
+                        BaseSerialCodesPeer.DoUpdate(this, con);
+                    }
                 }
+                else
+                {
+                    BaseSerialCodesPeer.DoInsert(this, con);
+                    
+                    // After the first insert, later saves take the UPDATE path.
+                    isInDB = true;
+                }
+                isModified = false;
             }
-            else
+            finally
             {
-                BaseSerialCodesPeer.DoInsert(this, con);
-                
-                // After the first insert, later saves take the UPDATE path.
-                isInDB = true;
+                isAlreadyInSave = false;
             }
-            isModified = false;
-            isAlreadyInSave = false;
         }
     }
 
