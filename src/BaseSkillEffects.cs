@@ -214,9 +214,8 @@ public class BaseSkillEffects : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // The epoch has Unspecified kind, so the argument's own kind is ignored in the
-        // subtraction.
-        var ts = v - new DateTime(1970, 1, 1);
+        // A local-time argument is converted to UTC before the subtraction.
+        var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1);
         SetCreatedAt((long)ts.TotalMilliseconds);
     }
     public void SetUpdatedAt(long v)
@@ -231,7 +230,7 @@ public class BaseSkillEffects : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        var ts = v - new DateTime(1970, 1, 1);
+        var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1);
         SetUpdatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -307,6 +306,7 @@ public class BaseSkillEffects : IEntityBase
             catch (Exception e)
             {
                 con.RollBack();
+                isAlreadyInSave = false;
                 if (doClose)
                 {
                     con.Close(true);
@@ -344,6 +344,8 @@ public class BaseSkillEffects : IEntityBase
             doClose = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -353,6 +355,9 @@ public class BaseSkillEffects : IEntityBase
         catch (Exception e)
         {
             con.RollBack();
+            isInDB = wasInDB;
+            isModified = wasModified;
+            isAlreadyInSave = false;
             if (doClose)
             {
                 con.Close(true);
