@@ -181,9 +181,9 @@ public class BaseSkills : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // The subtraction does not look at Kind, so a local-time DateTime is treated as if it were
-        // UTC; the fractional milliseconds are truncated by the cast.
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        // A local-time DateTime is converted to UTC first; the fractional milliseconds are
+        // truncated by the cast.
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -195,7 +195,7 @@ public class BaseSkills : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -233,9 +233,9 @@ public class BaseSkills : IEntityBase
                 BaseSkillsPeer.DoUpsert(this, con);
                 con.Commit();
             }
-            catch(Exception err) { con.RollBack(); if(isNewConnection) con.Close(true); throw err; }
+            catch(Exception err) { this.isAlreadyInSave = false; con.RollBack(); if(isNewConnection) con.Close(true); throw err; }
             // The flags are reset only after a commit; on failure they keep their earlier values,
-            // and isAlreadyInSave stays true.
+            // and isAlreadyInSave is cleared.
             this.isInDB = true;
             // After an upsert the row exists again, so Save may be used even after an earlier
             // Delete.
@@ -251,6 +251,8 @@ public class BaseSkills : IEntityBase
         if(this.isDeleted) throw new Exception("You cannot save an object that has been deleted.");
         bool isNewConnection = false;
         if(con == null) { con = DataBaseManager.Instance.GetConnection(); isNewConnection = true; }
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -260,6 +262,8 @@ public class BaseSkills : IEntityBase
         catch(Exception err) 
         { 
             con.RollBack(); 
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if(isNewConnection) con.Close(true); 
             throw err; 
         }
@@ -270,15 +274,18 @@ public class BaseSkills : IEntityBase
     {
         if(this.isAlreadyInSave) return;
         this.isAlreadyInSave = true;
-        // A loaded record with no changes causes no SQL at all; a new record is inserted even when
-        // it is unmodified.
-        if(this.isInDB)
+        try
         {
-            if(this.isModified) { BaseSkillsPeer.DoUpdate(this, con); }
+            // A loaded record with no changes causes no SQL at all; a new record is inserted even when
+            // it is unmodified.
+            if(this.isInDB)
+            {
+                if(this.isModified) { BaseSkillsPeer.DoUpdate(this, con); }
+            }
+            else { BaseSkillsPeer.DoInsert(this, con); this.isInDB = true; }
+            this.isModified = false;
         }
-        else { BaseSkillsPeer.DoInsert(this, con); this.isInDB = true; }
-        this.isModified = false;
-        this.isAlreadyInSave = false;
+        finally { this.isAlreadyInSave = false; }
     }
 
     public void Hydrate(SQLiteQuery qr)
