@@ -89,9 +89,8 @@ public class BaseStampCategories : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // Kind is not taken into account, so a local DateTime is read as UTC; sub-millisecond time
-        // is truncated.
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        // A local DateTime is converted to UTC first; sub-millisecond time is truncated.
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -103,7 +102,7 @@ public class BaseStampCategories : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt((long)ts.TotalMilliseconds);
     }
 
@@ -139,9 +138,9 @@ public class BaseStampCategories : IEntityBase
                 BaseStampCategoriesPeer.DoUpsert(this, con);
                 con.Commit();
             }
-            catch(Exception err) { con.RollBack(); if(isNewConnection) con.Close(true); throw err; }
-            // The flags are cleared only after a successful commit; an error leaves
-            // isAlreadyInSave set to true.
+            catch(Exception err) { con.RollBack(); this.isAlreadyInSave = false; if(isNewConnection) con.Close(true); throw err; }
+            // The other flags are cleared only after a successful commit; an error clears only
+            // isAlreadyInSave.
             this.isInDB = true;
             this.isDeleted = false;
             this.isModified = false;
@@ -155,6 +154,8 @@ public class BaseStampCategories : IEntityBase
         if(this.isDeleted) throw new Exception("You cannot save an object that has been deleted.");
         bool isNewConnection = false;
         if(con == null) { con = DataBaseManager.Instance.GetConnection(); isNewConnection = true; }
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -164,6 +165,8 @@ public class BaseStampCategories : IEntityBase
         catch(Exception err) 
         { 
             con.RollBack(); 
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if(isNewConnection) con.Close(true); 
             throw err; 
         }
@@ -174,14 +177,17 @@ public class BaseStampCategories : IEntityBase
     {
         if(this.isAlreadyInSave) return;
         this.isAlreadyInSave = true;
-        // Unchanged stored records cause no SQL; new records are always inserted.
-        if(this.isInDB)
+        try
         {
-            if(this.isModified) { BaseStampCategoriesPeer.DoUpdate(this, con); }
+            // Unchanged stored records cause no SQL; new records are always inserted.
+            if(this.isInDB)
+            {
+                if(this.isModified) { BaseStampCategoriesPeer.DoUpdate(this, con); }
+            }
+            else { BaseStampCategoriesPeer.DoInsert(this, con); this.isInDB = true; }
+            this.isModified = false;
         }
-        else { BaseStampCategoriesPeer.DoInsert(this, con); this.isInDB = true; }
-        this.isModified = false;
-        this.isAlreadyInSave = false;
+        finally { this.isAlreadyInSave = false; }
     }
 
     public void Hydrate(SQLiteQuery qr)
