@@ -198,12 +198,12 @@ public class BaseStoreCoinProducts : IEntityBase
     }
 
     /// <summary>
-    /// The DateTime is subtracted from a UTC epoch without converting its Kind, so a Local value is
-    /// taken as if it were UTC. Sub-millisecond ticks are truncated by the cast to long.
+    /// The DateTime is subtracted from a UTC epoch after a Local value is converted to UTC.
+    /// Sub-millisecond ticks are truncated by the cast to long.
     /// </summary>
     public void SetStartsAt (DateTime v)
     {
-        TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetStartsAt ((long)ts.TotalMilliseconds);
     }
 
@@ -217,7 +217,7 @@ public class BaseStoreCoinProducts : IEntityBase
 
     public void SetEndsAt (DateTime v)
     {
-        TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetEndsAt ((long)ts.TotalMilliseconds);
     }
 
@@ -239,7 +239,7 @@ public class BaseStoreCoinProducts : IEntityBase
 
     public void SetCreatedAt (DateTime v)
     {
-        TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt ((long)ts.TotalMilliseconds);
     }
 
@@ -253,7 +253,7 @@ public class BaseStoreCoinProducts : IEntityBase
 
     public void SetUpdatedAt (DateTime v)
     {
-        TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt ((long)ts.TotalMilliseconds);
     }
 
@@ -306,6 +306,7 @@ public class BaseStoreCoinProducts : IEntityBase
                 BaseStoreCoinProductsPeer.DoUpsert (this, con);
                 con.Commit ();
             } catch (Exception e) {
+                isAlreadyInSave = false;
                 con.RollBack ();
                 if (is_open) {
                     con.Close (true);
@@ -332,12 +333,16 @@ public class BaseStoreCoinProducts : IEntityBase
             con = DataBaseManager.Instance.GetConnection ();
             is_open = true;
         }
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction ();
         try {
             DoSave (con);
             con.Commit ();
         } catch (Exception e) {
             con.RollBack ();
+            isInDB = wasInDB;
+            isModified = wasModified;
             if (is_open) {
                 con.Close (true);
             }
@@ -356,15 +361,18 @@ public class BaseStoreCoinProducts : IEntityBase
     {
         if (!isAlreadyInSave) {
             isAlreadyInSave = true;
-            if (isInDB) {
-                if (isModified)
-                    BaseStoreCoinProductsPeer.DoUpdate (this, con);
-            } else {
-                BaseStoreCoinProductsPeer.DoInsert (this, con);
-                isInDB = true;
+            try {
+                if (isInDB) {
+                    if (isModified)
+                        BaseStoreCoinProductsPeer.DoUpdate (this, con);
+                } else {
+                    BaseStoreCoinProductsPeer.DoInsert (this, con);
+                    isInDB = true;
+                }
+                isModified = false;
+            } finally {
+                isAlreadyInSave = false;
             }
-            isModified = false;
-            isAlreadyInSave = false;
         }
     }
 
