@@ -41,11 +41,11 @@ public class BaseUsedSerialCodes : IEntityBase {
 	public void SetCreatedAt(Int64 v) { if (this.created_at != v) { this.isModified = true; } this.created_at = v; }
 	/// <summary>
 	/// Converts to epoch milliseconds and drops any fraction of a millisecond. A DateTime with
-	/// Local or Unspecified kind is subtracted as it stands, without converting to UTC first.
+	/// Local kind is converted to UTC first.
 	/// </summary>
-	public void SetCreatedAt(DateTime v) { SetCreatedAt((Int64)(v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
+	public void SetCreatedAt(DateTime v) { SetCreatedAt((Int64)((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
 	public void SetUpdatedAt(Int64 v) { if (this.updated_at != v) { this.isModified = true; } this.updated_at = v; }
-	public void SetUpdatedAt(DateTime v) { SetUpdatedAt((Int64)(v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
+	public void SetUpdatedAt(DateTime v) { SetUpdatedAt((Int64)((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
 
 	/**
 	 * Removes this object from datastore
@@ -89,8 +89,7 @@ public class BaseUsedSerialCodes : IEntityBase {
 			bCon = true;
 		}
 		// isAlreadyInSave makes a nested save on the same object do nothing. If the upsert throws,
-		// the flag is not cleared, so later Replace and Save calls on this object skip their
-		// write.
+		// the flag is cleared before the exception is rethrown.
 		if (!isAlreadyInSave) {
 			isAlreadyInSave = true;
 
@@ -99,6 +98,7 @@ public class BaseUsedSerialCodes : IEntityBase {
 				BaseUsedSerialCodesPeer.DoUpsert (this, con);
 				con.Commit ();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack ();
 				if (bCon) con.Close (true);
 				throw e;
@@ -122,12 +122,16 @@ public class BaseUsedSerialCodes : IEntityBase {
 			bCon = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			DoSave (con);
 			con.Commit ();
 		} catch( Exception e) {
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (bCon) con.Close (true);
 			throw e;
 		}
@@ -141,18 +145,23 @@ public class BaseUsedSerialCodes : IEntityBase {
 	protected void DoSave(SQLiteConnection con) {
 		if (!isAlreadyInSave) {
 			isAlreadyInSave = true;
-			// If the object is new, insert it.
-			if (isInDB) {
-				if (isModified) {
-					BaseUsedSerialCodesPeer.DoUpdate (this, con);
-				}
+			try {
+				// If the object is new, insert it.
+				if (isInDB) {
+					if (isModified) {
+						BaseUsedSerialCodesPeer.DoUpdate (this, con);
+					}
 
-			} else {
-				BaseUsedSerialCodesPeer.DoInsert (this, con);
-				this.isInDB = true;
+				} else {
+					BaseUsedSerialCodesPeer.DoInsert (this, con);
+					this.isInDB = true;
+				}
+			} catch (Exception) {
+				isAlreadyInSave = false;
+				throw;
 			}
-			// Both flags are reset only after the peer call returns; an exception leaves
-			// isAlreadyInSave true.
+			// Both flags are reset after the peer call returns; an exception clears only
+			// isAlreadyInSave.
 			isModified = false;
 			isAlreadyInSave = false;
 		}
