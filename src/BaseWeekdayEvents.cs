@@ -91,9 +91,9 @@ public class BaseWeekdayEvents : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// A non-UTC DateTime is treated as UTC here; the millisecond value is truncated, not
+		// A local DateTime is converted to UTC here; the millisecond value is truncated, not
 		// rounded.
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)span.TotalMilliseconds);
 	}
 
@@ -107,7 +107,7 @@ public class BaseWeekdayEvents : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 
@@ -164,6 +164,7 @@ public class BaseWeekdayEvents : IEntityBase
 			catch (Exception ex)
 			{
 				con.RollBack();
+				isAlreadyInSave = false;
 				if (conIsNull) con.Close(true);
 				throw ex;
 			}
@@ -186,6 +187,8 @@ public class BaseWeekdayEvents : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			conIsNull = true;
 		}
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -195,6 +198,8 @@ public class BaseWeekdayEvents : IEntityBase
 		catch (Exception ex)
 		{
 			con.RollBack();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			if (conIsNull) con.Close(true);
 			throw ex;
 		}
@@ -206,22 +211,28 @@ public class BaseWeekdayEvents : IEntityBase
 		if (!isAlreadyInSave)
 		{
 			isAlreadyInSave = true;
-			// Inserts only when not yet stored; an unchanged stored object causes no write.
-			if (isInDB)
+			try
 			{
-				if (isModified)
+				// Inserts only when not yet stored; an unchanged stored object causes no write.
+				if (isInDB)
 				{
-					BaseWeekdayEventsPeer.DoUpdate(this, con);
+					if (isModified)
+					{
+						BaseWeekdayEventsPeer.DoUpdate(this, con);
+					}
 				}
+				else
+				{
+					BaseWeekdayEventsPeer.DoInsert(this, con);
+					isInDB = true;
+				}
+			
+				isModified = false;
 			}
-			else
+			finally
 			{
-				BaseWeekdayEventsPeer.DoInsert(this, con);
-				isInDB = true;
+				isAlreadyInSave = false;
 			}
-		
-			isModified = false;
-			isAlreadyInSave = false;
 		}
 	}
 
