@@ -90,7 +90,7 @@ public class BaseWorlds : IEntityBase
 
   public void SetCreatedAt(DateTime v) {
     // Fractional milliseconds are truncated by the Int64 cast.
-    TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     SetCreatedAt((Int64)span.TotalMilliseconds);
   }
 
@@ -102,7 +102,7 @@ public class BaseWorlds : IEntityBase
   }
 
   public void SetUpdatedAt(DateTime v) {
-    TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     SetUpdatedAt((Int64)span.TotalMilliseconds);
   }
 
@@ -157,6 +157,7 @@ public class BaseWorlds : IEntityBase
         BaseWorldsPeer.DoUpsert (this, con);
         con.Commit ();
       } catch (Exception e) {
+        isAlreadyInSave = false;
         con.RollBack ();			
         if (useOwnConnection) {
           con.Close (true);
@@ -188,12 +189,16 @@ public class BaseWorlds : IEntityBase
      useOwnConnection = true;
    }
 			
+   bool wasInDB = isInDB;
+   bool wasModified = isModified;
    con.BeginTransaction ();
    try {
      DoSave (con);
      con.Commit ();
    } catch (Exception e) {
      con.RollBack ();			
+     isInDB = wasInDB;
+     isModified = wasModified;
      if (useOwnConnection) {
        con.Close (true);
      }
@@ -214,13 +219,18 @@ public class BaseWorlds : IEntityBase
   if (!isAlreadyInSave) {
     isAlreadyInSave = true;
 
-    if (isInDB) {
-      if (isModified) {
-        BaseWorldsPeer.DoUpdate (this, con);
+    try {
+      if (isInDB) {
+        if (isModified) {
+          BaseWorldsPeer.DoUpdate (this, con);
+        }
+      } else {
+        BaseWorldsPeer.DoInsert (this, con);
+        isInDB = true;
       }
-    } else {
-      BaseWorldsPeer.DoInsert (this, con);
-      isInDB = true;
+    } catch (Exception) {
+      isAlreadyInSave = false;
+      throw;
     }
 			
     isModified = false;
