@@ -191,8 +191,9 @@ public class BattleCameraWork : MonoBehaviour
 	{
 		if ( playEndCallback != null )
 		{
-			playEndCallback();
+			System.Action callback = playEndCallback;
 			playEndCallback = null;
+			callback();
 		}
 	}
 
