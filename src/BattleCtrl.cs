@@ -3556,6 +3556,7 @@ public class BattleCtrl : BasePageCtrl, IBackKeyEventReceiver
             // The connecter keeps its callbacks and takes the new socket; the dump request follows
             // on it.
             conn.Socket = socket;
+            _socket = socket;
             conn.SendDumpBattle();
         }, (bool isAppHandleError, ErrorCode errorCode) =>
         {
