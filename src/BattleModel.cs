@@ -178,8 +178,10 @@ public partial class BattleModel : BaseModel
 				var member1UnitBefore = Model.User.GetSelectedPartyMember1Unit ();
 				var member2UnitBefore = Model.User.GetSelectedPartyMember2Unit ();
 				
-				// Unlike RequestBattle, unpacking here has no try block, so a parse exception
-				// escapes the callback and neither callback runs.
+				// As in RequestBattle, unpacking here runs in a try block, so a parse exception
+				// reports failure with false.
+				BattleResultInfo resultInfo = null;
+				try {
 				var body = new ObjectPacker().Unpack<RoomsBattleResultBody.Body>(response.Data);
 
                 // プレイヤー情報更新
@@ -194,7 +196,13 @@ public partial class BattleModel : BaseModel
 
                 // Runs after the user updates, so weapon lookups in the result see the new
                 // equipment inventory.
-                var resultInfo = GetBattleResultInfo(questId, body, memberPlayerIds, leaderUnitBefore, member1UnitBefore, member2UnitBefore, isAlredyCleard);
+                resultInfo = GetBattleResultInfo(questId, body, memberPlayerIds, leaderUnitBefore, member1UnitBefore, member2UnitBefore, isAlredyCleard);
+				}
+				catch (System.Exception e) {
+					UnityEngine.Debug.LogException (e);
+					onFailCallback(false);
+					return;
+				}
 
 				onCompleteCallback(resultInfo);
             }
