@@ -453,7 +453,7 @@ public class BPDumpedBattle : BPProtocol
     /// </summary>
     public BPContinueBonusType[] Bonuses
     {
-        get { return continue_status.Bonuses; }
+        get { return (null != continue_status) ? continue_status.Bonuses : new BPContinueBonusType[0]; }
     }
 
     public ulong CurrentWaveNumber
