@@ -195,6 +195,10 @@ public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 			// of attached to a hidden UI.
 			if (!this.isShowing)
 			{
+				if (unitData.TextureName == this.loadingUnitData.TextureName)
+				{
+					this.loadingUnitData = SpineHelper.UnitData.Null;
+				}
 				UnityEngine.Object.Destroy(newUnit.gameObject);
 				return;
 			}
