@@ -115,10 +115,10 @@ public class CharaDescriptionInfo {
 		this.characterDescription = charaDescription;
 		//レベル関連
 		this.expToNextLevel = friendBody.player_unit_status.next_level_exp ;
-		// Ratio of exp earned in this level to exp needed for the next, pinned to 1 at max level.
-		// A zero next_level_exp below max level would give a non-finite float here.
+		// Ratio of exp earned in this level to the level's total exp (earned plus remaining), pinned to 1 at max level.
+		// Zero earned and zero remaining exp below max level would give a non-finite float here.
 		this.expBarValue = friendBody.player_unit.level < friendBody.player_unit_status.max_level
-			? (float)friendBody.player_unit_status.current_level_exp / (float)friendBody.player_unit_status.next_level_exp
+			? (float)friendBody.player_unit_status.current_level_exp / ( (float)friendBody.player_unit_status.current_level_exp + (float)friendBody.player_unit_status.next_level_exp )
 			: 1.0f ;
 		this.currentLevel = friendBody.player_unit.level ;
 		this.maxLevel = friendBody.player_unit_status.max_level ;
