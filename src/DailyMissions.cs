@@ -32,14 +32,13 @@ public class DailyMissions : BaseDailyMissions
 	// 曜日を取得
 	public DayOfWeek GetDayOfWeek()
 	{
-		// Both branches index the map, so None or any value outside 1..7 throws
-		// KeyNotFoundException.
+		// None or any value outside 1..7 returns the default DayOfWeek.
 		var day = (WeekdayType)weekday;
 		if (weekdayMap.ContainsKey(day))
 		{
 			return weekdayMap[day];
 		}
-		return weekdayMap[day];
+		return default(DayOfWeek);
 	}
 
 	public WeekdayType GetWeekday()
