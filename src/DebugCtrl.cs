@@ -265,6 +265,7 @@ public class DebugCtrl : BasePageCtrl
                     processingText = progress;
                 },
                 (error) => {
+                    ChangeMode(DebugMode.Application);
                     ShowErrorDialog(error);
                 },
                 () => {
