@@ -336,7 +336,7 @@ public class FriendCtrl : BasePageCtrl {
         SetupHomeElement(false);
 
         // This trims the parameter, which hides the field of the same name; the field itself is
-        // unchanged.
+        // updated only when the search returns results.
         searchName = searchName.Trim();
 
         if (string.IsNullOrEmpty(searchName)) {
@@ -365,6 +365,7 @@ public class FriendCtrl : BasePageCtrl {
             }
 
             searchResultCache = players;
+            this.searchName = searchName;
             currentViewMode = ViewMode.SearchResult;
             ShowSearchResultFromCache();
         },
