@@ -327,13 +327,14 @@ public class GachaAnimationPlayer : MonoBehaviour
 				counter++;
 				GachaItem item = gachaItems[counter - 1];
 				Spine.Animation itemAnimation = itemAnimations[item.rarity];
-				// Item animations are shared per rarity, so the attachment name used last time has
-				// to be remembered so the next swap can find and rename it.
-				string prevAttachmentName = prevAttachmentNameByRarity[item.rarity];
+				// Item animations are shared between rarities, so the attachment name used last time
+				// is remembered under one key per animation so the next swap can find and rename it.
+				int animationKey = itemAnimations.First(p => p.Value == itemAnimation).Key;
+				string prevAttachmentName = prevAttachmentNameByRarity[animationKey];
 				// With counter 2 this gives "get_item_2", matching the attachment built for item
 				// index 1.
 				string nextAttachmentName = "get_item_" + counter;
-				prevAttachmentNameByRarity[item.rarity] = nextAttachmentName;
+				prevAttachmentNameByRarity[animationKey] = nextAttachmentName;
 				AttachmentReplacer.TargetAttachments targetAttachments = new AttachmentReplacer.TargetAttachments();
 				targetAttachments.Add(itemSlotIndex , prevAttachmentName, nextAttachmentName);
 				targetAttachments.Add(itemSlotIndex2, prevAttachmentName, nextAttachmentName);
