@@ -34,12 +34,13 @@ public class GuerrillaEventsPeer : BaseGuerrillaEventsPeer
 			if (isCon)
 			{
 				con.Close(false);
+				con = null;
 			}
 
 			pk = l.ToArray();
 			EntityCache.SetPrimaryKeyArrayForKey<GuerrillaEvents>(pk, cacheKey);
 		}
-		// con may already be closed here when it was opened inside this method.
+		// con is null here when it was opened and closed inside this method.
 		return RetrieveByPKs(pk, con);
 	}
 }
