@@ -701,7 +701,9 @@ public sealed class HomeCtrl : BasePageCtrl, IBackKeyEventReceiver
 
 	void OnDragEnd()
 	{
-		cameraAction.Init();
+		if (cameraAction) {
+			cameraAction.Init();
+		}
 	}
 
 	private void FetchPlayerStatus()
