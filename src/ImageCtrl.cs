@@ -194,10 +194,15 @@ public class ImageCtrl : BasePageCtrl
     public void LoadEvolutionAnimationItems(ulong[] itemIds, Action<Texture2D[]> callback)
     {
         var bundleKey = "evolution_items";
-        // Unlike the other loaders, this one does not check for a missing bundle before loading
-        // from it.
+        // Like the other loaders, a missing bundle still calls back, here with all entries null.
         Main.Res.Bundle.Load(bundleKey, bundle =>
         {
+            if (!bundle)
+            {
+                callback(new Texture2D[itemIds.Length]);
+                return;
+            }
+
             // The result keeps the order of itemIds. An entry is null when its asset is missing or
             // is not a Texture2D.
             var items = itemIds.Select(id => bundle.Load(NameHelper.GetEvolutionAnimationItemAssetName(id)) as Texture2D).ToArray();
