@@ -64,8 +64,8 @@ public sealed class MainThreadTaskRunner : MonoBehaviour
             try
             {
                 instance = FindObjectOfType( typeof( MainThreadTaskRunner ) ) as MainThreadTaskRunner;
-                // The queue is created only when no runner exists in the scene; a runner found
-                // with FindObjectOfType reuses the static queue left by an earlier creation.
+                // The queue is created when it does not exist yet; a runner found with
+                // FindObjectOfType reuses the static queue left by an earlier creation.
                 if( instance == null )
                 {
                     GameObject cache = new GameObject( "Main Thread Task Runner" );
@@ -77,11 +77,15 @@ public sealed class MainThreadTaskRunner : MonoBehaviour
 
                     instance = cache.AddComponent<MainThreadTaskRunner>();
                 }
+                if( taskQueue == null )
+                {
+                    taskQueue = new Queue<MainThreadTaskBase>();
+                }
                 IsCreated = true;
             }
             catch( Exception err )
             {
-                new Exception( "Please call the MainThreadTaskRunner.Setup() from one of Unity's event(eg. awake, start) before you use MainThreadTask class! message :" + err.Message );
+                throw new Exception( "Please call the MainThreadTaskRunner.Setup() from one of Unity's event(eg. awake, start) before you use MainThreadTask class! message :" + err.Message );
             }
         }
     }
