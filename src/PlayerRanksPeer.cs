@@ -33,9 +33,10 @@ public class PlayerRanksPeer : BasePlayerRanksPeer
 			if (isCon)
 			{
 				con.Close(false);
+				con = null;
 			}
 		}
-		// con may already be closed here when it was opened inside this method.
+		// con is null here when it was opened inside this method.
 		return RetrieveByPK(pk, con);
 	}
 }
