@@ -38,6 +38,7 @@ public class PromotionPresentsPeer : BasePromotionPresentsPeer
 
 			if (shouldCloseConnection) {
 				con.Close();
+				con = null;
 			}
 
 			ids = idsList.ToArray();
