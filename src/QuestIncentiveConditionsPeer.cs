@@ -12,10 +12,10 @@ public class QuestIncentiveConditionsPeer : BaseQuestIncentiveConditionsPeer
 		string key = "RetrieveByIncentiveCategory_" + incentiveCategory;
 
 		ulong[] ids = EntityCache.PrimaryKeyArrayForKey<QuestIncentiveConditions>(key);
+		bool shouldCloseConnection = false;
 		if (ids == null) {
 			List<ulong> idsList = new List<ulong>();
 
-			bool shouldCloseConnection = false;
 			if (con == null) {
 				con = DataBaseManager.Instance.GetConnection();
 				shouldCloseConnection = true;
@@ -30,14 +30,14 @@ public class QuestIncentiveConditionsPeer : BaseQuestIncentiveConditionsPeer
 			}
 			statement.Release();
 
-			if (shouldCloseConnection) {
-				con.Close();
-			}
-
 			ids = idsList.ToArray();
 			EntityCache.SetPrimaryKeyArrayForKey<QuestIncentiveConditions>(ids, key);
 		}
 
-		return RetrieveByPKs(ids, con);
+		var result = RetrieveByPKs(ids, con);
+		if (shouldCloseConnection) {
+			con.Close();
+		}
+		return result;
 	}
 }
