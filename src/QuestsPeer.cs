@@ -33,6 +33,7 @@ public class QuestsPeer : BaseQuestsPeer
 			
 			if (shouldCloseConnection) {
 				con.Close();
+				con = null;
 			}
 			
 			ids = idsList.ToArray();
