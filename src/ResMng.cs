@@ -266,8 +266,8 @@ public class ResMng
 			var rr = Resources.LoadAsync (item.path);
 			yield return rr;
 
-			// Throws if the same key was queued twice or was cached while this load waited.
-			storedObjectMap.Add (item.key, rr.asset);
+			// Overwrites the entry if the same key was queued twice or was cached while this load waited.
+			storedObjectMap [item.key] = rr.asset;
 			DebugUpdateInfo ();
 		}
 		
