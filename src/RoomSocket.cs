@@ -277,12 +277,15 @@ public class RoomSocket {
 
         Action<BPStartedBattle> sbListner = (BPStartedBattle protocol) =>
         {
-            this.IsReopenedRoom = false;
-            this.completStatusMap.Clear();
-            for (int i = 0; i < this.memberIds.Length; i++)
+            new MainThreadTask(() =>
             {
-                this.AddCompletStatus(this.memberIds[i], BPCompletedStatus.RoomLobbyNotReady);
-            }
+                this.IsReopenedRoom = false;
+                this.completStatusMap.Clear();
+                for (int i = 0; i < this.memberIds.Length; i++)
+                {
+                    this.AddCompletStatus(this.memberIds[i], BPCompletedStatus.RoomLobbyNotReady);
+                }
+            }).Start();
         };
         this.AddProtocol<BPStartedBattle>(messageParser, BPMsgType.StartedBattle, null, sbListner);
         this.AddProtocol<BPStartedWave>(messageParser, BPMsgType.StartedWave, null, null);
@@ -358,7 +361,10 @@ public class RoomSocket {
         Action<BPCompleted> bpCompleted = (BPCompleted protocol) =>
         {
             protocol.seq = seq += 1ul;
-            this.AddCompletStatus(protocol.player_id, protocol.CompletedStatus);
+            new MainThreadTask(() =>
+            {
+                this.AddCompletStatus(protocol.player_id, protocol.CompletedStatus);
+            }).Start();
         };
         this.AddProtocol<BPCompleted>(messageParser, BPMsgType.Completed, null, bpCompleted);
 
