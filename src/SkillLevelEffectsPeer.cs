@@ -42,6 +42,7 @@ public class SkillLevelEffectsPeer : BaseSkillLevelEffectsPeer
 			if (shouldCloseConnection)
 			{
 				con.Close();
+				con = null;
 			}
 		}
 
@@ -82,6 +83,7 @@ public class SkillLevelEffectsPeer : BaseSkillLevelEffectsPeer
 			
 			if (shouldCloseConnection) {
 				con.Close();
+				con = null;
 			}
 			
 			ids = idsList.ToArray();
@@ -126,6 +128,7 @@ public class SkillLevelEffectsPeer : BaseSkillLevelEffectsPeer
 			
 			if (shouldCloseConnection) {
 				con.Close();
+				con = null;
 			}
 			
 			ids = idsList.ToArray();
