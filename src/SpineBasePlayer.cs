@@ -10,6 +10,9 @@ public abstract class SpineBasePlayer : MonoBehaviour
     /// <summary> Spineのデータ </summary>
     private SkeletonAnimation spine;
 
+    /// <summary> 再生中のアニメーションの完了時に実行する処理 </summary>
+    private System.Action<bool> playFinishCallback;
+
     /*---------------------------------------------------------------------------
      * publicメソッド
      *-------------------------------------------------------------------------*/
@@ -66,14 +69,8 @@ public abstract class SpineBasePlayer : MonoBehaviour
         }
 
         spine.AnimationName = animation;
-        // Completion is reported through the state's Complete event.
-        spine.state.Complete += (state, trackIndex, loopCount) =>
-        {
-            if (finishCallback != null)
-            {
-                finishCallback(true);
-            }
-        };
+        // Completion is reported through the state's Complete event, hooked once at setup.
+        playFinishCallback = finishCallback;
     }
 
     /// <summary>
@@ -90,6 +87,13 @@ public abstract class SpineBasePlayer : MonoBehaviour
         spine = spineObject.GetComponent<SkeletonAnimation>();
         // The skeleton is reset before the setup callback sees it.
         spine.Reset();
+        spine.state.Complete += (state, trackIndex, loopCount) =>
+        {
+            if (playFinishCallback != null)
+            {
+                playFinishCallback(true);
+            }
+        };
         onSetup(spine);
     }
 }
