@@ -90,10 +90,10 @@ public class SpineEvolutionPlayer : SpineBasePlayer
         {
             cutInSlot.Attachment = cutInAttachment;
             cutInSlot2.Attachment = cutInAttachment;
-            for (int i = 0; i < ELEM_MAX; ++i)
+            for (int i = 0; i < ELEM_MAX && itemAttachments.Length > 0; ++i)
             {
                 // With fewer textures than slots, the textures repeat: for 2 textures, slots 0 to
-                // 5 get 0,1,0,1,0,1. If there are no textures, this is a division by zero.
+                // 5 get 0,1,0,1,0,1. If there are no textures, the item slots are left as they are.
                 itemSlots[i].Attachment = itemAttachments[i % itemAttachments.Length];
             }
         };
