@@ -121,8 +121,10 @@ public class StampCtrl : BasePageCtrl, UIPageBattleChat.IAssetBundleLoader
 		Main.Res.Bundle.Unload (bundleKey);
 
 		queue.Dequeue ();
-		// Each finished task restarts the coroutine, which ends by itself once the queue is empty.
-		StartCoroutine (_StartStampTexture ());
+		// Each finished task restarts the coroutine while tasks remain; once the queue is empty the next request starts it.
+		if (queue.Count > 0) {
+			StartCoroutine (_StartStampTexture ());
+		}
 	}
 
 	private class StampLoadTask
