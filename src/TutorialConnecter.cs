@@ -461,10 +461,10 @@ public class TutorialConnecter : BaseConnecter {
 
 			List<SoldierInfo> targets = new List<SoldierInfo> ();
 			// The first skill, or a skill with no target (targetID 0), hits every living unit on
-			// the matching side. Recovery skills target players, and all other skills target
-			// enemies.
+			// the matching side. Recovery and buff skills target players, and all other skills
+			// target enemies.
 			if (isFirstSkill || targetID == 0) {
-				var unitInfos = skillInfo.mainSkillEffect.IsEffectRecover ? battleInfo.Players : battleInfo.Enemies;
+				var unitInfos = skillInfo.mainSkillEffect.IsRecoverOrBuffEffect ? battleInfo.Players : battleInfo.Enemies;
 				for (int i = 0; i < unitInfos.Length; i++) {
 					var uinfo = unitInfos [i];
 					if (unitConditionDict [uinfo.UnitID].IsDeaded) {
