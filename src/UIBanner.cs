@@ -154,9 +154,8 @@ public class UIBanner : MonoBehaviour
 
 	public void OnTapArrowLeft()
 	{
-		// From page 0, |0-1| = 1, so left on the first page moves to page 1 and does not wrap to
-		// the last page.
-		var index = Mathf.Abs(centerIndex - 1) % bannerPages.Count;
+		// Wraps around, so left on the first page moves to the last page.
+		var index = ((centerIndex - 1) % bannerPages.Count + bannerPages.Count) % bannerPages.Count;
 		centerOnChild.CenterOn(bannerPages[index].gameObject.transform);
 	}
 
