@@ -113,7 +113,9 @@ public class UIBattleCutinSkillLabel : MonoBehaviour
 				queue.Dequeue ();
 			}
 
-			StartCoroutine (StartShow ());
+			if (queue.Count > 0) {
+				StartCoroutine (StartShow ());
+			}
 			yield break;
 		}
 		backgroundSprite.gameObject.SetActive (true);
@@ -133,7 +135,9 @@ public class UIBattleCutinSkillLabel : MonoBehaviour
 			queue.Dequeue ();
 		}
 
-		StartCoroutine (StartShow ());
+		if (queue.Count > 0) {
+			StartCoroutine (StartShow ());
+		}
 	}
 
 	private void Awake ()
