@@ -283,16 +283,19 @@ public class UICharaDescription : MonoBehaviour
         // until the end of the frame.
         foreach (Transform child in ((Component)mainWeaponPlaceholder).transform)
         {
+            ((Component)child).gameObject.SetActive(false);
             Destroy(((Component)child).gameObject);
         }
 
         foreach (Transform child in ((Component)armorPlaceholder).transform)
         {
+            ((Component)child).gameObject.SetActive(false);
             Destroy(((Component)child).gameObject);
         }
 
         foreach (Transform child in ((Component)subWeaponPlaceholder).transform)
         {
+            ((Component)child).gameObject.SetActive(false);
             Destroy(((Component)child).gameObject);
         }
 
@@ -300,6 +303,7 @@ public class UICharaDescription : MonoBehaviour
         {
             foreach (Transform child in ((Component)accePlaceholders[i]).transform)
             {
+                ((Component)child).gameObject.SetActive(false);
                 Destroy(((Component)child).gameObject);
             }
         }
