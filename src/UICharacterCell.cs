@@ -110,6 +110,11 @@ public class UICharacterCell :
 			// since reused for another character is discarded.
 			loadThumbnailTexture(this.characterId, (passedCharaId, texture) =>
 			{
+				if (this == null)
+				{
+					return;
+				}
+
 				if (this.characterId == passedCharaId)
 				{
 					this.characterThumbnail.mainTexture = texture;
