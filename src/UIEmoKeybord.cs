@@ -85,8 +85,8 @@ public class UIEmoKeybord : MonoBehaviour {
 		// The first loaded category is selected as a fallback, then replaced if the saved category
 		// loads later.
 		if (stampCategorieDict.Count == 1 || stampCategorie.Id () == loadedCategorieID) {
-			emoCategoryPanel.CurrentCategoryID = stampCategorie.Id ();
 			OnSelectCategory (stampCategorie.Id ());
+			emoCategoryPanel.CurrentCategoryID = stampCategorie.Id ();
 		}
 	}
 
@@ -211,8 +211,7 @@ public class UIEmoKeybord : MonoBehaviour {
 		pageControl.SetCurrentPage (pageNumber);
 
 		if (0 < keyViewGOs.Count) {
-			centerOnChild.CenterOn (keyViewGOs [0].transform);
-			centerOnChild.Recenter ();
+			centerOnChild.CenterOn (keyViewGOs [Mathf.Clamp (pageNumber - 1, 0, keyViewGOs.Count - 1)].transform);
 		}
 	}
 
