@@ -107,6 +107,7 @@ public class UIEquipmentCell : MonoBehaviour, ICellSetup<UIEquipmentCell.Setting
         // through Init.
         SetupNormalCell (equipmentInventory.EquipmentId (), equipmentInventory.Rarity, equipmentInventory.ElementType, loadThumbnailTexture, equipmentInventory.IsProtected ());
         this.equipmentInventory = equipmentInventory;
+        this.equipmentInfo = new EquipmentInfo (equipmentInventory, string.Empty, false, false);
     } 
 
     /// <summary>
@@ -128,7 +129,7 @@ public class UIEquipmentCell : MonoBehaviour, ICellSetup<UIEquipmentCell.Setting
         Init ();
         this.equipmentInventory = null;
         // This reads the field, which was just nulled, and not the parameter, so the new info
-        // never holds an inventory.
+        // holds no inventory until the inventory overload rebuilds it.
         this.equipmentInfo = new EquipmentInfo (equipmentInventory, string.Empty, false, false);
         this.equipmentId = equipmentId;
         this.element = elementType;
