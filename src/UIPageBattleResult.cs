@@ -197,6 +197,10 @@ public class UIPageBattleResult : MonoBehaviour {
   private void SetupIncentiveStars(BattleResultIncentiveInfo[] incentiveInfos, BattleResultIncentiveInfo[] optionalIncentiveInfos) {
     // Always six stars are created. Required plus optional incentives must not exceed six, or the
     // indexing below goes out of range.
+    for (int i = 0; i < incentiveStars.Count; i++) {
+      Destroy(incentiveStars[i].gameObject);
+    }
+    incentiveStars.Clear();
     for (int i = 0; i < 6; i++) {
       UIPageQuestIncentiveStar incentiveStar = U.Instantiate(incentiveStarBase.gameObject, starsTable.transform).GetComponent<UIPageQuestIncentiveStar>();
       incentiveStars.Add(incentiveStar);
@@ -217,6 +221,10 @@ public class UIPageBattleResult : MonoBehaviour {
   }
 
   private void SetupUnitCells(GameObject[] spineObjs) {
+    for (int i = 0; i < unitCells.Count; i++) {
+      Destroy(unitCells[i].gameObject);
+    }
+    unitCells.Clear();
     for (int i = 0; i < resultInfo.UnitInfos.Count; i++) {
       UIPageBattleResultUnitCell cell = U.Instantiate(unitCellBase.gameObject, unitTable.transform).GetComponent<UIPageBattleResultUnitCell>();
       // spineObjs must hold at least one entry per unit, matched by index.
@@ -229,6 +237,10 @@ public class UIPageBattleResult : MonoBehaviour {
 
   private void SetupDropItems(Action<ulong, Action<ulong, Texture2D>> equipThumbnailLoadHandler, Action<ulong, Action<ulong, Texture2D>> itemThumbnailLoadHandler, Action<UIEquipmentCell> onEquipCellLongPress) {
     dropItemsScroll.panel.alpha = 0f;
+    for (int i = 0; i < dropItemCells.Count; i++) {
+      Destroy(dropItemCells[i]);
+    }
+    dropItemCells.Clear();
     dropEquipCellBase.gameObject.SetActive(false);
     for (int i = 0; i < resultInfo.DropEquipmentInventories.Count; i++) {
       var cell = U.Instantiate(dropEquipCellBase.gameObject, dropTable.transform).GetComponent<UIEquipmentCell>();
