@@ -76,7 +76,7 @@ public class UIPageCharacterEvolution : MonoBehaviour
 
     public void StartEvolutionAnimation()
     {
-        activateRootForEvolutionAnim.SetActive(false);
+        activateRootForEvolutionAnim.SetActive(true);
     }
 
     public void EndEvolutionAnimation()
