@@ -110,7 +110,7 @@ public class UIPageEquipmentEvolution : MonoBehaviour
 
     public void StartEvolutionAnimation()
     {
-        activateRootForEvolutionAnim.SetActive(false);
+        activateRootForEvolutionAnim.SetActive(true);
     }
 
     public void EndEvolutionAnimation()
