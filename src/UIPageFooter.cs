@@ -147,6 +147,7 @@ public class UIPageFooter : MonoBehaviour
             {
                 gameObject.SetActive(false);
             }
+            backButton.gameObject.SetActive(back);
         }
 
         IsBackVisible = back;
