@@ -53,6 +53,7 @@ public class UIPageNewsList : MonoBehaviour {
 
 	private void Cleanup() {
 		foreach( var cell in this.newsCells ) {
+			cell.transform.SetParent( null );
 			Destroy( cell.gameObject );
 		}
 		this.newsCells.Clear();
