@@ -64,6 +64,7 @@ public class UIPageSignUpPlayerName : MonoBehaviour
 
         // Set before the handler is added, so oldName itself is not run through the filter.
         nameInput.value = oldName;
+        currentValue = nameInput.value;
         Setup(okCallback, title_text);
     }
 
