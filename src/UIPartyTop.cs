@@ -194,6 +194,7 @@ public class UIPartyTop : MonoBehaviour {
         // Destroy is deferred to the end of the frame. The list is cleared now so that only the
         // new stars are tracked.
         for (var n = 0; n < rarityStars.Count; ++n) {
+            rarityStars[n].transform.SetParent(null, false);
             Destroy(rarityStars[n]);
         }
         rarityStars.Clear();
