@@ -129,12 +129,16 @@ public class UITutorialClearDialog : UIDialogBase
 
 	public void OnClickPositiveButton()
 	{
+		GameObject current = instance;
 		if (null != _onClickHandler)
 		{
 			// The handler runs before Delete, so it still sees the dialog alive.
 			_onClickHandler();
 		}
-		Delete();
+		if (instance == current)
+		{
+			Delete();
+		}
 	}
 
 	// -------------------------------------------------- 
