@@ -143,7 +143,7 @@ public class UIUSMPlayer : MonoBehaviour
 		bool widthSideInTexel = ((float)width / (float)height) > (boxWidth / boxHeight);
 
 		tex.aspectRatio = (float)width / (float)height;
-		tex.keepAspectRatio = widthSideInTexel ? UITexture.AspectRatioSource.BasedOnWidth : UITexture.AspectRatioSource.BasedOnHeight;
+		tex.keepAspectRatio = (widthSideInTexel == (this.screenSizeMode == ScreenSizeMode.Fit)) ? UITexture.AspectRatioSource.BasedOnWidth : UITexture.AspectRatioSource.BasedOnHeight;
 
 		// Fit matches the longer side and Fill the shorter: width-anchor when Fit meets a wider
 		// movie or Fill meets a taller one; otherwise height-anchor, with aspectRatio giving the
