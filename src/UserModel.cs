@@ -694,6 +694,11 @@ public class UserModel : BaseModel
         return evolutionInfoList;
     }
 
+    private UnitInfo GetUnitInfoOrDefault(PlayerUnits unit)
+    {
+        return unit != null ? GetUnitInfo(unit) : default(UnitInfo);
+    }
+
     public List<PartySelectInfo> GetPartySelectInfos()
     {
         List<PartySelectInfo> partyInfoList = new List<PartySelectInfo>();
@@ -701,11 +706,10 @@ public class UserModel : BaseModel
         // ロード時はすでに時系列に並んでいるので並び替えはしない
         foreach (var party in parties)
         {
-            // Every party must have all three slot units cached, because GetUnitInfo reads
-            // unit.Id() on the result.
-            UnitInfo unitInfo = GetUnitInfo(GetPlayerUnit(party.PlayerUnit1Id()));
-            UnitInfo unitInfo2 = GetUnitInfo(GetPlayerUnit(party.PlayerUnit2Id()));
-            UnitInfo unitInfo3 = GetUnitInfo(GetPlayerUnit(party.PlayerUnit3Id()));
+            // An empty slot or a unit that is not cached gives a default UnitInfo for that slot.
+            UnitInfo unitInfo = GetUnitInfoOrDefault(GetPlayerUnit(party.PlayerUnit1Id()));
+            UnitInfo unitInfo2 = GetUnitInfoOrDefault(GetPlayerUnit(party.PlayerUnit2Id()));
+            UnitInfo unitInfo3 = GetUnitInfoOrDefault(GetPlayerUnit(party.PlayerUnit3Id()));
             PartySelectInfo partyInfo = new PartySelectInfo(
                                                         party: party,
                                                         leaderUnit: unitInfo,
