@@ -34,6 +34,7 @@ public class WeekdayEventsPeer : BaseWeekdayEventsPeer
 			
 			if (shouldCloseConnection) {
 				con.Close();
+				con = null;
 			}
 			
 			ids = idsList.ToArray();
