@@ -39,6 +39,7 @@ public class WorldsPeer : BaseWorldsPeer
 			if (shouldCloseConnection)
 			{
 				con.Close();
+				con = null;
 			}
 		}
 		
