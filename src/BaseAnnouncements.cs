@@ -146,13 +146,14 @@ public class BaseAnnouncements : IEntityBase
 				BaseAnnouncementsPeer.DoUpsert(this, con);
 				con.Commit();
 			} catch (Exception e) {
+				isAlreadyInSave = false;
 				con.RollBack();
 				if (isNeedClose)
 					con.Close(true);
 				throw e;
 			}
 			// The flags are reset only after the commit succeeds. If an exception is thrown,
-			// isAlreadyInSave stays true.
+			// only isAlreadyInSave is cleared.
 			isInDB = true;
 			isDeleted = false;
 			isModified = false;
@@ -185,6 +186,7 @@ public class BaseAnnouncements : IEntityBase
 			DoSave(con);
 			con.Commit();
 		} catch (Exception e) {
+			isAlreadyInSave = false;
 			con.RollBack();
 			if (isNeedClose)
 				con.Close(true);

@@ -258,6 +258,7 @@ public class BaseCampaigns : IEntityBase
             }
             catch (Exception e)
             {
+                this.isAlreadyInSave = false;
                 con.RollBack();
                 if (doClose)
                 {
@@ -301,6 +302,7 @@ public class BaseCampaigns : IEntityBase
         }
         catch (Exception e)
         {
+            this.isAlreadyInSave = false;
             con.RollBack();
             if (doClose)
             {
@@ -318,7 +320,7 @@ public class BaseCampaigns : IEntityBase
 
     /// <summary>
     /// Inserts on the first save. After that, it updates only when something has changed. If the
-    /// write throws, isAlreadyInSave is left set.
+    /// write throws, Save clears isAlreadyInSave.
     /// </summary>
     protected void DoSave(SQLiteConnection con)
     {

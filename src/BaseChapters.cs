@@ -280,14 +280,15 @@ public class BaseChapters : IEntityBase {
 				BaseChaptersPeer.DoUpsert(this, con);
 				con.Commit();
 			} catch (Exception e) {
+				isAlreadyInSave = false;
 				con.RollBack();
 				if (isOpen) {
 					con.Close(true);
 				}
 				throw e;
 			}
-			// Flags are reset only after the commit succeeds; a failure rethrows before reaching
-			// them.
+			// Flags are reset only after the commit succeeds; a failure clears only isAlreadyInSave
+			// and rethrows before reaching them.
 			this.isInDB = true;
 			this.isDeleted = false;
 			this.isModified = false;
@@ -323,6 +324,7 @@ public class BaseChapters : IEntityBase {
 			con.Commit();
 		
 		} catch (Exception e) {
+			isAlreadyInSave = false;
 			con.RollBack();
 			if (isOpen) {
 				con.Close(true);

@@ -204,6 +204,7 @@ public class BaseCharacterEquipments : IEntityBase {
 				// commit the transaction
 				con.Commit();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				// rollback the transaction
 				con.RollBack();
 				if (localCon) {
@@ -257,6 +258,7 @@ public class BaseCharacterEquipments : IEntityBase {
 			// commit the transaction
 			con.Commit();
 		} catch (Exception e) {
+			this.isAlreadyInSave = false;
 			// rollback the transaction
 			con.RollBack();
 			if (localCon) {

@@ -200,6 +200,7 @@ public class BaseCharacterGachas : IEntityBase {
 				// commit the transaction
 				con.Commit();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				// rollback the transaction
 				con.RollBack();
 				if (localCon) {
@@ -253,6 +254,7 @@ public class BaseCharacterGachas : IEntityBase {
 			// commit the transaction
 			con.Commit();
 		} catch (Exception e) {
+			this.isAlreadyInSave = false;
 			// rollback the transaction
 			con.RollBack();
 			if (localCon) {

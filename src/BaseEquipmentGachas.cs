@@ -106,6 +106,7 @@ public class BaseEquipmentGachas : IEntityBase
             }
             catch (Exception e)
             {
+                isAlreadyInSave = false;
                 con.RollBack();
                 if (!isOriginalConShared) { con.Close(true); }
                 throw e;
@@ -139,6 +140,7 @@ public class BaseEquipmentGachas : IEntityBase
         }
         catch (Exception e)
         {
+            isAlreadyInSave = false;
             con.RollBack();
             if (!isOriginalConShared) { con.Close(true); }
             throw e;

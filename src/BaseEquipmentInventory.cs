@@ -275,8 +275,9 @@ public class BaseEquipmentInventory : IEntityBase
             catch (Exception ex)
             {
                 con.RollBack();
-                // If the upsert fails, isAlreadyInSave stays true, so every later Replace or Save
-                // call on this object does nothing.
+                // If the upsert fails, isAlreadyInSave is cleared, so later Replace or Save calls
+                // on this object write again.
+                isAlreadyInSave = false;
                 if (wasMade)
                     con.Close(true);
                 throw ex;
@@ -313,6 +314,7 @@ public class BaseEquipmentInventory : IEntityBase
         }
         catch (Exception ex)
         {
+            isAlreadyInSave = false;
             con.RollBack();
             if (wasMade)
                 con.Close(true);

@@ -22,8 +22,8 @@ public class BaseEquipments : IEntityBase
 	protected	bool	isDeleted = false;
 	/// <summary>
 	/// Re-entrancy guard for DoSave and Replace. A nested save of the same object while one is in
-	/// progress does nothing. It stays true if the write throws, so later Save or Replace calls on
-	/// this object turn into silent no-ops.
+	/// progress does nothing. It is cleared also if the write throws, so later Save or Replace
+	/// calls on this object still write.
 	/// </summary>
 	protected	bool	isAlreadyInSave;
 	
@@ -577,6 +577,7 @@ public class BaseEquipments : IEntityBase
 					BaseEquipmentsPeer.DoUpsert(this, con);
 					con.Commit ();
 				} catch (Exception e) {
+					this.isAlreadyInSave = false;
 					con.RollBack ();
 					if (isNew) {
 						con.Close (true);
@@ -584,7 +585,7 @@ public class BaseEquipments : IEntityBase
 					throw e;
 				}
 				// The flags are updated only after the commit succeeds, so a failed upsert leaves
-				// the object's state unchanged.
+				// the object's state unchanged but for isAlreadyInSave.
 				this.isInDB = true;
 				this.isDeleted = false;
 				this.isModified = false;
@@ -616,6 +617,7 @@ public class BaseEquipments : IEntityBase
 				DoSave(con);
 				con.Commit ();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack ();
 				if (isNew) {
 					con.Close (true);

@@ -266,6 +266,7 @@ public void SetUpdatedAt(DateTime v)
             catch (Exception e)
             {
                 con.RollBack();
+                this.isAlreadyInSave = false;
                 if (doClose)
                 {
                  con.Close(true);
@@ -273,8 +274,8 @@ public void SetUpdatedAt(DateTime v)
                 throw e;
             }
 
-            // These flags are reset only on success. After an exception isAlreadyInSave stays
-            // true, so later Replace or Save calls on this object silently skip the write.
+            // These flags are reset only on success. After an exception only isAlreadyInSave is
+            // cleared, so later Replace or Save calls still write.
             this.isInDB = true;
             this.isDeleted = false;
             this.isModified = false;
@@ -308,6 +309,7 @@ public void SetUpdatedAt(DateTime v)
         catch (Exception e)
         {
             con.RollBack();
+            this.isAlreadyInSave = false;
             if (doClose)
             {
              con.Close(true);

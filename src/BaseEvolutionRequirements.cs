@@ -153,13 +153,14 @@ public class BaseEvolutionRequirements : IEntityBase
 			}
 			catch (Exception e)
 			{
+				isAlreadyInSave = false;
 				con.RollBack();
 				
 				if (shouldClose)			
 					con.Close(true);
 				
-				// On failure isAlreadyInSave stays true, so later Replace and DoSave calls on this
-				// object do nothing.
+				// isAlreadyInSave is cleared after a failure, so later Replace and DoSave calls on
+				// this object can still run.
 				throw e;
 			}
 			
@@ -197,6 +198,7 @@ public class BaseEvolutionRequirements : IEntityBase
 		}
 		catch (Exception e)
 		{
+			isAlreadyInSave = false;
 			con.RollBack();
 			if (shouldClose)
 				con.Close(true);
@@ -226,8 +228,8 @@ public class BaseEvolutionRequirements : IEntityBase
 				isInDB = true;
 			}
 			
-			// Not reached when the peer call throws, leaving isAlreadyInSave true and blocking
-			// later saves of this object.
+			// Not reached when the peer call throws; Save then clears isAlreadyInSave so later
+			// saves of this object still write.
 			isModified = false;
 			isAlreadyInSave = false;
 		}
