@@ -75,9 +75,9 @@ public class BaseAnnouncements : IEntityBase
 	/// <summary>
 	/// Any time below one millisecond is dropped when converting.
 	/// </summary>
-	public void SetStartsAt(DateTime v){TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetStartsAt((Int64)span.TotalMilliseconds);}
+	public void SetStartsAt(DateTime v){TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetStartsAt((Int64)span.TotalMilliseconds);}
 	public void SetEndsAt (Int64 v){if (this.ends_at != v) {isModified = true; this.ends_at = v;}}
-	public void SetEndsAt(DateTime v){TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetEndsAt((Int64)span.TotalMilliseconds);}
+	public void SetEndsAt(DateTime v){TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetEndsAt((Int64)span.TotalMilliseconds);}
 	public void SetPriority (UInt64 v){if (this.priority != v) {isModified = true; this.priority = v;}}
 	public void SetPlatform (UInt64 v){if (this.platform != v) {isModified = true; this.platform = v;}}
 	public void SetIsDisplayHome (bool v){if (this.is_display_home != v) {isModified = true; this.is_display_home = v;}}
@@ -87,9 +87,9 @@ public class BaseAnnouncements : IEntityBase
 	public void SetSceneId (UInt64 v){if (this.scene_id != v) {isModified = true; this.scene_id = v;}}
 	public void SetDisabledInReview (bool v){if (this.disabled_in_review != v) {isModified = true; this.disabled_in_review = v;}}
 	public void SetCreatedAt (Int64 v){if (this.created_at != v) {isModified = true; this.created_at = v;}}
-	public void SetCreatedAt(DateTime v){TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((Int64)span.TotalMilliseconds);}
+	public void SetCreatedAt(DateTime v){TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((Int64)span.TotalMilliseconds);}
 	public void SetUpdatedAt (Int64 v){if (this.updated_at != v) {isModified = true; this.updated_at = v;}}
-	public void SetUpdatedAt(DateTime v){TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((Int64)span.TotalMilliseconds);}
+	public void SetUpdatedAt(DateTime v){TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((Int64)span.TotalMilliseconds);}
 	
 	
 	/**

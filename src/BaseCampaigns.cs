@@ -134,12 +134,12 @@ public class BaseCampaigns : IEntityBase
     }
 
     /// <summary>
-    /// The value is treated as UTC and truncated to whole milliseconds, the same as the other
-    /// DateTime setters.
+    /// A Local value is converted to UTC first, any other is treated as UTC, and it is truncated to
+    /// whole milliseconds, the same as the other DateTime setters.
     /// </summary>
     public void SetStartsAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetStartsAt((long)time.TotalMilliseconds);
     }
 
@@ -155,7 +155,7 @@ public class BaseCampaigns : IEntityBase
 
     public void SetEndsAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetEndsAt((long)time.TotalMilliseconds);
     }
 
@@ -171,7 +171,7 @@ public class BaseCampaigns : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)time.TotalMilliseconds);
     }
 
@@ -187,7 +187,7 @@ public class BaseCampaigns : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)time.TotalMilliseconds);
     }
 

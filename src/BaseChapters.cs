@@ -201,8 +201,8 @@ public class BaseChapters : IEntityBase {
 	/// </summary>
 	public void SetCreatedAt(DateTime v)
     {
-        // DateTime subtraction ignores Kind, so a local time is stored as if it were UTC.
-        TimeSpan span = v - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);;
+        // A local time is converted to UTC first; an unspecified one is stored as if it were UTC.
+        TimeSpan span = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);;
         // Fractional milliseconds are truncated by the cast; 1500.9 ms is stored as 1500.
         SetCreatedAt((long)span.TotalMilliseconds);
     }
@@ -222,7 +222,7 @@ public class BaseChapters : IEntityBase {
 	/// </summary>
 	public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan span = v - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);;
+        TimeSpan span = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);;
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
 	

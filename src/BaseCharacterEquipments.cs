@@ -109,10 +109,10 @@ public class BaseCharacterEquipments : IEntityBase {
 	} 
 	/// <summary>
 	/// The cast truncates fractions of a millisecond. A time 2.0005 s after the epoch stores 2000.
-	/// The subtraction ignores DateTimeKind, so a local time is stored as if it were UTC.
+	/// A local time is converted to UTC first; an unspecified one is stored as if it were UTC.
 	/// </summary>
 	public void SetCreatedAt(DateTime v) { 
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((Int64)ts.TotalMilliseconds);
 	} 
 
@@ -124,7 +124,7 @@ public class BaseCharacterEquipments : IEntityBase {
 		this.updated_at = v; 
 	} 
 	public void SetUpdatedAt(DateTime v) { 
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((Int64)ts.TotalMilliseconds);
 	} 
 	

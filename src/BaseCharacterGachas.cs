@@ -106,10 +106,10 @@ public class BaseCharacterGachas : IEntityBase {
 	} 
 	/// <summary>
 	/// The cast truncates sub-millisecond parts. A time 0.9999 s after the epoch stores 999.
-	/// DateTimeKind is ignored, so a local time is stored as if it were UTC.
+	/// A local time is converted to UTC first; an unspecified one is stored as if it were UTC.
 	/// </summary>
 	public void SetCreatedAt(DateTime v) { 
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((Int64)ts.TotalMilliseconds);
 	} 
 
@@ -121,7 +121,7 @@ public class BaseCharacterGachas : IEntityBase {
 		this.updated_at = v; 
 	} 
 	public void SetUpdatedAt(DateTime v) { 
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((Int64)ts.TotalMilliseconds);
 	} 
 	

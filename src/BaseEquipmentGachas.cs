@@ -46,12 +46,12 @@ public class BaseEquipmentGachas : IEntityBase
     public void SetEquipmentId(ulong v) { if (equipment_id != v) { isModified = true; } equipment_id = v; }
     public void SetCreatedAt(long v) { if (created_at != v) { isModified = true; } created_at = v; }
     /// <summary>
-    /// The DateTime is used as UTC without conversion, and any fractional milliseconds are dropped
-    /// by the cast to long.
+    /// A Local DateTime is converted to UTC first, any other is used as UTC, and any fractional
+    /// milliseconds are dropped by the cast to long.
     /// </summary>
-    public void SetCreatedAt(DateTime v) { var ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((long)ts.TotalMilliseconds); }
+    public void SetCreatedAt(DateTime v) { var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetCreatedAt((long)ts.TotalMilliseconds); }
     public void SetUpdatedAt(long v) { if (updated_at != v) { isModified = true; } updated_at = v; }
-    public void SetUpdatedAt(DateTime v) { var ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((long)ts.TotalMilliseconds); }
+    public void SetUpdatedAt(DateTime v) { var ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); SetUpdatedAt((long)ts.TotalMilliseconds); }
 
     /// <summary>
     /// Deletes this object from the database.

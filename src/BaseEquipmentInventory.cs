@@ -196,9 +196,9 @@ public class BaseEquipmentInventory : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // A DateTime of Local or Unspecified kind is subtracted without conversion to UTC.
+        // A DateTime of Local kind is converted to UTC first; one of Unspecified kind is taken as UTC.
         // Sub-millisecond parts are dropped by the cast to long.
-        TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetCreatedAt((long)span.TotalMilliseconds);
     }
 
@@ -211,7 +211,7 @@ public class BaseEquipmentInventory : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
 

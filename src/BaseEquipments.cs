@@ -492,13 +492,13 @@ public class BaseEquipments : IEntityBase
 		}					
 		
 		/// <summary>
-		/// The subtraction ignores DateTimeKind, so a local-time DateTime is treated as if it were
-		/// UTC. Fractional milliseconds are truncated toward zero, and a date before 1970 gives a
+		/// A local-time DateTime is converted to UTC first; an unspecified one is treated as if it
+		/// were UTC. Fractional milliseconds are truncated toward zero, and a date before 1970 gives a
 		/// negative value.
 		/// </summary>
 		public void SetCreatedAt(DateTime v)
 		{
-			TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			long val = (long)ts.TotalMilliseconds;
 			SetCreatedAt(val);
 		}								
@@ -516,7 +516,7 @@ public class BaseEquipments : IEntityBase
 		
 		public void SetUpdatedAt(DateTime v)
 		{
-			TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			long val = (long)ts.TotalMilliseconds;
 			SetUpdatedAt(val);
 		}								

@@ -124,10 +124,9 @@ public void SetStartsAt(long v)
 }
 public void SetStartsAt(DateTime v)
 {
-	// A Local or Unspecified DateTime is subtracted by ticks alone with no zone shift, so pass a
-	// UTC value or the stored time is off by the device offset. Fractional milliseconds are
-	// truncated.
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	// A Local DateTime is converted to UTC first; an Unspecified one is subtracted by ticks alone
+	// with no zone shift. Fractional milliseconds are truncated.
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetStartsAt((long)span.TotalMilliseconds);
 }
 public void SetEndsAt(long v)
@@ -140,7 +139,7 @@ public void SetEndsAt(long v)
 }
 public void SetEndsAt(DateTime v)
 {
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetEndsAt((long)span.TotalMilliseconds);
 }
 public void SetPublishEndsAt(Nullable<long> v)
@@ -153,7 +152,7 @@ public void SetPublishEndsAt(Nullable<long> v)
 }
 public void SetPublishEndsAt(DateTime v)
 {
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	// This overload cannot clear the value. Call the Nullable<long> overload with null to store
 	// NULL.
 	this.SetPublishEndsAt((Nullable<long>)(long)span.TotalMilliseconds);
@@ -184,7 +183,7 @@ public void SetCreatedAt(long v)
 }
 public void SetCreatedAt(DateTime v)
 {
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetCreatedAt((long)span.TotalMilliseconds);
 }
 public void SetUpdatedAt(long v)
@@ -197,7 +196,7 @@ public void SetUpdatedAt(long v)
 }
 public void SetUpdatedAt(DateTime v)
 {
-	TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	this.SetUpdatedAt((long)span.TotalMilliseconds);
 }
 

@@ -72,9 +72,9 @@ public class BaseEvolutionRequirements : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// A local-kind DateTime is subtracted without conversion to UTC, so its offset is not
-		// removed. Fractional milliseconds are truncated by the cast.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A local-kind DateTime is converted to UTC first, so its offset is removed.
+		// Fractional milliseconds are truncated by the cast.
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v)
@@ -85,7 +85,7 @@ public class BaseEvolutionRequirements : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
