@@ -181,12 +181,16 @@ public class BaseAnnouncements : IEntityBase
 		}
 
 
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try {
 			DoSave(con);
 			con.Commit();
 		} catch (Exception e) {
 			isAlreadyInSave = false;
+			isInDB = wasInDB;
+			isModified = wasModified;
 			con.RollBack();
 			if (isNeedClose)
 				con.Close(true);

@@ -294,6 +294,8 @@ public class BaseCampaigns : IEntityBase
             doClose = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -303,6 +305,8 @@ public class BaseCampaigns : IEntityBase
         catch (Exception e)
         {
             this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             con.RollBack();
             if (doClose)
             {

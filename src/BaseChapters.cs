@@ -315,6 +315,8 @@ public class BaseChapters : IEntityBase {
 			isOpen = true;
 		}
 
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		
 		try {
@@ -325,6 +327,8 @@ public class BaseChapters : IEntityBase {
 		
 		} catch (Exception e) {
 			isAlreadyInSave = false;
+			isInDB = wasInDB;
+			isModified = wasModified;
 			con.RollBack();
 			if (isOpen) {
 				con.Close(true);

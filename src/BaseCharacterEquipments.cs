@@ -246,6 +246,8 @@ public class BaseCharacterEquipments : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 		} 
 
+		var wasInDB = this.isInDB;
+		var wasModified = this.isModified;
 		// make sure to start a transaction
 		con.BeginTransaction();
 				
@@ -259,6 +261,8 @@ public class BaseCharacterEquipments : IEntityBase {
 			con.Commit();
 		} catch (Exception e) {
 			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			// rollback the transaction
 			con.RollBack();
 			if (localCon) {

@@ -242,6 +242,8 @@ public class BaseCharacterGachas : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 		} 
 
+		var wasInDB = this.isInDB;
+		var wasModified = this.isModified;
 		// make sure to start a transaction
 		con.BeginTransaction();
 				
@@ -255,6 +257,8 @@ public class BaseCharacterGachas : IEntityBase {
 			con.Commit();
 		} catch (Exception e) {
 			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			// rollback the transaction
 			con.RollBack();
 			if (localCon) {

@@ -132,6 +132,8 @@ public class BaseEquipmentGachas : IEntityBase
         var isOriginalConShared = false;
         if (con == null) { con = DataBaseManager.Instance.GetConnection(); } else { isOriginalConShared = true; }
 
+        var wasInDB = isInDB;
+        var wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -141,6 +143,8 @@ public class BaseEquipmentGachas : IEntityBase
         catch (Exception e)
         {
             isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
             con.RollBack();
             if (!isOriginalConShared) { con.Close(true); }
             throw e;

@@ -306,6 +306,8 @@ public class BaseEquipmentInventory : IEntityBase
             wasMade = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -315,6 +317,8 @@ public class BaseEquipmentInventory : IEntityBase
         catch (Exception ex)
         {
             isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
             con.RollBack();
             if (wasMade)
                 con.Close(true);

@@ -612,12 +612,16 @@ public class BaseEquipments : IEntityBase
 				con = 	DataBaseManager.Instance.GetConnection();
 				isNew = true;
 			}
+			bool wasInDB = this.isInDB;
+			bool wasModified = this.isModified;
 			con.BeginTransaction ();
 			try {
 				DoSave(con);
 				con.Commit ();
 			} catch (Exception e) {
 				this.isAlreadyInSave = false;
+				this.isInDB = wasInDB;
+				this.isModified = wasModified;
 				con.RollBack ();
 				if (isNew) {
 					con.Close (true);

@@ -299,6 +299,8 @@ public void SetUpdatedAt(DateTime v)
             doClose = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -309,6 +311,8 @@ public void SetUpdatedAt(DateTime v)
         {
             con.RollBack();
             this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             if (doClose)
             {
              con.Close(true);

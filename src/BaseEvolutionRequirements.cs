@@ -190,6 +190,8 @@ public class BaseEvolutionRequirements : IEntityBase
 			shouldClose = true;
 		}
 		
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -199,6 +201,8 @@ public class BaseEvolutionRequirements : IEntityBase
 		catch (Exception e)
 		{
 			isAlreadyInSave = false;
+			isInDB = wasInDB;
+			isModified = wasModified;
 			con.RollBack();
 			if (shouldClose)
 				con.Close(true);
