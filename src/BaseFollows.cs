@@ -98,9 +98,9 @@ public class BaseFollows : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // A DateTime whose Kind is Local or Unspecified is subtracted as if it were UTC, with no
-        // time-zone conversion. The fractional part of a millisecond is dropped.
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        // A DateTime whose Kind is Local is converted to UTC first; one whose Kind is Unspecified
+        // is taken as UTC. The fractional part of a millisecond is dropped.
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetCreatedAt((long)span.TotalMilliseconds);
     }
 
@@ -114,7 +114,7 @@ public class BaseFollows : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
 

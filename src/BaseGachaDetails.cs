@@ -96,9 +96,9 @@ public class BaseGachaDetails : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // v is treated as UTC with no conversion, and fractional milliseconds are truncated by the
+        // A Local v is converted to UTC first, and fractional milliseconds are truncated by the
         // cast to long.
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetCreatedAt((long)span.TotalMilliseconds);
     }
 
@@ -112,7 +112,7 @@ public class BaseGachaDetails : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
 

@@ -46,11 +46,11 @@ public class BaseGachaItemEachRarityElements : IEntityBase {
 	public void SetCreatedAt(Int64 v) { if (created_at != v) { isModified = true; } created_at = v; }
 	/// <summary>
 	/// The reverse of CreatedAtDateTime; the fractional milliseconds are cut off by the cast, and a
-	/// DateTime that is not UTC is still measured from the UTC epoch.
+	/// Local DateTime is converted to UTC first.
 	/// </summary>
-	public void SetCreatedAt(DateTime v) { SetCreatedAt((Int64)((v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds)); }
+	public void SetCreatedAt(DateTime v) { SetCreatedAt((Int64)(((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds)); }
 	public void SetUpdatedAt(Int64 v) { if (updated_at != v) { isModified = true; } updated_at = v; }
-	public void SetUpdatedAt(DateTime v) { SetUpdatedAt((Int64)((v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds)); }
+	public void SetUpdatedAt(DateTime v) { SetUpdatedAt((Int64)(((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds)); }
 
 	// --- (standard public methods)
 	public void Delete(SQLiteConnection con = null)

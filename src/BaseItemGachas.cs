@@ -135,9 +135,9 @@ public class BaseItemGachas : IEntityBase
 
 	public void SetCreatedAt(DateTime val)
 	{
-		// The Kind of val is not converted before subtracting, and fractions of a millisecond are
+		// A Local val is converted to UTC before subtracting, and fractions of a millisecond are
 		// truncated.
-		TimeSpan ts = val - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (val.Kind == DateTimeKind.Local ? val.ToUniversalTime() : val) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -152,7 +152,7 @@ public class BaseItemGachas : IEntityBase
 
 	public void SetUpdatedAt(DateTime val)
 	{
-		TimeSpan ts = val - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (val.Kind == DateTimeKind.Local ? val.ToUniversalTime() : val) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 

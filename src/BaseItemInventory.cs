@@ -41,12 +41,12 @@ public class BaseItemInventory : IEntityBase
     public void SetCount(ulong v) { if (this.count != v) { this.isModified = true; } this.count = v; }
     public void SetCreatedAt(long v) { if (created_at != v) { isModified = true; } created_at = v; }
     /// <summary>
-    /// A Local or Unspecified DateTime is subtracted as it is, without conversion to UTC, and the
-    /// value is truncated to whole milliseconds.
+    /// A Local DateTime is converted to UTC before the subtraction, and the value is truncated
+    /// to whole milliseconds.
     /// </summary>
-    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
+    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
     public void SetUpdatedAt(long v) { if (updated_at != v) { isModified = true; } updated_at = v; }
-    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
+    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
 
     public void Delete(SQLiteConnection con = null)
     {

@@ -53,12 +53,12 @@ public class BaseItems : IEntityBase
     public void SetRarity(ulong v) { if (this.rarity != v) { this.isModified = true; } this.rarity = v; }
     public void SetCreatedAt(long v) { if (created_at != v) { isModified = true; } created_at = v; }
     /// <summary>
-    /// The DateTime is not converted to UTC before the subtraction, and any sub-millisecond part is
+    /// A Local DateTime is converted to UTC before the subtraction, and any sub-millisecond part is
     /// dropped.
     /// </summary>
-    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
+    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
     public void SetUpdatedAt(long v) { if (updated_at != v) { isModified = true; } updated_at = v; }
-    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
+    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
 
     public void Delete(SQLiteConnection con = null)
     {

@@ -147,9 +147,9 @@ public class BaseMissions : IEntityBase
 	
 	public void SetCreatedAt(System.DateTime v)
 	{
-		// A DateTime of unspecified or local kind is subtracted as is, with no conversion to UTC.
+		// A DateTime of local kind is converted to UTC first.
 		// The fractional milliseconds are truncated by the cast.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -165,7 +165,7 @@ public class BaseMissions : IEntityBase
 	
 	public void SetUpdatedAt(System.DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	

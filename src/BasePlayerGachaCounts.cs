@@ -112,9 +112,9 @@ public class BasePlayerGachaCounts : IEntityBase
 
 	public void SetCreatedAt (DateTime v)
 	{
-		// The DateTime is treated as UTC whatever its Kind, and sub-millisecond parts are dropped
+		// A Local DateTime is converted to UTC first, and sub-millisecond parts are dropped
 		// by the cast.
-		TimeSpan epochedTime = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		TimeSpan epochedTime = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		SetCreatedAt((long)epochedTime.TotalMilliseconds);
 	}
 
@@ -129,7 +129,7 @@ public class BasePlayerGachaCounts : IEntityBase
 
 	public void SetUpdatedAt (DateTime v)
 	{
-		TimeSpan epochedTime = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		TimeSpan epochedTime = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		SetUpdatedAt((long)epochedTime.TotalMilliseconds);
 	}
 

@@ -123,8 +123,8 @@ public class BasePlayerLoginBonuses : IEntityBase
 
 	public void SetCreatedAt(DateTime v)
 	{
-		// A DateTime of Local or Unspecified kind is subtracted as-is, without conversion to UTC.
-		TimeSpan timeSpan = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A DateTime of Local kind is converted to UTC before the subtraction.
+		TimeSpan timeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		// The cast drops fractional milliseconds, so 1.9 ms is stored as 1.
 		this.SetCreatedAt((long) timeSpan.TotalMilliseconds);
 	}
@@ -140,7 +140,7 @@ public class BasePlayerLoginBonuses : IEntityBase
 
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan timeSpan = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan timeSpan = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long) timeSpan.TotalMilliseconds);
 	}
 
