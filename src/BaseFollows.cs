@@ -191,6 +191,7 @@ public class BaseFollows : IEntityBase
             {
                 // Roll it back.
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if(useTransaction)
                     con.Close(true);
@@ -198,9 +199,8 @@ public class BaseFollows : IEntityBase
                 throw x;
             }
 
-            // These flags are reset only after a successful commit. On failure the method throws
-            // before reaching them, so isAlreadyInSave stays true, and later Replace and DoSave
-            // calls on this object do nothing.
+            // These flags are set only after a successful commit. On failure isAlreadyInSave is
+            // cleared before the method throws, so later Replace and DoSave calls still write.
             this.isInDB = true;
             this.isDeleted = false;
             this.isModified = false;
@@ -238,6 +238,7 @@ public class BaseFollows : IEntityBase
         {
             // Roll it back.
             con.RollBack();
+            this.isAlreadyInSave = false;
 
             if(useTransaction)
                 con.Close(true);

@@ -171,8 +171,8 @@ public class BaseGachaDetails : IEntityBase
             useTransaction = true;
         }
 
-        // If a save is already running, the upsert is skipped. An exception leaves isAlreadyInSave
-        // true, which blocks every later save of this object.
+        // If a save is already running, the upsert is skipped. An exception clears isAlreadyInSave
+        // again, so later saves of this object still write.
         if(isAlreadyInSave == false)
         {
             isAlreadyInSave = true;
@@ -189,6 +189,7 @@ public class BaseGachaDetails : IEntityBase
             {
                 // Roll it back.
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if(useTransaction)
                     con.Close(true);
@@ -233,6 +234,7 @@ public class BaseGachaDetails : IEntityBase
         {
             // Roll it back.
             con.RollBack();
+            this.isAlreadyInSave = false;
 
             if(useTransaction)
                 con.Close(true);

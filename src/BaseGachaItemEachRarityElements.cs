@@ -116,12 +116,13 @@ public class BaseGachaItemEachRarityElements : IEntityBase {
 			catch(Exception e)
 			{
 				con.RollBack();
+				isAlreadyInSave = false;
 				if (isCommitted)
 				{
 					con.Close(true);
 				}
-				// On failure, the exception leaves before isAlreadyInSave is set back, so the flag
-				// stays true and later Replace or DoSave calls on this object do nothing.
+				// On failure isAlreadyInSave is cleared before the exception leaves, so later
+				// Replace or DoSave calls on this object still write.
 				throw e;
 			}
 			isInDB = true;
@@ -157,6 +158,7 @@ public class BaseGachaItemEachRarityElements : IEntityBase {
 		catch(Exception e)
 		{
 			con.RollBack();
+			isAlreadyInSave = false;
 			if (isCommitted)
 			{
 				con.Close(true);

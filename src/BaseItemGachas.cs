@@ -224,12 +224,13 @@ public class BaseItemGachas : IEntityBase
             catch (Exception err)
             {
                 con.RollBack();
+                isAlreadyInSave = false;
                 if (isConXNull)
                 {
                     con.Close(true);
                 }
-                // After a failure isAlreadyInSave stays true, and later saves on this instance
-                // become no-ops.
+                // After a failure isAlreadyInSave is cleared, so later saves on this instance
+                // still write.
                 throw err;
             }
             this.isInDB = true;
@@ -272,6 +273,7 @@ public class BaseItemGachas : IEntityBase
         catch(Exception err)
         {
             con.RollBack();
+            isAlreadyInSave = false;
             if(isConXNull)
             {
                 con.Close(true);
@@ -306,7 +308,7 @@ public class BaseItemGachas : IEntityBase
                 BaseItemGachasPeer.DoInsert(this, con);
                 isInDB = true; // set saved mode...
             }
-            // If the peer call throws, these lines are skipped and isAlreadyInSave remains true.
+            // If the peer call throws, these lines are skipped and Save clears isAlreadyInSave.
             this.isModified =false;
             isAlreadyInSave = false;
         }

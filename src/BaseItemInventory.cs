@@ -107,6 +107,7 @@ public class BaseItemInventory : IEntityBase
                 con.Commit();
              } catch (Exception e) {
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if (fromPool) {
                     con.Close(true);
@@ -115,8 +116,8 @@ public class BaseItemInventory : IEntityBase
                 throw e;
             }
 
-            // The flags are reset only on success. After an exception isAlreadyInSave stays true,
-            // so later Replace and Save calls do nothing.
+            // The flags are reset only on success. After an exception isAlreadyInSave is cleared,
+            // so later Replace and Save calls still write.
             isInDB = true;
             isDeleted = false;
             isModified = false;
@@ -154,6 +155,7 @@ public class BaseItemInventory : IEntityBase
             con.Commit();
          } catch (Exception e) {
             con.RollBack();
+            isAlreadyInSave = false;
 
             if (fromPool) {
                 con.Close(true);

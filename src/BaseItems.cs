@@ -117,6 +117,7 @@ public class BaseItems : IEntityBase
                 con.Commit();
              } catch (Exception e) {
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if (fromPool) {
                     con.Close(true);
@@ -126,7 +127,7 @@ public class BaseItems : IEntityBase
             }
 
             // These flags are reset only after a successful commit. If an exception occurs,
-            // isAlreadyInSave stays true and blocks later saves of this object.
+            // isAlreadyInSave is cleared so later saves of this object still write.
             isInDB = true;
             isDeleted = false;
             isModified = false;
@@ -166,6 +167,7 @@ public class BaseItems : IEntityBase
             con.Commit();
          } catch (Exception e) {
             con.RollBack();
+            isAlreadyInSave = false;
 
             if (fromPool) {
                 con.Close(true);

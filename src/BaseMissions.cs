@@ -244,8 +244,9 @@ public class BaseMissions : IEntityBase
 			BaseMissionsPeer.DoUpsert(this, con);
 			con.Commit();
 		} catch (System.Exception transactionex) {
-			// On failure isAlreadyInSave stays true, so later Replace or Save calls on this object
-			// return without writing.
+			// On failure isAlreadyInSave is cleared, so later Replace or Save calls on this object
+			// still write.
+			this.isAlreadyInSave = false;
 			con.RollBack();
 			if (autocon)
 			{
@@ -292,6 +293,7 @@ public class BaseMissions : IEntityBase
 			DoSave(con);
 			con.Commit();
 		} catch (System.Exception transactionex) {
+			this.isAlreadyInSave = false;
 			con.RollBack();
 			if (autocon)
 			{
@@ -328,7 +330,7 @@ public class BaseMissions : IEntityBase
 		{
 			BaseMissionsPeer.DoInsert(this, con);
 			// isInDB is set only after a successful insert. If the insert throws, the flags are
-			// left as they were, including isAlreadyInSave.
+			// left as they were, and Save clears isAlreadyInSave.
 			this.isInDB = true; // Now it _is_ in the database.
 		}
 

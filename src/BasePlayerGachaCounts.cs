@@ -180,8 +180,8 @@ public class BasePlayerGachaCounts : IEntityBase
 		}
 
 			
-		// A failed upsert leaves isAlreadyInSave true, and after that Replace and Save do nothing
-		// for this object.
+		// A failed upsert clears isAlreadyInSave again, so later Replace and Save calls still
+		// write this object.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 			con.BeginTransaction();
@@ -190,6 +190,7 @@ public class BasePlayerGachaCounts : IEntityBase
 				con.Commit();
 			} catch (Exception e) {
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (doClose) {
 					con.Close(true);
 				}
@@ -228,6 +229,7 @@ public class BasePlayerGachaCounts : IEntityBase
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();
+			this.isAlreadyInSave = false;
 			if (doClose) {
 				con.Close(true);
 			}

@@ -206,12 +206,13 @@ public class BasePlayerLoginBonuses : IEntityBase
 			catch (Exception exception)
 			{
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (flag)
 				{
 					con.Close(true);
 				}
-				// On failure isAlreadyInSave stays true, so later Replace or Save calls on this
-				// object do nothing.
+				// On failure isAlreadyInSave is cleared, so later Replace or Save calls on this
+				// object still write.
 				throw exception;
 			}
 			this.isInDB = true;
@@ -249,6 +250,7 @@ public class BasePlayerLoginBonuses : IEntityBase
 		catch (Exception exception)
 		{
 			con.RollBack();
+			this.isAlreadyInSave = false;
 			if (flag)
 			{
 				con.Close(true);
