@@ -227,6 +227,8 @@ public class BaseFollows : IEntityBase
             useTransaction = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
 
         try
@@ -239,6 +241,8 @@ public class BaseFollows : IEntityBase
             // Roll it back.
             con.RollBack();
             this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 
             if(useTransaction)
                 con.Close(true);

@@ -223,6 +223,8 @@ public class BaseGachaDetails : IEntityBase
             useTransaction = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
 
         try
@@ -235,6 +237,8 @@ public class BaseGachaDetails : IEntityBase
             // Roll it back.
             con.RollBack();
             this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 
             if(useTransaction)
                 con.Close(true);

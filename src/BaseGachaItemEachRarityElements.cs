@@ -149,6 +149,8 @@ public class BaseGachaItemEachRarityElements : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 			isCommitted = true;
 		}
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -159,6 +161,8 @@ public class BaseGachaItemEachRarityElements : IEntityBase {
 		{
 			con.RollBack();
 			isAlreadyInSave = false;
+			isInDB = wasInDB;
+			isModified = wasModified;
 			if (isCommitted)
 			{
 				con.Close(true);

@@ -264,6 +264,8 @@ public class BaseItemGachas : IEntityBase
             con = DataBaseManager.Instance.GetConnection();
             isConXNull = true; ;
         }
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -274,6 +276,8 @@ public class BaseItemGachas : IEntityBase
         {
             con.RollBack();
             isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
             if(isConXNull)
             {
                 con.Close(true);

@@ -146,6 +146,8 @@ public class BaseItemInventory : IEntityBase
             fromPool = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
 
         try
@@ -156,6 +158,8 @@ public class BaseItemInventory : IEntityBase
          } catch (Exception e) {
             con.RollBack();
             isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
 
             if (fromPool) {
                 con.Close(true);

@@ -158,6 +158,8 @@ public class BaseItems : IEntityBase
             fromPool = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
 
         try
@@ -168,6 +170,8 @@ public class BaseItems : IEntityBase
          } catch (Exception e) {
             con.RollBack();
             isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
 
             if (fromPool) {
                 con.Close(true);

@@ -287,6 +287,8 @@ public class BaseMissions : IEntityBase
 			autocon = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -294,6 +296,8 @@ public class BaseMissions : IEntityBase
 			con.Commit();
 		} catch (System.Exception transactionex) {
 			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			con.RollBack();
 			if (autocon)
 			{

@@ -223,6 +223,8 @@ public class BasePlayerGachaCounts : IEntityBase
 			doClose = true;
 		}
 	
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave(con);
@@ -230,6 +232,8 @@ public class BasePlayerGachaCounts : IEntityBase
 		} catch (Exception e) {
 			con.RollBack();
 			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (doClose) {
 				con.Close(true);
 			}

@@ -241,6 +241,8 @@ public class BasePlayerLoginBonuses : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			flag = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -251,6 +253,8 @@ public class BasePlayerLoginBonuses : IEntityBase
 		{
 			con.RollBack();
 			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (flag)
 			{
 				con.Close(true);
