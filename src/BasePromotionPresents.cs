@@ -113,9 +113,9 @@ public class BasePromotionPresents : IEntityBase
 	
 	public void SetCreatedAt(DateTime v)
 	{
-		// A local or unspecified DateTime is subtracted as if it were UTC, with no conversion.
+		// A local DateTime is converted to UTC first; an unspecified one is taken as UTC.
 		// Sub-millisecond ticks are truncated by the cast.
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -130,7 +130,7 @@ public class BasePromotionPresents : IEntityBase
 	
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	

@@ -101,9 +101,9 @@ public class BasePurchasedGoogleCoins : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// A local or unspecified DateTime is subtracted as if it were UTC, and any fraction of a
+		// A local DateTime is converted to UTC before subtracting, and any fraction of a
 		// millisecond is cut off by the long cast.
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)span.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v)
@@ -116,7 +116,7 @@ public class BasePurchasedGoogleCoins : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 	/**

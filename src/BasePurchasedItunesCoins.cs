@@ -109,9 +109,9 @@ public class BasePurchasedItunesCoins : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// A non-UTC DateTime is treated as UTC here, and sub-millisecond ticks are lost when cast
+		// A local DateTime is converted to UTC here, and sub-millisecond ticks are lost when cast
 		// to long.
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)span.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v)
@@ -124,7 +124,7 @@ public class BasePurchasedItunesCoins : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 	/**

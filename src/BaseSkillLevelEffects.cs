@@ -166,9 +166,9 @@ public class BaseSkillLevelEffects : IEntityBase
 	/// 作成日時(DateTime型)
 	/// </summary>
 	public void SetCreatedAt(DateTime v) {
-		// The epoch is subtracted without converting v's Kind, so v is read as UTC whatever its
-		// Kind. The cast drops fractional milliseconds: 1.9 ms is stored as 1.
-		TimeSpan span = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A Local v is converted to UTC before the epoch is subtracted. The cast drops fractional
+		// milliseconds: 1.9 ms is stored as 1.
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt ((long)span.TotalMilliseconds);
 	}
 
@@ -181,9 +181,9 @@ public class BaseSkillLevelEffects : IEntityBase
 	/// 更新日時(DateTime型)
 	/// </summary>
 	public void SetUpdatedAt(DateTime v) {
-		// This follows the same rule as SetCreatedAt: v is read as UTC and fractions of a
-		// millisecond are dropped.
-		TimeSpan span = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// This follows the same rule as SetCreatedAt: a Local v is converted to UTC and fractions
+		// of a millisecond are dropped.
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt ((long)span.TotalMilliseconds);
 	}
 

@@ -43,12 +43,11 @@ public class BaseWavePatterns : IEntityBase {
 	public void SetRate(ulong v) { if (this.rate != v) { this.isModified = true; } this.rate = v; }
 	public void SetCreatedAt(Int64 v) { if (this.created_at != v) { this.isModified = true; } this.created_at = v; }
 	/// <summary>
-	/// Fractions of a millisecond are truncated. The DateTime kind is not converted, so a local
-	/// time is stored as if it were UTC.
+	/// Fractions of a millisecond are truncated. A local time is converted to UTC first.
 	/// </summary>
-	public void SetCreatedAt(DateTime v) { SetCreatedAt((Int64)(v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
+	public void SetCreatedAt(DateTime v) { SetCreatedAt((Int64)((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
 	public void SetUpdatedAt(Int64 v) { if (this.updated_at != v) { this.isModified = true; } this.updated_at = v; }
-	public void SetUpdatedAt(DateTime v) { SetUpdatedAt((Int64)(v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
+	public void SetUpdatedAt(DateTime v) { SetUpdatedAt((Int64)((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds); }
 
 	/**
 	 * Removes this object from datastore

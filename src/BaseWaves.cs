@@ -185,9 +185,9 @@ public class BaseWaves : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// A DateTime with Kind Local or Unspecified is subtracted as if it were UTC, so pass a UTC
-		// value; sub-millisecond ticks are truncated by the long cast.
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A DateTime with Kind Local is converted to UTC first; sub-millisecond ticks are truncated
+		// by the long cast.
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)span.TotalMilliseconds);
 	}
 
@@ -201,7 +201,7 @@ public class BaseWaves : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 
