@@ -182,8 +182,7 @@ public class BasePromotionPresents : IEntityBase
 			automanaged = true;
 		}
 		
-		// isAlreadyInSave guards against re-entry. If the upsert throws it stays true, so later
-		// Replace and Save calls on this object silently do nothing.
+		// isAlreadyInSave guards against re-entry and is cleared again if the upsert throws.
 		if (this.isAlreadyInSave == false)
 		{
 			this.isAlreadyInSave = true;
@@ -198,6 +197,7 @@ public class BasePromotionPresents : IEntityBase
 			}
 			catch (Exception e)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (automanaged) con.Close(true);
 				throw e;
@@ -235,6 +235,7 @@ public class BasePromotionPresents : IEntityBase
         }
         catch (Exception e)
         {
+            this.isAlreadyInSave = false;
             con.RollBack();
 			if (automanaged) con.Close(true);
             throw e;

@@ -183,6 +183,7 @@ public class BasePurchasedGoogleCoins : IEntityBase
 			}
 			catch(Exception e)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (shouldClose) {
 					con.Close(true);
@@ -223,6 +224,7 @@ public class BasePurchasedGoogleCoins : IEntityBase
 		}
 		catch(Exception e)
 		{
+			this.isAlreadyInSave = false;
 			con.RollBack();
 			if (shouldClose) {
 				con.Close (true);

@@ -173,8 +173,8 @@ public class BasePurchasedItunesCoins : IEntityBase
 			con = DataBaseManager.Instance.GetConnection ();
 			shouldClose = true;
 		}
-		// Re-entrant calls do nothing. If the upsert throws, isAlreadyInSave stays true, and later
-		// Replace and Save calls on this object are silently skipped.
+		// Re-entrant calls do nothing. If the upsert throws, isAlreadyInSave is cleared, so later
+		// Replace and Save calls on this object still write.
 		if (!isAlreadyInSave)
 		{
 			this.isAlreadyInSave = true;
@@ -187,6 +187,7 @@ public class BasePurchasedItunesCoins : IEntityBase
 			}
 			catch(Exception e)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (shouldClose) {
 					con.Close(true);
@@ -226,6 +227,7 @@ public class BasePurchasedItunesCoins : IEntityBase
 		}
 		catch(Exception e)
 		{
+			this.isAlreadyInSave = false;
 			con.RollBack();
 			if (shouldClose) {
 				con.Close (true);

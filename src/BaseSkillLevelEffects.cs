@@ -240,6 +240,7 @@ public class BaseSkillLevelEffects : IEntityBase
 				
 				con.Commit ();
 			} catch (Exception e) {
+				isAlreadyInSave = false;
 				con.RollBack ();
 				
 				if (shouldCloseConnection) {
@@ -283,6 +284,7 @@ public class BaseSkillLevelEffects : IEntityBase
 			DoSave (con);
 			con.Commit ();
 		} catch (Exception e) {
+			isAlreadyInSave = false;
 			con.RollBack ();
 			
 			if (shouldCloseConnection) {

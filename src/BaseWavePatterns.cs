@@ -88,8 +88,8 @@ public class BaseWavePatterns : IEntityBase {
 			con = DataBaseManager.Instance.GetConnection();
 			bCon = true;
 		}
-		// isAlreadyInSave guards against re-entrant saves. It stays true if the upsert throws,
-		// which makes later saves of this object do nothing.
+		// isAlreadyInSave guards against re-entrant saves. It is cleared if the upsert throws, so
+		// later saves of this object still write.
 		if (!isAlreadyInSave) {
 			isAlreadyInSave = true;
 
@@ -98,6 +98,7 @@ public class BaseWavePatterns : IEntityBase {
 				BaseWavePatternsPeer.DoUpsert (this, con);
 				con.Commit ();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
 				con.RollBack ();
 				if (bCon) con.Close (true);
 				throw e;
@@ -126,6 +127,7 @@ public class BaseWavePatterns : IEntityBase {
 			DoSave (con);
 			con.Commit ();
 		} catch( Exception e) {
+			this.isAlreadyInSave = false;
 			con.RollBack ();
 			if (bCon) con.Close (true);
 			throw e;

@@ -261,6 +261,7 @@ public class BaseWaves : IEntityBase
 			}
 			catch (Exception ex)
 			{
+				isAlreadyInSave = false;
 				con.RollBack();
 				if (conIsNull) con.Close(true);
 				throw ex;
@@ -292,6 +293,7 @@ public class BaseWaves : IEntityBase
 		}
 		catch (Exception ex)
 		{
+			isAlreadyInSave = false;
 			con.RollBack();
 			if (conIsNull) con.Close(true);
 			throw ex;
