@@ -225,6 +225,8 @@ public class BasePromotionPresents : IEntityBase
 			automanaged = true;
 		}
 		
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         
         try
@@ -237,6 +239,8 @@ public class BasePromotionPresents : IEntityBase
         {
             this.isAlreadyInSave = false;
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 			if (automanaged) con.Close(true);
             throw e;
         }

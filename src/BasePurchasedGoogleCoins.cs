@@ -217,6 +217,8 @@ public class BasePurchasedGoogleCoins : IEntityBase
 			con = DataBaseManager.Instance.GetConnection ();
 			shouldClose = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave (con);
@@ -226,6 +228,8 @@ public class BasePurchasedGoogleCoins : IEntityBase
 		{
 			this.isAlreadyInSave = false;
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (shouldClose) {
 				con.Close (true);
 			}

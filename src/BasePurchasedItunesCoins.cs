@@ -220,6 +220,8 @@ public class BasePurchasedItunesCoins : IEntityBase
 			con = DataBaseManager.Instance.GetConnection ();
 			shouldClose = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave (con);
@@ -229,6 +231,8 @@ public class BasePurchasedItunesCoins : IEntityBase
 		{
 			this.isAlreadyInSave = false;
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (shouldClose) {
 				con.Close (true);
 			}

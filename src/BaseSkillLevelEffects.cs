@@ -279,6 +279,8 @@ public class BaseSkillLevelEffects : IEntityBase
 			shouldCloseConnection = true;
 		}
 
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction ();
 		try {
 			DoSave (con);
@@ -286,6 +288,8 @@ public class BaseSkillLevelEffects : IEntityBase
 		} catch (Exception e) {
 			isAlreadyInSave = false;
 			con.RollBack ();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			
 			if (shouldCloseConnection) {
 				con.Close (true);

@@ -122,6 +122,8 @@ public class BaseWavePatterns : IEntityBase {
 			bCon = true;
 		}
 
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			DoSave (con);
@@ -129,6 +131,8 @@ public class BaseWavePatterns : IEntityBase {
 		} catch( Exception e) {
 			this.isAlreadyInSave = false;
 			con.RollBack ();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (bCon) con.Close (true);
 			throw e;
 		}

@@ -285,6 +285,8 @@ public class BaseWaves : IEntityBase
 			con = DataBaseManager.Instance.GetConnection();
 			conIsNull = true;
 		}
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -295,6 +297,8 @@ public class BaseWaves : IEntityBase
 		{
 			isAlreadyInSave = false;
 			con.RollBack();
+			isInDB = wasInDB;
+			isModified = wasModified;
 			if (conIsNull) con.Close(true);
 			throw ex;
 		}
