@@ -44,6 +44,7 @@ public class CharacterParametersPeer : BaseCharacterParametersPeer {
 			if ( nocache )
 			{
 				con.Close ( false );
+				con = null;
 			}
 			ids = finalResults.ToArray ();
 			EntityCache.SetPrimaryKeyArrayForKey<CharacterParameters> ( ids, cacheKeyString );
@@ -93,6 +94,7 @@ public class CharacterParametersPeer : BaseCharacterParametersPeer {
 			if ( nocache )
 			{
 				con.Close ( false );
+				con = null;
 			}
 		}
 

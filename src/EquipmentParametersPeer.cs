@@ -35,6 +35,7 @@ public class EquipmentParametersPeer : BaseEquipmentParametersPeer {
 			if ( nocache )
 			{
 				con.Close ( false );
+				con = null;
 			}
 		}
 

@@ -32,6 +32,7 @@ public class EventChaptersPeer : BaseEventChaptersPeer
 			if (isCon)
 			{
 				con.Close(false);
+				con = null;
 			}
 		}
 		// When no row matched, pk is still ulong.MaxValue and that value is handed on to
@@ -71,6 +72,7 @@ public class EventChaptersPeer : BaseEventChaptersPeer
 			if (isCon)
 			{
 				con.Close(false);
+				con = null;
 			}
 
 			pk = l.ToArray();
@@ -80,8 +82,7 @@ public class EventChaptersPeer : BaseEventChaptersPeer
 		var eventChapters = new List<EventChapters>();
 		for (var i = 0; i < pk.Length; ++i)
 		{
-			// con may already be closed here if it was opened above, so RetrieveByPK is given a
-			// closed connection on the first uncached call.
+			// con is null here if it was opened and closed above, so RetrieveByPK opens its own.
 			var eventChapter = RetrieveByPK(pk[i], con);
 			var publishEndsAtDateTime = eventChapter.PublishEndsAtDateTime();
 			// Rows with no publish end date are skipped even though the SQL already excluded NULL

@@ -37,12 +37,13 @@ public class EvolutionRequirementsPeer : BaseEvolutionRequirementsPeer
 			if (isCon)
 			{
 				con.Close(false);
+				con = null;
 			}
 
 			pk = l.ToArray();
 			EntityCache.SetPrimaryKeyArrayForKey<EvolutionRequirements>(pk, cacheKey);
 		}
-		// con may already be closed here when it was opened inside this method.
+		// con is null here when it was opened and closed inside this method.
 		return RetrieveByPKs(pk, con);
 	}
 

@@ -36,9 +36,10 @@ public class ItemEvolutionRequirementsPeer : BaseItemEvolutionRequirementsPeer
 			if (isCon)
 			{
 				con.Close(false);
+				con = null;
 			}
 		}
-		// con may already be closed here when it was opened inside this method.
+		// con is null here when it was opened and closed inside this method.
 		return RetrieveByPK(pk, con);
 	}
 
@@ -74,12 +75,13 @@ public class ItemEvolutionRequirementsPeer : BaseItemEvolutionRequirementsPeer
 			if (isCon)
 			{
 				con.Close(false);
+				con = null;
 			}
 
 			pk = l.ToArray();
 			EntityCache.SetPrimaryKeyArrayForKey<ItemEvolutionRequirements>(pk, cacheKey);
 		}
-		// con may already be closed here when it was opened inside this method.
+		// con is null here when it was opened and closed inside this method.
 		return RetrieveByPKs(pk, con);
 	}
 
