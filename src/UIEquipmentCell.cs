@@ -146,6 +146,9 @@ public class UIEquipmentCell : MonoBehaviour, ICellSetup<UIEquipmentCell.Setting
         // applied only if the tile still shows the id that was requested.
         if (loadThumbnailTexture != null) {
             loadThumbnailTexture (equipmentId, (passedEquipmentId, texture) => {
+                if (this == null) {
+                    return;
+                }
                 if (this.equipmentId == passedEquipmentId) {
                     SetThumbnailTexture (texture);
                 }
