@@ -40,6 +40,25 @@ public class EnhanceJobsTests
 	}
 
 	[Fact]
+	public void TheEvolutionAnimationShowsItsRootAndAnEquipmentListsCellsHoldTheirPieces()
+	{
+		using (var server = GameServer.Server.Start(0))
+		{
+			Start(server);
+			// each cell of an equipment list tells the piece it shows
+			TestData.Run("click EquipmentEnhanceButton");
+			var cells = UnityEngine.Object.FindObjectsOfType<UIEquipmentCell>().Where(c => c.EquipmentInventory != null).ToArray();
+			Assert.NotEmpty(cells);
+			Assert.All(cells, c => Assert.Same(c.EquipmentInventory, c.EquipmentInfo.equipmentInventory));
+
+			// the root of what the evolution's animation shows is shown while it plays
+			TestData.Run("click backButton", "click CharacterEvolutionButton", "click cellPrefab(Clone)", "click evolutionButton", "click ButtonPositive");
+			var page = UnityEngine.Object.FindObjectOfType<UIPageCharacterEvolution>();
+			Assert.True(page.transform.Find("activateRootForEvolutionAnim").gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
 	public void EnhanceEquipmentThenEvolveProtectAndUnprotectIt()
 	{
 		using (var server = GameServer.Server.Start(0))

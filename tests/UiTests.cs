@@ -87,4 +87,12 @@ public class UiTests
 		Engine.Click ("ButtonPositive");
 		Assert.Equal (new[] { UIDialog.ButtonType.Negative, UIDialog.ButtonType.Positive }, pressed);
 	}
+
+	[Fact]
+	public void TheEquipmentEvolutionPageShowsTheRootOfItsAnimationWhenItStarts ()
+	{
+		var page = CreateView<UIPageEquipmentEvolution> ("PageEquipmentEvolution/UIPageEquipmentEvolutionRoot");
+		page.StartEvolutionAnimation ();
+		Assert.True (page.transform.Find ("activateRootForEvolutionAnim").gameObject.activeSelf);
+	}
 }
