@@ -190,6 +190,21 @@ public class ShopJobsTests
 	}
 
 	[Fact]
+	public void HomesBannerLeftArrowOnTheFirstPageWrapsToTheLastPage ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			// five home banners, two a page: pages 0, 1 and 2
+			for (var i = 0; i < 4; i++)
+				server.State.Announcements.Add (new System.Collections.Generic.Dictionary<string, object> (server.State.Announcements [0]) { ["id"] = 10L + i, ["priority"] = 10L + i });
+			TestData.StartAtHome (server, "shop-banner");
+			var center = UnityEngine.Object.FindObjectOfType<UIBanner> ().GetComponentInChildren<UICenterOnChild> ();
+			Assert.Equal ("0", center.centeredObject.name);
+			TestData.Run ("click leftArrowButton");
+			Assert.Equal ("2", center.centeredObject.name);
+		}
+	}
+
+	[Fact]
 	public void ListsTheNewsShowsOnesDetailAndOpensTheGachaOfTheGachaNews ()
 	{
 		using (var server = GameServer.Server.Start (0)) {

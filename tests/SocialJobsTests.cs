@@ -42,6 +42,24 @@ public class SocialJobsTests
 		}
 	}
 
+	[Fact]
+	public void APlayerFollowedFromANewSearchKeepsThatSearchsResults()
+	{
+		using (var server = Server.Start(0))
+		{
+			TestData.StartAtHome(server, "social-search-again");
+			var me = server.State.Accounts[0].Player;
+			var c = server.State.Players.First(p => p.Name == "ボットC");
+
+			// a second search from the results page, then a follow there: the list is refreshed with the second name
+			var shown = TestData.Run("event change_page menu_friend_top", "click searchButton", "type nameInput ボットB", "click searchButton",
+				"click lowerButton", "type nameInput ボットC", "click searchButton", "click followButtonObj", "show");
+			Assert.Contains(me["follows"], f => f.U("target_id") == c.Id);
+			Assert.Contains("nameLabel: ボットC", shown);
+			Assert.DoesNotContain("nameLabel: ボットB", shown);
+		}
+	}
+
 	static Row Request(Clan clan, PlayerState p) =>
 		new Row { ["id"] = p.Id + 1, ["clan_id"] = clan.Id, ["player_id"] = p.Id };
 
