@@ -15,6 +15,42 @@ public class TutorialJobsTests
 	}
 
 	[Fact]
+	public void ABuffForAllMembersInTheTutorialBattleDoesNotHealTheEnemies ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			// the weapons' second skill buffs all members (a support effect on the own side, no target picked)
+			var buff = new System.Collections.Generic.Dictionary<string, object> (server.State.Find ("skill_effects", 1)) { ["id"] = 3L, ["effect_type"] = 200L, ["target_type"] = 6L };
+			server.State.Table ("skill_effects").Add (buff);
+			foreach (var level in server.State.Table ("skill_level_effects").Where (l => (long)l ["skill_id"] == 3))
+				level ["skill_effect_id"] = 3L;
+			var main = TestData.OpenMainScene ("tutorial-buff", server.Port);
+			TestData.Run ("event TitleGameStartClick");
+			TestData.RunUntil (() => Engine.FindActive ("acceptButton") != null);
+			TestData.Run ("click acceptButton");
+			UIDialogTutorialBattle hint = null;
+			NextHint (ref hint);
+			var conn = main.GetComponent<TutorialConnecter> ();
+			var battle = conn.battleInfo;
+			TestData.Run ("wait 1", "click main1SkillButton#2");
+			// in wave 2, once an enemy is hurt, the first unit's buff: no enemy's HP goes up
+			TestData.RunUntil (() => battle.CurrentWaveNumber == 2 && battle.SP >= 20 && battle.Enemies.Any (e => e.HP > 0 && e.HP < e.MaxHP));
+			var used = false;
+			var told = conn.OnUseSkillResult;
+			conn.OnUseSkillResult = r => { used |= r.IsSuccess && r.SkillType == SoldierSkillInfo.SkillType.MainActive2; told (r); };
+			var hp = battle.Enemies.ToDictionary (e => e, e => e.HP);
+			TestData.Run ("click main2SkillButton#1");
+			for (var frame = 0; frame < 600 && battle.CurrentWaveNumber == 2; frame++) {
+				Engine.Step ();
+				foreach (var enemy in battle.Enemies.Where (hp.ContainsKey)) {
+					Assert.True (enemy.HP <= hp [enemy]);
+					hp [enemy] = enemy.HP;
+				}
+			}
+			Assert.True (used);
+		}
+	}
+
+	[Fact]
 	public void NewPlayerPlaysTheTutorialBattleOfflineAndChoosesANameThenHome ()
 	{
 		using (var server = GameServer.Server.Start (0)) {
