@@ -181,6 +181,37 @@ public class MultiJobsTests
 	}
 
 	[Fact]
+	public void OwnersConnectionDropsMidBattleItJoinsAgainAndTheResultLeadsBackToTheLobby()
+	{
+		using (var server = Server.Start(0))
+		{
+			lock (server.State)
+				foreach (List<object> waves in server.State.BattleData.Values)
+					foreach (Dictionary<string, object> wave in waves)
+						foreach (Dictionary<string, object> enemy in (List<object>)wave["enemies"])
+							enemy["max_hp"] = 1L;
+			var main = TestData.StartAtHome(server, "multi-reconnect");
+			TestData.Run("event change_page multi_room_type_select", "click createRoomButton", "click baseCell(Clone)", "click formRoomButton", "click enterButton");
+			TestData.RunUntil(() => main.ActiveCtrlType == typeof(MultiRoomLobbyCtrl) && main.IsNoLock());
+			var room = Room(server);
+			TestData.Run("click startButton");
+			TestData.RunUntil(() => TestData.Run("show").Contains("pointLabel: 100"));
+			// the connection drops in the battle: the page joins the room again on a new socket and fights on to the result
+			var sessions = server.Http.WebSocketServices["/rooms/" + room.Id].Sessions;
+			var dropped = sessions.IDs.Single();
+			sessions.CloseSession(dropped);
+			TestData.RunUntil(() => sessions.Count == 1 && sessions.IDs.Single() != dropped);
+			for (var n = 0; n < 60 && !TestData.Run("show").Contains("nextButton"); n++)
+				TestData.Run("click main" + (n % 2 + 1) + "SkillButton#" + (n / 2 % 3 + 1), "wait 2");
+			Assert.True(room.Battle.Cleared);
+			TestData.Run("click nextButton");
+			TestData.RunUntil(() => main.ActiveCtrlType != typeof(BattleResultCtrl) && main.IsNoLock());
+			Assert.Equal(typeof(MultiRoomLobbyCtrl), main.ActiveCtrlType);
+			Close(server);
+		}
+	}
+
+	[Fact]
 	public void PlayerSearchesARoomIsRefusedWhileItIsFullThenJoinsAndTogglesReady()
 	{
 		using (var server = Server.Start(0))
