@@ -195,7 +195,7 @@ public class MissionCell : MonoBehaviour
         itemInfoLabel.text = item.Name() + Localization.Format("DIC_COUNT_FORMAT1", incentiveCount);
         // The item texture is loaded asynchronously, so itemCell is filled in later by the
         // callback.
-        loadItemThumbnailTexture(item.Id(), (itemId, texture) => itemCell.Setup(texture));
+        loadItemThumbnailTexture(item.Id(), (itemId, texture) => { if (this != null) { itemCell.Setup(texture); } });
         break;
       case IncentiveType.Optional_weapon:
         SetActiveThumbnail(ThumbnailType.etcThumbnail);

@@ -40,6 +40,9 @@ public class UICharacterEnhanceItemCell : MonoBehaviour
 
         // Data
         loadThumbnailTexture(info.id, (id, texture) => {
+            if (this == null) {
+                return;
+            }
             itemThumbnail.mainTexture = texture;
         });
         itemName.text = info.itemName;

@@ -32,6 +32,9 @@ public class UIEnhanceSpendItemCell : MonoBehaviour
         enhanceItemSpendCountDenominator.text = Localization.Format("DIC_FRACTION_DENOMINATOR_SEPARATE_FORMAT1", denominator);
         labelAligner.TrimAlign(UIWidget.Pivot.Center, null);
         loadThumbnailTexture(info.id, (itemId, texture) => {
+            if (this == null) {
+                return;
+            }
             itemThumbnail.mainTexture = texture;
         });
     }

@@ -28,6 +28,10 @@ public class UIItemCell : MonoBehaviour
         // arrives.
         loadThumbnailTexture(itemInventory.ItemId, (ulong id, Texture2D texture) =>
         {
+            if (this == null)
+            {
+                return;
+            }
             this.thumbnail.mainTexture = texture;
         });
 
