@@ -134,12 +134,12 @@ public class BaseCampaigns : IEntityBase
     }
 
     /// <summary>
-    /// The value is treated as UTC and truncated to whole milliseconds, the same as the other
-    /// DateTime setters.
+    /// A Local value is converted to UTC first, any other is treated as UTC, and it is truncated to
+    /// whole milliseconds, the same as the other DateTime setters.
     /// </summary>
     public void SetStartsAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetStartsAt((long)time.TotalMilliseconds);
     }
 
@@ -155,7 +155,7 @@ public class BaseCampaigns : IEntityBase
 
     public void SetEndsAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetEndsAt((long)time.TotalMilliseconds);
     }
 
@@ -171,7 +171,7 @@ public class BaseCampaigns : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)time.TotalMilliseconds);
     }
 
@@ -187,7 +187,7 @@ public class BaseCampaigns : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan time = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan time = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)time.TotalMilliseconds);
     }
 
@@ -258,6 +258,7 @@ public class BaseCampaigns : IEntityBase
             }
             catch (Exception e)
             {
+                this.isAlreadyInSave = false;
                 con.RollBack();
                 if (doClose)
                 {
@@ -293,6 +294,8 @@ public class BaseCampaigns : IEntityBase
             doClose = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         try
         {
@@ -301,6 +304,9 @@ public class BaseCampaigns : IEntityBase
         }
         catch (Exception e)
         {
+            this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
             con.RollBack();
             if (doClose)
             {
@@ -318,7 +324,7 @@ public class BaseCampaigns : IEntityBase
 
     /// <summary>
     /// Inserts on the first save. After that, it updates only when something has changed. If the
-    /// write throws, isAlreadyInSave is left set.
+    /// write throws, Save clears isAlreadyInSave.
     /// </summary>
     protected void DoSave(SQLiteConnection con)
     {

@@ -22,8 +22,8 @@ public class BaseEquipments : IEntityBase
 	protected	bool	isDeleted = false;
 	/// <summary>
 	/// Re-entrancy guard for DoSave and Replace. A nested save of the same object while one is in
-	/// progress does nothing. It stays true if the write throws, so later Save or Replace calls on
-	/// this object turn into silent no-ops.
+	/// progress does nothing. It is cleared also if the write throws, so later Save or Replace
+	/// calls on this object still write.
 	/// </summary>
 	protected	bool	isAlreadyInSave;
 	
@@ -492,13 +492,13 @@ public class BaseEquipments : IEntityBase
 		}					
 		
 		/// <summary>
-		/// The subtraction ignores DateTimeKind, so a local-time DateTime is treated as if it were
-		/// UTC. Fractional milliseconds are truncated toward zero, and a date before 1970 gives a
+		/// A local-time DateTime is converted to UTC first; an unspecified one is treated as if it
+		/// were UTC. Fractional milliseconds are truncated toward zero, and a date before 1970 gives a
 		/// negative value.
 		/// </summary>
 		public void SetCreatedAt(DateTime v)
 		{
-			TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			long val = (long)ts.TotalMilliseconds;
 			SetCreatedAt(val);
 		}								
@@ -516,7 +516,7 @@ public class BaseEquipments : IEntityBase
 		
 		public void SetUpdatedAt(DateTime v)
 		{
-			TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			long val = (long)ts.TotalMilliseconds;
 			SetUpdatedAt(val);
 		}								
@@ -577,6 +577,7 @@ public class BaseEquipments : IEntityBase
 					BaseEquipmentsPeer.DoUpsert(this, con);
 					con.Commit ();
 				} catch (Exception e) {
+					this.isAlreadyInSave = false;
 					con.RollBack ();
 					if (isNew) {
 						con.Close (true);
@@ -584,7 +585,7 @@ public class BaseEquipments : IEntityBase
 					throw e;
 				}
 				// The flags are updated only after the commit succeeds, so a failed upsert leaves
-				// the object's state unchanged.
+				// the object's state unchanged but for isAlreadyInSave.
 				this.isInDB = true;
 				this.isDeleted = false;
 				this.isModified = false;
@@ -611,11 +612,16 @@ public class BaseEquipments : IEntityBase
 				con = 	DataBaseManager.Instance.GetConnection();
 				isNew = true;
 			}
+			bool wasInDB = this.isInDB;
+			bool wasModified = this.isModified;
 			con.BeginTransaction ();
 			try {
 				DoSave(con);
 				con.Commit ();
 			} catch (Exception e) {
+				this.isAlreadyInSave = false;
+				this.isInDB = wasInDB;
+				this.isModified = wasModified;
 				con.RollBack ();
 				if (isNew) {
 					con.Close (true);

@@ -72,9 +72,9 @@ public class BaseEvolutionRequirements : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// A local-kind DateTime is subtracted without conversion to UTC, so its offset is not
-		// removed. Fractional milliseconds are truncated by the cast.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		// A local-kind DateTime is converted to UTC first, so its offset is removed.
+		// Fractional milliseconds are truncated by the cast.
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v)
@@ -85,7 +85,7 @@ public class BaseEvolutionRequirements : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -153,13 +153,14 @@ public class BaseEvolutionRequirements : IEntityBase
 			}
 			catch (Exception e)
 			{
+				isAlreadyInSave = false;
 				con.RollBack();
 				
 				if (shouldClose)			
 					con.Close(true);
 				
-				// On failure isAlreadyInSave stays true, so later Replace and DoSave calls on this
-				// object do nothing.
+				// isAlreadyInSave is cleared after a failure, so later Replace and DoSave calls on
+				// this object can still run.
 				throw e;
 			}
 			
@@ -189,6 +190,8 @@ public class BaseEvolutionRequirements : IEntityBase
 			shouldClose = true;
 		}
 		
+		bool wasInDB = isInDB;
+		bool wasModified = isModified;
 		con.BeginTransaction();
 		try
 		{
@@ -197,6 +200,9 @@ public class BaseEvolutionRequirements : IEntityBase
 		}
 		catch (Exception e)
 		{
+			isAlreadyInSave = false;
+			isInDB = wasInDB;
+			isModified = wasModified;
 			con.RollBack();
 			if (shouldClose)
 				con.Close(true);
@@ -226,8 +232,8 @@ public class BaseEvolutionRequirements : IEntityBase
 				isInDB = true;
 			}
 			
-			// Not reached when the peer call throws, leaving isAlreadyInSave true and blocking
-			// later saves of this object.
+			// Not reached when the peer call throws; Save then clears isAlreadyInSave so later
+			// saves of this object still write.
 			isModified = false;
 			isAlreadyInSave = false;
 		}

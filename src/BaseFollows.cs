@@ -98,9 +98,9 @@ public class BaseFollows : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // A DateTime whose Kind is Local or Unspecified is subtracted as if it were UTC, with no
-        // time-zone conversion. The fractional part of a millisecond is dropped.
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        // A DateTime whose Kind is Local is converted to UTC first; one whose Kind is Unspecified
+        // is taken as UTC. The fractional part of a millisecond is dropped.
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetCreatedAt((long)span.TotalMilliseconds);
     }
 
@@ -114,7 +114,7 @@ public class BaseFollows : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
 
@@ -191,6 +191,7 @@ public class BaseFollows : IEntityBase
             {
                 // Roll it back.
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if(useTransaction)
                     con.Close(true);
@@ -198,9 +199,8 @@ public class BaseFollows : IEntityBase
                 throw x;
             }
 
-            // These flags are reset only after a successful commit. On failure the method throws
-            // before reaching them, so isAlreadyInSave stays true, and later Replace and DoSave
-            // calls on this object do nothing.
+            // These flags are set only after a successful commit. On failure isAlreadyInSave is
+            // cleared before the method throws, so later Replace and DoSave calls still write.
             this.isInDB = true;
             this.isDeleted = false;
             this.isModified = false;
@@ -227,6 +227,8 @@ public class BaseFollows : IEntityBase
             useTransaction = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
 
         try
@@ -238,6 +240,9 @@ public class BaseFollows : IEntityBase
         {
             // Roll it back.
             con.RollBack();
+            this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 
             if(useTransaction)
                 con.Close(true);

@@ -96,9 +96,9 @@ public class BaseGachaDetails : IEntityBase
 
     public void SetCreatedAt(DateTime v)
     {
-        // v is treated as UTC with no conversion, and fractional milliseconds are truncated by the
+        // A Local v is converted to UTC first, and fractional milliseconds are truncated by the
         // cast to long.
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetCreatedAt((long)span.TotalMilliseconds);
     }
 
@@ -112,7 +112,7 @@ public class BaseGachaDetails : IEntityBase
 
     public void SetUpdatedAt(DateTime v)
     {
-        TimeSpan span = (v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        TimeSpan span = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
         SetUpdatedAt((long)span.TotalMilliseconds);
     }
 
@@ -171,8 +171,8 @@ public class BaseGachaDetails : IEntityBase
             useTransaction = true;
         }
 
-        // If a save is already running, the upsert is skipped. An exception leaves isAlreadyInSave
-        // true, which blocks every later save of this object.
+        // If a save is already running, the upsert is skipped. An exception clears isAlreadyInSave
+        // again, so later saves of this object still write.
         if(isAlreadyInSave == false)
         {
             isAlreadyInSave = true;
@@ -189,6 +189,7 @@ public class BaseGachaDetails : IEntityBase
             {
                 // Roll it back.
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if(useTransaction)
                     con.Close(true);
@@ -222,6 +223,8 @@ public class BaseGachaDetails : IEntityBase
             useTransaction = true;
         }
 
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
 
         try
@@ -233,6 +236,9 @@ public class BaseGachaDetails : IEntityBase
         {
             // Roll it back.
             con.RollBack();
+            this.isAlreadyInSave = false;
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 
             if(useTransaction)
                 con.Close(true);

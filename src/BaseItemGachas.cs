@@ -135,9 +135,9 @@ public class BaseItemGachas : IEntityBase
 
 	public void SetCreatedAt(DateTime val)
 	{
-		// The Kind of val is not converted before subtracting, and fractions of a millisecond are
+		// A Local val is converted to UTC before subtracting, and fractions of a millisecond are
 		// truncated.
-		TimeSpan ts = val - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (val.Kind == DateTimeKind.Local ? val.ToUniversalTime() : val) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -152,7 +152,7 @@ public class BaseItemGachas : IEntityBase
 
 	public void SetUpdatedAt(DateTime val)
 	{
-		TimeSpan ts = val - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (val.Kind == DateTimeKind.Local ? val.ToUniversalTime() : val) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 
@@ -224,12 +224,13 @@ public class BaseItemGachas : IEntityBase
             catch (Exception err)
             {
                 con.RollBack();
+                isAlreadyInSave = false;
                 if (isConXNull)
                 {
                     con.Close(true);
                 }
-                // After a failure isAlreadyInSave stays true, and later saves on this instance
-                // become no-ops.
+                // After a failure isAlreadyInSave is cleared, so later saves on this instance
+                // still write.
                 throw err;
             }
             this.isInDB = true;
@@ -263,6 +264,8 @@ public class BaseItemGachas : IEntityBase
             con = DataBaseManager.Instance.GetConnection();
             isConXNull = true; ;
         }
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
         try
         {
@@ -272,6 +275,9 @@ public class BaseItemGachas : IEntityBase
         catch(Exception err)
         {
             con.RollBack();
+            isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
             if(isConXNull)
             {
                 con.Close(true);
@@ -306,7 +312,7 @@ public class BaseItemGachas : IEntityBase
                 BaseItemGachasPeer.DoInsert(this, con);
                 isInDB = true; // set saved mode...
             }
-            // If the peer call throws, these lines are skipped and isAlreadyInSave remains true.
+            // If the peer call throws, these lines are skipped and Save clears isAlreadyInSave.
             this.isModified =false;
             isAlreadyInSave = false;
         }

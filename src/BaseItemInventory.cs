@@ -41,12 +41,12 @@ public class BaseItemInventory : IEntityBase
     public void SetCount(ulong v) { if (this.count != v) { this.isModified = true; } this.count = v; }
     public void SetCreatedAt(long v) { if (created_at != v) { isModified = true; } created_at = v; }
     /// <summary>
-    /// A Local or Unspecified DateTime is subtracted as it is, without conversion to UTC, and the
-    /// value is truncated to whole milliseconds.
+    /// A Local DateTime is converted to UTC before the subtraction, and the value is truncated
+    /// to whole milliseconds.
     /// </summary>
-    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
+    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
     public void SetUpdatedAt(long v) { if (updated_at != v) { isModified = true; } updated_at = v; }
-    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
+    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
 
     public void Delete(SQLiteConnection con = null)
     {
@@ -107,6 +107,7 @@ public class BaseItemInventory : IEntityBase
                 con.Commit();
              } catch (Exception e) {
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if (fromPool) {
                     con.Close(true);
@@ -115,8 +116,8 @@ public class BaseItemInventory : IEntityBase
                 throw e;
             }
 
-            // The flags are reset only on success. After an exception isAlreadyInSave stays true,
-            // so later Replace and Save calls do nothing.
+            // The flags are reset only on success. After an exception isAlreadyInSave is cleared,
+            // so later Replace and Save calls still write.
             isInDB = true;
             isDeleted = false;
             isModified = false;
@@ -145,6 +146,8 @@ public class BaseItemInventory : IEntityBase
             fromPool = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
 
         try
@@ -154,6 +157,9 @@ public class BaseItemInventory : IEntityBase
             con.Commit();
          } catch (Exception e) {
             con.RollBack();
+            isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
 
             if (fromPool) {
                 con.Close(true);

@@ -53,12 +53,12 @@ public class BaseItems : IEntityBase
     public void SetRarity(ulong v) { if (this.rarity != v) { this.isModified = true; } this.rarity = v; }
     public void SetCreatedAt(long v) { if (created_at != v) { isModified = true; } created_at = v; }
     /// <summary>
-    /// The DateTime is not converted to UTC before the subtraction, and any sub-millisecond part is
+    /// A Local DateTime is converted to UTC before the subtraction, and any sub-millisecond part is
     /// dropped.
     /// </summary>
-    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
+    public void SetCreatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetCreatedAt((long)timespan.TotalMilliseconds); }
     public void SetUpdatedAt(long v) { if (updated_at != v) { isModified = true; } updated_at = v; }
-    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = (v - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
+    public void SetUpdatedAt(System.DateTime v) { TimeSpan timespan = ((v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)); SetUpdatedAt((long)timespan.TotalMilliseconds); }
 
     public void Delete(SQLiteConnection con = null)
     {
@@ -117,6 +117,7 @@ public class BaseItems : IEntityBase
                 con.Commit();
              } catch (Exception e) {
                 con.RollBack();
+                isAlreadyInSave = false;
 
                 if (fromPool) {
                     con.Close(true);
@@ -126,7 +127,7 @@ public class BaseItems : IEntityBase
             }
 
             // These flags are reset only after a successful commit. If an exception occurs,
-            // isAlreadyInSave stays true and blocks later saves of this object.
+            // isAlreadyInSave is cleared so later saves of this object still write.
             isInDB = true;
             isDeleted = false;
             isModified = false;
@@ -157,6 +158,8 @@ public class BaseItems : IEntityBase
             fromPool = true;
         }
 
+        bool wasInDB = isInDB;
+        bool wasModified = isModified;
         con.BeginTransaction();
 
         try
@@ -166,6 +169,9 @@ public class BaseItems : IEntityBase
             con.Commit();
          } catch (Exception e) {
             con.RollBack();
+            isAlreadyInSave = false;
+            isInDB = wasInDB;
+            isModified = wasModified;
 
             if (fromPool) {
                 con.Close(true);

@@ -147,9 +147,9 @@ public class BaseMissions : IEntityBase
 	
 	public void SetCreatedAt(System.DateTime v)
 	{
-		// A DateTime of unspecified or local kind is subtracted as is, with no conversion to UTC.
+		// A DateTime of local kind is converted to UTC first.
 		// The fractional milliseconds are truncated by the cast.
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -165,7 +165,7 @@ public class BaseMissions : IEntityBase
 	
 	public void SetUpdatedAt(System.DateTime v)
 	{
-		TimeSpan ts = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -244,8 +244,9 @@ public class BaseMissions : IEntityBase
 			BaseMissionsPeer.DoUpsert(this, con);
 			con.Commit();
 		} catch (System.Exception transactionex) {
-			// On failure isAlreadyInSave stays true, so later Replace or Save calls on this object
-			// return without writing.
+			// On failure isAlreadyInSave is cleared, so later Replace or Save calls on this object
+			// still write.
+			this.isAlreadyInSave = false;
 			con.RollBack();
 			if (autocon)
 			{
@@ -286,12 +287,17 @@ public class BaseMissions : IEntityBase
 			autocon = true;
 		}
 		
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try
 		{
 			DoSave(con);
 			con.Commit();
 		} catch (System.Exception transactionex) {
+			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			con.RollBack();
 			if (autocon)
 			{
@@ -328,7 +334,7 @@ public class BaseMissions : IEntityBase
 		{
 			BaseMissionsPeer.DoInsert(this, con);
 			// isInDB is set only after a successful insert. If the insert throws, the flags are
-			// left as they were, including isAlreadyInSave.
+			// left as they were, and Save clears isAlreadyInSave.
 			this.isInDB = true; // Now it _is_ in the database.
 		}
 

@@ -112,9 +112,9 @@ public class BasePlayerGachaCounts : IEntityBase
 
 	public void SetCreatedAt (DateTime v)
 	{
-		// The DateTime is treated as UTC whatever its Kind, and sub-millisecond parts are dropped
+		// A Local DateTime is converted to UTC first, and sub-millisecond parts are dropped
 		// by the cast.
-		TimeSpan epochedTime = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		TimeSpan epochedTime = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		SetCreatedAt((long)epochedTime.TotalMilliseconds);
 	}
 
@@ -129,7 +129,7 @@ public class BasePlayerGachaCounts : IEntityBase
 
 	public void SetUpdatedAt (DateTime v)
 	{
-		TimeSpan epochedTime = v - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		TimeSpan epochedTime = (v.Kind == System.DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		SetUpdatedAt((long)epochedTime.TotalMilliseconds);
 	}
 
@@ -180,8 +180,8 @@ public class BasePlayerGachaCounts : IEntityBase
 		}
 
 			
-		// A failed upsert leaves isAlreadyInSave true, and after that Replace and Save do nothing
-		// for this object.
+		// A failed upsert clears isAlreadyInSave again, so later Replace and Save calls still
+		// write this object.
 		if (!this.isAlreadyInSave) {
 			this.isAlreadyInSave = true;
 			con.BeginTransaction();
@@ -190,6 +190,7 @@ public class BasePlayerGachaCounts : IEntityBase
 				con.Commit();
 			} catch (Exception e) {
 				con.RollBack();
+				this.isAlreadyInSave = false;
 				if (doClose) {
 					con.Close(true);
 				}
@@ -222,12 +223,17 @@ public class BasePlayerGachaCounts : IEntityBase
 			doClose = true;
 		}
 	
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave(con);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();
+			this.isAlreadyInSave = false;
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (doClose) {
 				con.Close(true);
 			}

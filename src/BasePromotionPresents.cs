@@ -113,9 +113,9 @@ public class BasePromotionPresents : IEntityBase
 	
 	public void SetCreatedAt(DateTime v)
 	{
-		// A local or unspecified DateTime is subtracted as if it were UTC, with no conversion.
+		// A local DateTime is converted to UTC first; an unspecified one is taken as UTC.
 		// Sub-millisecond ticks are truncated by the cast.
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -130,7 +130,7 @@ public class BasePromotionPresents : IEntityBase
 	
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan ts = v - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan ts = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)ts.TotalMilliseconds);
 	}
 	
@@ -182,8 +182,7 @@ public class BasePromotionPresents : IEntityBase
 			automanaged = true;
 		}
 		
-		// isAlreadyInSave guards against re-entry. If the upsert throws it stays true, so later
-		// Replace and Save calls on this object silently do nothing.
+		// isAlreadyInSave guards against re-entry and is cleared again if the upsert throws.
 		if (this.isAlreadyInSave == false)
 		{
 			this.isAlreadyInSave = true;
@@ -198,6 +197,7 @@ public class BasePromotionPresents : IEntityBase
 			}
 			catch (Exception e)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (automanaged) con.Close(true);
 				throw e;
@@ -225,6 +225,8 @@ public class BasePromotionPresents : IEntityBase
 			automanaged = true;
 		}
 		
+        bool wasInDB = this.isInDB;
+        bool wasModified = this.isModified;
         con.BeginTransaction();
         
         try
@@ -235,7 +237,10 @@ public class BasePromotionPresents : IEntityBase
         }
         catch (Exception e)
         {
+            this.isAlreadyInSave = false;
             con.RollBack();
+            this.isInDB = wasInDB;
+            this.isModified = wasModified;
 			if (automanaged) con.Close(true);
             throw e;
         }

@@ -109,9 +109,9 @@ public class BasePurchasedItunesCoins : IEntityBase
 	}
 	public void SetCreatedAt(DateTime v)
 	{
-		// A non-UTC DateTime is treated as UTC here, and sub-millisecond ticks are lost when cast
+		// A local DateTime is converted to UTC here, and sub-millisecond ticks are lost when cast
 		// to long.
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetCreatedAt((long)span.TotalMilliseconds);
 	}
 	public void SetUpdatedAt(long v)
@@ -124,7 +124,7 @@ public class BasePurchasedItunesCoins : IEntityBase
 	}
 	public void SetUpdatedAt(DateTime v)
 	{
-		TimeSpan span = v - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		TimeSpan span = (v.Kind == DateTimeKind.Local ? v.ToUniversalTime() : v) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		this.SetUpdatedAt((long)span.TotalMilliseconds);
 	}
 	/**
@@ -173,8 +173,8 @@ public class BasePurchasedItunesCoins : IEntityBase
 			con = DataBaseManager.Instance.GetConnection ();
 			shouldClose = true;
 		}
-		// Re-entrant calls do nothing. If the upsert throws, isAlreadyInSave stays true, and later
-		// Replace and Save calls on this object are silently skipped.
+		// Re-entrant calls do nothing. If the upsert throws, isAlreadyInSave is cleared, so later
+		// Replace and Save calls on this object still write.
 		if (!isAlreadyInSave)
 		{
 			this.isAlreadyInSave = true;
@@ -187,6 +187,7 @@ public class BasePurchasedItunesCoins : IEntityBase
 			}
 			catch(Exception e)
 			{
+				this.isAlreadyInSave = false;
 				con.RollBack();
 				if (shouldClose) {
 					con.Close(true);
@@ -219,6 +220,8 @@ public class BasePurchasedItunesCoins : IEntityBase
 			con = DataBaseManager.Instance.GetConnection ();
 			shouldClose = true;
 		}
+		bool wasInDB = this.isInDB;
+		bool wasModified = this.isModified;
 		con.BeginTransaction();
 		try {
 			this.DoSave (con);
@@ -226,7 +229,10 @@ public class BasePurchasedItunesCoins : IEntityBase
 		}
 		catch(Exception e)
 		{
+			this.isAlreadyInSave = false;
 			con.RollBack();
+			this.isInDB = wasInDB;
+			this.isModified = wasModified;
 			if (shouldClose) {
 				con.Close (true);
 			}
