@@ -40,11 +40,11 @@ public class TutorialCtrl : BasePageCtrl
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("PredownloadProgress", 0);
+			return PlayerPrefs.GetInt(PREDOWNLOAD_PROGRESS_PLAYER_PREFS_KEY, 0);
 		}
 		set
 		{
-			PlayerPrefs.SetInt("PredownloadProgress", value);
+			PlayerPrefs.SetInt(PREDOWNLOAD_PROGRESS_PLAYER_PREFS_KEY, value);
 			PlayerPrefs.Save();
 		}
 	}
@@ -53,7 +53,7 @@ public class TutorialCtrl : BasePageCtrl
 	{
 		items = new ResMng.Item[1]
 		{
-			new ResMng.Item("ui_tutorial", "PageTutorial/UIPageTutorialRoot")
+			new ResMng.Item(RES_KEY_UI, "PageTutorial/UIPageTutorialRoot")
 		};
 	}
 
@@ -77,7 +77,7 @@ public class TutorialCtrl : BasePageCtrl
 			Main.Res.Load(items, delegate
 			{
 				Main.SetClearColor(Color.black);
-				ui = Main.Res.CreateUI("ui_tutorial").GetComponent<UIPageTutorial>();
+				ui = Main.Res.CreateUI(RES_KEY_UI).GetComponent<UIPageTutorial>();
 				// Hidden until the download finishes and the prologue begins.
 				ui.gameObject.SetActive(false);
 				StartTutorialDownload(delegate
@@ -117,7 +117,7 @@ public class TutorialCtrl : BasePageCtrl
 		// this page.
 		if (!isTutorialRunning)
 		{
-			Main.Res.DestroyUI("ui_tutorial");
+			Main.Res.DestroyUI(RES_KEY_UI);
 		}
 		if ((bool)ui)
 		{
@@ -157,7 +157,7 @@ public class TutorialCtrl : BasePageCtrl
 		TapjoyHelper.TrackEvent(TapjoyHelper.TrackEventType.TutorialPrologue);
 		BGAnimationCameraAction cameraAction = Main.SetBGCameraAction<BGAnimationCameraAction>(delegate(BGAnimationCameraAction action)
 		{
-			action.SetDuration(60f);
+			action.SetDuration(DURATION);
 		});
 		// The motion ending and the skip button both mark the prologue as done. A skip cancels the
 		// motion first.
@@ -177,7 +177,7 @@ public class TutorialCtrl : BasePageCtrl
 	private void StartScenario(System.Action finishCallback)
 	{
 		TapjoyHelper.TrackEvent(TapjoyHelper.TrackEventType.TutorialScenario1);
-		Main.Scenario.StartScenario(1uL, delegate
+		Main.Scenario.StartScenario(TUTORIAL_SCENARIO_ID, delegate
 		{
 			finishCallback();
 		});
@@ -207,7 +207,7 @@ public class TutorialCtrl : BasePageCtrl
 		}
 		TapjoyHelper.TrackEvent(TapjoyHelper.TrackEventType.TutorialScenario2);
 		SetBG();
-		Main.Scenario.StartScenario(2uL, delegate
+		Main.Scenario.StartScenario(BATTLE_RESULT_TUTORIAL_SCENARIO_ID, delegate
 		{
 			finishCallback();
 		});
@@ -233,7 +233,7 @@ public class TutorialCtrl : BasePageCtrl
 			});
 			return true;
 		}
-		if (!Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedOptionalEquipment) && Main.Model.User.IsCleardQuest(204uL))
+		if (!Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedOptionalEquipment) && Main.Model.User.IsCleardQuest(UNLOCK_OPTIONAL_EQUIPMENT_QUEST_ID))
 		{
 			UITutorialClearDialog.Create(Main.Res, TutorialClearType.DisplayedOptionalEquipment, delegate
 			{
@@ -242,7 +242,7 @@ public class TutorialCtrl : BasePageCtrl
 			});
 			return true;
 		}
-		if (!Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedEventQuest) && Main.Model.User.IsCleardQuest(211uL))
+		if (!Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedEventQuest) && Main.Model.User.IsCleardQuest(UNLOCK_EVENT_QUEST_QUEST_ID))
 		{
 			UITutorialClearDialog.Create(Main.Res, TutorialClearType.DisplayedEventQuest, delegate
 			{
@@ -258,7 +258,7 @@ public class TutorialCtrl : BasePageCtrl
 			});
 			return true;
 		}
-		if (!Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedMultiQuest) && Main.Model.User.IsCleardQuest(313uL))
+		if (!Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedMultiQuest) && Main.Model.User.IsCleardQuest(UNLOCK_MULTI_QUEST_QUEST_ID))
 		{
 			UITutorialClearDialog.Create(Main.Res, TutorialClearType.DisplayedMultiQuest, delegate
 			{
@@ -279,15 +279,15 @@ public class TutorialCtrl : BasePageCtrl
 
 	public bool IsNeedDisplayTutorialClearDialog(ulong questId)
 	{
-		if (questId == 204 && !Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedOptionalEquipment))
+		if (questId == UNLOCK_OPTIONAL_EQUIPMENT_QUEST_ID && !Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedOptionalEquipment))
 		{
 			return true;
 		}
-		if (questId == 211 && !Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedEventQuest))
+		if (questId == UNLOCK_EVENT_QUEST_QUEST_ID && !Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedEventQuest))
 		{
 			return true;
 		}
-		if (questId == 313 && !Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedMultiQuest))
+		if (questId == UNLOCK_MULTI_QUEST_QUEST_ID && !Main.Model.User.IsCleardTutorial(TutorialClearType.DisplayedMultiQuest))
 		{
 			return true;
 		}
@@ -303,10 +303,10 @@ public class TutorialCtrl : BasePageCtrl
 		}
 		Main.Res.Load(new ResMng.Item[1]
 		{
-			new ResMng.Item("PageMask/UIPageMask", "PageMask/UIPageMask")
+			new ResMng.Item(RES_UI_MASK, RES_UI_MASK)
 		}, delegate
 		{
-			maskPage = Main.Res.CreateUI("PageMask/UIPageMask", true).GetComponent<UIMaskPage>();
+			maskPage = Main.Res.CreateUI(RES_UI_MASK, true).GetComponent<UIMaskPage>();
 			maskPage.Mask(targetWidget);
 		});
 	}
@@ -316,7 +316,7 @@ public class TutorialCtrl : BasePageCtrl
 		if ((bool)maskPage)
 		{
 			maskPage = null;
-			Main.Res.DestroyUI("PageMask/UIPageMask", true);
+			Main.Res.DestroyUI(RES_UI_MASK, true);
 		}
 	}
 
@@ -326,7 +326,7 @@ public class TutorialCtrl : BasePageCtrl
 		{
 			return null;
 		}
-		if (questId == 313)
+		if (questId == UNLOCK_MULTI_QUEST_QUEST_ID)
 		{
 			// The unlock quest itself returns every multi key at once.
 			return Main.Res.Bundle.GetKeysForSituation("multi");
@@ -335,7 +335,7 @@ public class TutorialCtrl : BasePageCtrl
 		int predownloadProgress = PredownloadProgress;
 		// Each call hands out the next 1/30 slice of the multi bundle keys and stores the offset.
 		// For example, 90 keys gives 3 per call. With fewer than 30 keys the slice size is 0.
-		int num = keysForSituation.Count() / 30;
+		int num = keysForSituation.Count() / PREDOWNLOAD_DIVISION;
 		PredownloadProgress += num;
 		return keysForSituation.Skip(predownloadProgress).Take(num);
 	}
