@@ -96,7 +96,7 @@ public class TutorialCtrl : BasePageCtrl
 								AudioPlayer.GetInstance().PlayBGM(BgmType.BgmQuest);
 								StartBattleResultScenario(delegate
 								{
-									TutorialPlayerPrefs.FinishTutorial("BattleResultScenario");
+									TutorialPlayerPrefs.FinishTutorial(TutorialPlayerPrefs.PLAYER_PREFS_KEY_BATTLE_RESULT_SCENARIO);
 									Main.ChangePage<SignUpPlayerNameCtrl>(null, true);
 									// Cleared only after leaving the page, so OnDeactive keeps the
 									// UI until then.
@@ -149,7 +149,7 @@ public class TutorialCtrl : BasePageCtrl
 	{
 		SetBG();
 		// A prologue already finished or skipped is skipped on later runs.
-		if (TutorialPlayerPrefs.isFinishTutorial("TutorialProloge"))
+		if (TutorialPlayerPrefs.isFinishTutorial(TutorialPlayerPrefs.PLAYER_PREFS_KEY_TUTORIAL_PROLOGE))
 		{
 			finishCallback();
 			return;
@@ -163,12 +163,12 @@ public class TutorialCtrl : BasePageCtrl
 		// motion first.
 		cameraAction.onCameraMotionEnd += delegate
 		{
-			TutorialPlayerPrefs.FinishTutorial("TutorialProloge");
+			TutorialPlayerPrefs.FinishTutorial(TutorialPlayerPrefs.PLAYER_PREFS_KEY_TUTORIAL_PROLOGE);
 			finishCallback();
 		};
 		ui.Setup(delegate
 		{
-			TutorialPlayerPrefs.FinishTutorial("TutorialProloge");
+			TutorialPlayerPrefs.FinishTutorial(TutorialPlayerPrefs.PLAYER_PREFS_KEY_TUTORIAL_PROLOGE);
 			cameraAction.CancelMotion();
 			finishCallback();
 		});
@@ -200,7 +200,7 @@ public class TutorialCtrl : BasePageCtrl
 
 	private void StartBattleResultScenario(System.Action finishCallback)
 	{
-		if (TutorialPlayerPrefs.isFinishTutorial("BattleResultScenario"))
+		if (TutorialPlayerPrefs.isFinishTutorial(TutorialPlayerPrefs.PLAYER_PREFS_KEY_BATTLE_RESULT_SCENARIO))
 		{
 			finishCallback();
 			return;
