@@ -126,8 +126,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 	{
 		this.items = new ResMng.Item[]
 		{
-			new ResMng.Item("ui_multi_party_select", "PagePartySelect/UIPagePartySelectRoot"),
-			new ResMng.Item("bg_multi_room_type_select", "Backgrounds/bg_home")
+			new ResMng.Item(RES_KEY_UI, "PagePartySelect/UIPagePartySelectRoot"),
+			new ResMng.Item(RES_KEY_BG, "Backgrounds/bg_home")
 		};
 	}
 
@@ -201,10 +201,10 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		this.selectedPartyId = Main.Model.User.GetSelectedParty().Id();
 		Main.Res.Load(this.items, delegate
 		{
-			this.ui = Main.Res.CreateUI("ui_multi_party_select", false).GetComponent<UIPagePartySelect>();
+			this.ui = Main.Res.CreateUI(RES_KEY_UI, false).GetComponent<UIPagePartySelect>();
 			this.UiSetup();
 			Main.PageUnlock(true);
-			Main.SetBG("bg_multi_room_type_select");
+			Main.SetBG(RES_KEY_BG);
 		});
 	}
 
@@ -212,7 +212,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 	{
 		base.OnDeactive(newCtrl);
 		this.ui = null;
-		Main.Res.DestroyUI("ui_multi_party_select", true);
+		Main.Res.DestroyUI(RES_KEY_UI, true);
 		// Cleared so swipes arriving before the next setup are ignored.
 		this.isUiSetupped = false;
 	}

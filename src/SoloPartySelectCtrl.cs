@@ -22,7 +22,7 @@ public class SoloPartySelectCtrl : BasePageCtrl
 	{
 		this.items = new ResMng.Item[]
 		{
-			new ResMng.Item("ui_solo_party_select", "PagePartySelect/UIPagePartySelectRoot")
+			new ResMng.Item(RES_KEY_UI, "PagePartySelect/UIPagePartySelectRoot")
 		};
 	}
 
@@ -36,7 +36,7 @@ public class SoloPartySelectCtrl : BasePageCtrl
 		this.partnerDataCache = null;
 		Main.Res.Load(this.items, delegate
 		{
-			this.ui = Main.Res.CreateUI("ui_solo_party_select", false).GetComponent<UIPagePartySelect>();
+			this.ui = Main.Res.CreateUI(RES_KEY_UI, false).GetComponent<UIPagePartySelect>();
 			this.UiSetup();
 			UIDialogProcess.Delete();
 			Main.PageUnlock(true);
@@ -48,7 +48,7 @@ public class SoloPartySelectCtrl : BasePageCtrl
 	{
 		base.OnDeactive(newCtrl);
 		this.ui = null;
-		Main.Res.DestroyUI("ui_solo_party_select", true);
+		Main.Res.DestroyUI(RES_KEY_UI, true);
 		this.isUiSetupped = false;
 	}
 

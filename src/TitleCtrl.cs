@@ -62,8 +62,8 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		StartIndicator();
 		items = new ResMng.Item[2]
 		{
-			new ResMng.Item("ui_title", "PageTitle/UIPageTitleRoot"),
-			new ResMng.Item("bg_title", "Backgrounds/bg_title")
+			new ResMng.Item(RES_KEY_UI, "PageTitle/UIPageTitleRoot"),
+			new ResMng.Item(RES_KEY_BG, "Backgrounds/bg_title")
 		};
 	}
 
@@ -81,9 +81,9 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 			StopIndicator();
 			ShowErrorDialogIfNeed();
 			string playerCode = Main.Model.User.PlayerCode;
-			ui = Main.Res.CreateUI("ui_title").GetComponent<UIPageTitle>();
+			ui = Main.Res.CreateUI(RES_KEY_UI).GetComponent<UIPageTitle>();
 			ui.Setup(playerCode, StylishVersion.APPLICATION_VERSION);
-			Main.SetBG("bg_title");
+			Main.SetBG(RES_KEY_BG);
 			Main.PageUnlock(false);
 			RegisterAndPlayOpeningBGM();
 			Main.RequestPush();
@@ -139,8 +139,8 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 	public override void OnDeactive(Type newCtrl)
 	{
 		base.OnDeactive(newCtrl);
-		Main.Res.DestroyUI("ui_title", true);
-		Main.Res.Unload("bg_title");
+		Main.Res.DestroyUI(RES_KEY_UI, true);
+		Main.Res.Unload(RES_KEY_BG);
 	}
 
 	private void PlayTitleVoice()
@@ -400,7 +400,7 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 			}
 			Main.Res.Bundle.Decrypt(array, delegate(AssetBundle bundle)
 			{
-				AudioClip clip = bundle.Load("bgm_0001", typeof(AudioClip)) as AudioClip;
+				AudioClip clip = bundle.Load(OPENING_BGM_BUNDLE_NAME, typeof(AudioClip)) as AudioClip;
 				instance.prepareBGM(BgmType.BgmTheme, clip);
 				instance.PlayBGM(BgmType.BgmTheme);
 				// false unloads only the bundle and keeps the loaded clip alive for playback.
