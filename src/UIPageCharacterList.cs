@@ -33,7 +33,7 @@ public class UIPageCharacterList : MonoBehaviour, IUIRecycleTableDelegate
 	{
 		cellSettings = infos.Select((CharacterListInfo x) => new UICharacterCell.Setting(x, onCellClick, onCellLongPress, loadThumbnailTexture)).ToArray();
 		// A value of zero or below falls back to DEFAULT_COLUMN_COUNT (5).
-		this.columnCount = ((columnCount > 0) ? columnCount : 5);
+		this.columnCount = ((columnCount > 0) ? columnCount : DEFAULT_COLUMN_COUNT);
 		recycleTable.LazyRefresh();
 	}
 

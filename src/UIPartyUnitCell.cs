@@ -74,7 +74,7 @@ public class UIPartyUnitCell : MonoBehaviour, IEventSystemHandler, UICharacterCe
 		// Highlighting needs both selection and the PartyTop view; in any other view every cell
 		// uses the default frame and scale.
 		bool flag = isSelected && viewMode == PartyCtrl.ViewMode.PartyTop;
-		this.frameSprite.spriteName = ((!flag) ? "party_frame_character" : "party_frame_character_select");
+		this.frameSprite.spriteName = ((!flag) ? DEFAULT_FRAME : SELECT_FRAME);
 		this.selectedArrow.gameObject.SetActive(flag);
 		this.previewUnitParent.transform.localScale = ((!flag) ? this.DEFAULT_SCALE : this.SELECT_SCALE);
 	}
@@ -83,7 +83,7 @@ public class UIPartyUnitCell : MonoBehaviour, IEventSystemHandler, UICharacterCe
 	{
 		unitObj.transform.parent = this.previewUnitParent.transform;
 		// Layer 15 matches NGUI_LAYER, so the model renders with the NGUI camera.
-		unitObj.layer = 15;
+		unitObj.layer = NGUI_LAYER;
 		unitObj.transform.localPosition = Vector3.zero;
 		unitObj.transform.localScale = Vector3.one;
 		// The parent scale sets the model size: 50 normally, 55 when selected, while the model
