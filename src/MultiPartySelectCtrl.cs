@@ -177,7 +177,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		MultiPartySelectCtrl.JoinRoomPageEvent joinRoomPageEvent = pageEvent as MultiPartySelectCtrl.JoinRoomPageEvent;
 		if (joinRoomPageEvent != null)
 		{
-			this.roomId = new ulong?(joinRoomPageEvent.RoomId);
+			this.roomId = joinRoomPageEvent.RoomId;
 		}
 		// Reached when the event matched no known type.
 		if (this.roomType == MultiPartySelectCtrl.RoomType.Invalid)
@@ -234,8 +234,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 	private void OnEnterButtonClick()
 	{
 		// The power check uses only the party's first unit, not the whole team.
-		ulong s_id = Main.Model.User.GetParty(new ulong?(this.selectedPartyId)).PlayerUnit1Id();
-		PlayerUnits unit = Main.Model.User.GetPlayerUnit(new ulong?(s_id));
+		ulong s_id = Main.Model.User.GetParty(this.selectedPartyId).PlayerUnit1Id();
+		PlayerUnits unit = Main.Model.User.GetPlayerUnit(s_id);
 		ulong totalPower = StatusUtility.GetTotalPower(Main.Model.User.GetUnitInfo(unit));
 		ulong num = this.quest.RequiredTotalPower();
 		// Entry is refused while the first unit's power is below the quest requirement; equal
