@@ -155,12 +155,12 @@ public class MultiPartySelectCtrl : BasePageCtrl
 				return false;
 			}
 		}
-		MultiPartySelectCtrl.PageEvent pageEvent2 = pageEvent as MultiPartySelectCtrl.PageEvent;
-		if (pageEvent2 != null)
+		MultiPartySelectCtrl.PageEvent partySelectEvent = pageEvent as MultiPartySelectCtrl.PageEvent;
+		if (partySelectEvent != null)
 		{
-			this.roomType = pageEvent2.RoomType;
-			this.backPage = pageEvent2.BackPage;
-			this.quest = pageEvent2.Quest;
+			this.roomType = partySelectEvent.RoomType;
+			this.backPage = partySelectEvent.BackPage;
+			this.quest = partySelectEvent.Quest;
 		}
 		// The subclass checks run after the base PageEvent copy, so each adds only its own field
 		// on top of the shared ones.
@@ -234,13 +234,13 @@ public class MultiPartySelectCtrl : BasePageCtrl
 	private void OnEnterButtonClick()
 	{
 		// The power check uses only the party's first unit, not the whole team.
-		ulong s_id = Main.Model.User.GetParty(this.selectedPartyId).PlayerUnit1Id();
-		PlayerUnits unit = Main.Model.User.GetPlayerUnit(s_id);
+		ulong leaderUnitId = Main.Model.User.GetParty(this.selectedPartyId).PlayerUnit1Id();
+		PlayerUnits unit = Main.Model.User.GetPlayerUnit(leaderUnitId);
 		ulong totalPower = StatusUtility.GetTotalPower(Main.Model.User.GetUnitInfo(unit));
-		ulong num = this.quest.RequiredTotalPower();
+		ulong requiredTotalPower = this.quest.RequiredTotalPower();
 		// Entry is refused while the first unit's power is below the quest requirement; equal
 		// power passes.
-		if (totalPower < num)
+		if (totalPower < requiredTotalPower)
 		{
 			Main.Error.Call(ErrorType.Warning, new string[]
 			{
@@ -414,8 +414,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 			{
 				// Random.Range with int bounds excludes the upper bound, so with 3 rooms the index
 				// is 0, 1 or 2.
-				int num = UnityEngine.Random.Range(0, rooms.Length);
-				this.JoinRoom(rooms[num].id, true);
+				int roomIndex = UnityEngine.Random.Range(0, rooms.Length);
+				this.JoinRoom(rooms[roomIndex].id, true);
 			}
 		}, delegate(bool isAppHandleError)
 		{

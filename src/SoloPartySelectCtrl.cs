@@ -89,8 +89,8 @@ public class SoloPartySelectCtrl : BasePageCtrl
 
 	private void OnEnterButtonClick()
 	{
-		ulong s_id = Main.Model.User.GetParty(this.selectedPartyId).PlayerUnit1Id();
-		PlayerUnits unit = Main.Model.User.GetPlayerUnit(s_id);
+		ulong leaderUnitId = Main.Model.User.GetParty(this.selectedPartyId).PlayerUnit1Id();
+		PlayerUnits unit = Main.Model.User.GetPlayerUnit(leaderUnitId);
 		// As in multiplayer entry, only the first unit's power is compared with the requirement,
 		// and the partner is not counted.
 		ulong totalPower = StatusUtility.GetTotalPower(Main.Model.User.GetUnitInfo(unit));

@@ -145,10 +145,10 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 
 	private void PlayTitleVoice()
 	{
-		AudioClip[] array = Resources.LoadAll<AudioClip>("PreinstalledSounds/TitleCall");
-		if (array.Length > 0)
+		AudioClip[] titleCalls = Resources.LoadAll<AudioClip>("PreinstalledSounds/TitleCall");
+		if (titleCalls.Length > 0)
 		{
-			AudioClip clip = array[UnityEngine.Random.Range(0, array.Length)];
+			AudioClip clip = titleCalls[UnityEngine.Random.Range(0, titleCalls.Length)];
 			AudioSource.PlayClipAtPoint(clip, Vector3.zero, AudioPlayer.GetInstance().VolumeVoice);
 		}
 	}
@@ -224,8 +224,8 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 				Main.Pages.DownloadCtrl.StartNormalGameStartTasksIfNoTask(delegate
 				{
 					Main.Pages.HomeCtrl.SetupBeforeFirstChangePage();
-					HomeCtrl.PageEvent pageEvent2 = HomeCtrl.PageEvent.CreateForStartPageEvent(startPageEvent);
-					Main.ChangePage<HomeCtrl>(pageEvent2, true);
+					HomeCtrl.PageEvent homePageEvent = HomeCtrl.PageEvent.CreateForStartPageEvent(startPageEvent);
+					Main.ChangePage<HomeCtrl>(homePageEvent, true);
 				});
 			}
 			else
@@ -381,24 +381,24 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		}
 		else
 		{
-			byte[] array = null;
+			byte[] bundleBytes = null;
 			// On Android, StreamingAssets is packed in the APK and cannot be read with File, so
 			// WWW is used. This loop busy-waits on the main thread until the read finishes.
 			if (Application.platform == RuntimePlatform.Android)
 			{
-				using (WWW wWW = new WWW(OPENING_BGM_ASSETS_BUNDLE_PATH))
+				using (WWW www = new WWW(OPENING_BGM_ASSETS_BUNDLE_PATH))
 				{
-					while (!wWW.isDone)
+					while (!www.isDone)
 					{
 					}
-					array = wWW.bytes;
+					bundleBytes = www.bytes;
 				}
 			}
 			else
 			{
-				array = File.ReadAllBytes(OPENING_BGM_ASSETS_BUNDLE_PATH);
+				bundleBytes = File.ReadAllBytes(OPENING_BGM_ASSETS_BUNDLE_PATH);
 			}
-			Main.Res.Bundle.Decrypt(array, delegate(AssetBundle bundle)
+			Main.Res.Bundle.Decrypt(bundleBytes, delegate(AssetBundle bundle)
 			{
 				AudioClip clip = bundle.Load(OPENING_BGM_BUNDLE_NAME, typeof(AudioClip)) as AudioClip;
 				instance.prepareBGM(BgmType.BgmTheme, clip);

@@ -335,8 +335,8 @@ public class TutorialCtrl : BasePageCtrl
 		int predownloadProgress = PredownloadProgress;
 		// Each call hands out the next 1/30 slice of the multi bundle keys and stores the offset.
 		// For example, 90 keys gives 3 per call. With fewer than 30 keys the slice size is 0.
-		int num = keysForSituation.Count() / PREDOWNLOAD_DIVISION;
-		PredownloadProgress += num;
-		return keysForSituation.Skip(predownloadProgress).Take(num);
+		int sliceSize = keysForSituation.Count() / PREDOWNLOAD_DIVISION;
+		PredownloadProgress += sliceSize;
+		return keysForSituation.Skip(predownloadProgress).Take(sliceSize);
 	}
 }

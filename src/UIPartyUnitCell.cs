@@ -73,10 +73,10 @@ public class UIPartyUnitCell : MonoBehaviour, IEventSystemHandler, UICharacterCe
 	{
 		// Highlighting needs both selection and the PartyTop view; in any other view every cell
 		// uses the default frame and scale.
-		bool flag = isSelected && viewMode == PartyCtrl.ViewMode.PartyTop;
-		this.frameSprite.spriteName = ((!flag) ? DEFAULT_FRAME : SELECT_FRAME);
-		this.selectedArrow.gameObject.SetActive(flag);
-		this.previewUnitParent.transform.localScale = ((!flag) ? this.DEFAULT_SCALE : this.SELECT_SCALE);
+		bool isHighlighted = isSelected && viewMode == PartyCtrl.ViewMode.PartyTop;
+		this.frameSprite.spriteName = ((!isHighlighted) ? DEFAULT_FRAME : SELECT_FRAME);
+		this.selectedArrow.gameObject.SetActive(isHighlighted);
+		this.previewUnitParent.transform.localScale = ((!isHighlighted) ? this.DEFAULT_SCALE : this.SELECT_SCALE);
 	}
 
 	public void SetPreviewUnit(GameObject unitObj, bool isSelected)
