@@ -107,18 +107,18 @@ public class ErrorCtrl : BasePageCtrl
 		{
 		case ErrorType.Error:
 		{
-			Action onClose2 = onCloseCallback ?? new Action(Main.RestartApplication);
-			UIDialog uIDialog2 = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
+			Action onClose = onCloseCallback ?? new Action(Main.RestartApplication);
+			UIDialog dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 			// An empty or null button label keeps the dialog's own default label.
 			if (!string.IsNullOrEmpty(contents.Button))
 			{
-				uIDialog2.SetButtonLabel(UIDialog.ButtonType.Positive, contents.Button);
+				dialog.SetButtonLabel(UIDialog.ButtonType.Positive, contents.Button);
 			}
-			string title3 = contents.Title ?? Localization.Get("DIC_ERROR_DIALOG_TITLE_ERROR");
-			string message3 = contents.Message ?? Localization.Get("DIC_ERROR_DIALOG_MESSAGE_COMMON");
-			uIDialog2.Setup(title3, message3, delegate
+			string title = contents.Title ?? Localization.Get("DIC_ERROR_DIALOG_TITLE_ERROR");
+			string message = contents.Message ?? Localization.Get("DIC_ERROR_DIALOG_MESSAGE_COMMON");
+			dialog.Setup(title, message, delegate
 			{
-				onClose2();
+				onClose();
 			});
 			break;
 		}
@@ -127,15 +127,15 @@ public class ErrorCtrl : BasePageCtrl
 			Action onClose = onCloseCallback ?? ((Action)delegate
 			{
 			});
-			UIDialog uIDialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
+			UIDialog dialog = UIDialog.Create(Main.Res, UIDialog.DialogType.Single);
 			if (!string.IsNullOrEmpty(contents.Button))
 			{
-				uIDialog.SetButtonLabel(UIDialog.ButtonType.Positive, contents.Button);
+				dialog.SetButtonLabel(UIDialog.ButtonType.Positive, contents.Button);
 			}
-			string title2 = contents.Title ?? Localization.Get("DIC_ERROR_DIALOG_TITLE_ERROR");
+			string title = contents.Title ?? Localization.Get("DIC_ERROR_DIALOG_TITLE_ERROR");
 			// Warnings fall back to a different default message than errors.
-			string message2 = contents.Message ?? Localization.Get("DIC_ERROR_DIALOG_MESSAGE_ERROR");
-			uIDialog.Setup(title2, message2, delegate
+			string message = contents.Message ?? Localization.Get("DIC_ERROR_DIALOG_MESSAGE_ERROR");
+			dialog.Setup(title, message, delegate
 			{
 				onClose();
 			});
