@@ -60,167 +60,167 @@ public class MasterDataBody : BaseBody {
 	/// must also be added here or it will be left out of the total.
 	/// </summary>
 	public int CalcAllRecodeCount() {
-		int num = 0;
+		int recordCount = 0;
 		if (worlds != null) {
-			num += worlds.Length;
+			recordCount += worlds.Length;
 		}
 
 		if (chapters != null) {
-			num += chapters.Length;
+			recordCount += chapters.Length;
 		}
 
 		if (event_chapters != null) {
-			num += event_chapters.Length;
+			recordCount += event_chapters.Length;
 		}
 
 		if (key_item_chapters != null) {
-			num += key_item_chapters.Length;
+			recordCount += key_item_chapters.Length;
 		}
 
 		if (quests != null) {
-			num += quests.Length;
+			recordCount += quests.Length;
 		}
 
 		if (characters != null) {
-			num += characters.Length;
+			recordCount += characters.Length;
 		}
 
 		if (character_parameters != null) {
-			num += character_parameters.Length;
+			recordCount += character_parameters.Length;
 		}
 
 		if (character_equipments != null) {
-			num += character_equipments.Length;
+			recordCount += character_equipments.Length;
 		}
 
 		if (equipments != null) {
-			num += equipments.Length;
+			recordCount += equipments.Length;
 		}
 
 		if (equipment_parameters != null) {
-			num += equipment_parameters.Length;
+			recordCount += equipment_parameters.Length;
 		}
 
 		if (skills != null) {
-			num += skills.Length;
+			recordCount += skills.Length;
 		}
 
 		if (skill_level_effects != null) {
-			num += skill_level_effects.Length;
+			recordCount += skill_level_effects.Length;
 		}
 
 		if (skill_effects != null) {
-			num += skill_effects.Length;
+			recordCount += skill_effects.Length;
 		}
 
 		if (items != null) {
-			num += items.Length;
+			recordCount += items.Length;
 		}
 
 		if (player_ranks != null) {
-			num += player_ranks.Length;
+			recordCount += player_ranks.Length;
 		}
 
 		if (enemies != null) {
-			num += enemies.Length;
+			recordCount += enemies.Length;
 		}
 
 		if (enemy_characters != null) {
-			num += enemy_characters.Length;
+			recordCount += enemy_characters.Length;
 		}
 
 		if (quest_incentive_conditions != null) {
-			num += quest_incentive_conditions.Length;
+			recordCount += quest_incentive_conditions.Length;
 		}
 
 		if (evolution_types != null) {
-			num += evolution_types.Length;
+			recordCount += evolution_types.Length;
 		}
 
 		if (evolution_requirements != null) {
-			num += evolution_requirements.Length;
+			recordCount += evolution_requirements.Length;
 		}
 
 		if (item_evolution_requirements != null) {
-			num += item_evolution_requirements.Length;
+			recordCount += item_evolution_requirements.Length;
 		}
 
 		if (gachas != null) {
-			num += gachas.Length;
+			recordCount += gachas.Length;
 		}
 
 		if (event_gachas != null) {
-			num += event_gachas.Length;
+			recordCount += event_gachas.Length;
 		}
 
 		if (gacha_features != null) {
-			num += gacha_features.Length;
+			recordCount += gacha_features.Length;
 		}
 
 		if (gacha_details != null) {
-			num += gacha_details.Length;
+			recordCount += gacha_details.Length;
 		}
 
 		if (stamp_categories != null) {
-			num += stamp_categories.Length;
+			recordCount += stamp_categories.Length;
 		}
 
 		if (store_coin_products != null) {
-			num += store_coin_products.Length;
+			recordCount += store_coin_products.Length;
 		}
 
 		if (helps != null) {
-			num += helps.Length;
+			recordCount += helps.Length;
 		}
 
 		if (help_categories != null) {
-			num += help_categories.Length;
+			recordCount += help_categories.Length;
 		}
 
 		if (client_asset_bundle_versions != null) {
-			num += client_asset_bundle_versions.Length;
+			recordCount += client_asset_bundle_versions.Length;
 		}
 
 		if (daily_missions != null) {
-			num += daily_missions.Length;
+			recordCount += daily_missions.Length;
 		}
 
 		if (mission_incentives != null) {
-			num += mission_incentives.Length;
+			recordCount += mission_incentives.Length;
 		}
 
 		if (missions != null) {
-			num += missions.Length;
+			recordCount += missions.Length;
 		}
 
 		if (guerrilla_events != null) {
-			num += guerrilla_events.Length;
+			recordCount += guerrilla_events.Length;
 		}
 
 		if (weekday_events != null) {
-			num += weekday_events.Length;
+			recordCount += weekday_events.Length;
 		}
 
 		if (quest_stamp_incentives != null) {
-			num += quest_stamp_incentives.Length;
+			recordCount += quest_stamp_incentives.Length;
 		}
 
 		if (presents != null) {
-			num += presents.Length;
+			recordCount += presents.Length;
 		}
 
 		if (promotions != null) {
-			num += promotions.Length;
+			recordCount += promotions.Length;
 		}
 
 		if (promotion_presents != null) {
-			num += promotion_presents.Length;
+			recordCount += promotion_presents.Length;
 		}
 
 		if (gacha_tickets != null) {
-			num += gacha_tickets.Length;
+			recordCount += gacha_tickets.Length;
 		}
 
-		return num;
+		return recordCount;
 	}
 }

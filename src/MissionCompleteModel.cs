@@ -8,12 +8,12 @@ public class MissionCompleteModel : BaseModel {
     /// </summary>
     public void CompleteTutorialMission(TutorialMissionType tutorialMissionType) {
         ulong missionId = (ulong)tutorialMissionType;
-        PlayerMissionResults playerMissionCount = Model.User.PlayerMissionResults.Find(d => d.MissionId() == missionId);
+        PlayerMissionResults playerMissionResult = Model.User.PlayerMissionResults.Find(d => d.MissionId() == missionId);
 
-        if (playerMissionCount == null) return;
+        if (playerMissionResult == null) return;
 
         // 既に達成済み
-        if (playerMissionCount.MissionStatus() > 0) return;
+        if (playerMissionResult.MissionStatus() > 0) return;
 
         Model.Api.Request(new MissionCompleteCond(missionId) , (isSucceeded, isAppHandleError, httpResponse) => {
             if (!isSucceeded) {
