@@ -126,8 +126,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 	{
 		this.items = new ResMng.Item[]
 		{
-			new ResMng.Item("ui_multi_party_select", "PagePartySelect/UIPagePartySelectRoot"),
-			new ResMng.Item("bg_multi_room_type_select", "Backgrounds/bg_home")
+			new ResMng.Item(RES_KEY_UI, "PagePartySelect/UIPagePartySelectRoot"),
+			new ResMng.Item(RES_KEY_BG, "Backgrounds/bg_home")
 		};
 	}
 
@@ -155,12 +155,12 @@ public class MultiPartySelectCtrl : BasePageCtrl
 				return false;
 			}
 		}
-		MultiPartySelectCtrl.PageEvent pageEvent2 = pageEvent as MultiPartySelectCtrl.PageEvent;
-		if (pageEvent2 != null)
+		MultiPartySelectCtrl.PageEvent partySelectEvent = pageEvent as MultiPartySelectCtrl.PageEvent;
+		if (partySelectEvent != null)
 		{
-			this.roomType = pageEvent2.RoomType;
-			this.backPage = pageEvent2.BackPage;
-			this.quest = pageEvent2.Quest;
+			this.roomType = partySelectEvent.RoomType;
+			this.backPage = partySelectEvent.BackPage;
+			this.quest = partySelectEvent.Quest;
 		}
 		// The subclass checks run after the base PageEvent copy, so each adds only its own field
 		// on top of the shared ones.
@@ -177,7 +177,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		MultiPartySelectCtrl.JoinRoomPageEvent joinRoomPageEvent = pageEvent as MultiPartySelectCtrl.JoinRoomPageEvent;
 		if (joinRoomPageEvent != null)
 		{
-			this.roomId = new ulong?(joinRoomPageEvent.RoomId);
+			this.roomId = joinRoomPageEvent.RoomId;
 		}
 		// Reached when the event matched no known type.
 		if (this.roomType == MultiPartySelectCtrl.RoomType.Invalid)
@@ -201,10 +201,10 @@ public class MultiPartySelectCtrl : BasePageCtrl
 		this.selectedPartyId = Main.Model.User.GetSelectedParty().Id();
 		Main.Res.Load(this.items, delegate
 		{
-			this.ui = Main.Res.CreateUI("ui_multi_party_select", false).GetComponent<UIPagePartySelect>();
+			this.ui = Main.Res.CreateUI(RES_KEY_UI, false).GetComponent<UIPagePartySelect>();
 			this.UiSetup();
 			Main.PageUnlock(true);
-			Main.SetBG("bg_multi_room_type_select");
+			Main.SetBG(RES_KEY_BG);
 		});
 	}
 
@@ -212,7 +212,7 @@ public class MultiPartySelectCtrl : BasePageCtrl
 	{
 		base.OnDeactive(newCtrl);
 		this.ui = null;
-		Main.Res.DestroyUI("ui_multi_party_select", true);
+		Main.Res.DestroyUI(RES_KEY_UI, true);
 		// Cleared so swipes arriving before the next setup are ignored.
 		this.isUiSetupped = false;
 	}
@@ -234,13 +234,13 @@ public class MultiPartySelectCtrl : BasePageCtrl
 	private void OnEnterButtonClick()
 	{
 		// The power check uses only the party's first unit, not the whole team.
-		ulong s_id = Main.Model.User.GetParty(new ulong?(this.selectedPartyId)).PlayerUnit1Id();
-		PlayerUnits unit = Main.Model.User.GetPlayerUnit(new ulong?(s_id));
+		ulong leaderUnitId = Main.Model.User.GetParty(this.selectedPartyId).PlayerUnit1Id();
+		PlayerUnits unit = Main.Model.User.GetPlayerUnit(leaderUnitId);
 		ulong totalPower = StatusUtility.GetTotalPower(Main.Model.User.GetUnitInfo(unit));
-		ulong num = this.quest.RequiredTotalPower();
+		ulong requiredTotalPower = this.quest.RequiredTotalPower();
 		// Entry is refused while the first unit's power is below the quest requirement; equal
 		// power passes.
-		if (totalPower < num)
+		if (totalPower < requiredTotalPower)
 		{
 			Main.Error.Call(ErrorType.Warning, new string[]
 			{
@@ -414,8 +414,8 @@ public class MultiPartySelectCtrl : BasePageCtrl
 			{
 				// Random.Range with int bounds excludes the upper bound, so with 3 rooms the index
 				// is 0, 1 or 2.
-				int num = UnityEngine.Random.Range(0, rooms.Length);
-				this.JoinRoom(rooms[num].id, true);
+				int roomIndex = UnityEngine.Random.Range(0, rooms.Length);
+				this.JoinRoom(rooms[roomIndex].id, true);
 			}
 		}, delegate(bool isAppHandleError)
 		{

@@ -62,8 +62,8 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		StartIndicator();
 		items = new ResMng.Item[2]
 		{
-			new ResMng.Item("ui_title", "PageTitle/UIPageTitleRoot"),
-			new ResMng.Item("bg_title", "Backgrounds/bg_title")
+			new ResMng.Item(RES_KEY_UI, "PageTitle/UIPageTitleRoot"),
+			new ResMng.Item(RES_KEY_BG, "Backgrounds/bg_title")
 		};
 	}
 
@@ -81,9 +81,9 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 			StopIndicator();
 			ShowErrorDialogIfNeed();
 			string playerCode = Main.Model.User.PlayerCode;
-			ui = Main.Res.CreateUI("ui_title").GetComponent<UIPageTitle>();
+			ui = Main.Res.CreateUI(RES_KEY_UI).GetComponent<UIPageTitle>();
 			ui.Setup(playerCode, StylishVersion.APPLICATION_VERSION);
-			Main.SetBG("bg_title");
+			Main.SetBG(RES_KEY_BG);
 			Main.PageUnlock(false);
 			RegisterAndPlayOpeningBGM();
 			Main.RequestPush();
@@ -139,16 +139,16 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 	public override void OnDeactive(Type newCtrl)
 	{
 		base.OnDeactive(newCtrl);
-		Main.Res.DestroyUI("ui_title", true);
-		Main.Res.Unload("bg_title");
+		Main.Res.DestroyUI(RES_KEY_UI, true);
+		Main.Res.Unload(RES_KEY_BG);
 	}
 
 	private void PlayTitleVoice()
 	{
-		AudioClip[] array = Resources.LoadAll<AudioClip>("PreinstalledSounds/TitleCall");
-		if (array.Length > 0)
+		AudioClip[] titleCalls = Resources.LoadAll<AudioClip>("PreinstalledSounds/TitleCall");
+		if (titleCalls.Length > 0)
 		{
-			AudioClip clip = array[UnityEngine.Random.Range(0, array.Length)];
+			AudioClip clip = titleCalls[UnityEngine.Random.Range(0, titleCalls.Length)];
 			AudioSource.PlayClipAtPoint(clip, Vector3.zero, AudioPlayer.GetInstance().VolumeVoice);
 		}
 	}
@@ -224,8 +224,8 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 				Main.Pages.DownloadCtrl.StartNormalGameStartTasksIfNoTask(delegate
 				{
 					Main.Pages.HomeCtrl.SetupBeforeFirstChangePage();
-					HomeCtrl.PageEvent pageEvent2 = HomeCtrl.PageEvent.CreateForStartPageEvent(startPageEvent);
-					Main.ChangePage<HomeCtrl>(pageEvent2, true);
+					HomeCtrl.PageEvent homePageEvent = HomeCtrl.PageEvent.CreateForStartPageEvent(startPageEvent);
+					Main.ChangePage<HomeCtrl>(homePageEvent, true);
 				});
 			}
 			else
@@ -381,26 +381,26 @@ public sealed class TitleCtrl : BasePageCtrl, IPageEventReceiver, IBackKeyEventR
 		}
 		else
 		{
-			byte[] array = null;
+			byte[] bundleBytes = null;
 			// On Android, StreamingAssets is packed in the APK and cannot be read with File, so
 			// WWW is used. This loop busy-waits on the main thread until the read finishes.
 			if (Application.platform == RuntimePlatform.Android)
 			{
-				using (WWW wWW = new WWW(OPENING_BGM_ASSETS_BUNDLE_PATH))
+				using (WWW www = new WWW(OPENING_BGM_ASSETS_BUNDLE_PATH))
 				{
-					while (!wWW.isDone)
+					while (!www.isDone)
 					{
 					}
-					array = wWW.bytes;
+					bundleBytes = www.bytes;
 				}
 			}
 			else
 			{
-				array = File.ReadAllBytes(OPENING_BGM_ASSETS_BUNDLE_PATH);
+				bundleBytes = File.ReadAllBytes(OPENING_BGM_ASSETS_BUNDLE_PATH);
 			}
-			Main.Res.Bundle.Decrypt(array, delegate(AssetBundle bundle)
+			Main.Res.Bundle.Decrypt(bundleBytes, delegate(AssetBundle bundle)
 			{
-				AudioClip clip = bundle.Load("bgm_0001", typeof(AudioClip)) as AudioClip;
+				AudioClip clip = bundle.Load(OPENING_BGM_BUNDLE_NAME, typeof(AudioClip)) as AudioClip;
 				instance.prepareBGM(BgmType.BgmTheme, clip);
 				instance.PlayBGM(BgmType.BgmTheme);
 				// false unloads only the bundle and keeps the loaded clip alive for playback.
