@@ -133,7 +133,7 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 	{
 		// Ceiling division into pages of 15 cells: 31 presents give (31 + 14) / 15 = 3 dots, the
 		// last page holding one.
-		int num = (this.settingsForPresentCell.Count + 15 - 1) / 15;
+		int num = (this.settingsForPresentCell.Count + CELL_COUNT_PER_PAGE - 1) / CELL_COUNT_PER_PAGE;
 		for (int index = 0; index < num; index++)
 		{
 			UISprite component = U.Instantiate(this.basePageDot.gameObject, this.pageDotsTable.gameObject.transform).GetComponent<UISprite>();
@@ -148,7 +148,7 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 	{
 		for (int index2 = 0; index2 < this.pageDots.Count; index2++)
 		{
-			this.pageDots[index2].spriteName = ((index2 != index) ? "carrousel_pointer_bg" : "carrousel_pointer");
+			this.pageDots[index2].spriteName = ((index2 != index) ? PAGE_DOTS_INACTIVE_NAME : PAGE_DOTS_ACTIVE_NAME);
 		}
 	}
 
@@ -169,19 +169,19 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 	{
 		// One row per page, with the same rounding as the page dots; no settings, or Setup not yet
 		// run, gives zero rows.
-		return (this.settingsForPresentCell == null || this.settingsForPresentCell.Count < 1) ? 0 : ((this.settingsForPresentCell.Count + 15 - 1) / 15);
+		return (this.settingsForPresentCell == null || this.settingsForPresentCell.Count < 1) ? 0 : ((this.settingsForPresentCell.Count + CELL_COUNT_PER_PAGE - 1) / CELL_COUNT_PER_PAGE);
 	}
 
 	public void RecycleTableCellForRowAtIndex(UIRecycleTable table, GameObject cell, int index)
 	{
 		UIPresentListCell component = cell.GetComponent<UIPresentListCell>();
-		component.SetPaging(5, 3);
+		component.SetPaging(CELL_COUNT_PER_LINE, LINE_COUNT_PER_PAGE);
 		component.PageIndex = index;
 		// Page 2 skips 30 settings and takes up to 15, so the final page may be short.
-		int num = index * 15;
+		int num = index * CELL_COUNT_PER_PAGE;
 		UIPresentCell.Setting[] settings = (from setting in this.settingsForPresentCell.Skip(num)
-		select setting).Take(15).ToArray<UIPresentCell.Setting>();
-		component.SetupCells(15, settings);
+		select setting).Take(CELL_COUNT_PER_PAGE).ToArray<UIPresentCell.Setting>();
+		component.SetupCells(CELL_COUNT_PER_PAGE, settings);
 	}
 
 	private void onPresentCellClick(UIPresentCell cell, UserModel.PromotionPresent promotionPresent)
