@@ -179,8 +179,7 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 		component.PageIndex = index;
 		// Page 2 skips 30 settings and takes up to 15, so the final page may be short.
 		int num = index * CELL_COUNT_PER_PAGE;
-		UIPresentCell.Setting[] settings = (from setting in this.settingsForPresentCell.Skip(num)
-		select setting).Take(CELL_COUNT_PER_PAGE).ToArray<UIPresentCell.Setting>();
+		UIPresentCell.Setting[] settings = this.settingsForPresentCell.Skip(num).Take(CELL_COUNT_PER_PAGE).ToArray();
 		component.SetupCells(CELL_COUNT_PER_PAGE, settings);
 	}
 
