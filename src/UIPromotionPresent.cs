@@ -113,12 +113,12 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 		this.CleanupPageDots();
 		this.presentCenterOnChild.onCenter = delegate(GameObject centerObject)
 		{
-			UIPresentListCell component = centerObject.GetComponent<UIPresentListCell>();
-			if (!component)
+			UIPresentListCell centeredCell = centerObject.GetComponent<UIPresentListCell>();
+			if (!centeredCell)
 			{
 				return;
 			}
-			this.UpdatePageDots(component.PageIndex);
+			this.UpdatePageDots(centeredCell.PageIndex);
 		};
 		this.presentRecycleTable.IsWrap = true;
 		this.SetupPageDots();
@@ -133,12 +133,12 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 	{
 		// Ceiling division into pages of 15 cells: 31 presents give (31 + 14) / 15 = 3 dots, the
 		// last page holding one.
-		int num = (this.settingsForPresentCell.Count + CELL_COUNT_PER_PAGE - 1) / CELL_COUNT_PER_PAGE;
-		for (int index = 0; index < num; index++)
+		int pageCount = (this.settingsForPresentCell.Count + CELL_COUNT_PER_PAGE - 1) / CELL_COUNT_PER_PAGE;
+		for (int index = 0; index < pageCount; index++)
 		{
-			UISprite component = U.Instantiate(this.basePageDot.gameObject, this.pageDotsTable.gameObject.transform).GetComponent<UISprite>();
-			component.gameObject.SetActive(true);
-			this.pageDots.Add(component);
+			UISprite pageDot = U.Instantiate(this.basePageDot.gameObject, this.pageDotsTable.gameObject.transform).GetComponent<UISprite>();
+			pageDot.gameObject.SetActive(true);
+			this.pageDots.Add(pageDot);
 		}
 		this.pageDotsTable.Reposition();
 		this.UpdatePageDots(0);
@@ -146,9 +146,9 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 
 	private void UpdatePageDots(int index)
 	{
-		for (int index2 = 0; index2 < this.pageDots.Count; index2++)
+		for (int dotIndex = 0; dotIndex < this.pageDots.Count; dotIndex++)
 		{
-			this.pageDots[index2].spriteName = ((index2 != index) ? PAGE_DOTS_INACTIVE_NAME : PAGE_DOTS_ACTIVE_NAME);
+			this.pageDots[dotIndex].spriteName = ((dotIndex != index) ? PAGE_DOTS_INACTIVE_NAME : PAGE_DOTS_ACTIVE_NAME);
 		}
 	}
 
@@ -174,13 +174,13 @@ public class UIPromotionPresent : MonoBehaviour, IUIRecycleTableDelegate
 
 	public void RecycleTableCellForRowAtIndex(UIRecycleTable table, GameObject cell, int index)
 	{
-		UIPresentListCell component = cell.GetComponent<UIPresentListCell>();
-		component.SetPaging(CELL_COUNT_PER_LINE, LINE_COUNT_PER_PAGE);
-		component.PageIndex = index;
+		UIPresentListCell listCell = cell.GetComponent<UIPresentListCell>();
+		listCell.SetPaging(CELL_COUNT_PER_LINE, LINE_COUNT_PER_PAGE);
+		listCell.PageIndex = index;
 		// Page 2 skips 30 settings and takes up to 15, so the final page may be short.
-		int num = index * CELL_COUNT_PER_PAGE;
-		UIPresentCell.Setting[] settings = this.settingsForPresentCell.Skip(num).Take(CELL_COUNT_PER_PAGE).ToArray();
-		component.SetupCells(CELL_COUNT_PER_PAGE, settings);
+		int firstSettingIndex = index * CELL_COUNT_PER_PAGE;
+		UIPresentCell.Setting[] settings = this.settingsForPresentCell.Skip(firstSettingIndex).Take(CELL_COUNT_PER_PAGE).ToArray();
+		listCell.SetupCells(CELL_COUNT_PER_PAGE, settings);
 	}
 
 	private void onPresentCellClick(UIPresentCell cell, UserModel.PromotionPresent promotionPresent)
