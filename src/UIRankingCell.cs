@@ -84,15 +84,15 @@ public class UIRankingCell : MonoBehaviour
 		// only to rank 1.
 		if (score.IsSelfScore)
 		{
-			this.background.spriteName = "thumbnail_equipment_frame_blue";
+			this.background.spriteName = BACKGROUND_SELF_SPRITE_NAME;
 		}
 		else if (rank == 1L)
 		{
-			this.background.spriteName = "thumbnail_equipment_frame_gold";
+			this.background.spriteName = BACKGROUND_GOLD_SPRITE_NAME;
 		}
 		else
 		{
-			this.background.spriteName = "thumbnail_equipment_frame_normal";
+			this.background.spriteName = BACKGROUND_NORMAL_SPRITE_NAME;
 		}
 		// Ranks 1 to 3 show a crown and a rank image instead of text, so the rank label is set to
 		// empty for them.
