@@ -49,7 +49,7 @@ public class MstModel : BaseModel {
       }
       // 非同期でデータベースのupsert
       var asyncTask = new MasterDataSyncDelegate(MasterDataSync);
-      System.Threading.Tasks.Task.Run(() => asyncTask(response, response.GetFirstHeaderValue("X-MasterData-Version"),
+      System.Threading.Tasks.Task.Run(() => asyncTask(response, response.GetFirstHeaderValue(ApiManager.MASTER_DATA_VERSION_HEADER_KEY),
         onUpdatingCallback, onCompleteCallback, onFailCallback));
     });
   }
