@@ -89,7 +89,7 @@ public class MissionCell : MonoBehaviour
     badgeSprite.gameObject.SetActive(true);
     completeSprite.gameObject.SetActive(info.isComplete);
     // Mission type 2 shows the daily marker.
-    if (info.missionType == 2ul)
+    if (info.missionType == (ulong)MissionType.DailyMission)
     {
       dailySprite.gameObject.SetActive(true);
     }

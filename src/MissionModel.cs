@@ -45,9 +45,9 @@ public class MissionModel : BaseModel {
             if (missionIncentive == null) continue;
             // Status 2 means the reward was received; status 1 counts as cleared but not yet
             // received.
-            bool isReceived = playerMissionResult == null ? false : (playerMissionResult.MissionStatus() == 2) ? true : false;
+            bool isReceived = playerMissionResult == null ? false : playerMissionResult.MissionStatus() == (ulong)MissionStatusType.Received;
             BadgeType badgeType;
-            if (playerMissionResult != null && (playerMissionResult.MissionStatus() == 1 || playerMissionResult.MissionStatus() == 2)) {
+            if (playerMissionResult != null && (playerMissionResult.MissionStatus() == (ulong)MissionStatusType.Clear || playerMissionResult.MissionStatus() == (ulong)MissionStatusType.Received)) {
                 badgeType = BadgeType.Clear;
             } else if (IsNewMission( missions[i].Id() )) {
                 badgeType = BadgeType.New;
@@ -55,7 +55,7 @@ public class MissionModel : BaseModel {
             } else{
                 badgeType = BadgeType.None;
             }
-            if (missions[i].MissionType() == 2) {
+            if (missions[i].MissionType() == (ulong)MissionType.DailyMission) {
                 var dailyMission = DailyMissionsPeer.RetrieveByMissionId(missions[i].Id());
                 // A daily mission tied to one weekday is shown only when it matches the server's
                 // current weekday in JST; DailyMissions.WeekdayType.None skips that check.
