@@ -58,7 +58,7 @@ public class EventChapters : BaseEventChapters
 
 		// A Weekday of 0 matches every day. The first match in list order wins, so an all-days row
 		// placed earlier hides a day-specific one.
-		return weekdayEvents.Find(d => d.Weekday() == 0 || d.GetDayOfWeek() == dayOfWeek);
+		return weekdayEvents.Find(d => d.Weekday() == (ulong)WeekdayEvents.WeekdayType.Always || d.GetDayOfWeek() == dayOfWeek);
 	}
 
 	public GuerrillaEvents GetGuerrillaEvent(int currentHour)
