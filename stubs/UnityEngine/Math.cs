@@ -10,7 +10,7 @@ namespace UnityEngine
 		public const float Infinity = float.PositiveInfinity;
 		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
+		public const float Rad2Deg = 1F / Deg2Rad;
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Abs(float f) { return Math.Abs(f); }
