@@ -79,11 +79,11 @@ public class UIRankingDragScrollView : MonoBehaviour
 		{
 		case UIRankingDragScrollView.Mode.None:
 		{
-			// Angle away from vertical in degrees, where 57.29578 turns radians into degrees. For
+			// Angle away from vertical in degrees, where Rad2Deg turns radians into degrees. For
 			// a delta of (10, 5) it is about 63, which is horizontal; for (5, 10) it is about 27,
 			// which is vertical.
-			float num = 57.29578f * Mathf.Atan2(Mathf.Abs(this.totalDelta.x), Mathf.Abs(this.totalDelta.y));
-			if (num > 50f)
+			float angleFromVertical = Mathf.Rad2Deg * Mathf.Atan2(Mathf.Abs(this.totalDelta.x), Mathf.Abs(this.totalDelta.y));
+			if (angleFromVertical > 50f)
 			{
 				this.currentMode = UIRankingDragScrollView.Mode.Horizontal;
 				if (this.horizontalScrollView)
