@@ -64,7 +64,7 @@ public class MissionModel : BaseModel {
                 if (!isDuringPeriod) continue;
             }
             // A mission with no player result counts as zero progress.
-            ulong achievedCount = (ulong)(playerMissionResult == null ? 0 : playerMissionResult.AchievedCount());
+            ulong achievedCount = playerMissionResult == null ? 0 : playerMissionResult.AchievedCount();
             missionInfos.Add(new MissionInfo(missions[i].Id(), missions[i].Title(), isReceived, badgeType, (IncentiveType)missionIncentive.IncentiveType(), missionIncentive.Count(),
                                              missionIncentive.IncentiveId(), missions[i].MissionType(), missions[i].MissionCondition(), missions[i].ConditionValue(), achievedCount, missionIncentive.Description()));
         }

@@ -339,7 +339,7 @@ public class QuestModel : BaseModel {
 		var result = new List<QuestInfo>();
 
 		var chapter = BaseChaptersPeer.RetrieveByPK(chapterID);
-		var quests = QuestsPeer.RetrieveByChapterId ((ulong)chapter.Id());
+		var quests = QuestsPeer.RetrieveByChapterId (chapter.Id());
 		quests.Sort ((Quests a, Quests b) => {
 			// The difference is cast to int, so ids that differ by more than int range can sort
 			// wrongly. CompareTo is used elsewhere for the same ordering.
