@@ -24,10 +24,9 @@ namespace SafelyCoroutine
 				{
 					hasNext = routine.MoveNext();
 				}
-				catch (Exception obj)
+				catch (Exception ex)
 				{
-					Exception value = obj;
-					onException(value);
+					onException(ex);
 					// The routine stops after the first exception; later steps never run.
 					break;
 				}
