@@ -26,18 +26,15 @@ namespace Stylish.Socket
 		/// </summary>
 		public WebSocket(bool useSsl, string hostName, string path, Dictionary<string, string> parameters, Action OnOpen, Action<byte[]> OnMessage, Action OnClose, Action<ErrorEventArgs> OnError)
 		{
-			string text = (parameters != null) ? ("?" + string.Join("&", parameters.Select(delegate(KeyValuePair<string, string> pair)
+			string query = (parameters != null) ? ("?" + string.Join("&", parameters.Select(delegate(KeyValuePair<string, string> pair)
 			{
 				// Keys and values are escaped separately, so the "=" and "&" separators stay
 				// literal. For example, {"a b": "c"} becomes "?a%20b=c".
-				string str = Uri.EscapeDataString(pair.Key);
-				string str2 = (str + "=");
-				string str3 = Uri.EscapeDataString(pair.Value);
-				return str2 + str3;
+				return Uri.EscapeDataString(pair.Key) + "=" + Uri.EscapeDataString(pair.Value);
 			}).ToArray())) : string.Empty;
 			string scheme = useSsl ? "wss" : "ws";
-			string text2 = scheme + "://" + hostName + path + text;
-			socket = new WebSocketSharp.WebSocket(text2);
+			string url = scheme + "://" + hostName + path + query;
+			socket = new WebSocketSharp.WebSocket(url);
 			onOpen = OnOpen;
 			onMessage = OnMessage;
 			onClose = OnClose;
