@@ -61,14 +61,14 @@ namespace Stylish.Socket
         public void Parse(byte[] data)
         {
             // The first two bytes are read as big-endian. For example, 00 0C gives 12.
-            ulong evenType = (ulong)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(data, 0));
-            if (OnMessages.ContainsKey(evenType))
+            ulong eventType = (ulong)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(data, 0));
+            if (OnMessages.ContainsKey(eventType))
             {
-                OnMessages[evenType](data);
+                OnMessages[eventType](data);
             }
             else
             {
-                OnError(new UnknownEventTypeError(evenType));
+                OnError(new UnknownEventTypeError(eventType));
             }
         }
 
