@@ -1,5 +1,5 @@
 // Engine stand-in (not the real engine): the immediate-mode GUI (GUI, GUILayout, styles and skins).
-// Headless: nothing is drawn; a button answers a host's tap on its text (DebugMenu.Extra.cs), fields return the value they were given.
+// Headless: nothing is drawn; a button answers a host's tap on its text (GUI.Taps.cs), fields return the value they were given.
 using System;
 using System.Collections.Generic;
 
