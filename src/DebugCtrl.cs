@@ -350,7 +350,7 @@ public class DebugCtrl : BasePageCtrl
             // at most 100 ids, skipping the one excluded id.
             ulong[] equipmentIds = BaseEquipmentsPeer
                 .RetrieveAll()
-                .Where((e) => e.Id() != 1000000000uL)
+                .Where((e) => e.Id() != Equipments.BARE_HAND_ID)
                 .Take(100).Select((e) => e.Id()).ToArray();
             ChangeMode(DebugMode.Processing);
 

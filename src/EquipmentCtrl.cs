@@ -417,7 +417,7 @@ public class EquipmentCtrl : BasePageCtrl {
 	/// </summary>
 	private EquipmentInfo GetEquipmentInfo(EquipmentInventory equipInventory)
 	{
-		if(equipInventory == null || equipInventory.EquipmentId() == 1000000000)
+		if(equipInventory == null || equipInventory.EquipmentId() == Equipments.BARE_HAND_ID)
 		{
 			return null;
 		}
@@ -667,13 +667,13 @@ public class EquipmentCtrl : BasePageCtrl {
 	{
 		var unit = Main.Model.User.GetPlayerUnit(this.SelectedUnitId);
 		var mainWeaponInventory = Main.Model.User.GetEquipmentInventory(tempAttachedEquip.mainWeaponId);
-		if((mainWeaponInventory != null && mainWeaponInventory.EquipmentId() != 1000000000)
+		if((mainWeaponInventory != null && mainWeaponInventory.EquipmentId() != Equipments.BARE_HAND_ID)
 			|| tempAttachedEquip.subWeaponId != null || tempAttachedEquip.armorId != null 
 			|| tempAttachedEquip.looksArmorId != null || tempAttachedEquip.acceId_1 != null 
 			|| tempAttachedEquip.acceId_2 != null || tempAttachedEquip.acceId_3 != null)
 		{
 			var inventorys = new List<EquipmentInventory>();
-			if(mainWeaponInventory != null && mainWeaponInventory.EquipmentId() != 1000000000)
+			if(mainWeaponInventory != null && mainWeaponInventory.EquipmentId() != Equipments.BARE_HAND_ID)
 				inventorys.Add(mainWeaponInventory);
 			if(tempAttachedEquip.subWeaponId != null)
 			{

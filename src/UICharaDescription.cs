@@ -396,7 +396,7 @@ public class UICharaDescription : MonoBehaviour
 
         // Owned equipment takes priority over the bare id. An inventory whose id is 1000000000 is
         // treated like an empty slot, the same as in the id branch.
-        if (equipInventory != null && equipInventory.EquipmentId() != 1000000000ul)
+        if (equipInventory != null && equipInventory.EquipmentId() != Equipments.BARE_HAND_ID)
         {
             equipCell.SetupNormalCell(equipInventory, equipThumbnailLoadHandler);
             equipCell.onClick = onEquipCellClick;
@@ -405,7 +405,7 @@ public class UICharaDescription : MonoBehaviour
             equipCell.EquipNumber = number;
             equipCell.ShowLabel(Localization.Format("DIC_COMMON_STATUS_LEVEL_FORMAT1", equipInventory.Level()));
         }
-        else if (equipId > 0 && equipId != 1000000000ul)
+        else if (equipId > 0 && equipId != Equipments.BARE_HAND_ID)
         {
             equipCell.SetupNormalCell(equipId, rarity, element, equipThumbnailLoadHandler, false);
             equipCell.onClick = onEquipCellClick;

@@ -159,7 +159,7 @@ public class UIPartyTop : MonoBehaviour {
         }
         // A null inventory or equipment id 1000000000 gets the blank cell. It keeps the click
         // handler and slot number, so an empty slot still reports clicks.
-        if (equipInventory != null && equipInventory.EquipmentId() != 1000000000UL) {
+        if (equipInventory != null && equipInventory.EquipmentId() != Equipments.BARE_HAND_ID) {
             cell.SetupNormalCell(equipInventory, equipThumbnailLoadHandler);
             cell.EquipType = equipType;
             cell.EquipNumber = number;

@@ -39,7 +39,7 @@ public class UnitCtrl: BasePageCtrl
         var weapon = Main.Model.User.GetEquipmentInventory(inventoryMainWeaponID);
         // With no weapon the fixed model id 1000000000 and the Unarmed animation are used
         // together.
-        var weaponModelId = weapon == null ? 1000000000 : weapon.EquipmentId();
+        var weaponModelId = weapon == null ? Equipments.BARE_HAND_ID : weapon.EquipmentId();
         var weaponCategory = weapon == null ? Equipments.AnimationType.Unarmed : weapon.AnimationType;
         this.CreatePreviewUnit(weaponCategory, characterID, armorID, weaponModelId, bustSizeType, callback);
     }

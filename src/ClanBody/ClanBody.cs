@@ -34,7 +34,7 @@ namespace ClanBody
 				// Either armor id may be null. UnitInfo chooses which one sets the look.
 				ulong looksArmorId = UnitInfo.GetLooksArmorId (appearance_armor_id, effectual_armor_id, character_id);
 				return new SpineHelper.UnitData (
-					UnitCtrl.CreateMotionType (UnitCtrl.MotionPackType.Basic, BaseEquipmentsPeer.RetrieveByPK (1000000000ul, null).GetAnimationType ()), BaseCharactersPeer.RetrieveByPK (character_id, null).BustSize (), UnitCtrl.CreateAssetName (character_id, looksArmorId, 1000000000ul));
+					UnitCtrl.CreateMotionType (UnitCtrl.MotionPackType.Basic, BaseEquipmentsPeer.RetrieveByPK (Equipments.BARE_HAND_ID, null).GetAnimationType ()), BaseCharactersPeer.RetrieveByPK (character_id, null).BustSize (), UnitCtrl.CreateAssetName (character_id, looksArmorId, Equipments.BARE_HAND_ID));
 			}
 		}
 	}
