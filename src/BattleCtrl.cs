@@ -515,7 +515,7 @@ public class BattleCtrl : BasePageCtrl, IBackKeyEventReceiver
         BattleMode = BattleModeType.Ready;
 
         //自動消灯機能をOFF
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         //2度以上通らない想定
         AudioPlayer.GetInstance().UnloadAllBGM();
@@ -650,7 +650,7 @@ public class BattleCtrl : BasePageCtrl, IBackKeyEventReceiver
         Destroy(worldRoot);
 
         //自動消灯機能をONの状態に
-        Screen.sleepTimeout = -2;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
     }
 
     private void DeadUnitCollection()
