@@ -247,8 +247,8 @@ public class DebugCtrl : BasePageCtrl
 
         // プロローグ、バトルシナリオを見れた履歴を消す
         if (GUILayout.Button("チュートリアル突破履歴削除", o)) {
-            PlayerPrefs.DeleteKey("TutorialProloge");
-            PlayerPrefs.DeleteKey("BattleResultScenario");
+            PlayerPrefs.DeleteKey(TutorialPlayerPrefs.PLAYER_PREFS_KEY_TUTORIAL_PROLOGE);
+            PlayerPrefs.DeleteKey(TutorialPlayerPrefs.PLAYER_PREFS_KEY_BATTLE_RESULT_SCENARIO);
             PlayerPrefs.Save();
             ShowSuccessDialog();
         }
