@@ -68,14 +68,14 @@ public class UIEmoKeybord : MonoBehaviour {
 			return;
 		}
 
-		var tabUnselectTexture = stmpBundle.Load ("tab_unselect") as Texture2D;
-		var tabSelectTexture = stmpBundle.Load ("tab_select") as Texture2D;
+		var tabUnselectTexture = stmpBundle.Load (StampCategories.NORMAL_THUMBNAIL_TEX2D_ASSET_NAME) as Texture2D;
+		var tabSelectTexture = stmpBundle.Load (StampCategories.HIGHLIGHT_THUMBNAIL_TEX2D_ASSET_NAME) as Texture2D;
 
 		if (tabUnselectTexture == null || tabSelectTexture == null) {
 			return;
 		}
 
-		var atlas = stmpBundle.Load ("atlas", typeof(Unity2dSpriteAtlas)) as Unity2dSpriteAtlas;
+		var atlas = stmpBundle.Load (StampCategories.KEYBORD_ITEM_ATLAS_ASSET_NAME, typeof(Unity2dSpriteAtlas)) as Unity2dSpriteAtlas;
 		if (atlas == null) {
 			return;
 		}
