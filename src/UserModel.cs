@@ -858,7 +858,7 @@ public class UserModel : BaseModel
                 var packer = new ObjectPacker();
                 var body = packer.Unpack<AccountsRefreshTokenBody>(response.Data);
                 Model.Api.SetToken(body.data, body.expires_at);
-                var masterDataVersion = response.GetFirstHeaderValue("X-MasterData-Version");
+                var masterDataVersion = response.GetFirstHeaderValue(ApiManager.MASTER_DATA_VERSION_HEADER_KEY);
                 onSuccess(masterDataVersion);
                 return;
             }
@@ -1020,7 +1020,7 @@ public class UserModel : BaseModel
     /// </summary>
     public void CheckFinishTutorial(string masterDataVersion, Action<bool> isFinishTutorial, Action<ApplicationStatus, Players> onEndService, Action<bool> onFailCallback)
     {
-        Model.Api.AddHeader(new ApiManager.RequestHeader { key = "X-MasterData-Version", value = masterDataVersion });
+        Model.Api.AddHeader(new ApiManager.RequestHeader { key = ApiManager.MASTER_DATA_VERSION_HEADER_KEY, value = masterDataVersion });
         Model.Api.Request(
             cond: new PlayersSelCond(),
             callback: (bool isSucceeded, bool isAppHandleError, HTTPResponse response) =>
@@ -1834,7 +1834,7 @@ public class UserModel : BaseModel
                 // The token from the transfer response is set before success is reported, so the
                 // next request authenticates as the transferred account.
                 Model.Api.SetToken(body.data, body.expires_at);
-                var masterDataVersion = response.GetFirstHeaderValue("X-MasterData-Version");
+                var masterDataVersion = response.GetFirstHeaderValue(ApiManager.MASTER_DATA_VERSION_HEADER_KEY);
                 successCallback(masterDataVersion);
             }
         );
