@@ -135,7 +135,7 @@ public class CharaDescriptionInfo {
 		//サブ武器情報
 		this.subWeaponEquipmentId = (friendBody.player_unit.sub_weapon == null) ? 0 : friendBody.player_unit.sub_weapon.equipment_id ;
 		this.subWeaponLevel = (friendBody.player_unit.sub_weapon == null) ? 0 : friendBody.player_unit.sub_weapon.level ;
-		this.subWeaponElement = (friendBody.player_unit.sub_weapon == null) ? (ElementType)0 : (ElementType)(int)friendBody.player_unit.sub_weapon.element ;
+		this.subWeaponElement = (friendBody.player_unit.sub_weapon == null) ? ElementType.Unknown : (ElementType)(int)friendBody.player_unit.sub_weapon.element ;
 		this.subWeaponRarity = subWeaponRarity ;
 		//防具情報
 		if ( friendBody.player_unit.effectual_armor != null ) {
