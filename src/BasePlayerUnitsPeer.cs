@@ -73,7 +73,7 @@ public class BasePlayerUnitsPeer : EntityPeerBase<PlayerUnits>
 				new List<PlayerUnits>());
 		result.AddRange(noCacheData);
 		foreach (PlayerUnits data in noCacheData) {
-			EntityCache.SetEntityForKey(data, (ulong)data.Id());
+			EntityCache.SetEntityForKey(data, data.Id());
 		}
 		
 		return result;

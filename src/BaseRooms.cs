@@ -33,7 +33,7 @@ public class BaseRooms: IEntityBase
     /// Status starts at 1, matching the column default, so a new room that never calls SetStatus is
     /// stored with status 1.
     /// </summary>
-    protected long status = (long)1;
+    protected long status = 1;
     protected ulong quest_id = 0;
     protected long expires_at = 0;
     protected bool is_solo = false;

@@ -471,8 +471,8 @@ public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 		{
 			ulong rarity = mst.GetEquipment(friendBody.player_unit.main_weapon.equipment_id).Rarity();
 			// A missing sub weapon or armor gives rarity 0 rather than a lookup.
-			ulong num = (ulong)((friendBody.player_unit.sub_weapon == null) ? 0L : ((long)mst.GetEquipment(friendBody.player_unit.sub_weapon.equipment_id).Rarity()));
-			ulong num2 = (ulong)((friendBody.player_unit.effectual_armor == null) ? 0L : ((long)mst.GetEquipment(friendBody.player_unit.effectual_armor.equipment_id).Rarity()));
+			ulong num = (friendBody.player_unit.sub_weapon == null) ? 0UL : mst.GetEquipment(friendBody.player_unit.sub_weapon.equipment_id).Rarity();
+			ulong num2 = (friendBody.player_unit.effectual_armor == null) ? 0UL : mst.GetEquipment(friendBody.player_unit.effectual_armor.equipment_id).Rarity();
 			int num3 = (friendBody.player_unit.accessories == null) ? 0 : friendBody.player_unit.accessories.Length;
 			// Accessory rarities line up by index with friendBody.player_unit.accessories; a null
 			// array gives an empty one.

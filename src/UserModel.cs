@@ -1944,7 +1944,7 @@ public class UserModel : BaseModel
         EquipmentInventory accessory2 = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Accessory, 2);
         EquipmentInventory accessory3 = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Accessory, 3);
 
-        updatedEquipmentList.playerUnitId = (ulong)playerUnit.Id();
+        updatedEquipmentList.playerUnitId = playerUnit.Id();
         updatedEquipmentList.weaponId = (weapon == null || weapon.Id() == removedEquipmentInventory.Id()) ? null : (ulong?)weapon.Id();
         updatedEquipmentList.subWeaponId = (subWeapon == null || subWeapon.Id() == removedEquipmentInventory.Id()) ? null : (ulong?)subWeapon.Id();
         var accId1 = (accessory1 == null || accessory1.Id() == removedEquipmentInventory.Id()) ? null : (ulong?)accessory1.Id();
