@@ -503,12 +503,12 @@ public class UserModel : BaseModel
             EquipmentInventory acc = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Accessory, accessoryNumber + 1);
             accessories.Add(acc);
         }
-        EquipmentInventory rf = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 1);
+        EquipmentInventory armor = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 1);
         PlayerUnitEquipments looksArmor = GetPlayerUnitEquipment(unit.Id(), Equipments.EquipmentType.Armor, 2);
         EquipmentInventory looksArmorInv = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 2);
         ElementType highestElementType = unit.CharacterParameter.GetStatus(unit.Level()).HighestElementType;
 
-        return new UnitInfo(unit, weapon, subWeapon, accessories.ToArray(), rf, looksArmor, looksArmorInv,
+        return new UnitInfo(unit, weapon, subWeapon, accessories.ToArray(), armor, looksArmor, looksArmorInv,
                             GetOptionalEquippedInventories(), highestElementType);
     }
 
