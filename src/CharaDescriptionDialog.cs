@@ -471,17 +471,17 @@ public sealed class CharaDescriptionDialog : BasePageCtrl, IPageEventReceiver
 		{
 			ulong rarity = mst.GetEquipment(friendBody.player_unit.main_weapon.equipment_id).Rarity();
 			// A missing sub weapon or armor gives rarity 0 rather than a lookup.
-			ulong num = (friendBody.player_unit.sub_weapon == null) ? 0UL : mst.GetEquipment(friendBody.player_unit.sub_weapon.equipment_id).Rarity();
-			ulong num2 = (friendBody.player_unit.effectual_armor == null) ? 0UL : mst.GetEquipment(friendBody.player_unit.effectual_armor.equipment_id).Rarity();
-			int num3 = (friendBody.player_unit.accessories == null) ? 0 : friendBody.player_unit.accessories.Length;
+			ulong subWeaponRarity = (friendBody.player_unit.sub_weapon == null) ? 0UL : mst.GetEquipment(friendBody.player_unit.sub_weapon.equipment_id).Rarity();
+			ulong armorRarity = (friendBody.player_unit.effectual_armor == null) ? 0UL : mst.GetEquipment(friendBody.player_unit.effectual_armor.equipment_id).Rarity();
+			int accessoryCount = (friendBody.player_unit.accessories == null) ? 0 : friendBody.player_unit.accessories.Length;
 			// Accessory rarities line up by index with friendBody.player_unit.accessories; a null
 			// array gives an empty one.
-			ulong[] array = new ulong[num3];
-			for (int i = 0; i < num3; i++)
+			ulong[] accessoryRarities = new ulong[accessoryCount];
+			for (int i = 0; i < accessoryCount; i++)
 			{
-				array[i] = mst.GetEquipment(friendBody.player_unit.accessories[i].equipment_id).Rarity();
+				accessoryRarities[i] = mst.GetEquipment(friendBody.player_unit.accessories[i].equipment_id).Rarity();
 			}
-			return new CharaDescriptionInfo(friendBody, character.Description(), mst.GetSkill(character.SpecialSkillId()), rarity, num, num2, array, character.EquippableWeaponCategorys);
+			return new CharaDescriptionInfo(friendBody, character.Description(), mst.GetSkill(character.SpecialSkillId()), rarity, subWeaponRarity, armorRarity, accessoryRarities, character.EquippableWeaponCategorys);
 		}
 	}
 }
