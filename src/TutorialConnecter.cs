@@ -23,14 +23,14 @@ public class TutorialConnecter : BaseConnecter {
 
 	public const ulong PLAYER_ID = 1UL;
 	const ulong LEADER_CHARACTER_ID = 1000UL;
-	const ulong FIREST_SKILL_USE_CHARACTER_ID = 1000UL;
-	const ulong FIREST_SP_SKILL_USE_CHARACTER_ID = 1000UL;
+	const ulong FIRST_SKILL_USE_CHARACTER_ID = 1000UL;
+	const ulong FIRST_SP_SKILL_USE_CHARACTER_ID = 1000UL;
 	const ulong BOSS_UNIT_ID = 1000301UL;
 	const ulong MAX_SP = 20U;
 	const ulong INITIAL_SP = 0U;
 	const float AUTO_ATTACK_TIME_INTERVAL_FOR_PLAYER = 8F;
 	const float AUTO_ATTACK_TIME_INTERVAL_FOR_ENEMY = 10F;
-	const ulong FIREST_WAVE_START_SCENARIO_ID = 3UL;
+	const ulong FIRST_WAVE_START_SCENARIO_ID = 3UL;
 	const ulong BOSS_WAVE_START_SCENARIO_ID = 4UL;
 	const ulong OUGI_CHAIN_START_SCENARIO_ID = 5UL;
 	const ulong PLAYER_UNIT_MAX_HP = 1000UL;
@@ -281,7 +281,7 @@ public class TutorialConnecter : BaseConnecter {
 			TapjoyHelper.TrackEvent (TapjoyHelper.TrackEventType.TutorialBattleWave2);
 			// Wave 2 starts only in the callback of the first-wave scene.
 			if (!isShowedFirestADV) {
-				ShowStartScenario (FIREST_WAVE_START_SCENARIO_ID, () => {
+				ShowStartScenario (FIRST_WAVE_START_SCENARIO_ID, () => {
 					isShowedFirestADV = true;
 					TapjoyHelper.TrackEvent (TapjoyHelper.TrackEventType.TutorialBattleScenario1);
 					startWave ();
@@ -433,7 +433,7 @@ public class TutorialConnecter : BaseConnecter {
 				return;
 			}
 			//初めてスキルを使用するキャラがidols以外のキャラだったら、エラーを返して切断する。
-			if (!isInvokedFirestSkill && triggerID != FIREST_SKILL_USE_CHARACTER_ID) {
+			if (!isInvokedFirestSkill && triggerID != FIRST_SKILL_USE_CHARACTER_ID) {
 				OnUseSkillResult (new BPUseSkillResult (triggerID, skillNum, BPUseSkillResult.ResultCodeType.Unknown));
 				return;
 			}
