@@ -852,7 +852,7 @@ public class TutorialConnecter : BaseConnecter {
 		battleInfo = new BattleInfo (0, 1, playersInfo, waves, new Dictionary<ulong, DropInfo[]>(), 0, MAX_SP, new RoomsBattleBody.Player[]{ player }, this.RoomId, this.Quest);
 		battleInfo.isTutorial = true;
 		// SP starts at 0 for the tutorial.
-		sp = 0;
+		sp = INITIAL_SP;
 		return battleInfo;
 	}
 		
