@@ -860,25 +860,25 @@ public class TutorialConnecter : BaseConnecter {
 		// Slot 0 is the first player in battleInfo.Players, which is the default target for
 		// enemies.
 		SoldierInfo[] playersInfo = new SoldierInfo[4];
-		var charHigh = BaseCharactersPeer.RetrieveByPK (1005, null);
-		var weapon41 = BaseEquipmentsPeer.RetrieveByPK (1040006440, null);
-		var armor41 = BaseEquipmentsPeer.RetrieveByPK (1040006430, null);
-		playersInfo [0] = CreatePlayerSoldierInfo (charHigh, weapon41, armor41);
+		var slot0Character = BaseCharactersPeer.RetrieveByPK (1005, null);
+		var slot0MainWeapon = BaseEquipmentsPeer.RetrieveByPK (1040006440, null);
+		var slot0SubWeapon = BaseEquipmentsPeer.RetrieveByPK (1040006430, null);
+		playersInfo [0] = CreatePlayerSoldierInfo (slot0Character, slot0MainWeapon, slot0SubWeapon);
 
-		var char20 = BaseCharactersPeer.RetrieveByPK (1000, null);
-		var weapon20 = BaseEquipmentsPeer.RetrieveByPK (1020005420, null);
-		var armor20 = BaseEquipmentsPeer.RetrieveByPK (1020005430, null);
-		playersInfo[1] = CreatePlayerSoldierInfo (char20, weapon20, armor20);
+		var slot1Character = BaseCharactersPeer.RetrieveByPK (1000, null);
+		var slot1MainWeapon = BaseEquipmentsPeer.RetrieveByPK (1020005420, null);
+		var slot1SubWeapon = BaseEquipmentsPeer.RetrieveByPK (1020005430, null);
+		playersInfo[1] = CreatePlayerSoldierInfo (slot1Character, slot1MainWeapon, slot1SubWeapon);
 
-		var char21 = BaseCharactersPeer.RetrieveByPK (1001, null);
-		var weapon21 = BaseEquipmentsPeer.RetrieveByPK (1050004440, null);
-		var armor21 = BaseEquipmentsPeer.RetrieveByPK (1050004430, null);
-		playersInfo[2] = CreatePlayerSoldierInfo (char21, weapon21, armor21);
+		var slot2Character = BaseCharactersPeer.RetrieveByPK (1001, null);
+		var slot2MainWeapon = BaseEquipmentsPeer.RetrieveByPK (1050004440, null);
+		var slot2SubWeapon = BaseEquipmentsPeer.RetrieveByPK (1050004430, null);
+		playersInfo[2] = CreatePlayerSoldierInfo (slot2Character, slot2MainWeapon, slot2SubWeapon);
 
-		var char22 = BaseCharactersPeer.RetrieveByPK (1002, null);
-		var weapon22 = BaseEquipmentsPeer.RetrieveByPK (1090007430, null);
-		var armor22 = BaseEquipmentsPeer.RetrieveByPK (1090007440, null);
-		playersInfo[3] = CreatePlayerSoldierInfo (char22, weapon22, armor22);
+		var slot3Character = BaseCharactersPeer.RetrieveByPK (1002, null);
+		var slot3MainWeapon = BaseEquipmentsPeer.RetrieveByPK (1090007430, null);
+		var slot3SubWeapon = BaseEquipmentsPeer.RetrieveByPK (1090007440, null);
+		playersInfo[3] = CreatePlayerSoldierInfo (slot3Character, slot3MainWeapon, slot3SubWeapon);
 
 		return playersInfo;
 	}
