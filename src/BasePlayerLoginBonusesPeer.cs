@@ -31,18 +31,18 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 
 	public static PlayerLoginBonuses RetrieveByPKWithoutCache(ulong pk, SQLiteConnection con = null)
 	{
-		bool flag = false;
+		bool shouldClose = false;
 		if (con == null)
 		{
 			con = DataBaseManager.Instance.GetConnection();
-			flag = true;
+			shouldClose = true;
 		}
 		PlayerLoginBonuses playerLoginBonuses = null;
-		SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "SELECT * FROM player_login_bonuses WHERE id = ? LIMIT 1 ;");
-		sQLiteQuery.Bind(pk);
-		playerLoginBonuses = EntityPeerBase<PlayerLoginBonuses>.Fetch(sQLiteQuery);
-		sQLiteQuery.Release();
-		if (flag)
+		SQLiteQuery qr = new SQLiteQuery(con, "SELECT * FROM player_login_bonuses WHERE id = ? LIMIT 1 ;");
+		qr.Bind(pk);
+		playerLoginBonuses = EntityPeerBase<PlayerLoginBonuses>.Fetch(qr);
+		qr.Release();
+		if (shouldClose)
 		{
 			con.Close(false);
 		}
@@ -60,12 +60,11 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 		else if ((int) pks.Length > 0)
 		{
 			List<PlayerLoginBonuses> playerLoginBonuses = new List<PlayerLoginBonuses>();
-			List<ulong> arrayLists = new List<ulong>();
-			ulong[] numArray = pks;
-			for (int i = 0; i < (int) numArray.Length; i++)
+			List<ulong> nonCachedPKs = new List<ulong>();
+			for (int i = 0; i < (int) pks.Length; i++)
 			{
-				ulong num = numArray[i];
-				PlayerLoginBonuses playerLoginBonus = EntityCache.EntityForKey<PlayerLoginBonuses>(num);
+				ulong pk = pks[i];
+				PlayerLoginBonuses playerLoginBonus = EntityCache.EntityForKey<PlayerLoginBonuses>(pk);
 				if (playerLoginBonus != null)
 				{
 					// Cached hits come first, then fetched rows, so the result does not follow the
@@ -74,18 +73,18 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 				}
 				else
 				{
-					arrayLists.Add(num);
+					nonCachedPKs.Add(pk);
 				}
 			}
 			// Passing an empty array when every key was cached makes the fetch return at once
 			// without opening a connection.
-			List<PlayerLoginBonuses> playerLoginBonuses1 = BasePlayerLoginBonusesPeer.RetrieveByPKsWithoutCache(arrayLists.ToArray(), con);
-			playerLoginBonuses.AddRange(playerLoginBonuses1);
-			foreach (PlayerLoginBonuses playerLoginBonuse in playerLoginBonuses1)
+			List<PlayerLoginBonuses> retList = BasePlayerLoginBonusesPeer.RetrieveByPKsWithoutCache(nonCachedPKs.ToArray(), con);
+			playerLoginBonuses.AddRange(retList);
+			foreach (PlayerLoginBonuses rec in retList)
 			{
 				// Cached under each row's own Id; ids that matched no row are not cached and are
 				// not in the result.
-				EntityCache.SetEntityForKey<PlayerLoginBonuses>(playerLoginBonuse, playerLoginBonuse.Id());
+				EntityCache.SetEntityForKey<PlayerLoginBonuses>(rec, rec.Id());
 			}
 			playerLoginBonuseses = playerLoginBonuses;
 		}
@@ -105,20 +104,20 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 		}
 		else
 		{
-			bool flag = false;
+			bool shouldClose = false;
 			if (con == null)
 			{
 				con = DataBaseManager.Instance.GetConnection();
-				flag = true;
+				shouldClose = true;
 			}
 			// Ids are inlined as decimal text rather than bound; ulong values cannot carry SQL
 			// text, but a very long list makes a very long statement.
 			string[] strArrays = Array.ConvertAll<ulong, string>(pks, (ulong i) => Convert.ToString(i));
-			SQLiteQuery sQLiteQuery = new SQLiteQuery(con, string.Concat("SELECT * FROM player_login_bonuses WHERE id IN (", string.Join(",", strArrays), ") ;"));
-			List<PlayerLoginBonuses> playerLoginBonuses = EntityPeerBase<PlayerLoginBonuses>.FetchAll(sQLiteQuery);
-			sQLiteQuery.Release();
-			sQLiteQuery = null;
-			if (flag)
+			SQLiteQuery qr = new SQLiteQuery(con, string.Concat("SELECT * FROM player_login_bonuses WHERE id IN (", string.Join(",", strArrays), ") ;"));
+			List<PlayerLoginBonuses> playerLoginBonuses = EntityPeerBase<PlayerLoginBonuses>.FetchAll(qr);
+			qr.Release();
+			qr = null;
+			if (shouldClose)
 			{
 				con.Close(false);
 			}
@@ -134,23 +133,23 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 		ulong[] ullArrays = EntityCache.PrimaryKeyArrayForKey<PlayerLoginBonuses>(BasePlayerLoginBonusesPeer.RETRIEVE_ALL_CACHE_KEY);
 		if (ullArrays == null)
 		{
-			bool flag = false;
+			bool shouldClose = false;
 			if (con == null)
 			{
 				con = DataBaseManager.Instance.GetConnection();
-				flag = true;
+				shouldClose = true;
 			}
-			List<ulong> arrayLists = new List<ulong>();
-			SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "SELECT id FROM player_login_bonuses ;");
-			while (sQLiteQuery.Step())
+			List<ulong> pkList = new List<ulong>();
+			SQLiteQuery qr = new SQLiteQuery(con, "SELECT id FROM player_login_bonuses ;");
+			while (qr.Step())
 			{
-				arrayLists.Add((ulong) sQLiteQuery.GetLongInteger("id"));
+				pkList.Add((ulong) qr.GetLongInteger("id"));
 			}
-			sQLiteQuery.Release();
-			sQLiteQuery = null;
-			ullArrays = arrayLists.ToArray();
+			qr.Release();
+			qr = null;
+			ullArrays = pkList.ToArray();
 			EntityCache.SetPrimaryKeyArrayForKey<PlayerLoginBonuses>(ullArrays, BasePlayerLoginBonusesPeer.RETRIEVE_ALL_CACHE_KEY);
-			if (flag)
+			if (shouldClose)
 			{
 				con.Close(false);
 				// Set to null so RetrieveByPKs below opens its own connection instead of using the
@@ -167,17 +166,17 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 
 	public static List<PlayerLoginBonuses> RetrieveAllWithoutCache(SQLiteConnection con = null)
 	{
-		bool flag = false;
+		bool shouldClose = false;
 		if (con == null)
 		{
 			con = DataBaseManager.Instance.GetConnection();
-			flag = true;
+			shouldClose = true;
 		}
-		SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "SELECT * FROM player_login_bonuses ORDER BY id ;");
-		List<PlayerLoginBonuses> playerLoginBonuses = EntityPeerBase<PlayerLoginBonuses>.FetchAll(sQLiteQuery);
-		sQLiteQuery.Release();
-		sQLiteQuery = null;
-		if (flag)
+		SQLiteQuery qr = new SQLiteQuery(con, "SELECT * FROM player_login_bonuses ORDER BY id ;");
+		List<PlayerLoginBonuses> playerLoginBonuses = EntityPeerBase<PlayerLoginBonuses>.FetchAll(qr);
+		qr.Release();
+		qr = null;
+		if (shouldClose)
 		{
 			con.Close(false);
 		}
@@ -186,11 +185,11 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 
 	public static void DoInsert(BasePlayerLoginBonuses obj, SQLiteConnection con = null)
 	{
-		bool flag = false;
+		bool shouldClose = false;
 		if (con == null)
 		{
 			con = DataBaseManager.Instance.GetConnection();
-			flag = true;
+			shouldClose = true;
 		}
 		// Transactions nest here under the caller's transaction when con was passed in; how
 		// nesting works depends on SQLiteConnection.
@@ -198,27 +197,27 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 		try
 		{
 			// Plain INSERT fails if the id already exists; DoUpsert replaces instead.
-			SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "INSERT INTO player_login_bonuses (id, player_id, login_bonus_id, received_count, created_at, updated_at) VALUES (?, ?, ?, ?, ?, ?)");
-			sQLiteQuery.Bind(obj.Id());
-			sQLiteQuery.Bind(obj.PlayerId());
-			sQLiteQuery.Bind(obj.LoginBonusId());
-			sQLiteQuery.Bind(obj.ReceivedCount());
-			sQLiteQuery.Bind(obj.CreatedAt());
-			sQLiteQuery.Bind(obj.UpdatedAt());
-			sQLiteQuery.Step();
-			sQLiteQuery.Release();
+			SQLiteQuery qr = new SQLiteQuery(con, "INSERT INTO player_login_bonuses (id, player_id, login_bonus_id, received_count, created_at, updated_at) VALUES (?, ?, ?, ?, ?, ?)");
+			qr.Bind(obj.Id());
+			qr.Bind(obj.PlayerId());
+			qr.Bind(obj.LoginBonusId());
+			qr.Bind(obj.ReceivedCount());
+			qr.Bind(obj.CreatedAt());
+			qr.Bind(obj.UpdatedAt());
+			qr.Step();
+			qr.Release();
 			con.Commit();
 		}
 		catch (Exception exception)
 		{
 			con.RollBack();
-			if (flag)
+			if (shouldClose)
 			{
 				con.Close(true);
 			}
 			throw exception;
 		}
-		if (flag)
+		if (shouldClose)
 		{
 			con.Close(false);
 		}
@@ -226,38 +225,38 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 
 	public static void DoUpdate(BasePlayerLoginBonuses obj, SQLiteConnection con = null)
 	{
-		bool flag = false;
+		bool shouldClose = false;
 		if (con == null)
 		{
 			con = DataBaseManager.Instance.GetConnection();
-			flag = true;
+			shouldClose = true;
 		}
 		con.BeginTransaction();
 		try
 		{
 			// Id is bound last because it fills the WHERE placeholder; the bind order must match
 			// the order of ? marks.
-			SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "UPDATE player_login_bonuses SET player_id = ?, login_bonus_id = ?, received_count = ?, created_at = ?, updated_at = ? WHERE id = ?");
-			sQLiteQuery.Bind(obj.PlayerId());
-			sQLiteQuery.Bind(obj.LoginBonusId());
-			sQLiteQuery.Bind(obj.ReceivedCount());
-			sQLiteQuery.Bind(obj.CreatedAt());
-			sQLiteQuery.Bind(obj.UpdatedAt());
-			sQLiteQuery.Bind(obj.Id());
-			sQLiteQuery.Step();
-			sQLiteQuery.Release();
+			SQLiteQuery qr = new SQLiteQuery(con, "UPDATE player_login_bonuses SET player_id = ?, login_bonus_id = ?, received_count = ?, created_at = ?, updated_at = ? WHERE id = ?");
+			qr.Bind(obj.PlayerId());
+			qr.Bind(obj.LoginBonusId());
+			qr.Bind(obj.ReceivedCount());
+			qr.Bind(obj.CreatedAt());
+			qr.Bind(obj.UpdatedAt());
+			qr.Bind(obj.Id());
+			qr.Step();
+			qr.Release();
 			con.Commit();
 		}
 		catch (Exception exception)
 		{
 			con.RollBack();
-			if (flag)
+			if (shouldClose)
 			{
 				con.Close(true);
 			}
 			throw exception;
 		}
-		if (flag)
+		if (shouldClose)
 		{
 			con.Close(false);
 		}
@@ -265,38 +264,38 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 
 	public static void DoUpsert(BasePlayerLoginBonuses obj, SQLiteConnection con = null)
 	{
-		bool flag = false;
+		bool shouldClose = false;
 		if (con == null)
 		{
 			con = DataBaseManager.Instance.GetConnection();
-			flag = true;
+			shouldClose = true;
 		}
 		con.BeginTransaction();
 		try
 		{
 			// INSERT OR REPLACE deletes any row whose id conflicts and inserts a new one, so
 			// columns not listed here would be lost.
-			SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "INSERT OR REPLACE INTO player_login_bonuses (id, player_id, login_bonus_id, received_count, created_at, updated_at) VALUES (?, ?, ?, ?, ?, ?)");
-			sQLiteQuery.Bind(obj.Id());
-			sQLiteQuery.Bind(obj.PlayerId());
-			sQLiteQuery.Bind(obj.LoginBonusId());
-			sQLiteQuery.Bind(obj.ReceivedCount());
-			sQLiteQuery.Bind(obj.CreatedAt());
-			sQLiteQuery.Bind(obj.UpdatedAt());
-			sQLiteQuery.Step();
-			sQLiteQuery.Release();
+			SQLiteQuery qr = new SQLiteQuery(con, "INSERT OR REPLACE INTO player_login_bonuses (id, player_id, login_bonus_id, received_count, created_at, updated_at) VALUES (?, ?, ?, ?, ?, ?)");
+			qr.Bind(obj.Id());
+			qr.Bind(obj.PlayerId());
+			qr.Bind(obj.LoginBonusId());
+			qr.Bind(obj.ReceivedCount());
+			qr.Bind(obj.CreatedAt());
+			qr.Bind(obj.UpdatedAt());
+			qr.Step();
+			qr.Release();
 			con.Commit();
 		}
 		catch (Exception exception)
 		{
 			con.RollBack();
-			if (flag)
+			if (shouldClose)
 			{
 				con.Close(true);
 			}
 			throw exception;
 		}
-		if (flag)
+		if (shouldClose)
 		{
 			con.Close(false);
 		}
@@ -311,55 +310,55 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 		// A null or empty objs does nothing and opens no connection.
 		if (objs != null && (int) objs.Length > 0)
 		{
-			bool flag = false;
+			bool shouldClose = false;
 			if (con == null)
 			{
 				con = DataBaseManager.Instance.GetConnection();
-				flag = true;
+				shouldClose = true;
 			}
 			con.BeginTransaction();
 			try
 			{
-				SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "DELETE FROM player_login_bonuses WHERE id = ?");
-				SQLiteQuery sQLiteQuery1 = new SQLiteQuery(con, "INSERT INTO player_login_bonuses (id, player_id, login_bonus_id, received_count, created_at, updated_at) VALUES (?, ?, ?, ?, ?, ?)");
+				SQLiteQuery deleteQr = new SQLiteQuery(con, "DELETE FROM player_login_bonuses WHERE id = ?");
+				SQLiteQuery upsertQr = new SQLiteQuery(con, "INSERT INTO player_login_bonuses (id, player_id, login_bonus_id, received_count, created_at, updated_at) VALUES (?, ?, ?, ?, ?, ?)");
 				for (int i = 0; i < (int) objs.Length; i++)
 				{
-					BasePlayerLoginBonuses basePlayerLoginBonuse = objs[i];
-					sQLiteQuery.Bind(basePlayerLoginBonuse.Id());
-					sQLiteQuery.Step();
+					BasePlayerLoginBonuses obj = objs[i];
+					deleteQr.Bind(obj.Id());
+					deleteQr.Step();
 					// Reset and ClearBindings let the prepared statements be reused on the next
 					// loop pass.
-					sQLiteQuery.Reset();
-					sQLiteQuery.ClearBindings();
-					sQLiteQuery1.Bind(basePlayerLoginBonuse.Id());
-					sQLiteQuery1.Bind(basePlayerLoginBonuse.PlayerId());
-					sQLiteQuery1.Bind(basePlayerLoginBonuse.LoginBonusId());
-					sQLiteQuery1.Bind(basePlayerLoginBonuse.ReceivedCount());
-					sQLiteQuery1.Bind(basePlayerLoginBonuse.CreatedAt());
-					sQLiteQuery1.Bind(basePlayerLoginBonuse.UpdatedAt());
-					sQLiteQuery1.Step();
-					sQLiteQuery1.Reset();
-					sQLiteQuery1.ClearBindings();
+					deleteQr.Reset();
+					deleteQr.ClearBindings();
+					upsertQr.Bind(obj.Id());
+					upsertQr.Bind(obj.PlayerId());
+					upsertQr.Bind(obj.LoginBonusId());
+					upsertQr.Bind(obj.ReceivedCount());
+					upsertQr.Bind(obj.CreatedAt());
+					upsertQr.Bind(obj.UpdatedAt());
+					upsertQr.Step();
+					upsertQr.Reset();
+					upsertQr.ClearBindings();
 					if (progless != null)
 					{
 						progless();
 					}
 				}
-				sQLiteQuery.Release();
-				sQLiteQuery1.Release();
+				deleteQr.Release();
+				upsertQr.Release();
 				// If any row fails, the whole batch rolls back, including rows already written.
 				con.Commit();
 			}
 			catch (Exception exception)
 			{
 				con.RollBack();
-				if (flag)
+				if (shouldClose)
 				{
 					con.Close(true);
 				}
 				throw exception;
 			}
-			if (flag)
+			if (shouldClose)
 			{
 				con.Close(false);
 			}
@@ -368,31 +367,31 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 
 	public static void DoDelete(BasePlayerLoginBonuses obj, SQLiteConnection con = null)
 	{
-		bool flag = false;
+		bool shouldClose = false;
 		if (con == null)
 		{
 			con = DataBaseManager.Instance.GetConnection();
-			flag = true;
+			shouldClose = true;
 		}
 		con.BeginTransaction();
 		try
 		{
-			SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "DELETE FROM player_login_bonuses WHERE id = ?");
-			sQLiteQuery.Bind(obj.Id());
-			sQLiteQuery.Step();
-			sQLiteQuery.Release();
+			SQLiteQuery qr = new SQLiteQuery(con, "DELETE FROM player_login_bonuses WHERE id = ?");
+			qr.Bind(obj.Id());
+			qr.Step();
+			qr.Release();
 			con.Commit();
 		}
 		catch (Exception exception)
 		{
 			con.RollBack();
-			if (flag)
+			if (shouldClose)
 			{
 				con.Close(true);
 			}
 			throw exception;
 		}
-		if (flag)
+		if (shouldClose)
 		{
 			con.Close(false);
 		}
@@ -403,30 +402,30 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 	/// </summary>
 	public static void DoDeleteAll(SQLiteConnection con = null)
 	{
-		bool flag = false;
+		bool shouldClose = false;
 		if (con == null)
 		{
 			con = DataBaseManager.Instance.GetConnection();
-			flag = true;
+			shouldClose = true;
 		}
 		con.BeginTransaction();
 		try
 		{
-			SQLiteQuery sQLiteQuery = new SQLiteQuery(con, "DELETE FROM player_login_bonuses");
-			sQLiteQuery.Step();
-			sQLiteQuery.Release();
+			SQLiteQuery qr = new SQLiteQuery(con, "DELETE FROM player_login_bonuses");
+			qr.Step();
+			qr.Release();
 			con.Commit();
 		}
 		catch (Exception exception)
 		{
 			con.RollBack();
-			if (flag)
+			if (shouldClose)
 			{
 				con.Close(true);
 			}
 			throw exception;
 		}
-		if (flag)
+		if (shouldClose)
 		{
 			con.Close(false);
 		}
