@@ -274,7 +274,6 @@ public class BasePlayerQuestStamps : IEntityBase {
 			// Cleared after either path so the next Save writes only after another setter changes
 			// a value.
 			this.isModified = false;
-			this.isAlreadyInSave = false;
 		}
 	}
 
