@@ -4,7 +4,7 @@ using UnityEngine;
 using GameServer;
 using Xunit;
 
-/// <summary>The debug menu's grants (DebugCtrl through the SRDebugger panel's SROptions), from the start (issue 13).</summary>
+/// <summary>The debug menu's grants (DebugCtrl through the SRDebugger panel's SROptions), from the start.</summary>
 public class DebugMenuJobsTests
 {
 	static MainCtrl Main { get { return UnityEngine.Object.FindObjectOfType<MainCtrl> (); } }

@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using GameServer;
 using Xunit;
 
-/// <summary>The start of a known player, the menu and the server's error answers, from the start (issues 10 and 13).</summary>
+/// <summary>The start of a known player, the menu and the server's error answers, from the start.</summary>
 public class StartMenuJobsTests
 {
 	[Fact]
