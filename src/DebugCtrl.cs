@@ -247,8 +247,8 @@ public class DebugCtrl : BasePageCtrl
 
         // プロローグ、バトルシナリオを見れた履歴を消す
         if (GUILayout.Button("チュートリアル突破履歴削除", o)) {
-            PlayerPrefs.DeleteKey("TutorialProloge");
-            PlayerPrefs.DeleteKey("BattleResultScenario");
+            PlayerPrefs.DeleteKey(TutorialPlayerPrefs.PLAYER_PREFS_KEY_TUTORIAL_PROLOGE);
+            PlayerPrefs.DeleteKey(TutorialPlayerPrefs.PLAYER_PREFS_KEY_BATTLE_RESULT_SCENARIO);
             PlayerPrefs.Save();
             ShowSuccessDialog();
         }
@@ -350,7 +350,7 @@ public class DebugCtrl : BasePageCtrl
             // at most 100 ids, skipping the one excluded id.
             ulong[] equipmentIds = BaseEquipmentsPeer
                 .RetrieveAll()
-                .Where((e) => e.Id() != 1000000000uL)
+                .Where((e) => e.Id() != Equipments.BARE_HAND_ID)
                 .Take(100).Select((e) => e.Id()).ToArray();
             ChangeMode(DebugMode.Processing);
 

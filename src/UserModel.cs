@@ -503,12 +503,12 @@ public class UserModel : BaseModel
             EquipmentInventory acc = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Accessory, accessoryNumber + 1);
             accessories.Add(acc);
         }
-        EquipmentInventory rf = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 1);
+        EquipmentInventory armor = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 1);
         PlayerUnitEquipments looksArmor = GetPlayerUnitEquipment(unit.Id(), Equipments.EquipmentType.Armor, 2);
         EquipmentInventory looksArmorInv = GetEquipmentInventory(unit.Id(), Equipments.EquipmentType.Armor, 2);
         ElementType highestElementType = unit.CharacterParameter.GetStatus(unit.Level()).HighestElementType;
 
-        return new UnitInfo(unit, weapon, subWeapon, accessories.ToArray(), rf, looksArmor, looksArmorInv,
+        return new UnitInfo(unit, weapon, subWeapon, accessories.ToArray(), armor, looksArmor, looksArmorInv,
                             GetOptionalEquippedInventories(), highestElementType);
     }
 
@@ -858,7 +858,7 @@ public class UserModel : BaseModel
                 var packer = new ObjectPacker();
                 var body = packer.Unpack<AccountsRefreshTokenBody>(response.Data);
                 Model.Api.SetToken(body.data, body.expires_at);
-                var masterDataVersion = response.GetFirstHeaderValue("X-MasterData-Version");
+                var masterDataVersion = response.GetFirstHeaderValue(ApiManager.MASTER_DATA_VERSION_HEADER_KEY);
                 onSuccess(masterDataVersion);
                 return;
             }
@@ -1020,7 +1020,7 @@ public class UserModel : BaseModel
     /// </summary>
     public void CheckFinishTutorial(string masterDataVersion, Action<bool> isFinishTutorial, Action<ApplicationStatus, Players> onEndService, Action<bool> onFailCallback)
     {
-        Model.Api.AddHeader(new ApiManager.RequestHeader { key = "X-MasterData-Version", value = masterDataVersion });
+        Model.Api.AddHeader(new ApiManager.RequestHeader { key = ApiManager.MASTER_DATA_VERSION_HEADER_KEY, value = masterDataVersion });
         Model.Api.Request(
             cond: new PlayersSelCond(),
             callback: (bool isSucceeded, bool isAppHandleError, HTTPResponse response) =>
@@ -1834,7 +1834,7 @@ public class UserModel : BaseModel
                 // The token from the transfer response is set before success is reported, so the
                 // next request authenticates as the transferred account.
                 Model.Api.SetToken(body.data, body.expires_at);
-                var masterDataVersion = response.GetFirstHeaderValue("X-MasterData-Version");
+                var masterDataVersion = response.GetFirstHeaderValue(ApiManager.MASTER_DATA_VERSION_HEADER_KEY);
                 successCallback(masterDataVersion);
             }
         );
@@ -1944,7 +1944,7 @@ public class UserModel : BaseModel
         EquipmentInventory accessory2 = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Accessory, 2);
         EquipmentInventory accessory3 = GetEquipmentInventory(playerUnit.Id(), Equipments.EquipmentType.Accessory, 3);
 
-        updatedEquipmentList.playerUnitId = (ulong)playerUnit.Id();
+        updatedEquipmentList.playerUnitId = playerUnit.Id();
         updatedEquipmentList.weaponId = (weapon == null || weapon.Id() == removedEquipmentInventory.Id()) ? null : (ulong?)weapon.Id();
         updatedEquipmentList.subWeaponId = (subWeapon == null || subWeapon.Id() == removedEquipmentInventory.Id()) ? null : (ulong?)subWeapon.Id();
         var accId1 = (accessory1 == null || accessory1.Id() == removedEquipmentInventory.Id()) ? null : (ulong?)accessory1.Id();
