@@ -595,7 +595,7 @@ public class BaseAccounts : IEntityBase
     }
 
     /// <summary>
-    /// Returns the column values as a string.
+    /// Returns the column values as a string, with the token and secret masked.
     /// </summary>
     /// <returns>
     /// string
@@ -603,11 +603,9 @@ public class BaseAccounts : IEntityBase
     public override string ToString()
     {
         return string.Format(
-            "id: {0}, uuid: {1}, token: {2}, secret: {3}, expires_at: {4}, authority: {5}, created_at: {6}, updated_at: {7}",
+            "id: {0}, uuid: {1}, token: ***, secret: ***, expires_at: {2}, authority: {3}, created_at: {4}, updated_at: {5}",
             this.id,
             this.uuid,
-            this.token,
-            this.secret,
             this.expires_at,
             this.authority,
             this.created_at,

@@ -337,6 +337,6 @@ public class BasePlayerLinkAccounts : IEntityBase
 	
 	public override string ToString()
 	{
-		return string.Format("id: {0}, player_id: {1}, link_type: {2}, token: {3}, password: {4}, player_platform: {5}, created_at: {6}, updated_at: {7}", id, player_id, link_type, token, password, player_platform, created_at, updated_at);
+		return string.Format("id: {0}, player_id: {1}, link_type: {2}, token: ***, password: ***, player_platform: {3}, created_at: {4}, updated_at: {5}", id, player_id, link_type, player_platform, created_at, updated_at);
 	}
 }

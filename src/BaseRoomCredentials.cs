@@ -448,8 +448,8 @@ public class BaseRoomCredentials : IEntityBase
 	public override string ToString()
 	{
 		return string.Format(
-					"id: {0}, room_id: {1}, player_id: {2}, token: {3}, expires_at: {4}, created_at: {5}, updated_at: {6}",
-					id, room_id, player_id, token, expires_at, created_at, updated_at);
+					"id: {0}, room_id: {1}, player_id: {2}, token: ***, expires_at: {3}, created_at: {4}, updated_at: {5}",
+					id, room_id, player_id, expires_at, created_at, updated_at);
 	}
 
 	protected bool isInDB;

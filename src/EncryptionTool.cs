@@ -168,8 +168,8 @@ public class EncryptionTool
 
     static Aes GetAES(string encryptSecretKey)
     {
-        // The AES instance is created once, and the key from the first call is kept for good. Any
-        // later call with a different encryptSecretKey still encrypts with the first key.
+        // The AES instance is created once; the key is set on every call, so each call uses its own
+        // encryptSecretKey.
         if (aesInstance == null)
         {
             aesInstance = new AesManaged();
@@ -177,10 +177,10 @@ public class EncryptionTool
             aesInstance.KeySize = AES_KEY_SIZE;
             aesInstance.Mode = CipherMode.CBC;
             aesInstance.Padding = PaddingMode.PKCS7;
-            // The UTF-8 bytes of the key must be exactly 16 bytes to match AES_KEY_SIZE of 128, or
-            // setting Key throws.
-            aesInstance.Key = System.Text.Encoding.UTF8.GetBytes(encryptSecretKey);
         }
+        // The UTF-8 bytes of the key must be exactly 16 bytes to match AES_KEY_SIZE of 128, or
+        // setting Key throws.
+        aesInstance.Key = System.Text.Encoding.UTF8.GetBytes(encryptSecretKey);
         return aesInstance;
     }
 }
