@@ -71,9 +71,15 @@ public class MstModel : BaseModel {
   private void MasterDataSync(BestHTTP.HTTPResponse response, string newVersion, Action<int> onUpdatingCallback, Action onCompleteCallback, Action<bool, Exception> onFailCallback) {
     int syncProgress = 13;
     new MainThreadTask<int>(onUpdatingCallback, syncProgress).Start();
-    // The connection is opened outside the try, so a failure here is not caught below and no fail
-    // callback is made.
-    var connection = DataBaseManager.Instance.GetConnection();
+    // The connection is opened before the try below, so a failure to open it is reported by its own
+    // catch, with nothing to roll back or close.
+    SQLiteConnection connection;
+    try {
+      connection = DataBaseManager.Instance.GetConnection();
+    } catch (Exception e) {
+      new MainThreadTask<bool, Exception>(onFailCallback, false, e).Start();
+      return;
+    }
     syncProgress += TIME_DB_CONNECTION;
     new MainThreadTask<int>(onUpdatingCallback, syncProgress).Start();
 
