@@ -61,6 +61,25 @@ public class ApiTests : IDisposable
 	}
 
 	[Fact]
+	public void AMasterDatabaseThatCannotBeOpenedReachesTheFailCallback ()
+	{
+		model.User.RegisterAccount (() => result = "registered", handled => result = "failed");
+		Assert.Equal ("registered", Wait ());
+		// A new manager with an empty pool, then a folder where its database file was.
+		DataBaseManager.Reset ();
+		Assert.NotNull (DataBaseManager.Instance);
+		File.Delete (SQLiteConf.EditableFilePath);
+		Directory.CreateDirectory (SQLiteConf.EditableFilePath);
+		try {
+			model.Mst.StartMasterDataSync (progress => { }, () => result = "synced", (handled, e) => result = "failed " + handled + " " + e.Message);
+			Assert.StartsWith ("failed False SQLite open failed", Wait ());
+		} finally {
+			Directory.Delete (SQLiteConf.EditableFilePath);
+			DataBaseManager.Reset ();
+		}
+	}
+
+	[Fact]
 	public void A403RefreshesTheTokenOnceAndResends ()
 	{
 		NewPlayer ();
