@@ -224,7 +224,7 @@ public class DZCache
             // passed on, so the worker writes them to disk.
             HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Get, true, true, (req, response) =>
             {
-                if (response.IsSuccess)
+                if (response != null && response.IsSuccess)
                 {
                     Texture2D tex = new Texture2D(0, 0, TextureFormat.ARGB32, false);
                     tex.LoadImage(response.Data);
