@@ -227,4 +227,34 @@ public class ShopJobsTests
 			Assert.Contains ("label goldLabel: DIC_GOLD_FORMAT1 99000\n", gacha);
 		}
 	}
+
+	[Fact]
+	public void ABannerImageWhoseServerDoesNotAnswerShowsItsTitleInstead ()
+	{
+		using (var server = GameServer.Server.Start (0)) {
+			// a port where nothing listens serves the static images
+			var listener = new System.Net.Sockets.TcpListener (System.Net.IPAddress.Loopback, 0);
+			listener.Start ();
+			var deadPort = ((System.Net.IPEndPoint) listener.LocalEndpoint).Port;
+			listener.Stop ();
+			var account = server.State.Accounts [0];
+			account.Uuid = "shop-banner-down-device";
+			var main = TestData.OpenMainScene ("shop-banner-down", server.Port, () => {
+				PlayerPrefs.SetString ("PP_ACCOUNT_UUID_KEY", account.Uuid);
+				PlayerPrefs.SetInt ("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
+				var config = System.IO.Path.Combine (Application.streamingAssetsPath, "AppConfig.json");
+				System.IO.File.WriteAllText (config, System.IO.File.ReadAllText (config).Replace ("127.0.0.1:" + server.Port + "/static/", "127.0.0.1:" + deadPort + "/static/"));
+			});
+			var logged = "";
+			Application.logMessageReceived += (text, trace, type) => logged += type + " ";
+			TestData.Run ("event TitleGameStartClick");
+			TestData.RunUntil (() => main.ActiveCtrlType == typeof (HomeCtrl) && main.IsNoLock ());
+
+			// the failed download reaches the banner as no image: its cell shows the news' badge and title
+			TestData.RunUntil (() => GameObject.Find ("0/cellLabel")?.GetComponent<UILabel> ().text == "サービス開始のお知らせ");
+			Assert.Contains ("button 0\n  label badgeLabel: DIC_NEWS_BADGE_GACHA\n  label cellLabel: サービス開始のお知らせ\n", TestData.Run ("show"));
+			Assert.Null (GameObject.Find ("0/cellTexture"));
+			Assert.DoesNotContain ("Exception", logged);
+		}
+	}
 }
