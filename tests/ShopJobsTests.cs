@@ -237,18 +237,12 @@ public class ShopJobsTests
 			listener.Start ();
 			var deadPort = ((System.Net.IPEndPoint) listener.LocalEndpoint).Port;
 			listener.Stop ();
-			var account = server.State.Accounts [0];
-			account.Uuid = "shop-banner-down-device";
-			var main = TestData.OpenMainScene ("shop-banner-down", server.Port, () => {
-				PlayerPrefs.SetString ("PP_ACCOUNT_UUID_KEY", account.Uuid);
-				PlayerPrefs.SetInt ("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
+			var logged = "";
+			TestData.StartAtHome (server, "shop-banner-down", () => {
 				var config = System.IO.Path.Combine (Application.streamingAssetsPath, "AppConfig.json");
 				System.IO.File.WriteAllText (config, System.IO.File.ReadAllText (config).Replace ("127.0.0.1:" + server.Port + "/static/", "127.0.0.1:" + deadPort + "/static/"));
+				Application.logMessageReceived += (text, trace, type) => logged += type + " ";
 			});
-			var logged = "";
-			Application.logMessageReceived += (text, trace, type) => logged += type + " ";
-			TestData.Run ("event TitleGameStartClick");
-			TestData.RunUntil (() => main.ActiveCtrlType == typeof (HomeCtrl) && main.IsNoLock ());
 
 			// the failed download reaches the banner as no image: its cell shows the news' badge and title
 			TestData.RunUntil (() => GameObject.Find ("0/cellLabel")?.GetComponent<UILabel> ().text == "サービス開始のお知らせ");

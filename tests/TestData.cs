@@ -41,14 +41,17 @@ static class TestData
 	}
 
 	/// <summary>The start on a device that a player of the server has used (past the tutorial and the user policy): the
-	/// title page is tapped through until home is up.</summary>
-	public static MainCtrl StartAtHome (GameServer.Server server, string name)
+	/// title page is tapped through until home is up. <paramref name="device"/> sets up the device further before the start.</summary>
+	public static MainCtrl StartAtHome (GameServer.Server server, string name, Action device = null)
 	{
 		var account = server.State.Accounts [0];
 		account.Uuid = name + "-device";
 		var main = OpenMainScene (name, server.Port, () => {
 			PlayerPrefs.SetString ("PP_ACCOUNT_UUID_KEY", account.Uuid);
 			PlayerPrefs.SetInt ("AGREED_USER_POLICY_VERSION", StylishVersion.USER_POLICY_VERSION);
+			if (device != null) {
+				device ();
+			}
 		});
 		Run ("event TitleGameStartClick");
 		RunUntil (() => main.ActiveCtrlType == typeof (HomeCtrl) && main.IsNoLock ());
