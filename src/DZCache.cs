@@ -310,12 +310,19 @@ public class DZCache
 
                     // memory cache
                     MemoryCache memoryCache;
-                    // The dictionary is read and written here without memRWLock, so the worker's
-                    // updates are not excluded from readers in GetFromMemory.
-                    if (!this.memoryCacheDict.TryGetValue(fileName, out memoryCache) || !memoryCache.IsValidVersion(inVersion))
+                    // The worker writes the dictionary under memRWLock, as GetFromMemory and the flush read and clear it.
+                    this.memRWLock.EnterWriteLock();
+                    try
                     {
-                        memoryCache = new MemoryCache(fileName, inVersion, tex, fileSize);
-                        this.memoryCacheDict[fileName] = memoryCache;
+                        if (!this.memoryCacheDict.TryGetValue(fileName, out memoryCache) || !memoryCache.IsValidVersion(inVersion))
+                        {
+                            memoryCache = new MemoryCache(fileName, inVersion, tex, fileSize);
+                            this.memoryCacheDict[fileName] = memoryCache;
+                        }
+                    }
+                    finally
+                    {
+                        this.memRWLock.ExitWriteLock();
                     }
                     memoryCache.UpdateLastMsec();
 
@@ -393,13 +400,21 @@ public class DZCache
                         // 100 and sizes 60, 50, 10, the last two are removed.
                         var list = from entry in memoryCacheDict orderby entry.Value.LastMsec descending select entry;
                         long totalSize = 0;
-                        foreach (var entry in list)
+                        this.memRWLock.EnterReadLock();
+                        try
                         {
-                            totalSize += entry.Value.FileSize;
-                            if (totalSize > this.MemoryLimitSize)
+                            foreach (var entry in list)
                             {
-                                tempRemoveMemeoryKeys.Add(entry.Key);
+                                totalSize += entry.Value.FileSize;
+                                if (totalSize > this.MemoryLimitSize)
+                                {
+                                    tempRemoveMemeoryKeys.Add(entry.Key);
+                                }
                             }
+                        }
+                        finally
+                        {
+                            this.memRWLock.ExitReadLock();
                         }
                         if (tempRemoveMemeoryKeys.Count > 0)
                         {

@@ -2,6 +2,6 @@
 /// <summary>
 /// Adds nothing to its base class.
 /// </summary>
-public class EventChapters : BaseEventChapters
+public partial class EventChapters : BaseEventChapters
 {
 }

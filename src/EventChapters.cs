@@ -1,6 +1,6 @@
 using System;
 
-public class EventChapters : BaseEventChapters
+public partial class EventChapters : BaseEventChapters
 {
 	// 各曜日特殊対応が必要になる可能性があるのでenum定義
 	public enum EventTypeKindList

@@ -104,12 +104,19 @@ public sealed class MainThreadTaskRunner : MonoBehaviour
 	        if( taskQueue.Count > 0 )
 	        {
 	            // The queue is copied and emptied before any task runs, so one frame runs only the
-	            // tasks present at that moment.
+	            // tasks present at that moment; a task that throws is logged and the rest still run.
 	            MainThreadTaskBase[] taskBases = taskQueue.ToArray();
 	            taskQueue.Clear();
 	            foreach( MainThreadTaskBase baseClass in taskBases )
 	            {
-	                baseClass.Run();
+	                try
+	                {
+	                    baseClass.Run();
+	                }
+	                catch( Exception err )
+	                {
+	                    Debug.LogException( err );
+	                }
 	            }
 	        }
 		}

@@ -20,12 +20,13 @@ public class RankingInfo
 
 	/// <summary>
 	/// Single-board overload. Without a clan id, no clan score can be marked as the player's own.
+	/// A missing (null) board is taken as an empty one, here and in the list overload.
 	/// </summary>
 	public RankingInfo(RankingBody.Score[] topScores, RankingBody.Score[] selfScores, ulong aggregatedAt, ulong? playerId = null)
 		: this()
 	{
-		TopScoresList.Add(topScores.Select(score => new Score(score, playerId)).ToArray());
-		SelfScoresList.Add(selfScores.Select(score => new Score(score, playerId)).ToArray());
+		TopScoresList.Add((topScores ?? new RankingBody.Score[0]).Select(score => new Score(score, playerId)).ToArray());
+		SelfScoresList.Add((selfScores ?? new RankingBody.Score[0]).Select(score => new Score(score, playerId)).ToArray());
 
 		AggregatedAt = aggregatedAt;
 	}
@@ -35,11 +36,11 @@ public class RankingInfo
 	{
 		foreach(var topScores in topScoresList)
 		{
-			TopScoresList.Add(topScores.Select(score => new Score(score, playerId, clanId)).ToArray());
+			TopScoresList.Add((topScores ?? new RankingBody.Score[0]).Select(score => new Score(score, playerId, clanId)).ToArray());
 		}
 		foreach (var selfScores in selfScoresList)
 		{
-			SelfScoresList.Add(selfScores.Select(score => new Score(score, playerId, clanId)).ToArray());
+			SelfScoresList.Add((selfScores ?? new RankingBody.Score[0]).Select(score => new Score(score, playerId, clanId)).ToArray());
 		}
 
 		AggregatedAt = aggregatedAt;

@@ -15,6 +15,8 @@ public class MainThreadTaskRunnerTests
 		var ran = new List<string> ();
 		var worker = new Thread (() => {
 			new MainThreadTask<string, int> ((s, id) => ran.Add (s + id), "a", Environment.CurrentManagedThreadId == mainThread ? 0 : 1).Start ();
+			// a task that throws doesn't take the rest of its frame's batch with it
+			new MainThreadTask (() => throw new InvalidOperationException ("task")).Start ();
 			new MainThreadTask (() => ran.Add ("b" + (Environment.CurrentManagedThreadId == mainThread ? "main" : "worker"))).Start ();
 		});
 		worker.Start ();
