@@ -414,6 +414,7 @@ public class BaseAccounts : IEntityBase
             // Set before Commit; a failing commit leaves the object marked deleted although the
             // row was rolled back.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Accounts>(this.id);
 
             con.Commit();
         }

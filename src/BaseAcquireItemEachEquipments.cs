@@ -134,6 +134,7 @@ public class BaseAcquireItemEachEquipments : IEntityBase
       BaseAcquireItemEachEquipmentsPeer.DoDelete(this, con);
       // The deleted flag is set before the commit, so it stays true even if the commit throws.
       isDeleted = true;
+      EntityCache.RemoveEntityForKey<AcquireItemEachEquipments>(id);
       con.Commit();
     } catch (Exception e) {
       con.RollBack();

@@ -85,6 +85,7 @@ public class BaseAcquireItemEachRarityAndElements : IEntityBase
 			// even though the rollback restores the row.
 			BaseAcquireItemEachRarityAndElementsPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<AcquireItemEachRarityAndElements>(id);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();

@@ -103,7 +103,7 @@ public class BaseAcquireItemEachRarityAndElementsPeer : EntityPeerBase<AcquireIt
 	
 	public static List<AcquireItemEachRarityAndElements> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The cached id list is never cleared here. Rows inserted or deleted after the first call
+		// The cached id list is never cleared here. Rows inserted after the first call
 		// do not show up until that cache entry is removed.
 		UInt64[] pks = EntityCache.PrimaryKeyArrayForKey<AcquireItemEachRarityAndElements>(RETRIEVE_ALL_CACHE_KEY);
 		if ( pks == null) {

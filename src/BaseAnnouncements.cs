@@ -111,6 +111,7 @@ public class BaseAnnouncements : IEntityBase
 		try {
 			BaseAnnouncementsPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<Announcements>(id);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();

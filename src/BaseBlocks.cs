@@ -114,6 +114,7 @@ public class BaseBlocks : IEntityBase {
         try {
             BaseBlocksPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Blocks>(this.id);
             con.Commit();
         }
         catch (Exception e)

@@ -157,6 +157,7 @@ public class BaseCampaignPresents : IEntityBase
         {
             BaseCampaignPresentsPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<CampaignPresents>(this.id);
             con.Commit();
         }
         catch (Exception e)

@@ -214,6 +214,7 @@ public class BaseCampaigns : IEntityBase
         {
             BaseCampaignsPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Campaigns>(this.id);
             con.Commit();
         }
         catch (Exception e)

@@ -247,6 +247,7 @@ public class BaseChapters : IEntityBase {
 			// transaction.
 			BaseChaptersPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Chapters>(this.id);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();

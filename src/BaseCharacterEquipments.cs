@@ -157,6 +157,7 @@ public class BaseCharacterEquipments : IEntityBase {
 
 			// we only flag it deleted after it has been deleted from database
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<CharacterEquipments>(this.id);
 		
 			// commit the transaction
 			con.Commit();

@@ -154,6 +154,7 @@ public class BaseCharacterGachas : IEntityBase {
 
 			// we only flag it deleted after it has been deleted from database
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<CharacterGachas>(this.id);
 		
 			// commit the transaction
 			con.Commit();

@@ -692,6 +692,7 @@ public class BaseCharacterParameters : IEntityBase
 			BaseCharacterParametersPeer.DoDelete(this, con);
 			// The flag is set before commit, inside the try block.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<CharacterParameters>(id);
 			con.Commit ();
 		}
 		catch( Exception e )

@@ -226,6 +226,7 @@ public class BaseCharacters : IEntityBase
       BaseCharactersPeer.DoDelete(this, con);
       // Set only after DoDelete returned, so a failed delete leaves the object savable.
       isDeleted = true;
+      EntityCache.RemoveEntityForKey<Characters>(id);
       con.Commit();
     }
     catch (Exception e) {

@@ -244,6 +244,7 @@ public class BaseClientAssetBundleVersions : IEntityBase
 		{
 		    BaseClientAssetBundleVersionsPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<ClientAssetBundleVersions>(id);
 			con.Commit();
 		}
 		catch(Exception e)

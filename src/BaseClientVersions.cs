@@ -144,6 +144,7 @@ public class BaseClientVersions : IEntityBase {
 			// Marked deleted before Commit, so a failing Commit leaves the flag set even though
 			// the row was rolled back.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<ClientVersions>(this.id);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();

@@ -157,6 +157,7 @@ public class BaseContinueLogs : IEntityBase {
 			BaseContinueLogsPeer.DoDelete (this, con);
 			// The deleted flag is set before Commit succeeds.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<ContinueLogs>(this.id);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();

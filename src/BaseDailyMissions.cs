@@ -74,6 +74,7 @@ public class BaseDailyMissions : IEntityBase
 		try {
 			BaseDailyMissionsPeer.DoDelete(this, con);			
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<DailyMissions>(this.id);
 			
 			con.Commit();
 		} catch(Exception ex) {

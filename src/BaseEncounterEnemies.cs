@@ -187,6 +187,7 @@ public class BaseEncounterEnemies : IEntityBase
 			BaseEncounterEnemiesPeer.DoDelete(this, con);
 			// The flag is set before Commit, so it stays true even if Commit throws.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<EncounterEnemies>(this.id);
 			con.Commit();
 
 		}

@@ -166,6 +166,7 @@ public class BaseEnemies : IEntityBase
 			BaseEnemiesPeer.DoDelete(this, con);
 			// The deleted flag is set before Commit, so it stays true even if Commit throws.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Enemies>(this.id);
 			con.Commit();
 
 		}

@@ -219,6 +219,7 @@ public class BaseEnemyCharacters : IEntityBase{
 			// The flag is set before commit, so a failing commit leaves the object marked deleted
 			// though its row was rolled back.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<EnemyCharacters>(id);
 
 			con.Commit();
 		}

@@ -271,6 +271,7 @@ public class BaseEnemyDrops : IEntityBase{
 			// The flag is set before commit, so a failing commit leaves it set although the row
 			// still exists.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<EnemyDrops>(id);
 
 			con.Commit();
 		}

@@ -200,6 +200,7 @@ public class BaseEnemyUnitOptionalParameters : IEntityBase {
 		BaseEnemyUnitOptionalParametersPeer.DoDelete(this, con);
 		
 		isDeleted = true;
+		EntityCache.RemoveEntityForKey<EnemyUnitOptionalParameters>(id);
 
 
 

@@ -153,6 +153,7 @@ public class BaseEnemyUnits : IEntityBase
             // Set before Commit, so if Commit throws the flag stays true even though the
             // transaction is rolled back.
             isDeleted = true;
+            EntityCache.RemoveEntityForKey<EnemyUnits>(id);
             con.Commit();
         }
         catch (Exception e)

@@ -104,7 +104,7 @@ public class BaseEnemyUnitsPeer : EntityPeerBase<EnemyUnits>
     /// <returns>An array containing all records matching criteria.</returns>
     public static System.Collections.Generic.List<EnemyUnits> RetrieveAll(SQLiteConnection con = null)
     {
-        // Only the list of ids is cached under RETRIEVE_ALL_CACHE_KEY; rows added or deleted later
+        // Only the list of ids is cached under RETRIEVE_ALL_CACHE_KEY; rows added later
         // are not reflected until that entry changes.
         var pks = EntityCache.PrimaryKeyArrayForKey<EnemyUnits>(RETRIEVE_ALL_CACHE_KEY);
         if (pks == null)

@@ -72,6 +72,7 @@ public class BaseEquipmentGachas : IEntityBase
             // Set before Commit, so a failed commit leaves the object flagged deleted even though
             // the row remains.
             isDeleted = true;
+            EntityCache.RemoveEntityForKey<EquipmentGachas>(id);
             con.Commit();
         }
         catch (Exception e)

@@ -216,8 +216,8 @@ public class BaseEquipmentInventory : IEntityBase
     }
 
     /// <summary>
-    /// Only this object's isDeleted flag is set, and only once the delete has succeeded. A second
-    /// call throws. The row's id must already be set.
+    /// Only this object's isDeleted flag is set and its cache entry evicted, and only once the
+    /// delete has succeeded. A second call throws. The row's id must already be set.
     /// </summary>
     public void Delete(SQLiteConnection con = null)
     {
@@ -237,6 +237,7 @@ public class BaseEquipmentInventory : IEntityBase
         {
             BaseEquipmentInventoryPeer.DoDelete(this, con);
             isDeleted = true;
+            EntityCache.RemoveEntityForKey<EquipmentInventory>(id);
             con.Commit();
         }
         catch (Exception ex)

@@ -562,6 +562,7 @@ public class BaseEquipmentParameters : IEntityBase
 			// Set before Commit: a later failure in Commit still reaches the catch, but isDeleted
 			// stays true and the object can no longer be saved or deleted.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<EquipmentParameters>(id);
 
 			con.Commit();
 		} 

@@ -125,7 +125,7 @@ public class BaseEquipmentParametersPeer : EntityPeerBase<EquipmentParameters>
 	public static List<EquipmentParameters> RetrieveAll(SQLiteConnection con = null) 
 	{
 		// The list of all ids is cached under RETRIEVE_ALL_CACHE_KEY and is not refreshed here, so
-		// rows inserted or deleted after the first call are not reflected until that cache entry
+		// rows inserted after the first call are not reflected until that cache entry
 		// is cleared elsewhere.
 		ulong[] pks = EntityCache.PrimaryKeyArrayForKey<EquipmentParameters>(RETRIEVE_ALL_CACHE_KEY);
 		if (pks == null)

@@ -544,6 +544,7 @@ public class BaseEquipments : IEntityBase
 			try {
 				BaseEquipmentsPeer.DoDelete(this, con);
 				this.isDeleted = true;
+				EntityCache.RemoveEntityForKey<Equipments>(this.id);
 				con.Commit ();
 			} catch (Exception e) {
 				con.RollBack ();

@@ -103,8 +103,8 @@ public class BaseEquipmentsPeer : EntityPeerBase<Equipments>
 	}
 
 	/// <summary>
-	/// The id list is cached under RETRIEVE_ALL_CACHE_KEY after the first call. Rows inserted or
-	/// deleted later are not reflected until that cache entry is cleared.
+	/// The id list is cached under RETRIEVE_ALL_CACHE_KEY after the first call. Rows inserted
+	/// later are not reflected until that cache entry is cleared.
 	/// </summary>
 	public static List<Equipments> RetrieveAll(SQLiteConnection con = null)
 	{

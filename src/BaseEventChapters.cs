@@ -224,6 +224,7 @@ public void SetUpdatedAt(DateTime v)
             // The flag is set before Commit, so a failed commit still leaves the object marked
             // deleted and a retry throws.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<EventChapters>(this.id);
             con.Commit();
         }
         catch (Exception e)

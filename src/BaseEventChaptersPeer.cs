@@ -114,7 +114,7 @@ public class BaseEventChaptersPeer : EntityPeerBase<EventChapters>
     }
     public static List<EventChapters> RetrieveAll(SQLiteConnection con = null)
     {
-        // The id list is cached under a shared key. Rows inserted or deleted after that are not
+        // The id list is cached under a shared key. Rows inserted after that are not
         // reflected until that cache entry changes.
         ulong[] pks = EntityCache.PrimaryKeyArrayForKey<EventChapters>(RETRIEVE_ALL_CACHE_KEY);
         if (pks == null)

@@ -226,6 +226,7 @@ public void SetUpdatedAt(DateTime v)
             // The flag is set before Commit, so a failed commit still leaves the object marked
             // deleted.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<EventGachas>(this.id);
             con.Commit();
         }
         catch (Exception e)

@@ -112,6 +112,7 @@ public class BaseEvolutionRequirements : IEntityBase
 			BaseEvolutionRequirementsPeer.DoDelete(this, con);
 			// Set before Commit, so if Commit throws the object still counts as deleted.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<EvolutionRequirements>(id);
 			con.Commit();
 		}
 		catch (Exception e)

@@ -92,6 +92,7 @@ public class BaseEvolutionTypes : IEntityBase
 			// Marked deleted before Commit, so a commit failure still leaves the object frozen
 			// against Save.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<EvolutionTypes>(id);
 			con.Commit();
 		}
 		catch (Exception e)

@@ -143,6 +143,7 @@ public class BaseFollows : IEntityBase
             // isDeleted is set before Commit. If Commit throws, the flag stays true even though
             // the delete was rolled back.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Follows>(this.id);
             con.Commit();
         }
         catch(Exception x)

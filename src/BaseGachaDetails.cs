@@ -141,6 +141,7 @@ public class BaseGachaDetails : IEntityBase
             // The flag is set before Commit. A failed commit leaves it true even after the
             // rollback.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<GachaDetails>(this.id);
             con.Commit();
         }
         catch(Exception x)

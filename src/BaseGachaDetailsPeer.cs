@@ -133,7 +133,7 @@ public class BaseGachaDetailsPeer : EntityPeerBase<GachaDetails>
 
     /// <summary>
     /// The id list is cached under RETRIEVE_ALL_CACHE_KEY on the first call, and later calls
-    /// rebuild the list from that cached id array. Rows inserted or deleted after that call are not
+    /// rebuild the list from that cached id array. Rows inserted after that call are not
     /// seen here.
     /// </summary>
     public static List<GachaDetails> RetrieveAll(SQLiteConnection con = null)

@@ -206,6 +206,7 @@ public class BaseGachaFeatures : IEntityBase
         {
             BaseGachaFeaturesPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<GachaFeatures>(this.id);
             con.Commit();
         }
         catch (Exception e)

@@ -126,7 +126,7 @@ public class BaseGachaFeaturesPeer : EntityPeerBase<GachaFeatures>
 
     /// <summary>
     /// The id list is cached once under RETRIEVE_ALL_CACHE_KEY, and nothing in these write methods
-    /// refreshes it, so rows added or removed later are not reflected here.
+    /// refreshes it, so rows added later are not reflected here.
     /// </summary>
     public static List<GachaFeatures> RetrieveAll(SQLiteConnection con = null)
     {

@@ -214,6 +214,7 @@ public class BaseGachaGroupRates : IEntityBase
 			try {
 					BaseGachaGroupRatesPeer.DoDelete (this, con);
 					this.isDeleted = true;
+					EntityCache.RemoveEntityForKey<GachaGroupRates>(this.id);
 					con.Commit ();
 			} catch (Exception e) {
 					con.RollBack ();

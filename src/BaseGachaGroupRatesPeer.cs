@@ -10,7 +10,7 @@ public class BaseGachaGroupRatesPeer : EntityPeerBase<GachaGroupRates>
 		public static GachaGroupRates RetrieveByPK (ulong pk, SQLiteConnection con = null)
 		{
 				// Cache is checked first; a cached entity is returned even if the row has since
-				// changed or been deleted.
+				// changed or been deleted other than through Delete.
 				var e = EntityCache.EntityForKey<GachaGroupRates> (pk);
 				if (e == null) {
 						e = RetrieveByPKWithoutCache (pk, con);
@@ -107,7 +107,7 @@ public class BaseGachaGroupRatesPeer : EntityPeerBase<GachaGroupRates>
 
 		public static List<GachaGroupRates> RetrieveAll (SQLiteConnection con = null)
 		{
-				// Caches the id list rather than the rows; later inserts or deletes are not seen
+				// Caches the id list rather than the rows; later inserts are not seen
 				// until this key is replaced.
 				var pks = EntityCache.PrimaryKeyArrayForKey<GachaGroupRates> (RETRIEVE_ALL_CACHE_KEY);
 				if (pks == null) {

@@ -169,6 +169,7 @@ public class BaseGachaItemEachCharacters : IEntityBase
 			try {
 					BaseGachaItemEachCharactersPeer.DoDelete (this, con);
 					this.isDeleted = true;
+					EntityCache.RemoveEntityForKey<GachaItemEachCharacters>(this.id);
 					con.Commit ();
 			} catch (Exception e) {
 					con.RollBack ();

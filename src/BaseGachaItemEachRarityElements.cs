@@ -73,6 +73,7 @@ public class BaseGachaItemEachRarityElements : IEntityBase {
 			// still usable.
 			BaseGachaItemEachRarityElementsPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<GachaItemEachRarityElements>(id);
 			con.Commit();
 		}
 		catch(Exception e)

@@ -151,6 +151,7 @@ public class BaseGachaTickets: IEntityBase
 			// even though the row was rolled back.
 			BaseGachaTicketsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<GachaTickets>(this.id);
 			con.Commit();
 		}
 		catch (Exception ex)

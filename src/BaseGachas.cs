@@ -314,6 +314,7 @@ public class BaseGachas: IEntityBase
 		{
 			BaseGachasPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Gachas>(this.id);
 			con.Commit();
 		}
 		catch (Exception ex)

@@ -151,6 +151,7 @@ public class BaseGambits : IEntityBase {
 			// The flag is set before the commit, so if Commit throws, the object is still marked
 			// deleted even though the delete was rolled back.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Gambits>(this.id);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();

@@ -131,6 +131,7 @@ public class BaseGoogleDeveloperPayloads : IEntityBase {
 			// row was rolled back.
 			BaseGoogleDeveloperPayloadsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<GoogleDeveloperPayloads>(this.id);
 			con.Commit();
 		} catch (System.Exception ex) {
 			con.RollBack();

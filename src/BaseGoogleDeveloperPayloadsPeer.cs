@@ -109,7 +109,7 @@ public class BaseGoogleDeveloperPayloadsPeer : EntityPeerBase<GoogleDeveloperPay
 	}
 	
 	public static List<GoogleDeveloperPayloads> RetrieveAll(SQLiteConnection con = null) {
-		// The id list is cached under one key; rows inserted or deleted later are not seen until
+		// The id list is cached under one key; rows inserted later are not seen until
 		// that cache entry changes.
 		ulong[] pks = EntityCache.PrimaryKeyArrayForKey<GoogleDeveloperPayloads>(RETRIEVE_ALL_CACHE_KEY);
 		if (pks == null) {

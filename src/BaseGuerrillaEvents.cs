@@ -136,6 +136,7 @@ public class BaseGuerrillaEvents : IEntityBase {
 			// was rolled back.
 			BaseGuerrillaEventsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<GuerrillaEvents>(this.id);
 			con.Commit();
 		} catch (System.Exception ex) {
 			con.RollBack();

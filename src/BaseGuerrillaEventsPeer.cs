@@ -126,7 +126,7 @@ public class BaseGuerrillaEventsPeer : EntityPeerBase<GuerrillaEvents>
 		public static List<GuerrillaEvents> RetrieveAll (SQLiteConnection con = null)
 		{
 				// The full key list is cached under RETRIEVE_ALL_CACHE_KEY. After the first call,
-				// rows inserted or deleted elsewhere are not seen until that entry is cleared.
+				// rows inserted elsewhere are not seen until that entry is cleared.
 				ulong[] cachedPks = EntityCache.PrimaryKeyArrayForKey<GuerrillaEvents> (RETRIEVE_ALL_CACHE_KEY);
 
 				if (cachedPks == null) {

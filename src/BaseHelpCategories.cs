@@ -137,6 +137,7 @@ public class BaseHelpCategories : IEntityBase
 						// isDeleted is set before Commit, so if Commit throws, the flag stays true
 						// even though the row was rolled back.
 						this.isDeleted = true;
+						EntityCache.RemoveEntityForKey<HelpCategories>(this.id);
 						
 						con.Commit ();
 				} catch (Exception e) {

@@ -173,6 +173,7 @@ public class BaseHelps : IEntityBase
 						// The flag is set before Commit, so a failed commit leaves the object
 						// marked deleted although the row remains.
 						this.isDeleted = true;
+						EntityCache.RemoveEntityForKey<Helps>(this.id);
 						
 						con.Commit ();
 				} catch (Exception e) {

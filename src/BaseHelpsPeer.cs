@@ -153,7 +153,7 @@ public class BaseHelpsPeer : EntityPeerBase<Helps>
     /// <returns>Returns a List< Helps> with all of the Helpses</returns>
     public static List<Helps> RetrieveAll(SQLiteConnection con = null)
     {
-        // The list of all ids is cached separately from the rows, so rows inserted or deleted
+        // The list of all ids is cached separately from the rows, so rows inserted
         // after the first call are not reflected until that cache entry is replaced.
         var pks = EntityCache.PrimaryKeyArrayForKey<Helps> (RETRIEVE_ALL_CACHE_KEY);
         if(pks == null)

@@ -183,6 +183,7 @@ public class BaseItemEvolutionRequirements : IEntityBase
             // The flag is set before Commit. If Commit throws, the flag stays true even though the
             // row is rolled back.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<ItemEvolutionRequirements>(this.id);
             con.Commit();
         }
         catch(Exception e)

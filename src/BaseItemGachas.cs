@@ -181,6 +181,7 @@ public class BaseItemGachas : IEntityBase
             // The flag is set before Commit, so a failed commit leaves it true while the row is
             // restored.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<ItemGachas>(this.id);
             con.Commit();
         }
         catch(Exception e)

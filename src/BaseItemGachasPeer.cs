@@ -133,8 +133,8 @@ public class BaseItemGachasPeer : EntityPeerBase<ItemGachas>
     }
 
     /// <summary>
-    /// The id list for the whole table is cached under RETRIEVE_ALL_CACHE_KEY, so rows added or
-    /// removed afterwards are not seen until that cached entry is replaced.
+    /// The id list for the whole table is cached under RETRIEVE_ALL_CACHE_KEY, so rows added
+    /// afterwards are not seen until that cached entry is replaced.
     /// </summary>
     public static List<ItemGachas> RetrieveAll(SQLiteConnection con = null)
     {

@@ -66,6 +66,7 @@ public class BaseItemInventory : IEntityBase
         {
             BaseItemInventoryPeer.DoDelete(this, con: con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<ItemInventory>(this.id);
 
             con.Commit();
         } catch (Exception e) {

@@ -128,7 +128,7 @@ public class BaseItemInventoryPeer : EntityPeerBase<ItemInventory>
     }
 
     /// <summary>
-    /// After the first call the cached id list is reused, so later inserts or deletes are not
+    /// After the first call the cached id list is reused, so later inserts are not
     /// reflected until that key is reset.
     /// </summary>
     public static List<ItemInventory> RetrieveAll(SQLiteConnection con = null)

@@ -77,6 +77,7 @@ public class BaseItems : IEntityBase
         {
             BaseItemsPeer.DoDelete(this, con: con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Items>(this.id);
 
             con.Commit();
         } catch (Exception e) {

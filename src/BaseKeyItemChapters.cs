@@ -128,6 +128,7 @@ public class BaseKeyItemChapters : IEntityBase
 		{
 			BaseKeyItemChaptersPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<KeyItemChapters>(id);
 			con.Commit();
 		}
 		catch(Exception e)

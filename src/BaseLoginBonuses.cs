@@ -162,6 +162,7 @@ public class BaseLoginBonuses : IEntityBase
             try {
                 BaseLoginBonusesPeer.DoDelete(this, con);
                 this.isDeleted = true;
+                EntityCache.RemoveEntityForKey<LoginBonuses>(this.id);
                 con.Commit();
             }
             catch (Exception e) {

@@ -104,7 +104,7 @@ public class BaseLoginBonusesPeer:EntityPeerBase<LoginBonuses>
         }
         
         public static List<LoginBonuses> RetrieveAll(SQLiteConnection con=null) {
-            // The list of ids is cached under RETRIEVE_ALL_CACHE_KEY. Rows added or removed later
+            // The list of ids is cached under RETRIEVE_ALL_CACHE_KEY. Rows added later
             // are not seen until that cache entry is replaced.
             ulong[] pks = EntityCache.PrimaryKeyArrayForKey<LoginBonuses>(RETRIEVE_ALL_CACHE_KEY);
             

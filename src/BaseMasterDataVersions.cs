@@ -109,6 +109,7 @@ public class BaseMasterDataVersions : IEntityBase
             try {
                 BaseMasterDataVersionsPeer.DoDelete(this, con);
                 this.isDeleted = true;
+                EntityCache.RemoveEntityForKey<MasterDataVersions>(this.id);
                 con.Commit();
             }
             catch (Exception e) {

@@ -139,7 +139,7 @@ public class BaseMasterDataVersionsPeer : EntityPeerBase<MasterDataVersions>{
 	}
 
 	/// <summary>
-	/// The id list is cached under RETRIEVE_ALL_CACHE_KEY on first use. Rows inserted or deleted
+	/// The id list is cached under RETRIEVE_ALL_CACHE_KEY on first use. Rows inserted
 	/// later are not reflected until that key is cleared, because the cached id array is reused as
 	/// is.
 	/// </summary>

@@ -175,6 +175,7 @@ public class BaseMissionIncentives : IEntityBase
 			// Set before Commit; if Commit throws, the flag stays true even though the delete was
 			// rolled back.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<MissionIncentives>(id);
 
 			con.Commit();
 		}

@@ -131,8 +131,8 @@ public class BaseMissionIncentivesPeer : EntityPeerBase<MissionIncentives>{
 	}
 
 	/// <summary>
-	/// The cached id array is reused until RETRIEVE_ALL_CACHE_KEY is cleared, so rows added or
-	/// removed after the first call are missed.
+	/// The cached id array is reused until RETRIEVE_ALL_CACHE_KEY is cleared, so rows added
+	/// after the first call are missed.
 	/// </summary>
 	public static List<MissionIncentives> RetrieveAll(SQLiteConnection con = null) 
 	{

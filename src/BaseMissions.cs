@@ -197,6 +197,7 @@ public class BaseMissions : IEntityBase
 			// This is set before Commit. If Commit throws, the object stays marked deleted even
 			// though the rollback ran.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Missions>(this.id);
 			con.Commit();
 		} catch (System.Exception transactionex) {
 			con.RollBack();

@@ -131,7 +131,7 @@ public class BaseMissionsPeer : EntityPeerBase<Missions>
 	 */
 	public static List<Missions> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The key list is cached under one key, so rows inserted or deleted afterward are not seen
+		// The key list is cached under one key, so rows inserted afterward are not seen
 		// until that cache entry is cleared.
 		ulong[] pksArray = EntityCache.PrimaryKeyArrayForKey<Missions>(RETRIEVE_ALL_CACHE_KEY);
 		

@@ -191,6 +191,7 @@ public class BaseOptionalEquipments : IEntityBase
 			// This is marked before Commit, so a failed commit still leaves the object flagged
 			// deleted.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<OptionalEquipments>(this.id);
 			con.Commit();
 		} catch (System.Exception transactionex) {
 			con.RollBack();

@@ -247,6 +247,7 @@ public class BaseParties
         {
             BasePartiesPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Parties>(this.id);
             con.Commit();
         }
         catch (Exception e)

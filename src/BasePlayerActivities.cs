@@ -197,6 +197,7 @@ public class BasePlayerActivities : IEntityBase
 			// The flag is set before Commit, so a failed commit still leaves the object marked
 			// deleted.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerActivities>(id);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();

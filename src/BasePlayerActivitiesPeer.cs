@@ -116,7 +116,7 @@ public class BasePlayerActivitiesPeer : EntityPeerBase<PlayerActivities>
 	// all
 	public static List<PlayerActivities> RetrieveAll ( SQLiteConnection con = null )
 	{
-		// The list of ids is cached once; rows added or deleted later do not show up here until
+		// The list of ids is cached once; rows added later do not show up here until
 		// that cache entry is cleared.
 		ulong[] PrimaryKeys = EntityCache.PrimaryKeyArrayForKey<PlayerActivities>(RETRIEVE_ALL_CACHE_KEY);
 		if (PrimaryKeys == null) {

@@ -155,6 +155,7 @@ public class BasePlayerGachaCounts : IEntityBase
 			// The flag is set before Commit, so a failed commit still leaves the object marked
 			// deleted.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerGachaCounts>(id);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();

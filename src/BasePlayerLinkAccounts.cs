@@ -194,6 +194,7 @@ public class BasePlayerLinkAccounts : IEntityBase
 		try {
 			BasePlayerLinkAccountsPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerLinkAccounts>(id);
 			
 			con.Commit();
 		}

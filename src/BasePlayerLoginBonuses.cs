@@ -166,6 +166,7 @@ public class BasePlayerLoginBonuses : IEntityBase
 			BasePlayerLoginBonusesPeer.DoDelete(this, con);
 			// Set before Commit, so a commit failure still leaves the object marked deleted.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerLoginBonuses>(this.id);
 			con.Commit();
 		}
 		catch (Exception exception)

@@ -128,7 +128,7 @@ public class BasePlayerLoginBonusesPeer : EntityPeerBase<PlayerLoginBonuses>
 
 	public static List<PlayerLoginBonuses> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The cached id list is reused as-is, so rows inserted or deleted after it was built are
+		// The cached id list is reused as-is, so rows inserted after it was built are
 		// not seen until that cache key is cleared.
 		ulong[] ullArrays = EntityCache.PrimaryKeyArrayForKey<PlayerLoginBonuses>(BasePlayerLoginBonusesPeer.RETRIEVE_ALL_CACHE_KEY);
 		if (ullArrays == null)

@@ -180,6 +180,7 @@ public class BasePlayerMissionResults : IEntityBase
 			BasePlayerMissionResultsPeer.DoDelete(this, con);
 			// isDeleted is set before Commit, so a commit failure leaves it set anyway.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerMissionResults>(this.id);
 			con.Commit();
 		}
 		catch (Exception exception)

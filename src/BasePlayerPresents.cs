@@ -139,6 +139,7 @@ public class BasePlayerPresents : IEntityBase
          PlayerPresentsPeer.DoDelete( this, con );
          // isDeleted is set inside the try, so it is only set when DoDelete did not throw.
          this.isDeleted = true;
+         EntityCache.RemoveEntityForKey<PlayerPresents>(this.id);
          con.Commit();
       }
       catch (Exception ex)

@@ -113,6 +113,7 @@ public class BasePlayerPromotionPresents : IEntityBase
          PlayerPromotionPresentsPeer.DoDelete( this, con );
          // isDeleted is set only once DoDelete has not thrown, so a failed delete can be retried.
          this.isDeleted = true;
+         EntityCache.RemoveEntityForKey<PlayerPromotionPresents>(this.id);
          con.Commit();
       }
       catch (Exception ex)

@@ -112,7 +112,7 @@ public class BasePlayerPromotionPresentsPeer : EntityPeerBase<PlayerPromotionPre
 
 	public static List<PlayerPromotionPresents> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The list of ids is cached separately from the rows, so rows inserted or deleted after
+		// The list of ids is cached separately from the rows, so rows inserted after
 		// this list was stored do not show up until that cache entry is dropped.
 		ulong[] pks = EntityCache.PrimaryKeyArrayForKey<PlayerPromotionPresents>(RETRIEVE_ALL_CACHE_KEY);
 		if (pks == null) {

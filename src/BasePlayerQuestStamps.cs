@@ -153,6 +153,7 @@ public class BasePlayerQuestStamps : IEntityBase {
 			// The flag is set before Commit; if Commit throws, it stays set although the row was
 			// rolled back.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerQuestStamps>(this.id);
 			con.Commit();
 			
 		} catch (Exception e) {

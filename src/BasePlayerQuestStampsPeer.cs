@@ -110,7 +110,7 @@ public class BasePlayerQuestStampsPeer : EntityPeerBase<PlayerQuestStamps> {
 
 	public static List<PlayerQuestStamps> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The cached id list is not refreshed by writes in this class, so new or deleted rows are
+		// The cached id list is not refreshed by writes in this class, so new rows are
 		// not reflected until that entry is cleared.
 		ulong[] pks = EntityCache.PrimaryKeyArrayForKey<PlayerQuestStamps>(RETRIEVE_ALL_CACHE_KEY);
 		if (pks == null) {

@@ -235,6 +235,7 @@ public class BasePlayerRankings : IEntityBase
 			// The flag is set before Commit, so if the commit throws, the record stays marked
 			// deleted.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerRankings>(this.id);
 
 			con.Commit ();
 		} catch (Exception e) {

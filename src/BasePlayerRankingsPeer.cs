@@ -115,7 +115,7 @@ public class BasePlayerRankingsPeer : EntityPeerBase<PlayerRankings>
 
 	public static List<PlayerRankings> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The list of all ids is cached under RETRIEVE_ALL_CACHE_KEY. Rows inserted or deleted
+		// The list of all ids is cached under RETRIEVE_ALL_CACHE_KEY. Rows inserted
 		// after it was cached do not show up until that entry changes.
 		ulong[] pks = EntityCache.PrimaryKeyArrayForKey<PlayerRankings> (RETRIEVE_ALL_CACHE_KEY);
 

@@ -130,6 +130,7 @@ public class BasePlayerRanks : IEntityBase
 		try {
 			BasePlayerRanksPeer.DoDelete (this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerRanks>(this.id);
 
 			con.Commit ();
 		} catch (Exception e) {

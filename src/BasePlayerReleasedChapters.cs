@@ -168,6 +168,7 @@ public class BasePlayerReleasedChapters : IEntityBase
         {
             BasePlayerReleasedChaptersPeer.DoDelete(this, con);
             isDeleted = true;
+            EntityCache.RemoveEntityForKey<PlayerReleasedChapters>(id);
             con.Commit();
         }
         catch (Exception e)

@@ -139,6 +139,7 @@ public class BasePlayerStamps : IEntityBase
 			BasePlayerStampsPeer.DoDelete (this, con);
 			// Set before Commit, so a failed commit still rolls back but leaves this flag true.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerStamps>(this.id);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();

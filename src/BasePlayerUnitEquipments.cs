@@ -163,6 +163,7 @@ public class BasePlayerUnitEquipments : IEntityBase
 			// Marked deleted before commit, so a failed commit leaves the flag set while the row
 			// is rolled back.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PlayerUnitEquipments>(this.id);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();

@@ -153,7 +153,7 @@ public class BasePlayerUnitEquipmentsPeer : EntityPeerBase<PlayerUnitEquipments>
     public static List<PlayerUnitEquipments> RetrieveAll(SQLiteConnection con = null)
     {
         UInt64[] pks = EntityCache.PrimaryKeyArrayForKey<PlayerUnitEquipments>(RETRIEVE_ALL_CACHE_KEY);
-        // Once the id list is cached the table is not read again here, so rows inserted or deleted
+        // Once the id list is cached the table is not read again here, so rows inserted
         // later are not seen until that cache entry is replaced.
         if (pks == null)
         {

@@ -331,6 +331,7 @@ public class BasePlayerUnits : IEntityBase
         {
             BasePlayerUnitsPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<PlayerUnits>(this.id);
             con.Commit();
         }
         catch (Exception e)

@@ -314,6 +314,7 @@ public class BasePlayers : IEntityBase
 		try {
 			BasePlayersPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<Players>(id);
 			con.Commit();
 		} catch (Exception e) {
 			con.RollBack();

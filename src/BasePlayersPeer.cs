@@ -132,8 +132,8 @@ public class BasePlayersPeer : EntityPeerBase<Players> {
 	/// <param name="con">If the TransactionManager is not used, pass null. It is a database connection object.</param>
 	public static List<Players> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The id list is cached under RETRIEVE_ALL_CACHE_KEY. Once that is set, rows inserted or
-		// deleted later do not appear until the key array is replaced.
+		// The id list is cached under RETRIEVE_ALL_CACHE_KEY. Once that is set, rows inserted
+		// later do not appear until the key array is replaced.
 		UInt64[] pks = EntityCache.PrimaryKeyArrayForKey<Players>(RETRIEVE_ALL_CACHE_KEY);
 		if (pks == null)
 		{

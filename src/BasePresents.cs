@@ -144,6 +144,7 @@ public class BasePresents : IEntityBase {
 		{
 			BasePresentsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Presents>(this.id);
 			con.Commit();
 		}
 		catch(Exception e)

@@ -123,7 +123,7 @@ public class BasePresentsPeer : EntityPeerBase<Presents> {
 	/// <param name="con">If the TransactionManager is not used, pass null. It is a database connection object.</param>
 	public static List<Presents> RetrieveAll(SQLiteConnection con = null)
 	{
-		// Once the id list is cached under RETRIEVE_ALL_CACHE_KEY, later inserts and deletes are
+		// Once the id list is cached under RETRIEVE_ALL_CACHE_KEY, later inserts are
 		// not reflected until that key array is replaced.
 		UInt64[] pks = EntityCache.PrimaryKeyArrayForKey<Presents>(RETRIEVE_ALL_CACHE_KEY);
 		if (pks == null)

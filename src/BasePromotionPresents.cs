@@ -154,6 +154,7 @@ public class BasePromotionPresents : IEntityBase
 		{
 			BasePromotionPresentsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PromotionPresents>(this.id);
 			
 			con.Commit();
 		}

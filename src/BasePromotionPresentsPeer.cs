@@ -134,7 +134,7 @@ public class BasePromotionPresentsPeer : EntityPeerBase<PromotionPresents>
 	
 	public static List<PromotionPresents> RetrieveAll(SQLiteConnection con = null)
 	{
-		// The id list is cached once per type. Rows inserted or deleted later are not seen here
+		// The id list is cached once per type. Rows inserted later are not seen here
 		// unless that cache entry is reset elsewhere.
 		ulong[] pks = EntityCache.PrimaryKeyArrayForKey<PromotionPresents>(RETRIEVE_ALL_CACHE_KEY);
 		if (pks == null)

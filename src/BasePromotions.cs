@@ -179,6 +179,7 @@ public class BasePromotions : IEntityBase
 		{
 			BasePromotionsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Promotions>(this.id);
 			
 			con.Commit();
 		}

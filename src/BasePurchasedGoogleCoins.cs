@@ -145,6 +145,7 @@ public class BasePurchasedGoogleCoins : IEntityBase
 			// Marked deleted before the commit. If the commit throws, the flag stays set even
 			// though the row was rolled back.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PurchasedGoogleCoins>(this.id);
 			con.Commit();
 		}
 		catch(Exception e)

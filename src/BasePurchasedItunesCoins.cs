@@ -151,6 +151,7 @@ public class BasePurchasedItunesCoins : IEntityBase
 			// Set before the commit, so a failed commit leaves the object marked deleted while its
 			// row is still there.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<PurchasedItunesCoins>(this.id);
 			con.Commit();
 		}
 		catch(Exception e)

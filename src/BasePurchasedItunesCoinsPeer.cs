@@ -129,7 +129,7 @@ public class BasePurchasedItunesCoinsPeer : EntityPeerBase<PurchasedItunesCoins>
      */
     public static List<PurchasedItunesCoins> RetrieveAll(SQLiteConnection con = null)
     {
-        // The id list is cached under a single key, so rows added or removed later are not seen
+        // The id list is cached under a single key, so rows added later are not seen
         // until that cache entry changes.
         ulong[] pks = EntityCache.PrimaryKeyArrayForKey<PurchasedItunesCoins>(RETRIEVE_ALL_CACHE_KEY);
         if (pks == null) {

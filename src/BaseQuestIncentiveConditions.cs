@@ -94,6 +94,7 @@ public class BaseQuestIncentiveConditions : IEntityBase {
 		try {
 			QuestIncentiveConditionsPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<QuestIncentiveConditions>(id);
 			con.Commit();
 		} catch (System.Exception e) {
 			con.RollBack();

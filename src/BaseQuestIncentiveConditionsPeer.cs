@@ -126,7 +126,7 @@ public class BaseQuestIncentiveConditionsPeer : EntityPeerBase<QuestIncentiveCon
      */
     public static List<QuestIncentiveConditions> RetrieveAll(SQLiteConnection con = null)
     {
-        // Once cached, the id list is reused, so rows inserted or deleted afterwards do not show
+        // Once cached, the id list is reused, so rows inserted afterwards do not show
         // here until that entry is replaced.
         ulong[] pks = EntityCache.PrimaryKeyArrayForKey<QuestIncentiveConditions>(RETRIEVE_ALL_CACHE_KEY);
         if (pks == null) {

@@ -161,6 +161,7 @@ public class BaseQuestResults : IEntityBase
             BaseQuestResultsPeer.DoDelete(this, con);
             // This flag is set before Commit, so it is already true if Commit throws.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<QuestResults>(this.id);
             con.Commit();
         }
         catch (Exception ex)

@@ -160,6 +160,7 @@ public class BaseQuestStampIncentives : IEntityBase
             BaseQuestStampIncentivesPeer.DoDelete(this, con);
             // This flag is set before Commit, so it is already true if Commit throws.
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<QuestStampIncentives>(this.id);
             con.Commit();
         }
         catch (Exception ex)

@@ -333,6 +333,7 @@ public class BaseQuests : IEntityBase
 		{
 			BaseQuestsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<Quests>(this.id);
 			con.Commit();
 
 		}

@@ -261,6 +261,7 @@ public class BaseRoomCredentials : IEntityBase
 		{
 			BaseRoomCredentialsPeer.DoDelete(this, con);
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<RoomCredentials>(this.id);
 			con.Commit();
 
 		}

@@ -136,7 +136,7 @@ public class BaseRoomCredentialsPeer : EntityPeerBase<RoomCredentials>
 
     public static List<RoomCredentials> RetrieveAll(SQLiteConnection con = null)
     {
-        // The id list is cached as a whole under RETRIEVE_ALL_CACHE_KEY, so rows added or removed
+        // The id list is cached as a whole under RETRIEVE_ALL_CACHE_KEY, so rows added
         // after the first call are not seen until that entry is cleared elsewhere.
         ulong[] pkArray = EntityCache.PrimaryKeyArrayForKey<RoomCredentials>(RETRIEVE_ALL_CACHE_KEY);
         if (pkArray == null) {

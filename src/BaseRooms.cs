@@ -716,6 +716,7 @@ public class BaseRooms: IEntityBase
             RoomsPeer.DoDelete(this, con);
 
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Rooms>(this.id);
 
             con.Commit();
         } catch (Exception exc) {

@@ -206,6 +206,7 @@ public class BaseSerialCodes : IEntityBase
         {
             BaseSerialCodesPeer.DoDelete(this, con);
             isDeleted = true;
+            EntityCache.RemoveEntityForKey<SerialCodes>(id);
             con.Commit();
         }
         catch (Exception e)

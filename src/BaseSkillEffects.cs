@@ -260,6 +260,7 @@ public class BaseSkillEffects : IEntityBase
         {
             BaseSkillEffectsPeer.DoDelete(this, con);
             isDeleted = true;
+            EntityCache.RemoveEntityForKey<SkillEffects>(id);
             con.Commit();
         }
         catch (Exception e)

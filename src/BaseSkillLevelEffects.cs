@@ -205,6 +205,7 @@ public class BaseSkillLevelEffects : IEntityBase
 			// The object is marked deleted before Commit. A second Delete throws, and Save refuses
 			// it from then on.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<SkillLevelEffects>(id);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack();

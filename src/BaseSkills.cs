@@ -212,6 +212,7 @@ public class BaseSkills : IEntityBase
         {
             BaseSkillsPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<Skills>(this.id);
             con.Commit();
         }
         catch(Exception err) { con.RollBack(); if(isNewConnection) con.Close(true); throw err; }

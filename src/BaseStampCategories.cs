@@ -117,6 +117,7 @@ public class BaseStampCategories : IEntityBase
         {
             BaseStampCategoriesPeer.DoDelete(this, con);
             this.isDeleted = true;
+            EntityCache.RemoveEntityForKey<StampCategories>(this.id);
             con.Commit();
         }
         catch(Exception err) { con.RollBack(); if(isNewConnection) con.Close(true); throw err; }

@@ -275,6 +275,7 @@ public class BaseStoreCoinProducts : IEntityBase
         try {
             BaseStoreCoinProductsPeer.DoDelete (this, con);
             isDeleted = true;
+            EntityCache.RemoveEntityForKey<StoreCoinProducts>(id);
             con.Commit ();
         } catch (Exception e) {
             con.RollBack ();

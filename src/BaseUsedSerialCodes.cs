@@ -67,6 +67,7 @@ public class BaseUsedSerialCodes : IEntityBase {
 			// isDeleted is set before Commit; if Commit throws, the flag stays true even though
 			// the transaction is rolled back.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<UsedSerialCodes>(this.id);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();

@@ -67,6 +67,7 @@ public class BaseWavePatterns : IEntityBase {
 			// The flag is set before Commit, so a failing Commit leaves the object marked as
 			// deleted.
 			this.isDeleted = true;
+			EntityCache.RemoveEntityForKey<WavePatterns>(this.id);
 			con.Commit ();
 		} catch (Exception e) {
 			con.RollBack ();

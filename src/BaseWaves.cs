@@ -224,6 +224,7 @@ public class BaseWaves : IEntityBase
 		{
 			BaseWavesPeer.DoDelete(this, con);
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<Waves>(id);
 			con.Commit();
 		}
 		catch (Exception ex)

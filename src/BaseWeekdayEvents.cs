@@ -129,6 +129,7 @@ public class BaseWeekdayEvents : IEntityBase
 			// Marked deleted before Commit, so a commit failure leaves the flag set though the row
 			// may still exist.
 			isDeleted = true;
+			EntityCache.RemoveEntityForKey<WeekdayEvents>(id);
 			con.Commit();
 		}
 		catch (Exception ex)

@@ -125,6 +125,7 @@ public class BaseWorlds : IEntityBase
     try {
       BaseWorldsPeer.DoDelete (this, con);
       isDeleted = true;
+      EntityCache.RemoveEntityForKey<Worlds>(id);
 
       con.Commit ();
     } catch (Exception e) {

@@ -130,5 +130,17 @@ public class DatabaseTests
 		EntityCache.RemoveEntityForType (typeof (Chapters));
 		Assert.Null (ChaptersPeer.RetrieveByPK (1));
 		Assert.Equal (new ulong[] { 3 }, ChaptersPeer.RetrieveAll ().Select (c => c.Id ()));
+
+		// Delete evicts its object from the entity cache, so cached lookups no longer return it.
+		var kept = new ItemInventory ();
+		kept.SetId (6); kept.SetItemId (9); kept.SetCount (1);
+		var gone = new ItemInventory ();
+		gone.SetId (5); gone.SetItemId (9); gone.SetCount (2);
+		BaseItemInventoryPeer.DoUpsert (new[] { gone, kept });
+		var deleted = ItemInventoryPeer.RetrieveByPK (5);
+		Assert.Equal (new ulong[] { 5, 6 }, ItemInventoryPeer.RetrieveAll ().Select (i => i.Id ()));
+		deleted.Delete ();
+		Assert.Null (ItemInventoryPeer.RetrieveByPK (5));
+		Assert.Equal (new ulong[] { 6 }, ItemInventoryPeer.RetrieveAll ().Select (i => i.Id ()));
 	}
 }
