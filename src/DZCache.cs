@@ -310,7 +310,8 @@ public class DZCache
 
                     // memory cache
                     MemoryCache memoryCache;
-                    // The worker writes the dictionary under memRWLock, as GetFromMemory and the flush read and clear it.
+                    // The worker writes the dictionary under memRWLock, as GetFromMemory and the flush
+                    // read and clear it.
                     this.memRWLock.EnterWriteLock();
                     try
                     {
